@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class LockRotation : MonoBehaviour 
+{
+	void Update () {
+		transform.rotation = Quaternion.Euler (Vector3.zero);
+	}
+
+}

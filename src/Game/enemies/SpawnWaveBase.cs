@@ -1,0 +1,5 @@
+using UnityEngine;
+public abstract class SpawnWaveBase : MonoBehaviour
+{
+    public abstract bool Spawn(Vector3 pos);
+}

@@ -1,0 +1,1 @@
+public class ArrayPosition{ public int Current; public int Next; public void GoToNext() { Next = Current + 1; } public void GoToPrevious() { Next = Current - 1; } public void GoToZero() { Next = 0; } }
