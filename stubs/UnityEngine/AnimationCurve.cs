@@ -1,0 +1,96 @@
+// Stand-in for UnityEngine.AnimationCurve and Keyframe (Unity engine): a curve of keys evaluated as cubic Hermite
+// segments by their tangents, held at the end values outside the keys.
+using System;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public partial struct Keyframe
+	{
+		[SerializeField] float m_Time;
+		[SerializeField] float m_Value;
+		[SerializeField] float m_InTangent;
+		[SerializeField] float m_OutTangent;
+
+		public Keyframe(float time, float value) { m_Time = time; m_Value = value; m_InTangent = 0f; m_OutTangent = 0f; }
+		public Keyframe(float time, float value, float inTangent, float outTangent) { m_Time = time; m_Value = value; m_InTangent = inTangent; m_OutTangent = outTangent; }
+
+		public float time { get { return m_Time; } set { m_Time = value; } }
+		public float value { get { return m_Value; } set { m_Value = value; } }
+		public float inTangent { get { return m_InTangent; } set { m_InTangent = value; } }
+		public float outTangent { get { return m_OutTangent; } set { m_OutTangent = value; } }
+	}
+
+	[Serializable]
+	public partial class AnimationCurve
+	{
+		[SerializeField] Keyframe[] m_Keys;
+
+		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+		public AnimationCurve() { m_Keys = new Keyframe[0]; }
+
+		public Keyframe[] keys
+		{
+			get { return (Keyframe[])m_Keys.Clone(); }
+			set
+			{
+				m_Keys = value == null ? new Keyframe[0] : (Keyframe[])value.Clone();
+				Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time));
+			}
+		}
+
+		public int length { get { return m_Keys.Length; } }
+		public Keyframe this[int index] { get { return m_Keys[index]; } }
+
+		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
+
+		public int AddKey(Keyframe key)
+		{
+			for (int i = 0; i < m_Keys.Length; i++)
+			{
+				if (m_Keys[i].time == key.time) return -1;
+			}
+			Keyframe[] k = new Keyframe[m_Keys.Length + 1];
+			Array.Copy(m_Keys, k, m_Keys.Length);
+			k[m_Keys.Length] = key;
+			keys = k;
+			return Array.FindIndex(m_Keys, x => x.time == key.time);
+		}
+
+		public float Evaluate(float time)
+		{
+			int n = m_Keys.Length;
+			if (n == 0) return 0f;
+			if (time <= m_Keys[0].time) return m_Keys[0].value;
+			if (time >= m_Keys[n - 1].time) return m_Keys[n - 1].value;
+			int i = 1;
+			while (m_Keys[i].time < time) i++;
+			Keyframe k0 = m_Keys[i - 1], k1 = m_Keys[i];
+			float dt = k1.time - k0.time;
+			if (dt <= 0f) return k1.value;
+			if (float.IsInfinity(k0.outTangent) || float.IsInfinity(k1.inTangent)) return k0.value;
+			float t = (time - k0.time) / dt;
+			float t2 = t * t, t3 = t2 * t;
+			return (2f * t3 - 3f * t2 + 1f) * k0.value
+				+ (t3 - 2f * t2 + t) * k0.outTangent * dt
+				+ (-2f * t3 + 3f * t2) * k1.value
+				+ (t3 - t2) * k1.inTangent * dt;
+		}
+
+		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+		{
+			float slope = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
+			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
+		}
+
+		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
+		{
+			return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
+		}
+
+		public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
+		{
+			return new AnimationCurve(new Keyframe(timeStart, value), new Keyframe(timeEnd, value));
+		}
+	}
+}
