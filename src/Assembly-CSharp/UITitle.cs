@@ -630,7 +630,7 @@ public class UITitle : UIScreen
 		{
 			for (int i = 0; i < m_frenzyArrows.Length; i++)
 			{
-				m_frenzyArrows[i].StartFlashing(0.5f, immediate: false);
+				m_frenzyArrows[i].StartFlashing(0.5f, includeOffStep: false);
 			}
 		}
 		else
@@ -875,7 +875,7 @@ public class UITitle : UIScreen
 					if (text == "openPurchases")
 					{
 						TeltaVanAnalytics.TrackIAPEntryPoint("NEWS_POST");
-						Game.UI.ShowPurchases(returnToCharacterSelect: false, Game.UI.Title);
+						Game.UI.ShowPurchases(promptIfNotReady: false, Game.UI.Title);
 					}
 				}
 				else if (array.Length > 1 && Game.Inventory.IsThemeUnlocked(array[1]))
@@ -944,7 +944,7 @@ public class UITitle : UIScreen
 
 	private bool NeedsBundlePrompt()
 	{
-		if (!Game.Inventory.IsCharacterUnlocked("magicOrb", checkTournament: true) && !Game.Save.FirstTimeEvents.IsTutorialEventRegistered("bundlePrompt") && Game.Stats.GetStatPersistent("sessionsContiguous") > 1f && Game.Inventory.UnlockedCharacters.Count >= 7)
+		if (!Game.Inventory.IsCharacterUnlocked("magicOrb", includeTrialCharacters: true) && !Game.Save.FirstTimeEvents.IsTutorialEventRegistered("bundlePrompt") && Game.Stats.GetStatPersistent("sessionsContiguous") > 1f && Game.Inventory.UnlockedCharacters.Count >= 7)
 		{
 			return Game.Stats.GetStatPersistent("prizeRefreshCount") > 1f;
 		}
@@ -953,12 +953,12 @@ public class UITitle : UIScreen
 
 	private bool NeedsShareTheMealPrompt()
 	{
-		return BackendManager.ShouldShowEarthKong && !Game.Inventory.IsCharacterUnlocked("earth", checkTournament: true) && !Game.Save.FirstTimeEvents.IsTutorialEventRegistered("shareTheMealPrompt");
+		return BackendManager.ShouldShowEarthKong && !Game.Inventory.IsCharacterUnlocked("earth", includeTrialCharacters: true) && !Game.Save.FirstTimeEvents.IsTutorialEventRegistered("shareTheMealPrompt");
 	}
 
 	private bool NeedsSharetheMealThankYouPrompt()
 	{
-		return BackendManager.ShouldShowEarthKong && Game.Inventory.IsCharacterUnlocked("earth", checkTournament: true) && !Game.Save.FirstTimeEvents.IsTutorialEventRegistered("shareTheMealThanksPrompt");
+		return BackendManager.ShouldShowEarthKong && Game.Inventory.IsCharacterUnlocked("earth", includeTrialCharacters: true) && !Game.Save.FirstTimeEvents.IsTutorialEventRegistered("shareTheMealThanksPrompt");
 	}
 
 	private bool NeedsThemeBundlePrompt()

@@ -481,7 +481,7 @@ public abstract class GameServices
 			m_recentScores[i].Init();
 	}
 
-	public void ValidateRecentScore(GameServicesDefines.Leaderboards leaderboardId, long? score, bool attemptResubmit)
+	public void ValidateRecentScore(GameServicesDefines.Leaderboards leaderboardId, long? score, bool attemptResubmit = false)
 	{
 		if ((int)leaderboardId > 0 && (int)leaderboardId < 4)
 		{

@@ -2040,7 +2040,7 @@ public class OfferManager : MonoBehaviour
         Game.Save.SetStringArray(GameSave.KeyString.DAILY_WINNABLE, m_dailyWinnableCharacters);
     }
 
-    public void RegisterPrizeWheelPlayed(System.Nullable<DateTime> timePlayed)
+    public void RegisterPrizeWheelPlayed(System.Nullable<DateTime> timePlayed = null)
     {
         //this exists so that restoring a wheel spin played on another device will offset this device's rollover
         if (timePlayed == null)

@@ -276,7 +276,7 @@ public static class NativeUtils
         Game.UI.Dialog.ShowDialog(strings.title, strings.message, OnRatePopUpClose, strings.buttonOk.ToUpper(), strings.buttonNo.ToUpper(), strings.buttonLater.ToUpper(), UIDialog.LocaliseFlags.ALL, false, UIResourceTextures.GetKongSprite(UIResourceTextures.KongSprites.stickerMonkeyFriendly));
     }
 
-    public static void OpenUrl(string url, string urlIfNotRegistered)
+    public static void OpenUrl(string url, string urlIfNotRegistered = null)
     {
         // Record backup URL
         m_backupUrl = urlIfNotRegistered;

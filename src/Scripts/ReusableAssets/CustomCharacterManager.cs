@@ -878,7 +878,7 @@ public class CustomCharacterManager : MonoBehaviour
 			}
 		}
 	}
-	internal bool UnlockAccessory(string itemId, bool fromCloud)
+	internal bool UnlockAccessory(string itemId, bool fromCloud = false)
 	{
 		if (UnlockAccessoryInternal(itemId, fromCloud))
 		{

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using I2.Loc;
-using NewsClient.NewsUpdate;
+using static NewsClient.NewsUpdate;
 
 public class UIOptions : UIScreen {
   [SerializeField] private Slider m_musicToggle;

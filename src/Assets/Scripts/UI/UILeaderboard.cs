@@ -1,4 +1,4 @@
-using GameServices;
+using static GameServices;
 using PlayFab.ClientModels;
 using System.Collections.Generic;
 using System.Text;

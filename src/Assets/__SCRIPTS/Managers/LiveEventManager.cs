@@ -1945,7 +1945,7 @@ public class LiveEventManager
         UpdateEvents(true); //need to make sure we call this last as the Title screen onStartUp is the call back to set things up. 
     }
 
-    public void UpdateEvents(bool onStartup)
+    public void UpdateEvents(bool onStartup = false)
     {
         if (m_currentEvent.NotNull() && IsEventLive())
         {

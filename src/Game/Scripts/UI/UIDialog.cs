@@ -120,7 +120,7 @@ public class UIDialog : MonoBehaviour
 		ShowDialog(title, body, action, "GAME/YES", "GAME/NO", null, localise, false, dialogSprite);
 	}
 
-	public void ShowDialog(string title, string body, Action<ButtonPressed> action, string button0, string button1, string button2, LocaliseFlags localise = LocaliseFlags.ALL, bool isReminderDialog = false, Sprite dialogSprite = null, Texture2D bodyImage = null, bool isEventDialog = false, bool isEventAnnouncement = false, bool isMoreInfoButton = false)
+	public void ShowDialog(string title, string body, Action<ButtonPressed> action, string button0, string button1, string button2, LocaliseFlags localise = LocaliseFlags.ALL, bool persistOnStateChange = false, Sprite dialogSprite = null, Texture2D bodyImage = null, bool isEventDialog = false, bool isEventAnnouncement = false, bool isMoreInfoButton = false)
 	{
 		UIDialogSetup dialog = new UIDialogSetup();
 		dialog.bodyImage = bodyImage;
@@ -128,7 +128,7 @@ public class UIDialog : MonoBehaviour
 		m_previousOffset = Game.Camera.CurrentOffsetType;
 		Game.Camera.SetupPassageOffset(GameCamera.OffsetType.NORMAL);
 
-		dialog.isReminder = isReminderDialog;
+		dialog.isReminder = persistOnStateChange;
         dialog.isEvent = isEventDialog;
 		dialog.title = title;
 		dialog.body = body;

@@ -233,7 +233,7 @@ public class UIFriendProfile : MonoBehaviour
     
     public void OnChallengeFriend()
     {
-        string seed = Game.DailyChallengeManager.CurrentChallengeSeed;
+        int seed = Game.DailyChallengeManager.CurrentChallengeSeed;
 
         BackendManager.FacebookChallengeData challengeData = new BackendManager.FacebookChallengeData();
         challengeData.score = Game.DailyChallengeManager.GetBestScore();

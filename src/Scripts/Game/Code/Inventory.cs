@@ -135,9 +135,9 @@ public partial class Inventory : MonoBehaviour
 		return Game.Save.GetIntValue(GameSave.KeyInt.OPTION_ENABLED_HEAD_START) > 0;
 	}
 
-	public void SetHeadStartEnabled(bool enabled)
+	public void SetHeadStartEnabled(bool isEnabled)
 	{
-		Game.Save.SetIntValue(GameSave.KeyInt.OPTION_ENABLED_HEAD_START, enabled == false ? 0 : 1);
+		Game.Save.SetIntValue(GameSave.KeyInt.OPTION_ENABLED_HEAD_START, isEnabled == false ? 0 : 1);
 	}
 
 	public bool IsBonusActive(GameBonus bonus)
@@ -159,7 +159,7 @@ public partial class Inventory : MonoBehaviour
 		return m_gameBonus[i].GetCount();
 	}
 
-	public void ConsumeBonus(GameBonus bonus, bool eventActiveDontConsume)
+	public void ConsumeBonus(GameBonus bonus, bool eventActiveDontConsume = false)
 	{
 		int i = m_gameBonus.ClampRange((int)bonus);
 		if(eventActiveDontConsume)
@@ -514,7 +514,7 @@ public partial class Inventory : MonoBehaviour
 		}
     }
 	
-	public void UnlockAllCharacters(bool includeRare)
+	public void UnlockAllCharacters(bool includeRare = false)
 	{
 		for(int i = 0; i < m_lockedCharacters.Count; )
 		{
@@ -552,7 +552,7 @@ public partial class Inventory : MonoBehaviour
 	
 	
 	// When called with fromCloud = true, assumes the unlocks are already saved
-	public int UnlockCharacter(CharacterTemplate cha, bool fromCloud, int unlockBits = 1) 
+	public int UnlockCharacter(CharacterTemplate cha, bool fromCloud = false, int unlockBits = 1) 
 	{
 		if (cha.NotNull ()) {
 			// Keep track of how we merge the cloud and server data
@@ -588,7 +588,7 @@ public partial class Inventory : MonoBehaviour
 		return 0;
 	}
 
-	public int UnlockCharacter(string charId, bool fromCloud, int unlockBits = 1)
+	public int UnlockCharacter(string charId, bool fromCloud = false, int unlockBits = 1)
 	{
 		CharacterTemplate cha = GetCharacterById (charId);
 		return UnlockCharacter (cha, fromCloud, unlockBits);
@@ -761,7 +761,7 @@ public partial class Inventory : MonoBehaviour
 		Game.Instance.SaveData (true);
 	}
 
-    public void SpendCoins(int coins, System.Action<bool> completeCallback)
+    public void SpendCoins(int coins, System.Action<bool> completeCallback = null)
     {
 		if (m_currencies["cn"].Balance >= coins)
         {
@@ -858,7 +858,7 @@ public partial class Inventory : MonoBehaviour
 		}
     }
 
-    public  bool UnlockTheme(string themeId, bool fromCloud)
+    public  bool UnlockTheme(string themeId, bool fromCloud = false)
 	{
 		if (themeId == "themeChallenge")
 			return false;

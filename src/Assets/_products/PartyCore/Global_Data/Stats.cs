@@ -83,7 +83,7 @@ public class Stats
         m_session.SetStat(key, val);
     }
 
-    public void AdjustStat(string key, float delta, bool persistent = true)
+    public void AdjustStat(string key, float delta = 1f, bool persistent = true)
     {
         if (persistent)
         {

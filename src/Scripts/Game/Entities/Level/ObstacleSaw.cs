@@ -49,7 +49,7 @@ public class ObstacleSaw : LevelEntity
 
 		if(m_loop != null)
 			m_loop.ActingVariation.Stop(false, false);
-		m_loop = Sound.PlayAndRemember(m_loopingSound, volume: 1.0f, hasPosition: false, addToMemory: false);
+		m_loop = Sound.PlayAndRemember(m_loopingSound, volumePercentage: 1.0f);
 
 		return true;
 	}
@@ -66,7 +66,7 @@ public class ObstacleSaw : LevelEntity
 	public void OnTriggerEnter2D(Collider2D collider)
 	{
 		if(collider.CompareTag("Player"))
-			Sound.Play(m_soundDeath, hasPosition: false);
+			Sound.Play(m_soundDeath);
 	}
 
 	void UpdateSounds()
@@ -87,7 +87,7 @@ public class ObstacleSaw : LevelEntity
 			if(magnitudeDelta > 0.002f)
 			{
 				float impactSoundVolume = Mathf.Min(magnitudeDelta + 0.25f, 1.0f) * volume;
-				Sound.Play(m_impactSound, volume: impactSoundVolume, hasPosition: false);
+				Sound.Play(m_impactSound, volumePercentage: impactSoundVolume);
 			}
 		}
 

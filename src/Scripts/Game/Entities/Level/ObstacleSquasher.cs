@@ -103,7 +103,7 @@ public class ObstacleSquasher : EntityTemplated<ObstacleSquasherTemplate>
 				
 				float volume = Game.Instance.GetVolumeFalloff(Position.y);
 				if(volume > 0.1f)
-					Sound.Play(Template.m_soundSquash, volume: volume);
+					Sound.Play(Template.m_soundSquash, volumePercentage: volume);
 			}
 			
 			float switchTime = HOMING_SWITCH_POSITION * Template.m_period;

@@ -570,11 +570,11 @@ public class Level : MonoBehaviour
 
     }
 
-    public void ShowPassage(bool visible)
+    public void ShowPassage(bool show)
     {
         if (Game.DailyChallengeManager.IsModeAccessible())
         {
-            m_showPassage = visible;
+            m_showPassage = show;
         }
         else
         {

@@ -3,7 +3,7 @@ using System.Text;
 
 using UnityEngine;
 using UnityEngine.UI;
-using GameServices;
+using static GameServices;
 
 public class UIScore : MonoBehaviour
 {

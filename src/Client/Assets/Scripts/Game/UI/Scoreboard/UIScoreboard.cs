@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using GameServices;
+using static GameServices;
 
 public class UIScoreboard : MonoBehaviour
 {

@@ -467,9 +467,8 @@ public class UI : MonoBehaviour
         else if ( promptIfNotReady )
         {
             Game.UI.Dialog.ShowDialogOk("GAME/BUY_FAIL_TITLE", "GAME/BUY_FAIL_MSG", null, 
-                                        flags: UIDialog.LocaliseFlags.ALL,
-                                        kongSprite: UIResourceTextures.GetKongSprite( UIResourceTextures.KongSprites.stickerGorillaSkeptical),
-                                        showIfAnother: false);
+                                        localise: UIDialog.LocaliseFlags.ALL,
+                                        dialogSprite: UIResourceTextures.GetKongSprite( UIResourceTextures.KongSprites.stickerGorillaSkeptical));
         }
     }
 
