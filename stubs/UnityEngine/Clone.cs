@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+#pragma warning disable SYSLIB0050
 
 namespace UnityEngine
 {
@@ -83,7 +84,7 @@ namespace UnityEngine
 				bool allHere = all || IsStandIn(t);
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsNotSerialized || f.IsInitOnly || !Serializable(f.FieldType)) continue;
+					if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly || !Serializable(f.FieldType)) continue;
 					if (allHere || f.IsPublic || Array.Exists(f.GetCustomAttributes(true), a => a.GetType().Name == "SerializeField")) list.Add(f);
 				}
 			}
@@ -98,7 +99,7 @@ namespace UnityEngine
 			if (t.IsArray) return t.GetArrayRank() == 1 && !t.GetElementType().IsArray && Serializable(t.GetElementType());
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
 			if (t.Namespace != null && t.Namespace.StartsWith("System")) return false;
-			return t.IsSerializable || IsStandIn(t);
+			return (t.Attributes & TypeAttributes.Serializable) != 0 || IsStandIn(t);
 		}
 
 		static void CopyFields(object src, object dst, Dictionary<Object, Object> map, bool all)
