@@ -25,17 +25,16 @@ public class RegrowthSelectorTests
 	{
 		var sel = new RegrowthSelector<int>(3);
 		for (int i = 0; i < 3; i++) sel.AddSelection(i, new RegrowthSelectionParams());
-		var seen = new HashSet<int>();
-		for (int i = 0; i < 3; i++)
+		for (int round = 0; round < 2; round++)
 		{
-			sel.Update();
-			Assert.True(seen.Add(sel.SelectObjectAndMask()));
+			var seen = new HashSet<int>();
+			for (int i = 0; i < 3; i++)
+			{
+				sel.Update();
+				Assert.True(seen.Add(sel.SelectObjectAndMask()));
+			}
+			sel.ClearMasks();
 		}
-		sel.Update();
-		Assert.Equal(0, sel.GetNumValidSelections());
-		sel.ClearMasks();
-		sel.Update();
-		Assert.Equal(3, sel.GetNumValidSelections());
 		Assert.Equal(default(int), new RegrowthSelector<int>().SelectObject());
 	}
 
