@@ -33,6 +33,16 @@ namespace UnityEngine
 			return obj;
 		}
 
+		// The player going to the background and back: OnApplicationPause(paused) / OnApplicationFocus(focused) to every behaviour.
+		public static void Pause(bool paused) { SendToAll("OnApplicationPause", paused); }
+		public static void Focus(bool focused) { SendToAll("OnApplicationFocus", focused); }
+
+		internal static void SendToAll(string message, params object[] args)
+		{
+			foreach (MonoBehaviour mb in s_behaviours.ToArray())
+				if (mb.m_onEnabled && !mb.m_destroyed) Lifecycle.Send(mb, message, args);
+		}
+
 		public static void Run(int frames) { for (int i = 0; i < frames; i++) Frame(); }
 
 		public static void Frame()
@@ -55,27 +65,21 @@ namespace UnityEngine
 				try
 				{
 					Broadcast("FixedUpdate");
-					FixedStep?.Invoke();
+					Physics2D.Step(Time.fixedDeltaTime);
 					RunCoroutines(Coroutine.Phase.Fixed);
 				}
 				finally { Time.s_inFixedStep = false; }
 			}
-			InputStep?.Invoke();
+			Input.Step();
 			StartPending();
 			Broadcast("Update");
 			RunCoroutines(Coroutine.Phase.Update);
 			try { BeforeLateUpdate?.Invoke(); } catch (Exception e) { Report(e); }
 			Broadcast("LateUpdate");
 			RunCoroutines(Coroutine.Phase.EndOfFrame);
-			EndOfFrame?.Invoke();
 			DestroyDue();
 			Compact();
 		}
-
-		// Hooks of the other parts of the stand-in (physics, input).
-		internal static event Action FixedStep;
-		internal static event Action InputStep;
-		internal static event Action EndOfFrame;
 
 		public static void Reset()
 		{

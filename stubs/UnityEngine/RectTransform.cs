@@ -15,5 +15,6 @@ namespace UnityEngine
 			set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
 		}
 		public Vector2 sizeDelta { get { return m_sizeDelta; } set { m_sizeDelta = value; } }
+		public Rect rect { get { return new Rect(-pivot.x * m_sizeDelta.x, -pivot.y * m_sizeDelta.y, m_sizeDelta.x, m_sizeDelta.y); } }
 	}
 }
