@@ -102,6 +102,15 @@ namespace Prime31
 			EtceteraAndroidManager.AlertCancelled();
 		}
 
+		/// Back to the start: nothing granted, recorded or on screen.
+		public static void TestReset()
+		{
+			s_granted.Clear();
+			Calls.Clear();
+			Notifications.Clear();
+			AlertButtons = null;
+		}
+
 		public static bool checkSelfPermission(string permission)
 		{
 			return s_granted.Contains(permission);

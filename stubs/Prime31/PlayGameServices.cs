@@ -98,6 +98,18 @@ namespace Prime31
 			s_signedIn = true;
 		}
 
+		/// Back to the start: no account, signed out, nothing recorded.
+		public static void TestReset()
+		{
+			s_account = null;
+			s_signedIn = false;
+			UnlockedAchievements.Clear();
+			Events.Clear();
+			Scores.Clear();
+			Snapshots.Clear();
+			ScreensShown.Clear();
+		}
+
 		public static void authenticate()
 		{
 			Later.Call(() =>
