@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 using HeavyDutyInspector;
+using JSONObjectTorlavan = JSONObjectProtostar;
 
 /// <summary>
 /// Manages offers, purchases and the daily prizes

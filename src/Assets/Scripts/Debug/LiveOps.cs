@@ -1,4 +1,5 @@
 using ExtensionMethods;
+using JSONObjectTorlavan = JSONObjectProtostar;
 
 public class LiveOps
 {

@@ -7,6 +7,7 @@ using UnityEngine;
 using Facebook.Unity;
 using PlayFab.Json;
 using I2.Loc;
+using JSONObjectTorlavan = JSONObjectProtostar;
 
 public class BackendManager
 {

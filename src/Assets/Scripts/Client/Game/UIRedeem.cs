@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using JSONObjectTorlavan = JSONObjectProtostar;
 
 public class UIRedeem : UIScreen
 {
