@@ -72,8 +72,9 @@ public static class ExtensionsFloat
         return Mathf.LerpAngle(me, target, amount);
     }
 
+    // turns by at most maxDelta degrees, the short way round
     public static float DegreesTurnToward(this float me, float target, float maxDelta)
     {
-        return Mathf.MoveTowardsAngle(me, target, maxDelta);
+        return me + Mathf.Clamp(Mathf.DeltaAngle(me, target), -maxDelta, maxDelta);
     }
 }

@@ -111,10 +111,5 @@ public static class ExtensionsStringBuilder
     {
         return CultureInfo.InvariantCulture.TextInfo.ToTitleCase(me.ToLowerInvariant());
     }
-
-    public static string Localise(this string me)
-    {
-        return StringTable.Localise(me);
-    }
     #endregion
 }

@@ -3,6 +3,11 @@ using UnityEngine.UI;
 
 public static class ExtensionsText
 {
+    public static string Localise(this string me)
+    {
+        return StringTable.Localise(me);
+    }
+
     // the text shows the term in the current language; a Localize on it follows the term from now on
     public static void SetLocalisionTerm(this Text me, string term)
     {
