@@ -9,7 +9,7 @@ public static class ExtensionsPlayFab
         object field;
         if (me != null && me.TryGetValue(key, out field) && field != null)
         {
-            value = field as string ?? field.ToString();
+            value = field as string ?? JsonWrapper.SerializeObject(field);
             return true;
         }
         value = null;
