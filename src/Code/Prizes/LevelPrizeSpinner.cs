@@ -173,7 +173,7 @@ public class LevelPrizeSpinner : EntityTemplated<LevelPrizeSpinnerTemplate>
 
 	void Update()
 	{
-		UpdateLevelEntity(m_playerNode == null ? LevelEntity.MoveOption.VIEW : LevelEntity.MoveOption.MOVE);
+		UpdateLevelEntity(m_playerNode == null ? LevelEntity.MoveOption.NONE : LevelEntity.MoveOption.NORMAL);
 
 		UpdateSpinnerSound();
 	}

@@ -1106,7 +1106,7 @@ public class CustomCharacterManager : MonoBehaviour
 	{
 		for (int i = 0; i < m_accessoryItems.Count; i++)
 		{
-			if (!m_accessoryItems[i].IsUnlocked() && m_accessoryItems[i].Occurence == CharacterTemplate.OccurenceType.STANDARD)
+			if (!m_accessoryItems[i].IsUnlocked() && m_accessoryItems[i].Occurence == CharacterTemplate.OccurenceType.NORMAL)
 			{
 				winnable.Add(m_accessoryItems[i]);
 			}

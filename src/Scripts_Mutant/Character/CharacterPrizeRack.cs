@@ -147,7 +147,7 @@ public class CharacterPrizeRack : MonoBehaviour
 			m_slots[i] = Game.Entities.Spawn("grabNode", "tplPrize", new Vector2(sp.x - slot_offset * 0.5f + (i * SPACING), sp.y)) as GrabNode;
 			m_slots[i].transform.SetParent(transform);
 			m_slots[i].IsLit = false;			
-			m_slots[i].SetSorting(i.IsOdd() ? GrabNode.SetSortingType.ALTERNATE : GrabNode.SetSortingType.NORMAL);
+			m_slots[i].SetSorting(i.IsOdd() ? GrabNode.SetSortingType.ODD : GrabNode.SetSortingType.EVEN);
 		}
 
 		UpdatePrizes();

@@ -160,7 +160,7 @@ public class CharacterTemplate : EntityTemplateBase
 
     public bool HasGotHat(HatDefines.HatId hat)
     {
-        return IsCustom || hat == HatDefines.HatId.None || (m_unlockBits & (1<<(int)hat)) > 0;
+        return IsCustom || hat == HatDefines.HatId.NONE || (m_unlockBits & (1<<(int)hat)) > 0;
     }
 
 
@@ -363,7 +363,7 @@ public class CharacterTemplate : EntityTemplateBase
     private bool InternalHasHatSupport(HatDefines.HatId hat)
     {
         // Check for baseId
-        if (m_hatBaseObjects[(int)hat] != null || hat == HatDefines.HatId.None)
+        if (m_hatBaseObjects[(int)hat] != null || hat == HatDefines.HatId.NONE)
         {
             return true;
         }

@@ -61,7 +61,7 @@ public class Limb : EntityBase
 				spr.gameObject.layer = LayerMask.NameToLayer("Player");
 			}
 
-			if(m_template.m_motionType == CharacterTemplateLimb.MotionType.LIVE)
+			if(m_template.m_motionType == CharacterTemplateLimb.MotionType.PHYSICS)
 			{
 				m_rigidbody.gameObject.SetActive(true);
 			}
@@ -132,7 +132,7 @@ public class Limb : EntityBase
 	{
 		if(m_template.NotNull())
 		{
-			if(m_template.m_motionType == CharacterTemplateLimb.MotionType.LIVE)
+			if(m_template.m_motionType == CharacterTemplateLimb.MotionType.PHYSICS)
 			{
 				m_transformSprite.SetAbsoluteRotZ(GetAngleToBody());
 			}

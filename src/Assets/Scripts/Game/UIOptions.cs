@@ -42,7 +42,7 @@ public class UIOptions : UIScreen {
 
     // Notification Option
     if (Game.Offers.SupportsNotifications()) {
-      if (Game.Save.GetNotificationState() == GameSave.NotificationState.NOT_YET_ASKED) {
+      if (Game.Save.GetNotificationState() == GameSave.NotificationState.UNREQUESTED) {
         m_notificationsButtonContainer.gameObject.SetActive(false);
       } else {
         m_notificationsButtonContainer.gameObject.SetActive (true);

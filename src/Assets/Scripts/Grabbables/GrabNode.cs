@@ -374,7 +374,7 @@ public class GrabNode : EntityTemplated<GrabNodeTemplate>
 		{
 			if (!this.IsGrabbed)
 			{
-				moveOption = ((this.MoveTimer > 0f) ? LevelEntity.MoveOption.MOMENTUM : LevelEntity.MoveOption.NONE);
+				moveOption = ((this.MoveTimer > 0f) ? LevelEntity.MoveOption.RESET : LevelEntity.MoveOption.NONE);
 			}
 			else if (base.Template.m_moveTimeLimit > 0f && this.MoveTimer > base.Template.m_moveTimeLimit)
 			{

@@ -194,7 +194,7 @@ public class DailyChallengeManager
 
     void OnFacebookLogin(BackendManager.FacebookLoginResult result)
     {
-        if (result == BackendManager.FacebookLoginResult.COMPLETE)
+        if (result == BackendManager.FacebookLoginResult.SUCCESS)
         {
             m_starLeaderboard.RefreshScores();
         }

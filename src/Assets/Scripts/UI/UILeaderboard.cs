@@ -780,7 +780,7 @@ public class UILeaderboard : MonoBehaviour
     {
         if (gameObject.activeInHierarchy)
         {
-            if (result == BackendManager.FacebookLoginResult.LOGGED_IN)
+            if (result == BackendManager.FacebookLoginResult.SUCCESS)
             {
                 if (m_friendScores == null && Game.DailyChallengeManager.IsModeReady())
                 {

@@ -100,7 +100,7 @@ public class LevelBackground : MonoBehaviour
 			{
 				string resultString = null;
 				m_sporadicParticlesTimer = UnityEngine.Random.Range(currentTheme.m_sporadicMinTime, currentTheme.m_sporadicMaxTime);
-				if (currentTheme.SporadicParticlesType == ThemeTemplate.SporadicParticleType.OCCATIONAL_LEFT_RIGHT)
+				if (currentTheme.SporadicParticlesType == ThemeTemplate.SporadicParticleType.OCCATIONAL_SIDE)
 				{
 					Game.Entities.SpawnParticle(currentTheme.GetSporadicParticles(ref resultString), new Vector2((UnityEngine.Random.Range(0, 2) >= 1) ? 4.425f : (-4.425f), y));
 				}

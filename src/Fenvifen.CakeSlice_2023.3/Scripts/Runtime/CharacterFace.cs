@@ -29,7 +29,7 @@ public class CharacterFace : CharacterFaceBase
 
     protected override void UpdateEyes()
     {
-        if (m_parent.Template.m_specialEyes == CharacterTemplate.SpecialEyesEnum.NONE || Expression == CharacterDisposition.ExpressionType.PANIC)
+        if (m_parent.Template.m_specialEyes == CharacterTemplate.SpecialEyesEnum.NORMAL || Expression == CharacterDisposition.ExpressionType.PANIC)
         {
             for (int i = 0; i < m_eyes.Length; ++i)
             {

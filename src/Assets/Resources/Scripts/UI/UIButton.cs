@@ -85,7 +85,7 @@ public class UIButton : Button
 
 	private void SetThemeColor(ThemeTemplate theme)
 	{
-		if (this.m_colorType != ThemeTemplate.ButtonColorType.NONE)
+		if (this.m_colorType != ThemeTemplate.ButtonColorType.UNCHANGED)
 		{
 			if (this.m_colorType == ThemeTemplate.ButtonColorType.EVENT)
 			{
@@ -124,7 +124,7 @@ public class UIButton : Button
 				this.m_stickerColor = this.m_sticker.color;
 			}
 			this.m_buttonInitialized = true;
-			if (this.m_colorType != ThemeTemplate.ButtonColorType.NONE)
+			if (this.m_colorType != ThemeTemplate.ButtonColorType.UNCHANGED)
 			{
 				Game.Inventory.OnThemeChangedAction += new Action<ThemeTemplate>(this.OnThemeChanged);
 			}

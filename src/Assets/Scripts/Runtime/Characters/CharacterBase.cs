@@ -299,7 +299,7 @@ public abstract class CharacterBase : EntityTemplated<CharacterTemplate>
 	{
 		switch (Template.m_specialMaterial)
 		{
-			case CharacterTemplate.SpecialMaterialEnum.DEFAULT:
+			case CharacterTemplate.SpecialMaterialEnum.NORMAL:
 				return Game.Instance.SpriteMaterial;
 			case CharacterTemplate.SpecialMaterialEnum.CHAMELEON:
 				return Game.Instance.SpriteMaterialChameleon;

@@ -36,7 +36,7 @@ public class UIThemeImage : MonoBehaviour
 	
 	private void OnThemeChanged(ThemeTemplate theme)
     {
-        if (m_imageType != ThemeTemplate.ImageType.NONE)
+        if (m_imageType != ThemeTemplate.ImageType.UNCHANGED)
         {
             if (!m_onlyChangeIfLocked)
             {
@@ -62,7 +62,7 @@ public class UIThemeImage : MonoBehaviour
 	
 	private void OnEnable()
 	{
-        if (m_imageType != ThemeTemplate.ImageType.NONE)
+        if (m_imageType != ThemeTemplate.ImageType.UNCHANGED)
         {
             SetThemeImage(Game.Inventory.CurrentTheme);
         }

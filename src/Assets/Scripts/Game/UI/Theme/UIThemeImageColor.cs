@@ -36,7 +36,7 @@ public class UIThemeImageColor : MonoBehaviour
 	
 	private void OnThemeChanged(ThemeTemplate theme)
     {
-        if (m_colorType != ThemeTemplate.ColorType.NONE)
+        if (m_colorType != ThemeTemplate.ColorType.UNCHANGED)
         {
             if (!m_onlyChangeIfLocked)
             {
@@ -58,7 +58,7 @@ public class UIThemeImageColor : MonoBehaviour
 	
 	private void OnEnable ()
 	{
-        if (m_colorType != ThemeTemplate.ColorType.NONE)
+        if (m_colorType != ThemeTemplate.ColorType.UNCHANGED)
         {
             SetThemeColor(Game.Inventory.CurrentTheme);
         }

@@ -32,7 +32,7 @@ public class UIThemeTextOutlineColor : MonoBehaviour
 
 	private void OnThemeChanged(ThemeTemplate theme)
     {
-        if (m_colorType != ThemeTemplate.ColorType.NONE)
+        if (m_colorType != ThemeTemplate.ColorType.UNCHANGED)
         {
             SetThemeColor(theme);
         }
@@ -44,7 +44,7 @@ public class UIThemeTextOutlineColor : MonoBehaviour
 
 	private void OnEnable()
 	{
-        if (m_colorType != ThemeTemplate.ColorType.NONE)
+        if (m_colorType != ThemeTemplate.ColorType.UNCHANGED)
         {
             SetThemeColor(Game.Inventory.CurrentTheme);
         }

@@ -122,7 +122,7 @@ public class CharacterCustom : CharacterBase
 	public override void OnAllocate()
 	{
 		base.OnAllocate();
-		m_accessoryObjects = new AccessoryObjects[(int)CustomCharacterManager.CustomCharacterSlot.TOTAL];
+		m_accessoryObjects = new AccessoryObjects[(int)CustomCharacterManager.CustomCharacterSlot.TOTAL_SLOTS];
 		for (int i = 0; i < m_accessoryObjects.Length; ++i)
 		{
 			m_accessoryObjects[i] = new AccessoryObjects((CustomCharacterManager.CustomCharacterSlot)i, m_bodySprite.transform.parent);

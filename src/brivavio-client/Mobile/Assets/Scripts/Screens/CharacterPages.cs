@@ -557,11 +557,11 @@ public class CharacterPages : MonoBehaviour
 				else if (set.Occurence == CharacterTemplate.OccurenceType.CUSTOM)
 					Game.UI.CharacterSelect.Dots.SetPageState(i, UIDotNavigation.DotStateType.CUSTOM);
                 else
-                    Game.UI.CharacterSelect.Dots.SetPageState(i, set.HasLockedCharacters() ? UIDotNavigation.DotStateType.NORMAL : UIDotNavigation.DotStateType.NORMAL_COMPLETE);
+                    Game.UI.CharacterSelect.Dots.SetPageState(i, set.HasLockedCharacters() ? UIDotNavigation.DotStateType.AVAILABLE : UIDotNavigation.DotStateType.AVAILABLE_COMPLETED);
             }
             else
             {
-                Game.UI.CharacterSelect.Dots.SetPageState(i, (!set.IsRare && set.Occurence != CharacterTemplate.OccurenceType.SEASONAL) ? UIDotNavigation.DotStateType.HIDDEN : UIDotNavigation.DotStateType.RARE_HIDDEN);
+                Game.UI.CharacterSelect.Dots.SetPageState(i, (!set.IsRare && set.Occurence != CharacterTemplate.OccurenceType.SEASONAL) ? UIDotNavigation.DotStateType.HIDDEN : UIDotNavigation.DotStateType.UNAVAILABLE);
             }
         }
 

@@ -134,7 +134,7 @@ public class LevelSpawnerBase : MonoBehaviour
 
         if ((lpc.IsRandomHat && (hasHatBuddy == false)) ||
           (lpc.IsItem && (hasCharacters == false)) ||
-          ((lpc.GetSpecificHat() != CharacterDataHat.HatType.NONE) && Game.Inventory.HasCurrentCharacterGotHat(lpc.GetSpecificHat())))
+          ((lpc.GetSpecificHat() != HatDefines.HatId.NONE) && Game.Inventory.HasCurrentCharacterGotHat(lpc.GetSpecificHat())))
         {
           lpc.DisableForSession();
         }

@@ -277,7 +277,7 @@ public class UI : MonoBehaviour
 
     private void OnClickedQuit(UIDialog.ButtonPressed button)
     {
-        if (button == UIDialog.ButtonPressed.YES)
+        if (button == UIDialog.ButtonPressed.BUTTON_0)
         {
             UnityEngine.Debug.Log("Back Button Quit");
             Game.Instance.Quit();
