@@ -14,7 +14,6 @@ public class Level : MonoBehaviour
     [SerializeField]
     LevelSpawnerNormal m_spawnerSubscriptionPrefab;
     LevelSpawnerBase m_spawner = null;
-    public LevelSpawnerBase CurrentSpawner { get { return m_spawner; } }
     public LevelSpawnerChallenge GetSpawnerChallenge()
     {
         return m_spawnerChallengePrefab;
@@ -152,8 +151,6 @@ public class Level : MonoBehaviour
     CharacterPages m_carousel;
     [SerializeField]
     CharacterPrizeRack m_prizeRack;
-    public CharacterPages CharSelect { get { return m_carousel; } }
-    public CharacterPrizeRack PrizeRack { get { return m_prizeRack; } }
     LevelPrizeSpinner m_prizeSpinner = null;
     public LevelPrizeSpinner PrizeSpinner
     {
