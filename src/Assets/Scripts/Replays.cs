@@ -36,7 +36,7 @@ public static class Replays
 		{
 			return;
 		}
-		if (!ignoreLastGameState && !Game.State.CustomMode && !IsGameplayRecordingEnabled())
+		if (!ignoreLastGameState && !IsGameplayRecordingEnabled() && !Game.State.CustomMode)
 		{
 			return;
 		}

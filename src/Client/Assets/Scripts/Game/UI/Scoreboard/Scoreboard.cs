@@ -9,8 +9,8 @@ using UnityEngine.SocialPlatforms;
 public class Scoreboard : MonoBehaviour
 {
 	private const string KEY_BEST_PREVIOUS = "BEST_SCORE_PREVIOUS";
-	/// <summary>Coins awarded for each unit of distance a new best adds to the previous best.</summary>
-	private const float NEW_BEST_COINS_PER_DISTANCE = 0.1f;
+	/// <summary>A new best earns a coin for each this much distance it adds to the previous best (at least one).</summary>
+	private const int NEW_BEST_DISTANCE_PER_COIN = 10;
 
 	public System.Action OnScoresUpdated = delegate { };
 
@@ -71,7 +71,7 @@ public class Scoreboard : MonoBehaviour
 		{
 			return 0;
 		}
-		return Mathf.Max(1, (int)((m_myBest - m_myBestPrevious) * NEW_BEST_COINS_PER_DISTANCE));
+		return Mathf.Max(1, (m_myBest - m_myBestPrevious) / NEW_BEST_DISTANCE_PER_COIN);
 	}
 
 	/// <summary>A run's distance (from Scoring.Submit). A new run starts from the best so far; a run continued after
