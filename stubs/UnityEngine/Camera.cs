@@ -7,7 +7,6 @@ namespace UnityEngine
 	public partial class Camera : Behaviour
 	{
 		public float orthographicSize = 5f;
-		public bool orthographic = true;
 		public Color backgroundColor;
 		float m_aspect = -1f;
 
@@ -27,7 +26,6 @@ namespace UnityEngine
 		public int pixelWidth { get { return Screen.width; } }
 		public int pixelHeight { get { return Screen.height; } }
 		public float aspect { get { return m_aspect > 0f ? m_aspect : pixelWidth / (float)pixelHeight; } set { m_aspect = value; } }
-		public void ResetAspect() { m_aspect = -1f; }
 
 		// Screen pixels (z: distance in front of the camera) to world.
 		public Vector3 ScreenToWorldPoint(Vector3 p)

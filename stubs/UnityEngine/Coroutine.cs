@@ -1,5 +1,5 @@
-// Stand-in for Unity's coroutine types (Unity engine): Coroutine, YieldInstruction, WaitForSeconds, WaitForSecondsRealtime,
-// WaitForEndOfFrame, WaitForFixedUpdate, CustomYieldInstruction, WaitUntil, WaitWhile. Stepped by the frame loop.
+// Stand-in for Unity's coroutine types (Unity engine): Coroutine, YieldInstruction, WaitForSeconds,
+// WaitForEndOfFrame, CustomYieldInstruction (for the web requests). Stepped by the frame loop.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,7 +15,6 @@ namespace UnityEngine
 	}
 
 	public sealed partial class WaitForEndOfFrame : YieldInstruction { }
-	public sealed partial class WaitForFixedUpdate : YieldInstruction { }
 
 	public abstract partial class CustomYieldInstruction : IEnumerator
 	{
@@ -23,27 +22,6 @@ namespace UnityEngine
 		public object Current { get { return null; } }
 		public bool MoveNext() { return keepWaiting; }
 		public virtual void Reset() { }
-	}
-
-	public partial class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		float m_until;
-		public WaitForSecondsRealtime(float time) { m_until = Time.realtimeSinceStartup + time; }
-		public override bool keepWaiting { get { return Time.realtimeSinceStartup < m_until; } }
-	}
-
-	public sealed partial class WaitUntil : CustomYieldInstruction
-	{
-		Func<bool> m_predicate;
-		public WaitUntil(Func<bool> predicate) { m_predicate = predicate; }
-		public override bool keepWaiting { get { return !m_predicate(); } }
-	}
-
-	public sealed partial class WaitWhile : CustomYieldInstruction
-	{
-		Func<bool> m_predicate;
-		public WaitWhile(Func<bool> predicate) { m_predicate = predicate; }
-		public override bool keepWaiting { get { return m_predicate(); } }
 	}
 
 	public sealed partial class Coroutine : YieldInstruction
@@ -66,7 +44,6 @@ namespace UnityEngine
 			if (m_done) return false;
 			object w = m_wait;
 			if (w is WaitForEndOfFrame) return phase == Phase.EndOfFrame;
-			if (w is WaitForFixedUpdate) return phase == Phase.Fixed;
 			if (phase != Phase.Update || Time.frameCount <= m_yieldFrame) return false;
 			if (w is WaitForSeconds) return Time.time >= m_resumeAt;
 			if (w is Coroutine c) return c.m_done;

@@ -81,7 +81,8 @@ namespace UnityEngine
 			foreach (Component c in m_components) if (!c.m_destroyed && type.IsInstanceOfType(c)) return c;
 			return null;
 		}
-		public T[] GetComponents<T>() { List<T> l = new List<T>(); Collect(typeof(T), l, false, true, false); return l.ToArray(); }
+
+		public T[] GetComponents<T>() { List<T> l = new List<T>(); Collect(typeof(T), l, true, true, false); return l.ToArray(); }
 
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive)
@@ -93,7 +94,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { List<T> l = new List<T>(); GetComponentsInChildren(includeInactive, l); return l.ToArray(); }
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { result.Clear(); Collect(typeof(T), result, includeInactive, true, true); }
-		public void GetComponentsInChildren<T>(List<T> result) { GetComponentsInChildren(false, result); }
 
 		public T GetComponentInParent<T>()
 		{

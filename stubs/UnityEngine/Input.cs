@@ -12,9 +12,7 @@ namespace UnityEngine
 	{
 		public int fingerId;
 		public Vector2 position;
-		public Vector2 deltaPosition;
 		public TouchPhase phase;
-		public int tapCount;
 	}
 
 	public static partial class Input
@@ -55,13 +53,9 @@ namespace UnityEngine
 		public static Vector3 mousePosition { get { return s_mousePosition; } }
 		public static bool GetMouseButton(int button) { return s_mouseFrame[button]; }
 		public static bool GetMouseButtonDown(int button) { return s_mouseFrame[button] && !s_mousePrevFrame[button]; }
-		public static bool GetMouseButtonUp(int button) { return !s_mouseFrame[button] && s_mousePrevFrame[button]; }
-		public static bool GetKey(KeyCode key) { return s_keysFrame.Contains(key); }
+		static bool GetMouseButtonUp(int button) { return !s_mouseFrame[button] && s_mousePrevFrame[button]; }
 		public static bool GetKeyDown(KeyCode key) { return s_keysFrame.Contains(key) && !s_keysPrevFrame.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return !s_keysFrame.Contains(key) && s_keysPrevFrame.Contains(key); }
 		public static int touchCount { get { return s_touches.Length; } }
-		public static Touch GetTouch(int index) { return s_touches[index]; }
-		public static Touch[] touches { get { return (Touch[])s_touches.Clone(); } }
 
 		// Once a frame, before Update: what is held now becomes this frame's state; mouse messages to colliders.
 		internal static void Step()

@@ -29,7 +29,5 @@ namespace UnityEngine
 		{
 			foreach (Coroutine co in Engine.s_coroutines) if (co.m_owner == this && co.m_root == routine) co.m_done = true;
 		}
-		public void StopCoroutine(Coroutine routine) { if (routine != null && routine.m_owner == this) routine.m_done = true; }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 	}
 }

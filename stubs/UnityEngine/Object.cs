@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.Object (Unity engine): names, instance ids, Unity's "== null" for destroyed objects,
 // Instantiate (clones a whole hierarchy, references inside it point at the clones), Destroy at the end of the frame.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -57,8 +56,6 @@ namespace UnityEngine
 
 		// Overridden by GameObject and Component: messages, hierarchy. Plain assets are only marked.
 		internal virtual void DestroyNow() { m_destroyed = true; }
-
-		public static void DontDestroyOnLoad(Object target) { }
 		#endregion
 
 		#region Find
@@ -67,12 +64,6 @@ namespace UnityEngine
 		{
 			foreach (Object o in Engine.LiveObjects(type, false)) return o;
 			return null;
-		}
-		public static T[] FindObjectsOfType<T>() where T : Object
-		{
-			List<T> list = new List<T>();
-			foreach (Object o in Engine.LiveObjects(typeof(T), false)) list.Add((T)o);
-			return list.ToArray();
 		}
 		#endregion
 	}

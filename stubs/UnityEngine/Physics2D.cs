@@ -13,8 +13,6 @@ namespace UnityEngine
 
 	public partial class PhysicsMaterial2D : Object
 	{
-		public float friction = 0.4f;
-		public float bounciness;
 	}
 
 	public partial class Rigidbody2D : Component
@@ -23,11 +21,9 @@ namespace UnityEngine
 		public float angularVelocity;
 		public float gravityScale = 1f;
 		public float mass = 1f;
-		public float drag;
 		public float angularDrag = 0.05f;
 		public float inertia = 1f;
 		public bool isKinematic;
-		public bool simulated = true;
 		public RigidbodyInterpolation2D interpolation;
 
 		public Vector2 position { get { return transform.position; } set { Transform t = transform; t.position = new Vector3(value.x, value.y, t.position.z); } }
@@ -55,7 +51,6 @@ namespace UnityEngine
 			if (!isKinematic)
 			{
 				velocity += Physics2D.gravity * gravityScale * dt;
-				velocity *= 1f / (1f + drag * dt);
 				angularVelocity *= 1f / (1f + angularDrag * dt);
 			}
 			if (velocity.x != 0f || velocity.y != 0f) position += velocity * dt;
@@ -83,9 +78,11 @@ namespace UnityEngine
 		}
 
 		internal Vector2 Center { get { return transform.TransformPoint(offset); } }
+		// Radius of a circle around Center that holds the shape.
+		internal virtual float Reach { get { return 0f; } }
 		internal bool Live { get { return enabled && !m_destroyed && m_gameObject.IsLive && m_gameObject.activeInHierarchy; } }
 
-		public bool OverlapPoint(Vector2 p) { return Distance(p) <= 0f; }
+		internal bool OverlapPoint(Vector2 p) { return Distance(p) <= 0f; }
 		// Signed distance from p to the shape (negative inside).
 		internal virtual float Distance(Vector2 p) { return float.MaxValue; }
 		// Closest point of the shape's outline to p.
@@ -99,6 +96,7 @@ namespace UnityEngine
 		public float radius = 0.5f;
 
 		internal float WorldRadius { get { Vector3 s = transform.lossyScale; return radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y)); } }
+		internal override float Reach { get { return WorldRadius; } }
 		internal override float Distance(Vector2 p) { return (p - Center).magnitude - WorldRadius; }
 		internal override Vector2 Closest(Vector2 p)
 		{
@@ -138,6 +136,7 @@ namespace UnityEngine
 			Vector2 d = p - c;
 			return new Vector2(Vector2.Dot(d, ax), Vector2.Dot(d, ay));
 		}
+		internal override float Reach { get { Vector3 s = transform.lossyScale; return new Vector2(size.x * s.x, size.y * s.y).magnitude * 0.5f; } }
 		internal override float Distance(Vector2 p)
 		{
 			Vector2 l = Local(p, out Vector2 half);
@@ -182,20 +181,14 @@ namespace UnityEngine
 	{
 		public Vector2 point;
 		public Vector2 normal;
-		public Collider2D collider;
-		public Collider2D otherCollider;
 	}
 
 	public partial class Collision2D
 	{
 		public Collider2D collider;        // the other collider
-		public Collider2D otherCollider;   // this object's collider
-		public Rigidbody2D rigidbody;
-		public Rigidbody2D otherRigidbody;
 		public Vector2 relativeVelocity;
 		public ContactPoint2D[] contacts;
 		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
 	public partial struct RaycastHit2D
@@ -204,33 +197,26 @@ namespace UnityEngine
 		public Vector2 point;
 		public Vector2 normal;
 		public float distance;
-		public float fraction;
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody2D rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
 	}
 
 	public partial class Joint2D : Behaviour
 	{
 		public Rigidbody2D connectedBody;
-		public bool enableCollision;
 	}
 
 	public partial class AnchoredJoint2D : Joint2D
 	{
-		public Vector2 anchor;
 		public Vector2 connectedAnchor;
 	}
 
 	public partial class DistanceJoint2D : AnchoredJoint2D
 	{
 		public float distance = 1f;
-		public bool maxDistanceOnly;
 	}
 
 	public static partial class Physics2D
 	{
-		public const int DefaultRaycastLayers = ~4;
 		public static Vector2 gravity = new Vector2(0f, -9.81f);
 		static readonly HashSet<(int, int)> s_ignoredLayers = new HashSet<(int, int)>();
 		static Dictionary<(Collider2D, Collider2D), bool> s_touching = new Dictionary<(Collider2D, Collider2D), bool>();
@@ -257,8 +243,6 @@ namespace UnityEngine
 		}
 
 		#region Queries
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) { return Raycast(origin, direction, float.PositiveInfinity, DefaultRaycastLayers); }
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) { return Raycast(origin, direction, distance, DefaultRaycastLayers); }
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
 		{
 			RaycastHit2D best = new RaycastHit2D();
@@ -269,26 +253,11 @@ namespace UnityEngine
 				float t = c.RayHit(origin, d, out Vector2 n);
 				if (t < 0f || t > distance || t >= bestT) continue;
 				bestT = t;
-				best = new RaycastHit2D { collider = c, point = origin + d * t, normal = n, distance = t, fraction = float.IsInfinity(distance) ? 0f : t / distance };
+				best = new RaycastHit2D { collider = c, point = origin + d * t, normal = n, distance = t };
 			}
 			return best;
 		}
 
-		public static Collider2D OverlapPoint(Vector2 point) { return OverlapPoint(point, DefaultRaycastLayers); }
-		public static Collider2D OverlapPoint(Vector2 point, int layerMask)
-		{
-			foreach (Collider2D c in Colliders(layerMask)) if (c.OverlapPoint(point)) return c;
-			return null;
-		}
-
-		public static Collider2D OverlapCircle(Vector2 point, float radius) { return OverlapCircle(point, radius, DefaultRaycastLayers); }
-		public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask)
-		{
-			foreach (Collider2D c in Colliders(layerMask)) if (c.Distance(point) <= radius) return c;
-			return null;
-		}
-
-		public static int OverlapCircleNonAlloc(Vector2 point, float radius, Collider2D[] results) { return OverlapCircleNonAlloc(point, radius, results, DefaultRaycastLayers); }
 		public static int OverlapCircleNonAlloc(Vector2 point, float radius, Collider2D[] results, int layerMask)
 		{
 			int n = 0;
@@ -317,16 +286,22 @@ namespace UnityEngine
 			foreach (Object o in Engine.LiveObjects(typeof(Rigidbody2D), false))
 			{
 				Rigidbody2D rb = (Rigidbody2D)o;
-				if (rb.simulated) rb.Integrate(dt);
+				rb.Integrate(dt);
 			}
 			List<Collider2D> all = Colliders(~0);
+			int count = all.Count;
+			Rigidbody2D[] bodies = new Rigidbody2D[count];
+			Vector2[] centres = new Vector2[count];
+			float[] reach = new float[count];
+			for (int i = 0; i < count; i++) { bodies[i] = all[i].attachedRigidbody; centres[i] = all[i].Center; reach[i] = all[i].Reach; }
 			Dictionary<(Collider2D, Collider2D), bool> now = new Dictionary<(Collider2D, Collider2D), bool>();
-			for (int i = 0; i < all.Count; i++)
-				for (int j = i + 1; j < all.Count; j++)
+			for (int i = 0; i < count; i++)
+				for (int j = i + 1; j < count; j++)
 				{
 					Collider2D a = all[i], b = all[j];
-					Rigidbody2D ra = a.attachedRigidbody, rbb = b.attachedRigidbody;
-					if ((ra == null && rbb == null) || ra == rbb || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer)) continue;
+					Rigidbody2D ra = bodies[i], rbb = bodies[j];
+					if ((ra == null && rbb == null) || ra == rbb || (centres[i] - centres[j]).magnitude > reach[i] + reach[j]) continue;
+					if (GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer)) continue;
 					bool trigger = a.isTrigger || b.isTrigger;
 					if (!trigger && (ra == null || ra.isKinematic) && (rbb == null || rbb.isKinematic)) continue;
 					if (!Overlap(a, b)) continue;
@@ -378,9 +353,9 @@ namespace UnityEngine
 			n = n.sqrMagnitude > 0f ? n.normalized : Vector2.up;
 			return new Collision2D
 			{
-				collider = other, otherCollider = self, rigidbody = ro, otherRigidbody = rs,
+				collider = other,
 				relativeVelocity = (ro != null ? ro.velocity : Vector2.zero) - (rs != null ? rs.velocity : Vector2.zero),
-				contacts = new[] { new ContactPoint2D { point = point, normal = n, collider = other, otherCollider = self } },
+				contacts = new[] { new ContactPoint2D { point = point, normal = n } },
 			};
 		}
 		#endregion
