@@ -14,7 +14,7 @@ namespace UnityEngine
 		public AndroidJavaObject(string className, params object[] args)
 		{
 			m_ClassName = className;
-			Record("new", args);
+			Record("new " + className, args);
 		}
 
 		internal static void Record(string call, object[] args)

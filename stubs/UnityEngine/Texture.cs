@@ -78,8 +78,9 @@ namespace UnityEngine
 
 		public byte[] EncodeToPNG()
 		{
+			// Always RGBA (BigGustave can't read back the RGB images it writes); RGB24 textures are opaque.
 			bool alpha = format != TextureFormat.RGB24;
-			PngBuilder png = PngBuilder.Create(width, height, alpha);
+			PngBuilder png = PngBuilder.Create(width, height, true);
 			for (int y = 0; y < height; y++)
 				for (int x = 0; x < width; x++)
 				{
