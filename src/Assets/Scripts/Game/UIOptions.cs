@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using I2.Loc;
-using NewsClient.NewsUpdate;
+using static NewsClient.NewsUpdate;
 
 public class UIOptions : UIScreen {
   [SerializeField] private Slider m_musicToggle;
@@ -42,7 +42,7 @@ public class UIOptions : UIScreen {
 
     // Notification Option
     if (Game.Offers.SupportsNotifications()) {
-      if (Game.Save.GetNotificationState() == GameSave.NotificationState.NOT_YET_ASKED) {
+      if (Game.Save.GetNotificationState() == GameSave.NotificationState.UNREQUESTED) {
         m_notificationsButtonContainer.gameObject.SetActive(false);
       } else {
         m_notificationsButtonContainer.gameObject.SetActive (true);

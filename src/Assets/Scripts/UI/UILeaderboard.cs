@@ -1,4 +1,4 @@
-using GameServices;
+using static GameServices;
 using PlayFab.ClientModels;
 using System.Collections.Generic;
 using System.Text;
@@ -780,7 +780,7 @@ public class UILeaderboard : MonoBehaviour
     {
         if (gameObject.activeInHierarchy)
         {
-            if (result == BackendManager.FacebookLoginResult.LOGGED_IN)
+            if (result == BackendManager.FacebookLoginResult.SUCCESS)
             {
                 if (m_friendScores == null && Game.DailyChallengeManager.IsModeReady())
                 {
