@@ -9,6 +9,7 @@ public class FirstTimeEventTests
 	public void RegisteredEventsSurviveSaveAndReload()
 	{
 		Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
+		Engine.Reset();
 		GameSave save = new GameSave();
 		save.Init();
 		Assert.False(save.FirstTimeEvents.IsTutorialEventRegistered("mainTutorial"));
@@ -19,6 +20,7 @@ public class FirstTimeEventTests
 		save.FirstTimeEvents.UnregisterTutorialEvent("pachinkoSpecial");
 		save.SaveFirstTimeEvents();
 		save.ForceWrite();
+		Engine.Reset();	// a restart: PlayerPrefs are read back from the file
 
 		GameSave reloaded = new GameSave();
 		reloaded.Init();
