@@ -41,19 +41,19 @@ public class GameplayTests
 		public override LeaderboardBase CreateLeaderboard() { return Board = new FakeBoard(this); }
 	}
 
-	static string s_saveFolder = Path.Combine(Path.GetTempPath(), "gameplay-tests-" + System.Guid.NewGuid());
+	static string s_saveFolder;
 
 	static void Set(object target, string field, object value)
 	{
 		typeof(Game).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
 	}
 
-	// A Game with its save (PlayerPrefs under a folder of the test), game services and scoreboard; a restart keeps the save.
+	// A Game with its save (PlayerPrefs in a new folder), game services and scoreboard; a restart keeps the save.
 	static (Game game, FakeServices services) Boot(bool keepSave = false)
 	{
 		Engine.Reset();
+		if (!keepSave) s_saveFolder = Path.Combine(Path.GetTempPath(), "gameplay-tests-" + System.Guid.NewGuid());
 		Application.persistentDataPath = s_saveFolder;
-		if (!keepSave) PlayerPrefs.DeleteAll();
 		Engine.BuildingPrefabs = true;
 		GameObject go = new GameObject("game");
 		Game game = go.AddComponent<Game>();
