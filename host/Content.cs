@@ -1,0 +1,129 @@
+// The start (host): the content the Unity editor held in the scene, the prefabs and the Resources folder, in its
+// plainest working form and in one place: the Game prefab and its references (entities with the character
+// templates, the default "monkey" first; the level with its spawners and chunks of grab nodes; the six game states;
+// the inventory with a character set and a theme; the store's products), the prefabs Resources.Load asks for
+// ("splashScreen", "ui", "MasterAudio") and the theme's art. Everything not named here is filled by Prefabs.
+using UnityEngine;
+using static Prefabs;
+
+static class Content
+{
+	public const string DEFAULT_CHARACTER = "monkey";
+	const string SET = "jungle";
+	const string THEME = "themeDefault";
+	const string THEME_PATH = "Themes/Default/";
+
+	// Builds every prefab and registers the Resources; returns the scene's Main object (a prefab to instantiate).
+	public static Component Build()
+	{
+		Engine.BuildingPrefabs = true;
+		try
+		{
+			Resources.Register("splashScreen", MakeUI("UISplashScreen", "splashScreen", null));
+			Resources.Register("ui", UIPrefab());
+			Resources.Register("MasterAudio", Make("DarkTonic.MasterAudio.MasterAudio", "MasterAudio", null));
+			foreach (string art in new[] { "background", "backgroundBase", "logoTitle", "logoLuckySling", "photo0", "photo1", "rotator", "nodeSliderBacking" })
+				Resources.Register(THEME_PATH + art, new Sprite { name = art });
+			Resources.Register(THEME_PATH + "backgroundBlur", new Texture2D(1, 1) { name = "backgroundBlur" });
+			return Make("Main", "main", null, "m_game", GamePrefab());
+		}
+		finally { Engine.BuildingPrefabs = false; }
+	}
+
+	static Component GamePrefab()
+	{
+		GameObject game = NewObject("Game", null, false);
+		Transform t = game.transform;
+		GameObject gameState = NewObject("gameState", t, false);
+		return Make("Game", game,
+			"m_version", 1,
+			"m_entitiesPrefab", Entities(),
+			"m_levelPrefab", LevelPrefab(),
+			"m_cameraPrefab", CameraPrefab(),
+			"m_gameState", Make("GameStateMachine", gameState, "m_states", States(gameState.transform)),
+			"m_inventory", Make("Inventory", "inventory", t,
+				"m_characterSets", List("CharacterSet", New("CharacterSet", "m_id", SET, "m_displayName", "CHAR/SET_JUNGLE")),
+				"m_themes", List("ThemeTemplate", Make("ThemeTemplate", THEME, null, "m_displayName", "THEME/DEFAULT", "m_path", THEME_PATH))));
+	}
+
+	// The six game states, children of their machine.
+	static object States(Transform machine)
+	{
+		string[] states = { "GameStateNormalGame", "GameStatePachinko", "GameStateCharSelect", "GameStateDailyChallenge", "GameStateLuckySling", "GameStateCustomize" };
+		object[] made = new object[states.Length];
+		for (int i = 0; i < states.Length; i++) made[i] = Make(states[i], states[i], machine);
+		return Array("GameStateBase", made);
+	}
+
+	#region Entities
+	// The entity classes; templates are prefabs of their own (a template's id is its name).
+	static Component Entities()
+	{
+		return Make("EntityManager", "entities", null, "m_entityClasses", List("EntityManager+EntityClass",
+			EntityClass("Character", "character", Make("CharacterTemplate", DEFAULT_CHARACTER, null, "m_name", "CHAR/MONKEY", "m_characterSet", SET)),
+			EntityClass("CharacterCustom", "characterCustom"),
+			EntityClass("GrabNode", "grabNode",
+				Make("GrabNodeTemplate", "tplStart", null, "m_retracts", false, "m_autoExtends", false),
+				Make("GrabNodeTemplate", "tplRegular", null),
+				Make("GrabNodeTemplate", "tplFast", null, "m_hangTime", 1.5f),
+				Make("GrabNodeTemplate", "tplFlying", null),
+				Make("GrabNodeTemplate", "tplFlyingFast", null, "m_hangTime", 1.5f),
+				Make("GrabNodeTemplate", "tplPrize", null, "m_isPrizeNode", true, "m_retracts", false),
+				Make("GrabNodeTemplate", "tplCharSelect", null, "m_isCharSelectNode", true, "m_retracts", false))));
+	}
+
+	// An entity class: its pooled prefab (an entity named id) and its templates.
+	static object EntityClass(string entityType, string id, params object[] templates)
+	{
+		Component prefab = Make(entityType, id, null);
+		object ec = System.Activator.CreateInstance(T("EntityManager+EntityClass"), prefab);
+		Set(ec, "m_templates", List("EntityTemplateBase", templates));
+		Set(Get(ec, "m_pool"), "PreAlloc", 2, "AllocBlock", 2);
+		return ec;
+	}
+	#endregion
+
+	#region Level
+	// The level; its spawners are children that it uses as they are.
+	static Component LevelPrefab()
+	{
+		GameObject level = NewObject("level", null, false);
+		Transform t = level.transform;
+		return Make("Level", level,
+			"m_spawnerPrefab", Make("LevelSpawnerNormal", "spawner", t,
+				"m_chunkStarting", Chunk("chunkStart", "tplStart"),
+				"m_chunks", List("LevelChunk", Chunk("chunkNodes", "", ""))),
+			"m_spawnerChallengePrefab", Make("LevelSpawnerChallenge", "spawnerChallenge", t,
+				"m_chunkStarting", Chunk("chunkChallengeStart", "tplStart")),
+			"m_spawnerSubscriptionPrefab", Make("LevelSpawnerNormal", "spawnerSubscription", t));
+	}
+
+	// A level chunk prefab: a grab node placeholder child for each node (a forced template, or "" for the spawner's choice).
+	static Component Chunk(string name, params string[] nodes)
+	{
+		GameObject chunk = NewObject(name, null, false);
+		for (int i = 0; i < nodes.Length; i++)
+		{
+			Component node = Make("LevelPlaceholderNode", "node" + i, chunk.transform, "m_forceType", nodes[i]);
+			node.transform.localPosition = new Vector3(0f, 1f + i * 5f / nodes.Length, 0f);
+		}
+		return Make("LevelChunk", chunk, "m_height", 5f);
+	}
+	#endregion
+
+	static Component CameraPrefab()
+	{
+		GameObject go = NewObject("camera", null, false);
+		Camera camera = go.AddComponent<Camera>();
+		camera.orthographicSize = 10f;
+		go.tag = "MainCamera";
+		return Make("GameCamera", go, "m_camera", camera);
+	}
+
+	// The UI prefab: its screens are filled as children (UI.Init calls each screen's Init).
+	static Component UIPrefab()
+	{
+		Component ui = MakeUI("UI", "ui", null);
+		return ui;
+	}
+}

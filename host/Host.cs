@@ -1,0 +1,78 @@
+// The start (host): does the Unity player's part. Builds the scene and prefabs (Content), points
+// Application.persistentDataPath at the run's data folder, instantiates the scene's Main (its Awake instantiates
+// the Game prefab, whose SequenceLoad loads everything) and runs frames until the title is up: SequenceLoad has
+// reached UI.ToTitle, the game is inited, the splash is gone and the title's initial fade has run.
+// `dotnet run --project host [-- --data DIR]` boots, prints what the title shows and exits; the next run starts
+// from this run's save (DIR defaults to a folder beside the program).
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using static Prefabs;
+
+public static class Host
+{
+	// Frames allowed for the boot (60 a second).
+	public const int MAX_BOOT_FRAMES = 60 * 30;
+
+	// Boots the game with its data (PlayerPrefs, saved files) in dataDir; returns once the title is up.
+	public static void Boot(string dataDir)
+	{
+		Engine.Reset();
+		Directory.CreateDirectory(dataDir);
+		Application.persistentDataPath = Path.GetFullPath(dataDir);
+		UnityEngine.Object.Instantiate(Content.Build());
+		for (int frame = 0; !AtTitle(); frame++)
+		{
+			if (frame >= MAX_BOOT_FRAMES)
+				throw new InvalidOperationException("the boot did not reach the title in " + frame + " frames"
+					+ (Engine.Errors.Count > 0 ? ": " + Engine.Errors[0] : ""));
+			Engine.Frame();
+		}
+	}
+
+	// The title is up: the game is inited, the splash destroyed and the initial fade over (the fader hidden again).
+	static bool AtTitle()
+	{
+		object game = Field(T("Game"), "s_instance").GetValue(null);
+		if (game == null || !(bool)Get(game, "m_isInited") || UnityEngine.Object.FindObjectOfType(T("UISplashScreen")) != null) return false;
+		RectTransform fader = (RectTransform)Get(Get(game, "m_ui"), "m_fader");
+		return !fader.gameObject.activeSelf;
+	}
+
+	// What the title shows: the state, the coin total, the selected character's name and the best score.
+	public static string TitleText()
+	{
+		Type game = T("Game");
+		object state = Static(game, "State"), inventory = Static(game, "Inventory"), scoreboard = Static(game, "Scoreboard");
+		string characterId = (string)Call(Field(game, "s_instance").GetValue(null), "GetSelectedCharacter");
+		object template = Call(inventory, "GetCharacterTemplate", characterId);
+		string name = (string)T("StringTable").GetMethod("Localise", new[] { typeof(string) }).Invoke(null, new object[] { Property(template, "DisplayName") });
+		return "state: " + Property(state, "CurrentStateID") + "\n"
+			+ "coins: " + Property(inventory, "TotalCoins") + "\n"
+			+ "character: " + name + " (" + characterId + ")\n"
+			+ "best: " + Call(scoreboard, "GetMyBest");
+	}
+
+	static object Static(Type t, string property) { return t.GetProperty(property, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null); }
+	static object Property(object o, string property) { return o.GetType().GetProperty(property, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o); }
+	static object Call(object o, string method, params object[] args) { return o.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(o, args); }
+
+	// The player closing the app: it goes to the background (the game saves), then quits (PlayerPrefs written).
+	public static void Quit()
+	{
+		Engine.Focus(false);
+		Application.Quit();
+	}
+
+	public static int Main(string[] args)
+	{
+		string dataDir = Path.Combine(AppContext.BaseDirectory, "data");
+		for (int i = 0; i + 1 < args.Length; i++) if (args[i] == "--data") dataDir = args[i + 1];
+		Engine.LogErrors = false;
+		Boot(dataDir);
+		Console.WriteLine(TitleText());
+		Quit();
+		return 0;
+	}
+}
