@@ -10,6 +10,7 @@ static class Content
 {
 	public const string DEFAULT_CHARACTER = "monkey";
 	const string SET = "jungle";
+	const string PRIZE_COINS = "prizeCoins";
 	const string THEME = "themeDefault";
 	const string THEME_PATH = "Themes/Default/";
 
@@ -40,6 +41,9 @@ static class Content
 			"m_entitiesPrefab", Entities(),
 			"m_levelPrefab", LevelPrefab(),
 			"m_cameraPrefab", CameraPrefab(),
+			"m_offers", Make("OfferManager", "offers", t,
+				"m_nonCharacterPrizes", List("OfferManager+NonCharacterPrizeRecord", New("OfferManager+NonCharacterPrizeRecord", "m_prizeId", PRIZE_COINS)),
+				"m_multiDayPrizes", List("OfferManager+MultiDayPrize", New("OfferManager+MultiDayPrize", "m_id", "multiDayCoins", "m_totalStarsMaximum", int.MaxValue, "m_rewardAmount", 100))),
 			"m_gameState", Make("GameStateMachine", gameState, "m_states", States(gameState.transform)),
 			"m_inventory", Make("Inventory", "inventory", t,
 				"m_characterSets", List("CharacterSet", New("CharacterSet", "m_id", SET, "m_displayName", "CHAR/SET_JUNGLE")),
@@ -60,9 +64,11 @@ static class Content
 	static Component Entities()
 	{
 		return Make("EntityManager", "entities", null, "m_entityClasses", List("EntityManager+EntityClass",
-			EntityClass("Character", "character", Make("CharacterTemplate", DEFAULT_CHARACTER, null, "m_name", "CHAR/MONKEY", "m_characterSet", SET)),
-			EntityClass("CharacterCustom", "characterCustom"),
-			EntityClass("GrabNode", "grabNode",
+			EntityClass(CharacterPrefab("character", "Character", "CharacterFace"), 
+				Make("CharacterTemplate", DEFAULT_CHARACTER, null, "m_name", "CHAR/MONKEY", "m_characterSet", SET),
+				Make("CharacterTemplate", PRIZE_COINS, null, "m_name", "PRIZE/COINS", "m_prizeBonus", System.Enum.Parse(T("NonCharacterPrizes"), "COINS"), "m_prizeBonusCount", 50)),
+			EntityClass(CharacterPrefab("characterCustom", "CharacterCustom", "CharacterFaceCustom")),
+			EntityClass(Make("GrabNode", "grabNode", null),
 				Make("GrabNodeTemplate", "tplStart", null, "m_retracts", false, "m_autoExtends", false),
 				Make("GrabNodeTemplate", "tplRegular", null),
 				Make("GrabNodeTemplate", "tplFast", null, "m_hangTime", 1.5f),
@@ -72,14 +78,24 @@ static class Content
 				Make("GrabNodeTemplate", "tplCharSelect", null, "m_isCharSelectNode", true, "m_retracts", false))));
 	}
 
-	// An entity class: its pooled prefab (an entity named id) and its templates.
-	static object EntityClass(string entityType, string id, params object[] templates)
+	// An entity class: its pooled prefab (an entity named by the class's id) and its templates.
+	static object EntityClass(Component prefab, params object[] templates)
 	{
-		Component prefab = Make(entityType, id, null);
-		object ec = System.Activator.CreateInstance(T("EntityManager+EntityClass"), prefab);
+		object ec = System.Activator.CreateInstance(T("EntityManager+EntityClass"), new object[] { prefab });
 		Set(ec, "m_templates", List("EntityTemplateBase", templates));
 		Set(Get(ec, "m_pool"), "PreAlloc", 2, "AllocBlock", 2);
 		return ec;
+	}
+
+	// A character entity: a body with physics, its face, and the squash-and-stretch scaler over its sprites.
+	static Component CharacterPrefab(string id, string type, string face)
+	{
+		GameObject go = NewObject(id, null, false);
+		go.AddComponent<Rigidbody2D>();
+		go.AddComponent<CircleCollider2D>();
+		Component scaler = Make("SquashAndStretch", "scaler", go.transform);
+		NewObject("sprites", scaler.transform, false);
+		return Make(type, go, "m_face", Make(face, "face", go.transform), "m_playerScaler", scaler);
 	}
 	#endregion
 
@@ -95,7 +111,22 @@ static class Content
 				"m_chunks", List("LevelChunk", Chunk("chunkNodes", "", ""))),
 			"m_spawnerChallengePrefab", Make("LevelSpawnerChallenge", "spawnerChallenge", t,
 				"m_chunkStarting", Chunk("chunkChallengeStart", "tplStart")),
-			"m_spawnerSubscriptionPrefab", Make("LevelSpawnerNormal", "spawnerSubscription", t));
+			"m_spawnerSubscriptionPrefab", Make("LevelSpawnerNormal", "spawnerSubscription", t),
+			"m_backgroundNormal", Background("backgroundNormal", t),
+			"m_backgroundPachinko", Background("backgroundPachinko", t));
+	}
+
+	// A level background: panels of the theme's background sprites, stacked up the level.
+	static Component Background(string name, Transform parent)
+	{
+		GameObject background = NewObject(name, parent, false);
+		object[] panels = new object[2];
+		for (int i = 0; i < panels.Length; i++)
+		{
+			GameObject panel = NewObject("panel" + i, background.transform, false);
+			panels[i] = Make("LevelBackgroundPanel", panel, "m_transform", panel.transform);
+		}
+		return Make("LevelBackground", background, "m_panels", List("LevelBackgroundPanel", panels));
 	}
 
 	// A level chunk prefab: a grab node placeholder child for each node (a forced template, or "" for the spawner's choice).

@@ -5,9 +5,11 @@
 // `dotnet run --project host [-- --data DIR]` boots, prints what the title shows and exits; the next run starts
 // from this run's save (DIR defaults to a folder beside the program).
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using static Prefabs;
 
 public static class Host
@@ -25,10 +27,25 @@ public static class Host
 		for (int frame = 0; !AtTitle(); frame++)
 		{
 			if (frame >= MAX_BOOT_FRAMES)
-				throw new InvalidOperationException("the boot did not reach the title in " + frame + " frames"
-					+ (Engine.Errors.Count > 0 ? ": " + Engine.Errors[0] : ""));
+				throw new InvalidOperationException("the boot did not reach the title in " + frame + " frames" + ErrorsText());
 			Engine.Frame();
 		}
+	}
+
+	// The distinct errors the game's code threw (each with the place it was thrown), for a failed boot.
+	static string ErrorsText()
+	{
+		List<string> seen = new List<string>();
+		foreach (Exception e in Engine.Errors)
+		{
+			string at = e.StackTrace == null ? "" : System.Array.Find(e.StackTrace.Split('\n'), l => !l.Trim().StartsWith("at System.")) ?? "";
+			at = at.Trim();
+			string line = e.GetType().Name + ": " + e.Message + " " + at;
+			if (!seen.Contains(line)) seen.Add(line);
+		}
+		UnityEngine.Object splash = UnityEngine.Object.FindObjectOfType(T("UISplashScreen"));
+		if (splash != null) seen.Insert(0, "loading stopped at " + ((Image)Get(splash, "m_bar")).rectTransform.localScale.x * 100 + " %");
+		return seen.Count == 0 ? "" : "\n" + string.Join("\n", seen);
 	}
 
 	// The title is up: the game is inited, the splash destroyed and the initial fade over (the fader hidden again).

@@ -13,8 +13,9 @@ using Object = UnityEngine.Object;
 
 static class Prefabs
 {
-	// How deep references are followed into new child objects.
-	const int MAX_DEPTH = 4;
+	// How deep references are followed into new child objects; a type being filled is not made again below itself.
+	const int MAX_DEPTH = 10;
+	static readonly List<Type> s_filling = new List<Type>();
 	const BindingFlags INSTANCE = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
 	static Assembly s_game;
@@ -117,6 +118,7 @@ static class Prefabs
 	// Fills the serialized fields of target that hold nothing, like a finished prefab has them.
 	static void Fill(object target, Transform home, int depth)
 	{
+		s_filling.Add(target.GetType());
 		for (Type t = target.GetType(); t != null && t.Assembly == GameAssembly; t = t.BaseType)
 		{
 			foreach (FieldInfo f in t.GetFields(INSTANCE))
@@ -126,6 +128,7 @@ static class Prefabs
 				if (v != null) f.SetValue(target, v);
 			}
 		}
+		s_filling.RemoveAt(s_filling.Count - 1);
 	}
 
 	static bool Serialized(FieldInfo f)
@@ -153,7 +156,7 @@ static class Prefabs
 	// What a prefab's reference of type t points at: a child carrying the component, or a blank asset.
 	static object Reference(Type t, string name, Transform home, int depth)
 	{
-		if (t.IsAbstract || depth > MAX_DEPTH) return null;
+		if (t.IsAbstract || depth > MAX_DEPTH || s_filling.Contains(t)) return null;
 		if (t == typeof(Material)) return new Material((Shader)null);
 		if (t == typeof(Texture2D) || t == typeof(Texture)) return new Texture2D(1, 1);
 		bool prefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;

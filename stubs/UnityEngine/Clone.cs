@@ -64,8 +64,9 @@ namespace UnityEngine
 
 		static Object CopyAsset(Object original)
 		{
-			Object copy = (Object)Activator.CreateInstance(original.GetType(), true);
-			CopyFields(original, copy, null, IsStandIn(original.GetType()));
+			ConstructorInfo copying = original.GetType().GetConstructor(new[] { original.GetType() });	// e.g. Material(Material)
+			Object copy = copying != null ? (Object)copying.Invoke(new object[] { original }) : (Object)Activator.CreateInstance(original.GetType(), true);
+			if (copying == null) CopyFields(original, copy, null, IsStandIn(original.GetType()));
 			copy.name = original.name + "(Clone)";
 			return copy;
 		}
