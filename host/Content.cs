@@ -3,13 +3,16 @@
 // templates, the default "monkey" first; the level with its spawners and chunks of grab nodes; the six game states;
 // the inventory with a character set and a theme; the store's products), the prefabs Resources.Load asks for
 // ("splashScreen", "ui", "MasterAudio") and the theme's art. Everything not named here is filled by Prefabs.
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using static Prefabs;
 
 static class Content
 {
 	public const string DEFAULT_CHARACTER = "monkey";
 	const string SET = "jungle";
+	const string SET_CUSTOM = "custom";
 	const string PRIZE_COINS = "prizeCoins";
 	const string THEME = "themeDefault";
 	const string THEME_PATH = "Themes/Default/";
@@ -17,18 +20,36 @@ static class Content
 	// Builds every prefab and registers the Resources; returns the scene's Main object (a prefab to instantiate).
 	public static Component Build()
 	{
+		s_companions["UIArrows"] = new[] { typeof(CanvasGroup) };
+		s_companions["UIScore"] = new[] { typeof(Text) };
+		s_companions["UICollectable"] = new[] { typeof(Image) };
 		Engine.BuildingPrefabs = true;
 		try
 		{
 			Resources.Register("splashScreen", MakeUI("UISplashScreen", "splashScreen", null));
 			Resources.Register("ui", UIPrefab());
-			Resources.Register("MasterAudio", Make("DarkTonic.MasterAudio.MasterAudio", "MasterAudio", null));
+			Resources.Register("MasterAudio", MasterAudioPrefab());
 			foreach (string art in new[] { "background", "backgroundBase", "logoTitle", "logoLuckySling", "photo0", "photo1", "rotator", "nodeSliderBacking" })
 				Resources.Register(THEME_PATH + art, new Sprite { name = art });
 			Resources.Register(THEME_PATH + "backgroundBlur", new Texture2D(1, 1) { name = "backgroundBlur" });
 			return Make("Main", "main", null, "m_game", GamePrefab());
 		}
 		finally { Engine.BuildingPrefabs = false; }
+	}
+
+	// Master Audio's sound groups (a child per sound, with one variation carrying a blank clip): the sounds heard on the way to the title.
+	static readonly string[] SOUNDS = { "coinTally", "gameSling", "uiGank", "uiMenuFader", "characterRollover" };
+
+	static Component MasterAudioPrefab()
+	{
+		GameObject audio = NewObject("MasterAudio", null, false);
+		foreach (string sound in SOUNDS)
+		{
+			GameObject variation = NewObject(sound, NewObject(sound, audio.transform, false).transform, false);
+			variation.AddComponent<AudioSource>().clip = new AudioClip { name = sound };
+			variation.AddComponent(T("DarkTonic.MasterAudio.SoundGroupVariation"));
+		}
+		return Make("DarkTonic.MasterAudio.MasterAudio", audio);
 	}
 
 	static Component GamePrefab()
@@ -46,7 +67,7 @@ static class Content
 				"m_multiDayPrizes", List("OfferManager+MultiDayPrize", New("OfferManager+MultiDayPrize", "m_id", "multiDayCoins", "m_totalStarsMaximum", int.MaxValue, "m_rewardAmount", 100))),
 			"m_gameState", Make("GameStateMachine", gameState, "m_states", States(gameState.transform)),
 			"m_inventory", Make("Inventory", "inventory", t,
-				"m_characterSets", List("CharacterSet", New("CharacterSet", "m_id", SET, "m_displayName", "CHAR/SET_JUNGLE")),
+				"m_characterSets", List("CharacterSet", New("CharacterSet", "m_id", SET, "m_displayName", "CHAR/SET_JUNGLE"), New("CharacterSet", "m_id", SET_CUSTOM, "m_displayName", "CHAR/SET_CUSTOM")),
 				"m_themes", List("ThemeTemplate", Make("ThemeTemplate", THEME, null, "m_displayName", "THEME/DEFAULT", "m_path", THEME_PATH))));
 	}
 
@@ -67,7 +88,7 @@ static class Content
 			EntityClass(CharacterPrefab("character", "Character", "CharacterFace"), 
 				Make("CharacterTemplate", DEFAULT_CHARACTER, null, "m_name", "CHAR/MONKEY", "m_characterSet", SET),
 				Make("CharacterTemplate", PRIZE_COINS, null, "m_name", "PRIZE/COINS", "m_prizeBonus", System.Enum.Parse(T("NonCharacterPrizes"), "COINS"), "m_prizeBonusCount", 50)),
-			EntityClass(CharacterPrefab("characterCustom", "CharacterCustom", "CharacterFaceCustom")),
+			EntityClass(CharacterPrefab("characterCustom", "CharacterCustom", "CharacterFaceCustom"), CustomTemplates()),
 			EntityClass(Make("GrabNode", "grabNode", null),
 				Make("GrabNodeTemplate", "tplStart", null, "m_retracts", false, "m_autoExtends", false),
 				Make("GrabNodeTemplate", "tplRegular", null),
@@ -76,6 +97,17 @@ static class Content
 				Make("GrabNodeTemplate", "tplFlyingFast", null, "m_hangTime", 1.5f),
 				Make("GrabNodeTemplate", "tplPrize", null, "m_isPrizeNode", true, "m_retracts", false),
 				Make("GrabNodeTemplate", "tplCharSelect", null, "m_isCharSelectNode", true, "m_retracts", false))));
+	}
+
+	// The player-made characters' templates, one for each custom slot.
+	static object[] CustomTemplates()
+	{
+		object[] made = new object[4];
+		for (int i = 0; i < made.Length; i++)
+			made[i] = Make("CharacterTemplate", "custom" + i, null, "m_name", "CHAR/CUSTOM", "m_characterSet", SET_CUSTOM,
+				"m_occurrence", System.Enum.Parse(T("CharacterTemplate+OccurenceType"), "CUSTOM"),
+				"m_customSlot", System.Enum.ToObject(T("CustomCharacterManager+CustomCharacterSlot"), i));
+		return made;
 	}
 
 	// An entity class: its pooled prefab (an entity named by the class's id) and its templates.
@@ -113,7 +145,8 @@ static class Content
 				"m_chunkStarting", Chunk("chunkChallengeStart", "tplStart")),
 			"m_spawnerSubscriptionPrefab", Make("LevelSpawnerNormal", "spawnerSubscription", t),
 			"m_backgroundNormal", Background("backgroundNormal", t),
-			"m_backgroundPachinko", Background("backgroundPachinko", t));
+			"m_backgroundPachinko", Background("backgroundPachinko", t),
+			"m_challengeColors", Make("ChallengeColors", "challengeColors", t, "m_colorSchemes", List("ChallengeColorDefines", New("ChallengeColorDefines"))));
 	}
 
 	// A level background: panels of the theme's background sprites, stacked up the level.
@@ -151,10 +184,17 @@ static class Content
 		return Make("GameCamera", go, "m_camera", camera);
 	}
 
-	// The UI prefab: its screens are filled as children (UI.Init calls each screen's Init).
+	// The UI prefab: its screens are children, hidden until shown (UI.Init shows the title); the fader covers the screen.
 	static Component UIPrefab()
 	{
-		Component ui = MakeUI("UI", "ui", null);
-		return ui;
+		GameObject ui = NewObject("ui", null, true);
+		GameObject fader = NewObject("fader", ui.transform, true);
+		fader.AddComponent<Image>();
+		fader.AddComponent<CanvasGroup>();
+		fader.SetActive(false);
+		Component made = Make("UI", ui, "m_fader", fader.transform);
+		foreach (FieldInfo f in made.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+			if (f.GetValue(made) is Component screen && T("UIScreen").IsInstanceOfType(screen)) screen.gameObject.SetActive(false);
+		return made;
 	}
 }

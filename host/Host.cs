@@ -62,12 +62,11 @@ public static class Host
 	{
 		Type game = T("Game");
 		object state = Static(game, "State"), inventory = Static(game, "Inventory"), scoreboard = Static(game, "Scoreboard");
+		object title = Property(Static(game, "UI"), "Title");
 		string characterId = (string)Call(Field(game, "s_instance").GetValue(null), "GetSelectedCharacter");
-		object template = Call(inventory, "GetCharacterTemplate", characterId);
-		string name = (string)T("StringTable").GetMethod("Localise", new[] { typeof(string) }).Invoke(null, new object[] { Property(template, "DisplayName") });
 		return "state: " + Property(state, "CurrentStateID") + "\n"
 			+ "coins: " + Property(inventory, "TotalCoins") + "\n"
-			+ "character: " + name + " (" + characterId + ")\n"
+			+ "character: " + ((Text)Get(title, "m_characterName")).text + " (" + characterId + ")\n"
 			+ "best: " + Call(scoreboard, "GetMyBest");
 	}
 

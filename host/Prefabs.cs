@@ -41,9 +41,24 @@ static class Prefabs
 	internal static Component Make(string type, GameObject go, params object[] values)
 	{
 		Type t = T(type);
-		Component c = typeof(Transform).IsAssignableFrom(t) ? go.transform : go.AddComponent(t);
+		Component c = Add(go, t);
 		Set(c, values);
 		Fill(c, go.transform, 1);
+		return c;
+	}
+
+	// Components a type finds beside itself with GetComponent (set by Content), besides its [RequireComponent]s.
+	internal static readonly Dictionary<string, Type[]> s_companions = new Dictionary<string, Type[]>();
+
+	static Component Add(GameObject go, Type t)
+	{
+		if (typeof(Transform).IsAssignableFrom(t)) return go.transform;
+		Component c = go.AddComponent(t);
+		List<Type> beside = new List<Type>();
+		for (Type b = t; b != null && b != typeof(MonoBehaviour); b = b.BaseType)
+			if (s_companions.TryGetValue(b.Name, out Type[] more)) beside.AddRange(more);
+		foreach (RequireComponent r in t.GetCustomAttributes(typeof(RequireComponent), true)) beside.Add(r.m_Type0);
+		foreach (Type b in beside) if (b != null && go.GetComponent(b) == null) Add(go, b);
 		return c;
 	}
 
@@ -165,7 +180,7 @@ static class Prefabs
 			if (home == null && !prefab) return null;
 			GameObject go = NewObject(Name(name), prefab ? null : home, home is RectTransform || t == typeof(RectTransform));
 			if (t == typeof(GameObject)) return go;
-			Component c = typeof(Transform).IsAssignableFrom(t) ? go.transform : go.AddComponent(t);
+			Component c = Add(go, t);
 			Fill(c, go.transform, depth + 1);
 			return c;
 		}
