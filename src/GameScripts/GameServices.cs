@@ -105,7 +105,7 @@ public abstract class GameServices
 			private long m_score;
 			private UnityEngine.Texture2D m_avatar;
 
-			public GameServicesLeaderboardRow(int rank, string playerId, string playerName, long score, UnityEngine.Texture2D avatar)
+			public GameServicesLeaderboardRow(int rank, string playerId, string playerName, long score, UnityEngine.Texture2D avatar = null)
 			{
 				m_rank = rank;
 				m_playerName = playerName;

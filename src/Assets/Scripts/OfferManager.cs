@@ -1008,7 +1008,7 @@ public class OfferManager : MonoBehaviour
         public override void ApplyReward(bool AwardExtras = true)
         {
             //apply for the highest unlocked kong, usually the new avatar
-            int numUnlocked = Game.CustomCharacters.ApplyCustomKongBundle();
+            int numUnlocked = Game.CustomCharacters.ApplyCustomSolleviaBundle();
             if (numUnlocked > 0)
             {
                 Game.Offers.m_forceNewPrizes = true;

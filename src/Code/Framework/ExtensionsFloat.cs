@@ -72,6 +72,12 @@ public static class ExtensionsFloat
         return Mathf.LerpAngle(me, target, amount);
     }
 
+    // the signed turn in degrees from this angle to the target, the short way round (-180..180]
+    public static float DegreesShortestArcTo(this float me, float target)
+    {
+        return Mathf.DeltaAngle(me, target);
+    }
+
     // turns by at most maxDelta degrees, the short way round
     public static float DegreesTurnToward(this float me, float target, float maxDelta)
     {

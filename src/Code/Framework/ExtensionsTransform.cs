@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 public static class ExtensionsTransform
@@ -120,6 +121,23 @@ public static class ExtensionsTransform
         {
             renderers[i].sortingLayerName = layer;
         }
+    }
+
+    // the Prefab getters also look at inactive objects, as a prefab's parts may be
+    public static T GetComponentInChildrenPrefab<T>(this Transform me)
+    {
+        return me.GetComponentInChildren<T>(true);
+    }
+
+    public static void GetComponentsInChildrenPrefab<T>(this Transform me, List<T> result)
+    {
+        me.GetComponentsInChildren(true, result);
+    }
+
+    public static void GetComponentsPrefab<T>(this Transform me, List<T> result)
+    {
+        result.Clear();
+        result.AddRange(me.GetComponents<T>());
     }
     #endregion
 }

@@ -1798,7 +1798,7 @@ public class LiveEventManager
         {
             if (character.NotNullOrEmpty())
             {
-                Game.Inventory.UnlockCharacter(character, false, GameAnalyticsSDK.GAProgressionStatus.Start);
+                Game.Inventory.UnlockCharacter(character, false, 1);
                 Sound.Play("carnivalConfetti");
                 Sound.Play(SoundDefines.CHALLENGE_ROLLOVER);
                 

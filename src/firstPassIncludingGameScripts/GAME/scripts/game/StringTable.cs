@@ -74,20 +74,32 @@ public static class StringTable
 		}
 		foreach (Localize localize in UnityEngine.Object.FindObjectsOfType<Localize>())
 		{
-			localize.OnLocalize();
+			if (localize.enabled) localize.OnLocalize();
 		}
 	}
 
-	/// <summary>Shows the term's text on the Text, and keeps the term so that a language change updates it.</summary>
+	/// <summary>Shows the term's text on the Text, and keeps the term so that a language change updates it
+	/// (a Localize on the Text follows the term too).</summary>
 	public static void SetLocalisionTerm(this Text text, string term)
 	{
+		Localize localize = text.GetComponent<Localize>();
+		if (localize != null)
+		{
+			localize.enabled = true;
+			localize.SetTerm(term);
+		}
 		s_localisedTexts[text] = term;
 		text.text = Localise(term);
 	}
 
-	/// <summary>Shows the string as it is, and drops any term the Text held.</summary>
+	/// <summary>Shows the string as it is, and drops any term the Text held (a Localize on it stops rewriting it).</summary>
 	public static void SetTextNonLocalised(this Text text, string value)
 	{
+		Localize localize = text.GetComponent<Localize>();
+		if (localize != null)
+		{
+			localize.enabled = false;
+		}
 		s_localisedTexts.Remove(text);
 		text.text = value;
 	}
