@@ -378,7 +378,7 @@ public class UITitle : UIScreen
 		Game.Level.ShowPassage(show: false);
 		if (!Game.State.IsPlaying)
 		{
-			Game.Camera.SetupPassageOffset(GameCamera.OffsetType.NORMAL, immediate: true);
+			Game.Camera.SetupPassageOffset(GameCamera.OffsetType.NORMAL, fastCut: true);
 		}
 	}
 
@@ -567,7 +567,7 @@ public class UITitle : UIScreen
 		Game.Level.ShowPassage(!isFrenzy);
 		if (isFrenzy)
 		{
-			Game.Camera.SetupPassageOffset(GameCamera.OffsetType.NORMAL, immediate: false);
+			Game.Camera.SetupPassageOffset(GameCamera.OffsetType.NORMAL, fastCut: false);
 			if (Game.State.CurrentStateID != "IN_GAME")
 			{
 				Game.State.SwitchState("IN_GAME");

@@ -55,6 +55,7 @@ namespace UnityEngine
 		public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
 		public int childCount { get { return m_children.Count; } }
 		public Transform GetChild(int index) { return m_children[index]; }
+		public Transform Find(string n) { return m_children.Find(c => c.name == n); }
 
 		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)

@@ -419,7 +419,7 @@ public class GameCamera : MonoBehaviour
 		transform.SetAbsolutePosY(m_position.y);
 	}
 
-	internal void SetupPassageOffset(OffsetType type, bool immediate = false)
+	internal void SetupPassageOffset(OffsetType type, bool fastCut = false)
 	{
 		if (!Game.DailyChallengeManager.IsModeAccessible() ||
 			Game.LiveEvents.IsFrenzyActive())
@@ -434,7 +434,7 @@ public class GameCamera : MonoBehaviour
 				if (m_aspectRatio <= 0.6f)
 				{
 					m_targetOrthoSize = m_originalOrthoSize;
-					if (immediate)
+					if (fastCut)
 					{
 						m_currentOrthoSize = m_targetOrthoSize;
 						m_offset = new Vector3(0, m_skinnyYOffset);
