@@ -452,7 +452,7 @@ public class GameCamera : MonoBehaviour
 				if (m_aspectRatio <= 0.6f)
 				{
 					m_targetOrthoSize = m_originalOrthoSize + m_originalOrthoSize * .0875f;
-					if (immediate)
+					if (fastCut)
 					{
 						m_currentOrthoSize = m_targetOrthoSize;
 						m_offset = new Vector3(-0.4f, 0.5f + m_skinnyYOffset);
@@ -471,7 +471,7 @@ public class GameCamera : MonoBehaviour
 				if (m_aspectRatio <= 0.6f)
 				{
 					m_targetOrthoSize = m_originalOrthoSize + m_originalOrthoSize * .0875f;
-					if (immediate)
+					if (fastCut)
 					{
 						m_currentOrthoSize = m_targetOrthoSize;
 						m_offset = new Vector3(0.4f, 0.5f + m_skinnyYOffset);
