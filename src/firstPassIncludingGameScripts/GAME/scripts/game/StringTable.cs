@@ -78,17 +78,28 @@ public static class StringTable
 		}
 	}
 
-	/// <summary>Shows the term's text on the Text, and keeps the term so that a language change updates it.</summary>
+	/// <summary>Shows the term's text on the Text, and keeps the term (also on a Localize there) so that a language change updates it.</summary>
 	public static void SetLocalisionTerm(this Text text, string term)
 	{
 		s_localisedTexts[text] = term;
+		Localize localize = text.GetComponent<Localize>();
+		if (localize != null)
+		{
+			localize.enabled = true;
+			localize.Term = term;
+		}
 		text.text = Localise(term);
 	}
 
-	/// <summary>Shows the string as it is, and drops any term the Text held.</summary>
+	/// <summary>Shows the string as it is, and drops any term the Text (or a Localize on it) held.</summary>
 	public static void SetTextNonLocalised(this Text text, string value)
 	{
 		s_localisedTexts.Remove(text);
+		Localize localize = text.GetComponent<Localize>();
+		if (localize != null)
+		{
+			localize.enabled = false;
+		}
 		text.text = value;
 	}
 
