@@ -58,7 +58,7 @@ public static class StringTable
 		return string.Format(Localise(term), insertions);
 	}
 
-	/// <summary>Localises again every Text that holds a term, and every I2 Localize component.</summary>
+	/// <summary>Localises again every Text that holds a term (I2 Localize components follow the language themselves).</summary>
 	public static void LocaliseAll()
 	{
 		foreach (KeyValuePair<Text, string> entry in new List<KeyValuePair<Text, string>>(s_localisedTexts))
@@ -71,10 +71,6 @@ public static class StringTable
 			{
 				entry.Key.text = Localise(entry.Value);
 			}
-		}
-		foreach (Localize localize in UnityEngine.Object.FindObjectsOfType<Localize>())
-		{
-			localize.OnLocalize();
 		}
 	}
 
