@@ -5,5 +5,5 @@ public static class ExtensionsText
         return StringTable.Localise(me);
     }
 
-    // SetLocalisionTerm and SetTextNonLocalised are StringTable's
+    // SetLocalisionTerm and SetTextNonLocalised (Text) are in StringTable, which keeps each Text's term
 }
