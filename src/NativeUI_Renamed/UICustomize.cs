@@ -1392,7 +1392,7 @@ public class UICustomize : UIScreen
 
     void OnDismissedPermissionRationale(DialogResult result)
     {
-        if(result == DialogResult.Positive)
+        if(result == DialogResult.YES)
         {
             NativeUtils.LinkToAppSettings();
         }
