@@ -1,0 +1,95 @@
+using System.Collections.Generic;
+using GooglePlayBilling;
+using UnityEngine;
+using Xunit;
+
+// Buying through the game's StoreManager over the Google Play billing stand-in, which answers unpaid unless the
+// test's own call marks a purchase paid.
+[Collection("Engine")]
+public class StoreTests
+{
+	const string COINS = "com.test.coins";
+	const string THEME = "com.test.theme";
+
+	static StoreManager Load(List<(bool paid, string id)> answers)
+	{
+		Engine.Reset();
+		StoreSettings settings = new StoreSettings();
+		settings.Skus = new[] { new StoreSettings.SkuProducts { m_sku = SKUDefines.ANDROID_GOOGLE, m_products = new[] {
+			new StoreSettings.Product { m_productId = COINS, m_title = "Coins", m_price = "$0.99", m_priceValue = 0.99f, m_consumable = true },
+			new StoreSettings.Product { m_productId = THEME, m_title = "Theme", m_price = "$1.99", m_priceValue = 1.99f } } } };
+		StoreManager store = new StoreManagerGooglePlay();
+		store.Init(settings);
+		store.OnProductPurchased += (paid, id) => answers.Add((paid, id));
+		store.UpdateStore();
+		Engine.Run(3);
+		Assert.True(store.IsReady());
+		return store;
+	}
+
+	static void Buy(StoreManager store, string id)
+	{
+		store.BuyItem(id);
+		Assert.True(store.IsWaitingForStore);
+		Engine.Run(3);
+		Assert.False(store.IsWaitingForStore);
+	}
+
+	[Fact]
+	public void UnpaidPurchaseEndsInTheFailurePathAndGrantsNothing()
+	{
+		var answers = new List<(bool, string)>();
+		StoreManager store = Load(answers);
+		Assert.Equal("$0.99", store.GetProductPriceById(COINS));
+
+		Buy(store, COINS);
+		Assert.Equal(new[] { (false, COINS) }, answers);
+
+		// nothing was paid, so nothing comes back on restore or on the next start either
+		store.RestorePurchases();
+		Engine.Run(3);
+		Assert.Equal(new[] { (false, COINS) }, answers);
+	}
+
+	[Fact]
+	public void PaidCoinPackIsGrantedOnceAndPaidThemeIsRestoredNotRegranted()
+	{
+		var answers = new List<(bool, string)>();
+		var restored = new List<string>();
+		StoreManager store = Load(answers);
+		store.OnProductRestored += restored.Add;
+		int reconciled = 0;
+		store.OnReconcileStoreItem += id => reconciled++;
+
+		BillingClient.TestMarkNextPurchasePaid(COINS);
+		Buy(store, COINS);
+		Buy(store, COINS);	// the mark paid for one purchase only
+		Assert.Equal(new[] { (true, COINS), (false, COINS) }, answers);
+
+		BillingClient.TestMarkNextPurchasePaid(THEME);
+		Buy(store, THEME);
+		store.RestorePurchases();
+		Engine.Run(3);
+		Assert.Equal(new[] { (true, COINS), (false, COINS), (true, THEME) }, answers);
+		Assert.Equal(new[] { THEME }, restored);	// the coins were used up: never granted again
+		Assert.Equal(0, reconciled);
+	}
+
+	[Fact]
+	public void BuyingBeforeTheStoreLoadsOrAnUnlistedProductFails()
+	{
+		var answers = new List<(bool, string)>();
+		StoreManager store = Load(answers);
+		Assert.Equal(string.Empty, store.GetProductPriceById("com.test.unlisted"));
+		store.BuyItem("com.test.unlisted");
+		Assert.False(store.IsWaitingForStore);
+
+		StoreManager notLoaded = new StoreManagerGooglePlay();
+		notLoaded.Init(new StoreSettings());
+		Assert.Equal("---", notLoaded.GetProductPriceById(COINS));
+		notLoaded.BuyItem(COINS);
+		Assert.False(notLoaded.IsWaitingForStore);
+		Engine.Run(3);
+		Assert.Empty(answers);
+	}
+}
