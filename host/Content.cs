@@ -6,6 +6,7 @@
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using Object = UnityEngine.Object;
 using static Prefabs;
 
 static class Content
@@ -14,6 +15,7 @@ static class Content
 	const string SET = "jungle";
 	const string SET_CUSTOM = "custom";
 	const string PRIZE_COINS = "prizeCoins";
+	const string PRODUCT_COINS = "com.torlavan.sling.coins500";
 	const string THEME = "themeDefault";
 	const string THEME_PATH = "Themes/Default/";
 
@@ -64,11 +66,24 @@ static class Content
 			"m_cameraPrefab", CameraPrefab(),
 			"m_offers", Make("OfferManager", "offers", t,
 				"m_nonCharacterPrizes", List("OfferManager+NonCharacterPrizeRecord", New("OfferManager+NonCharacterPrizeRecord", "m_prizeId", PRIZE_COINS)),
-				"m_multiDayPrizes", List("OfferManager+MultiDayPrize", New("OfferManager+MultiDayPrize", "m_id", "multiDayCoins", "m_totalStarsMaximum", int.MaxValue, "m_rewardAmount", 100))),
+				"m_multiDayPrizes", List("OfferManager+MultiDayPrize", New("OfferManager+MultiDayPrize", "m_id", "multiDayCoins", "m_totalStarsMaximum", int.MaxValue, "m_rewardAmount", 100)),
+				"m_purchaseScreenOffers", List("OfferManager+CoinScreenOffer", New("OfferManager+CoinScreenOffer", "m_id", "coinPurchase0", "m_costProductId", PRODUCT_COINS, "m_rewardAmount", 500))),
+			"m_storeSettings", StoreSettings(),
 			"m_gameState", Make("GameStateMachine", gameState, "m_states", States(gameState.transform)),
 			"m_inventory", Make("Inventory", "inventory", t,
 				"m_characterSets", List("CharacterSet", New("CharacterSet", "m_id", SET, "m_displayName", "CHAR/SET_JUNGLE"), New("CharacterSet", "m_id", SET_CUSTOM, "m_displayName", "CHAR/SET_CUSTOM")),
 				"m_themes", List("ThemeTemplate", Make("ThemeTemplate", THEME, null, "m_displayName", "THEME/DEFAULT", "m_path", THEME_PATH))));
+	}
+
+	// The store's products for the game's sku ("google"): a coin pack, the random character bundle, a theme.
+	static Object StoreSettings()
+	{
+		Object settings = (Object)System.Activator.CreateInstance(T("StoreSettings"));
+		Set(settings, "m_skus", List("StoreSettings+SkuProducts", New("StoreSettings+SkuProducts", "m_products", List("StoreSettings+Product",
+			New("StoreSettings+Product", "m_productId", PRODUCT_COINS, "m_title", "500 Coins", "m_price", "$0.99", "m_priceValue", 0.99f, "m_consumable", true),
+			New("StoreSettings+Product", "m_productId", "com.torlavan.sling.random", "m_title", "Random Kong", "m_price", "$1.99", "m_priceValue", 1.99f),
+			New("StoreSettings+Product", "m_productId", "com.torlavan.sling.earth", "m_title", "Earth Theme", "m_price", "$1.99", "m_priceValue", 1.99f)))));
+		return settings;
 	}
 
 	// The six game states, children of their machine.
@@ -193,8 +208,10 @@ static class Content
 		fader.AddComponent<CanvasGroup>();
 		fader.SetActive(false);
 		Component made = Make("UI", ui, "m_fader", fader.transform);
+		Button language = (Button)Get(Get(made, "m_languageSelect"), "m_languageButtonPrefab");
+		NewObject("label", language.transform, true).AddComponent<Text>();	// the language's name on its button
 		foreach (FieldInfo f in made.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
-			if (f.GetValue(made) is Component screen && T("UIScreen").IsInstanceOfType(screen)) screen.gameObject.SetActive(false);
+			if (f.GetValue(made) is Component screen && (T("UIScreen").IsInstanceOfType(screen) || T("UIScroller").IsInstanceOfType(screen))) screen.gameObject.SetActive(false);
 		return made;
 	}
 }
