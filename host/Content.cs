@@ -25,6 +25,7 @@ static class Content
 		s_companions["UIArrows"] = new[] { typeof(CanvasGroup) };
 		s_companions["UIScore"] = new[] { typeof(Text) };
 		s_companions["UICollectable"] = new[] { typeof(Image) };
+		s_companions["UITimerText"] = new[] { typeof(Text) };
 		Engine.BuildingPrefabs = true;
 		try
 		{
@@ -67,13 +68,24 @@ static class Content
 			"m_offers", Make("OfferManager", "offers", t,
 				"m_nonCharacterPrizes", List("OfferManager+NonCharacterPrizeRecord", New("OfferManager+NonCharacterPrizeRecord", "m_prizeId", PRIZE_COINS)),
 				"m_multiDayPrizes", List("OfferManager+MultiDayPrize", New("OfferManager+MultiDayPrize", "m_id", "multiDayCoins", "m_totalStarsMaximum", int.MaxValue, "m_rewardAmount", 100)),
-				"m_purchaseScreenOffers", List("OfferManager+CoinScreenOffer", New("OfferManager+CoinScreenOffer", "m_id", "coinPurchase0", "m_costProductId", PRODUCT_COINS, "m_rewardAmount", 500))),
+				"m_purchaseScreenOffers", List("OfferManager+CoinScreenOffer", New("OfferManager+CoinScreenOffer", "m_id", "coinPurchase0", "m_costProductId", PRODUCT_COINS, "m_rewardAmount", 500)),
+				"m_endSessionOffers", EndSessionOffers()),
 			"m_storeSettings", StoreSettings(),
 			"m_gameState", Make("GameStateMachine", gameState, "m_states", States(gameState.transform)),
 			"m_inventory", Make("Inventory", "inventory", t,
 				"m_characterSets", List("CharacterSet", New("CharacterSet", "m_id", SET, "m_displayName", "CHAR/SET_JUNGLE"), New("CharacterSet", "m_id", SET_CUSTOM, "m_displayName", "CHAR/SET_CUSTOM")),
 				"m_themes", List("ThemeTemplate", Make("ThemeTemplate", THEME, null, "m_displayName", "THEME/DEFAULT", "m_path", THEME_PATH))));
 	}
+
+	// The offers at the end of a run: a coin pack to buy (the only one valid online once the store is up).
+	static object EndSessionOffers()
+	{
+		return List("OfferManager+Offer",
+			New("OfferManager+Offer", "m_id", "coinPackOffer", "m_cost", Enum("OfferManager+OfferCostType", "PURCHASE"), "m_reward", Enum("OfferManager+OfferRewardType", "GET_COINS"),
+				"m_costProductId", PRODUCT_COINS, "m_rewardAmount", 500));
+	}
+
+	static object Enum(string type, string value) { return System.Enum.Parse(T(type), value); }
 
 	// The store's products for the game's sku ("google"): a coin pack, the random character bundle, a theme.
 	static Object StoreSettings()
@@ -104,7 +116,7 @@ static class Content
 				Make("CharacterTemplate", DEFAULT_CHARACTER, null, "m_name", "CHAR/MONKEY", "m_characterSet", SET),
 				Make("CharacterTemplate", PRIZE_COINS, null, "m_name", "PRIZE/COINS", "m_prizeBonus", System.Enum.Parse(T("NonCharacterPrizes"), "COINS"), "m_prizeBonusCount", 50)),
 			EntityClass(CharacterPrefab("characterCustom", "CharacterCustom", "CharacterFaceCustom"), CustomTemplates()),
-			EntityClass(Make("GrabNode", "grabNode", null),
+			EntityClass(GrabNodePrefab(),
 				Make("GrabNodeTemplate", "tplStart", null, "m_retracts", false, "m_autoExtends", false),
 				Make("GrabNodeTemplate", "tplRegular", null),
 				Make("GrabNodeTemplate", "tplFast", null, "m_hangTime", 1.5f),
@@ -112,6 +124,17 @@ static class Content
 				Make("GrabNodeTemplate", "tplFlyingFast", null, "m_hangTime", 1.5f),
 				Make("GrabNodeTemplate", "tplPrize", null, "m_isPrizeNode", true, "m_retracts", false),
 				Make("GrabNodeTemplate", "tplCharSelect", null, "m_isCharSelectNode", true, "m_retracts", false))));
+	}
+
+	// A grab node: a character grabs it when it touches its trigger collider, tagged "Grab".
+	static Component GrabNodePrefab()
+	{
+		GameObject go = NewObject("grabNode", null, false);
+		CircleCollider2D grab = NewObject("collider", go.transform, false).AddComponent<CircleCollider2D>();
+		grab.isTrigger = true;
+		grab.radius = 0.5f;
+		grab.tag = "Grab";
+		return Make("GrabNode", go, "m_collider", grab);
 	}
 
 	// The player-made characters' templates, one for each custom slot.
@@ -199,6 +222,15 @@ static class Content
 		return Make("GameCamera", go, "m_camera", camera);
 	}
 
+	// The results screen after a run (a UIResultsEndless); its fader is an image.
+	static Component Results(Transform ui)
+	{
+		GameObject results = NewObject("results", ui, true);
+		GameObject fader = NewObject("fader", results.transform, true);
+		fader.AddComponent<Image>();
+		return Make("UIResultsEndless", results, "m_fader", fader.transform);
+	}
+
 	// The UI prefab: its screens are children, hidden until shown (UI.Init shows the title); the fader covers the screen.
 	static Component UIPrefab()
 	{
@@ -207,7 +239,7 @@ static class Content
 		fader.AddComponent<Image>();
 		fader.AddComponent<CanvasGroup>();
 		fader.SetActive(false);
-		Component made = Make("UI", ui, "m_fader", fader.transform);
+		Component made = Make("UI", ui, "m_fader", fader.transform, "m_results", Results(ui.transform));
 		Button language = (Button)Get(Get(made, "m_languageSelect"), "m_languageButtonPrefab");
 		NewObject("label", language.transform, true).AddComponent<Text>();	// the language's name on its button
 		foreach (FieldInfo f in made.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
