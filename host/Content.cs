@@ -26,6 +26,7 @@ static class Content
 		s_companions["UIScore"] = new[] { typeof(Text) };
 		s_companions["UICollectable"] = new[] { typeof(Image) };
 		s_companions["UITimerText"] = new[] { typeof(Text) };
+		s_companions["GrabHandle"] = new[] { typeof(CircleCollider2D) };
 		Engine.BuildingPrefabs = true;
 		try
 		{
@@ -178,7 +179,8 @@ static class Content
 		return Make("Level", level,
 			"m_spawnerPrefab", Make("LevelSpawnerNormal", "spawner", t,
 				"m_chunkStarting", Chunk("chunkStart", "tplStart"),
-				"m_chunks", List("LevelChunk", Chunk("chunkNodes", "", ""))),
+				"m_chunks", List("LevelChunk", Chunk("chunkNodes", "", "")),
+				"m_chunksPachinko", List("LevelChunk", Chunk("chunkPachinko", "tplStart"))),
 			"m_spawnerChallengePrefab", Make("LevelSpawnerChallenge", "spawnerChallenge", t,
 				"m_chunkStarting", Chunk("chunkChallengeStart", "tplStart")),
 			"m_spawnerSubscriptionPrefab", Make("LevelSpawnerNormal", "spawnerSubscription", t),

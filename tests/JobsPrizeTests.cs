@@ -54,4 +54,25 @@ public class JobsPrizeTests
 		Assert.Equal(before, Game.Inventory.TotalCoins);
 		Assert.False(Game.Offers.IsCurrentOfferCompleted);
 	}
+
+	// From the title the player opens the prize machine (the prizes button) and waits for the screen.
+	static void OpenPachinko()
+	{
+		Game.UI.Title.OnPachinko();
+		Engine.Run(60 * 2);
+	}
+
+	[Fact]
+	public void Job10_PachinkoWithoutEnoughCoinsOpensTheStore()
+	{
+		Host.Boot(NewDataDir());
+		Game.Inventory.SpendCoins(Game.Inventory.TotalCoins - 1);
+		OpenPachinko();
+
+		Game.UI.Pachinko.OnClickPlay();
+		Engine.Run(60 * 2);
+
+		Assert.True(Game.UI.Purchases.IsShowing());
+		Assert.Equal(1, Game.Inventory.TotalCoins);
+	}
 }
