@@ -25,6 +25,7 @@ static class Content
 		s_companions["UIArrows"] = new[] { typeof(CanvasGroup) };
 		s_companions["UIScore"] = new[] { typeof(Text) };
 		s_companions["UICollectable"] = new[] { typeof(Image) };
+		s_companions["GrabHandle"] = new[] { typeof(CircleCollider2D) };
 		Engine.BuildingPrefabs = true;
 		try
 		{
@@ -102,16 +103,31 @@ static class Content
 		return Make("EntityManager", "entities", null, "m_entityClasses", List("EntityManager+EntityClass",
 			EntityClass(CharacterPrefab("character", "Character", "CharacterFace"), 
 				Make("CharacterTemplate", DEFAULT_CHARACTER, null, "m_name", "CHAR/MONKEY", "m_characterSet", SET),
+				// four more jungle kongs: the daily challenge opens to a player who owns five
+				Make("CharacterTemplate", "gorilla", null, "m_name", "CHAR/GORILLA", "m_characterSet", SET),
+				Make("CharacterTemplate", "baboon", null, "m_name", "CHAR/BABOON", "m_characterSet", SET),
+				Make("CharacterTemplate", "gibbon", null, "m_name", "CHAR/GIBBON", "m_characterSet", SET),
+				Make("CharacterTemplate", "lemur", null, "m_name", "CHAR/LEMUR", "m_characterSet", SET),
 				Make("CharacterTemplate", PRIZE_COINS, null, "m_name", "PRIZE/COINS", "m_prizeBonus", System.Enum.Parse(T("NonCharacterPrizes"), "COINS"), "m_prizeBonusCount", 50)),
 			EntityClass(CharacterPrefab("characterCustom", "CharacterCustom", "CharacterFaceCustom"), CustomTemplates()),
-			EntityClass(Make("GrabNode", "grabNode", null),
-				Make("GrabNodeTemplate", "tplStart", null, "m_retracts", false, "m_autoExtends", false),
+			EntityClass(GrabNodePrefab(),
+				Make("GrabNodeTemplate", "tplStart", null, "m_retracts", false, "m_autoExtends", false, "m_hangTime", 0f),
 				Make("GrabNodeTemplate", "tplRegular", null),
 				Make("GrabNodeTemplate", "tplFast", null, "m_hangTime", 1.5f),
 				Make("GrabNodeTemplate", "tplFlying", null),
 				Make("GrabNodeTemplate", "tplFlyingFast", null, "m_hangTime", 1.5f),
 				Make("GrabNodeTemplate", "tplPrize", null, "m_isPrizeNode", true, "m_retracts", false),
-				Make("GrabNodeTemplate", "tplCharSelect", null, "m_isCharSelectNode", true, "m_retracts", false))));
+				Make("GrabNodeTemplate", "tplCharSelect", null, "m_isCharSelectNode", true, "m_retracts", false),
+				Make("GrabNodeTemplate", "tplChallengeFirst", null),
+				Make("GrabNodeTemplate", "tplFinish", null, "m_hangTime", 0f))));
+	}
+
+	// A grab node: its collider is tagged "Grab", what a flying character grabs.
+	static Component GrabNodePrefab()
+	{
+		Component node = Make("GrabNode", "grabNode", null);
+		((Component)Get(node, "m_collider")).gameObject.tag = "Grab";
+		return node;
 	}
 
 	// The player-made characters' templates, one for each custom slot.
@@ -142,7 +158,10 @@ static class Content
 		go.AddComponent<CircleCollider2D>();
 		Component scaler = Make("SquashAndStretch", "scaler", go.transform);
 		NewObject("sprites", scaler.transform, false);
-		return Make(type, go, "m_face", Make(face, "face", go.transform), "m_playerScaler", scaler);
+		Component character = Make(type, go, "m_face", Make(face, "face", go.transform), "m_playerScaler", scaler,
+			"m_jumpMapping", New("RangeNormaliser", "m_inputLower", 0.5f, "m_inputUpper", 3f, "m_outputLower", 10f, "m_outputUpper", 30f));	// pull distance to sling speed
+		Set(Get(character, "m_grabber"), "m_player", character);	// the grab handle drags its own character
+		return character;
 	}
 	#endregion
 
@@ -156,13 +175,26 @@ static class Content
 			"m_spawnerPrefab", Make("LevelSpawnerNormal", "spawner", t,
 				"m_chunkStarting", Chunk("chunkStart", "tplStart"),
 				"m_chunks", List("LevelChunk", Chunk("chunkNodes", "", ""))),
-			"m_spawnerChallengePrefab", Make("LevelSpawnerChallenge", "spawnerChallenge", t,
-				"m_chunkStarting", Chunk("chunkChallengeStart", "tplStart")),
+			"m_spawnerChallengePrefab", ChallengeSpawner(t),
 			"m_spawnerSubscriptionPrefab", Make("LevelSpawnerNormal", "spawnerSubscription", t),
 			"m_backgroundNormal", Background("backgroundNormal", t),
 			"m_backgroundPachinko", Background("backgroundPachinko", t),
-			"m_challengeColors", Make("ChallengeColors", "challengeColors", t, "m_colorSchemes", List("ChallengeColorDefines", New("ChallengeColorDefines"))));
+			"m_challengeColors", Make("ChallengeColors", "challengeColors", t, "m_colorSchemes", List("ChallengeColorDefines", New("ChallengeColorDefines"), New("ChallengeColorDefines"))));
 	}
+
+	#region Daily challenge
+	// The daily challenge's spawner: its start (the base node, then the retracted first node of the run), one
+	// category of plain chunks (the name a challenge's "cats" give) and the finish.
+	const string CHALLENGE_CATEGORY = "basic";
+
+	static Component ChallengeSpawner(Transform t)
+	{
+		return Make("LevelSpawnerChallenge", "spawnerChallenge", t,
+			"m_chunkStarting", Chunk("chunkChallengeStart", "tplStart", "tplChallengeFirst"),
+			"m_categories", List("LevelSpawnerChallenge+ChunkCategory", New("LevelSpawnerChallenge+ChunkCategory", "m_categoryName", CHALLENGE_CATEGORY, "m_chunks", List("LevelChunk", Chunk("chunkChallenge", "", "")))),
+			"m_finishChunk", Chunk("chunkFinish", "tplFinish"));
+	}
+	#endregion
 
 	// A level background: panels of the theme's background sprites, stacked up the level.
 	static Component Background(string name, Transform parent)
@@ -210,6 +242,8 @@ static class Content
 		Component made = Make("UI", ui, "m_fader", fader.transform);
 		Button language = (Button)Get(Get(made, "m_languageSelect"), "m_languageButtonPrefab");
 		NewObject("label", language.transform, true).AddComponent<Text>();	// the language's name on its button
+		Set(Get(Get(Get(made, "m_challengeTitle"), "m_leaderboard"), "m_tutorialInfo"), "m_tutorialStrings",	// the daily challenge's tutorial pages
+			new[] { "GAME/DAILY_TUTORIAL_0", "GAME/DAILY_TUTORIAL_1", "GAME/DAILY_TUTORIAL_2", "GAME/DAILY_TUTORIAL_3", null });
 		foreach (FieldInfo f in made.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
 			if (f.GetValue(made) is Component screen && (T("UIScreen").IsInstanceOfType(screen) || T("UIScroller").IsInstanceOfType(screen))) screen.gameObject.SetActive(false);
 		return made;

@@ -181,6 +181,7 @@ static class Prefabs
 			GameObject go = NewObject(Name(name), prefab ? null : home, home is RectTransform || t == typeof(RectTransform));
 			if (t == typeof(GameObject)) return go;
 			Component c = Add(go, t);
+			if (c is Renderer r) r.sharedMaterial = new Material((Shader)null);	// a prefab's renderer has its material
 			Fill(c, go.transform, depth + 1);
 			return c;
 		}
