@@ -27,6 +27,9 @@ static class Content
 		s_companions["UICollectable"] = new[] { typeof(Image) };
 		s_companions["UITimerText"] = new[] { typeof(Text) };
 		s_companions["GrabHandle"] = new[] { typeof(CircleCollider2D) };
+		// the title's statistics: the boards that rank the lowest first keep their lowest score (the daily challenge's times)
+		PlayFab.PlayFabServer.LowestIsBest = board => GameServicesDefines.GetLeaderboardComparison(
+			GameServicesDefines.GetIdFromPlatformLeaderboard(board, GameServices.GameServicesProvider.PLAYFAB)) == ComparisonType.LESS;
 		Engine.BuildingPrefabs = true;
 		try
 		{
@@ -131,7 +134,8 @@ static class Content
 				Make("GrabNodeTemplate", "tplPrize", null, "m_isPrizeNode", true, "m_retracts", false),
 				Make("GrabNodeTemplate", "tplCharSelect", null, "m_isCharSelectNode", true, "m_retracts", false),
 				Make("GrabNodeTemplate", "tplChallengeFirst", null),
-				Make("GrabNodeTemplate", "tplFinish", null, "m_hangTime", 0f))));
+				Make("GrabNodeTemplate", "tplFinish", null, "m_hangTime", 0f),
+				Make("GrabNodeTemplate", "tplCredits", null, "m_retracts", false, "m_autoExtends", false))));	// a friend's kong hangs on it (challenge cards, credits)
 	}
 
 	// A grab node: its collider is tagged "Grab", what a flying character grabs.
@@ -266,6 +270,9 @@ static class Content
 		NewObject("label", language.transform, true).AddComponent<Text>();	// the language's name on its button
 		Set(Get(Get(Get(made, "m_challengeTitle"), "m_leaderboard"), "m_tutorialInfo"), "m_tutorialStrings",	// the daily challenge's tutorial pages
 			new[] { "GAME/DAILY_TUTORIAL_0", "GAME/DAILY_TUTORIAL_1", "GAME/DAILY_TUTORIAL_2", "GAME/DAILY_TUTORIAL_3", null });
+		Component friendProfile = (Component)Get(Get(Get(made, "m_challengeTitle"), "m_leaderboard"), "m_friendProfile");
+		foreach (string button in new[] { "m_backButton", "m_sendChallengeButton", "m_continueButton" })	// the friend card shows or hides each button's holder
+			((Component)Get(friendProfile, button)).transform.SetParent(NewObject(button.Substring(2) + "Holder", friendProfile.transform, true).transform, false);
 		foreach (FieldInfo f in made.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
 			if (f.GetValue(made) is Component screen && (T("UIScreen").IsInstanceOfType(screen) || T("UIScroller").IsInstanceOfType(screen))) screen.gameObject.SetActive(false);
 		return made;

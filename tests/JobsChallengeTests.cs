@@ -1,11 +1,17 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using Facebook.Unity;
 using PlayFab;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // The daily challenge (jobs 24, 25): the challenge arrives in PlayFab title data put there by the test, the player
 // owns five kongs and signs in to the cloud without Facebook, then opens the challenge from the title.
+// Its friends leaderboard and friend challenges (jobs 26, 27): the player's Facebook friends and their times are
+// accounts on the PlayFab stand-in put there by the test, and the test itself signs the player in to Facebook.
 [Collection("Engine")]
 public class JobsChallengeTests
 {
@@ -84,4 +90,119 @@ public class JobsChallengeTests
 		Assert.Equal(10, Game.Inventory.TotalCoins);
 		Assert.True(Game.UI.Purchases.IsShowing());
 	}
+
+	#region Facebook friends (jobs 26, 27)
+	const string BOARD = "daily1";	// the first challenge's own board (its score target)
+
+	static long Time(int ms, int kong) { return CharacterDefines.EncodeScore(ms, kong, HatDefines.HatId.NONE); }
+
+	// A friend who plays the game: a Facebook-linked account with today's time on the board.
+	static string Friend(string facebookId, string name, int ms, int kong)
+	{
+		PlayFabServer.Account account = PlayFabServer.CreateAccount(facebookId);
+		account.FacebookId = facebookId;
+		account.FacebookName = name;
+		account.Statistics[BOARD] = (int)Time(ms, kong);
+		return account.PlayFabId;
+	}
+
+	// Opens the challenge and closes the info panel its tutorial ends on; the server holds the player's 15 s from an
+	// earlier run today, and the Facebook friends Ann (20 s) and Bob (9 s); the player signs in to Facebook and
+	// connects it from the leaderboard.
+	static UILeaderboard OpenChallengeWithFriends(string dir)
+	{
+		OpenChallenge(dir);
+		UILeaderboard board = Game.UI.ChallengeTitle.Leaderboard;
+		board.OnPressShowGeneralInfo();
+		board.OnPressCloseGeneralInfo();
+		PlayFabServer.Current.Statistics[BOARD] = (int)Time(15000, 0);
+		PlayFabServer.Current.Friends.Add(Friend("fb-ann", "Ann", 20000, 1));
+		PlayFabServer.Current.Friends.Add(Friend("fb-bob", "Bob", 9000, 2));
+		FB.TestSignIn("fb-me", "Me");
+		board.OnPressFacebookConnect();
+		Engine.Run(300);
+		return board;
+	}
+
+	// The leaderboard's players (the world average row left out), top first.
+	static UILeaderboardEntry[] Rows(UILeaderboard board) { return board.GetComponentsInChildren<UILeaderboardEntry>().Where(e => e.PlayerId != "").ToArray(); }
+
+	static string RowText(UILeaderboardEntry row) { return string.Join(" ", row.GetComponentsInChildren<Text>().Select(t => t.text)); }
+
+	static T Get<T>(object o, string field) { return (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o); }
+
+	[Fact]
+	public void FriendsBoardRanksTheFastestTimeFirst()
+	{
+		UILeaderboard board = OpenChallengeWithFriends(NewDataDir());
+
+		Assert.Equal(new[] { "Bob 9.00", "Me 15.00", "Ann 20.00" }, Rows(board).Select(RowText));
+		Assert.True(Game.DailyChallengeManager.IsCompleted());	// the player's time on today's board is their best
+		Assert.Empty(Engine.Errors);
+	}
+
+	// Bob challenges the player: the request waits on Facebook until the board, refreshed a minute later, fetches it.
+	static UIFriendProfile ChallengedByBob(UILeaderboard board)
+	{
+		FB.TestGraphAnswers["https://graph.facebook.com/me/apprequests?access_token=" + AccessToken.CurrentAccessToken.TokenString] =
+			"{\"data\":[{\"id\":\"r1\",\"from\":{\"id\":\"fb-bob\",\"name\":\"Bob\"},\"message\":\"Beat my time!\"}]}";
+		for (int second = 0; second < 65; second++)
+		{
+			Input.SetMouse(Vector3.zero, second % 2 == 0);	// the player touches the screen now and then
+			Engine.Run(60);
+		}
+		return board.GetComponentInChildren<UIFriendProfile>();
+	}
+
+	[Fact]
+	public void AFriendsChallengeShowsTheirCardAndThePlayerChallengesASlowerFriend()
+	{
+		UILeaderboard board = OpenChallengeWithFriends(NewDataDir());
+
+		UIFriendProfile card = ChallengedByBob(board);
+		Assert.NotNull(card);
+		Assert.Equal("Bob", Get<Text>(card, "m_profileName").text);
+		Assert.Equal("9.00", Get<Text>(card, "m_profileScoreChallenge").text);
+		Assert.Equal("baboon", Get<CharacterBase>(Game.Level.FriendKongRender, "m_char").Template.Id);	// Bob's kong
+
+		board.OnPressCloseProfile();	// the card's continue button: the board again
+		Engine.Run(10);
+		UILeaderboardEntry ann = Rows(board).Single(r => r.PlayerName.text == "Ann");
+		ann.OnPressProfileInfo();
+		card = board.GetComponentInChildren<UIFriendProfile>();
+		card.OnChallengeFriend();
+		Engine.Run(10);
+
+		Assert.Equal("Challenge sent", Get<Text>(card, "m_sendChallengeButtonText").text);
+		Assert.Equal(BackendManager.FacebookChallengesNew.ChallengeState.CHALLENGING, Game.Backend.FacebookChallenges.GetStateByPlayfabId(ann.PlayerId));
+		Assert.Empty(Engine.Errors);
+	}
+
+	// Once the player has seen Bob's challenge, Bob's row opens it again (not his plain card).
+	[Fact]
+	public void AChallengersRowOpensTheirChallenge()
+	{
+		UILeaderboard board = OpenChallengeWithFriends(NewDataDir());
+		ChallengedByBob(board);
+		board.OnPressCloseProfile();
+		Engine.Run(10);
+
+		Rows(board).Single(r => r.PlayerName.text == "Bob").OnPressProfileInfo();
+
+		Assert.True(Get<GameObject>(board.GetComponentInChildren<UIFriendProfile>(), "m_challengeInfo").activeSelf);
+	}
+
+	// The server keeps the better time by the board's order (lowest first): a faster finish replaces the kept one.
+	// (The submission a finished run makes, GameStateDailyChallenge.ModeComplete's.)
+	[Fact]
+	public void AFasterFinishReplacesTheTimeTheServerKeeps()
+	{
+		OpenChallengeWithFriends(NewDataDir());
+
+		Game.DailyChallengeManager.SubmitScore(Time(12000, 0), Game.Player.Template);
+		Engine.Run(10);
+
+		Assert.Equal(12000, CharacterDefines.DecodeScore(PlayFabServer.Current.Statistics[BOARD]));
+	}
+	#endregion
 }

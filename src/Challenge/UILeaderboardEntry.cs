@@ -35,7 +35,7 @@ public class UILeaderboardEntry : MonoBehaviour
 		}
 		else
 		{
-			switch(Game.Backend.FacebookChallenges.GetStateByFacebookId(m_currentEntry.PlayerId))
+			switch(Game.Backend.FacebookChallenges.GetStateByPlayfabId(m_currentEntry.PlayerId))
 			{
 				case BackendManager.FacebookChallengesNew.ChallengeState.NONE:
 				case BackendManager.FacebookChallengesNew.ChallengeState.BEATEN:

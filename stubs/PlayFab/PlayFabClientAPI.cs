@@ -2,8 +2,9 @@
 // No network. Each request answers through its callbacks on a later frame. Logins answer with an id made from
 // the request; statistics and leaderboards hold what was submitted; user data, inventory, currencies, friends
 // and title data hold what the host or a test put in PlayFabServer. Cloud scripts: "PostScore" records the
-// score, "FetchTitleData" answers with PlayFabServer.TitleData when the host put some there; every other
-// call (and FetchTitleData with no title data) answers with an error, which the game handles.
+// score when it betters the kept one (the lowest where PlayFabServer.LowestIsBest says so, else the highest),
+// "FetchTitleData" answers with PlayFabServer.TitleData when the host put some there; every other call
+// (and FetchTitleData with no title data) answers with an error, which the game handles.
 using System;
 using System.Collections.Generic;
 using System.Text.Json;
@@ -185,7 +186,8 @@ namespace PlayFab
 			string board = args.GetProperty("leaderboard").GetString();
 			long score = args.GetProperty("score").GetInt64();
 			int old;
-			bool updated = !account.Statistics.TryGetValue(board, out old) || score > old;
+			bool lowest = PlayFabServer.LowestIsBest != null && PlayFabServer.LowestIsBest(board);
+			bool updated = !account.Statistics.TryGetValue(board, out old) || (lowest ? score < old : score > old);
 			if (updated)
 			{
 				account.Statistics[board] = (int)score;

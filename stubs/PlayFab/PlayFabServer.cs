@@ -28,6 +28,10 @@ namespace PlayFab
 		/// What the "FetchTitleData" cloud script answers (keys as the game reads them: "news", "gameParams", ...).
 		public static Dictionary<string, object> TitleData = new Dictionary<string, object>();
 
+		/// The title's statistic settings: true for a statistic whose lowest value is the best ("PostScore" keeps the
+		/// lowest of those, the highest of the others). The host sets it; it outlives Reset, like the title itself.
+		public static Predicate<string> LowestIsBest;
+
 		internal static List<Account> s_accounts = new List<Account>();
 		internal static Account s_session;
 

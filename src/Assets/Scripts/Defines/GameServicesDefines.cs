@@ -18,8 +18,13 @@ public class GameServicesDefines
 	/// <summary>Leaderboard ids by Leaderboards value, the same on every provider (the PlayFab statistic names).</summary>
 	private static string[] m_platformIds = new string[] { BackendDefines.PLAYER_STAT_DAILY_SCORE, "distance", BackendDefines.PLAYER_STAT_TOTAL_CHARACTERS, "dailyStars" };
 
+	/// <summary>The daily challenge's board is the current challenge's own (its score target) once one is known.</summary>
 	public static string GetPlatformLeaderboardId(Leaderboards id, GameServices.GameServicesProvider provider)
 	{
+		if (id == Leaderboards.DAILY_CHALLENGE && Game.DailyChallengeManager != null && Game.DailyChallengeManager.CurrentLeaderboardId.NotNullOrEmpty())
+		{
+			return Game.DailyChallengeManager.CurrentLeaderboardId;
+		}
 		return m_platformIds[(int)id];
 	}
 
