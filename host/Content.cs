@@ -16,6 +16,7 @@ static class Content
 	const string SET_CUSTOM = "custom";
 	const string PRIZE_COINS = "prizeCoins";
 	const string PRODUCT_COINS = "com.torlavan.sling.coins500";
+	const string COIN_OFFER = "coinPurchase0";
 	const string THEME = "themeDefault";
 	const string THEME_PATH = "Themes/Default/";
 
@@ -67,7 +68,7 @@ static class Content
 			"m_offers", Make("OfferManager", "offers", t,
 				"m_nonCharacterPrizes", List("OfferManager+NonCharacterPrizeRecord", New("OfferManager+NonCharacterPrizeRecord", "m_prizeId", PRIZE_COINS)),
 				"m_multiDayPrizes", List("OfferManager+MultiDayPrize", New("OfferManager+MultiDayPrize", "m_id", "multiDayCoins", "m_totalStarsMaximum", int.MaxValue, "m_rewardAmount", 100)),
-				"m_purchaseScreenOffers", List("OfferManager+CoinScreenOffer", New("OfferManager+CoinScreenOffer", "m_id", "coinPurchase0", "m_costProductId", PRODUCT_COINS, "m_rewardAmount", 500))),
+				"m_purchaseScreenOffers", List("OfferManager+CoinScreenOffer", New("OfferManager+CoinScreenOffer", "m_id", COIN_OFFER, "m_costProductId", PRODUCT_COINS, "m_rewardAmount", 500))),
 			"m_storeSettings", StoreSettings(),
 			"m_gameState", Make("GameStateMachine", gameState, "m_states", States(gameState.transform)),
 			"m_inventory", Make("Inventory", "inventory", t,
@@ -210,6 +211,10 @@ static class Content
 		Component made = Make("UI", ui, "m_fader", fader.transform);
 		Button language = (Button)Get(Get(made, "m_languageSelect"), "m_languageButtonPrefab");
 		NewObject("label", language.transform, true).AddComponent<Text>();	// the language's name on its button
+		// the store: a coin tile (UICoinBuy finds its "price" text) and the promo-code screen's input
+		Component coinTile = Make("UICoinBuy", "coinBuy0", ((Component)Get(made, "m_purchases")).transform, "m_offerId", COIN_OFFER);
+		NewObject("price", coinTile.transform, true).AddComponent<Text>();
+		NewObject("input", ((Component)Get(made, "m_redeemScreen")).transform, true).AddComponent<InputField>();
 		foreach (FieldInfo f in made.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
 			if (f.GetValue(made) is Component screen && (T("UIScreen").IsInstanceOfType(screen) || T("UIScroller").IsInstanceOfType(screen))) screen.gameObject.SetActive(false);
 		return made;
