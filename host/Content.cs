@@ -17,6 +17,8 @@ static class Content
 	const string PRIZE_COINS = "prizeCoins";
 	const string PRODUCT_COINS = "com.torlavan.sling.coins500";
 	const string COIN_OFFER = "coinPurchase0";
+	const string PRODUCT_EARTH = "com.torlavan.sling.earth";
+	const string THEME_EARTH = "themeEarth";
 	const string THEME = "themeDefault";
 	const string THEME_PATH = "Themes/Default/";
 
@@ -60,6 +62,7 @@ static class Content
 		GameObject game = NewObject("Game", null, false);
 		Transform t = game.transform;
 		GameObject gameState = NewObject("gameState", t, false);
+		Component earth = Make("ThemeTemplate", THEME_EARTH, null, "m_displayName", "THEME/EARTH", "m_path", THEME_PATH);	// sold in the store
 		return Make("Game", game,
 			"m_version", 1,
 			"m_entitiesPrefab", Entities(),
@@ -68,12 +71,14 @@ static class Content
 			"m_offers", Make("OfferManager", "offers", t,
 				"m_nonCharacterPrizes", List("OfferManager+NonCharacterPrizeRecord", New("OfferManager+NonCharacterPrizeRecord", "m_prizeId", PRIZE_COINS)),
 				"m_multiDayPrizes", List("OfferManager+MultiDayPrize", New("OfferManager+MultiDayPrize", "m_id", "multiDayCoins", "m_totalStarsMaximum", int.MaxValue, "m_rewardAmount", 100)),
-				"m_purchaseScreenOffers", List("OfferManager+CoinScreenOffer", New("OfferManager+CoinScreenOffer", "m_id", COIN_OFFER, "m_costProductId", PRODUCT_COINS, "m_rewardAmount", 500))),
+				"m_purchaseScreenOffers", List("OfferManager+CoinScreenOffer", New("OfferManager+CoinScreenOffer", "m_id", COIN_OFFER, "m_costProductId", PRODUCT_COINS, "m_rewardAmount", 500)),
+				"m_bundleCustomCharacters", New("OfferManager+OfferCustomKongs", "m_productIDPrefix", "com.torlavan.sling.kongme"),	// its products' prefix
+				"m_themeOffers", List("OfferManager+ThemeOffer", New("OfferManager+ThemeOffer", "m_id", THEME_EARTH, "m_costProductId", PRODUCT_EARTH, "m_theme", earth))),
 			"m_storeSettings", StoreSettings(),
 			"m_gameState", Make("GameStateMachine", gameState, "m_states", States(gameState.transform)),
 			"m_inventory", Make("Inventory", "inventory", t,
 				"m_characterSets", List("CharacterSet", New("CharacterSet", "m_id", SET, "m_displayName", "CHAR/SET_JUNGLE"), New("CharacterSet", "m_id", SET_CUSTOM, "m_displayName", "CHAR/SET_CUSTOM")),
-				"m_themes", List("ThemeTemplate", Make("ThemeTemplate", THEME, null, "m_displayName", "THEME/DEFAULT", "m_path", THEME_PATH))));
+				"m_themes", List("ThemeTemplate", Make("ThemeTemplate", THEME, null, "m_displayName", "THEME/DEFAULT", "m_path", THEME_PATH), earth)));
 	}
 
 	// The store's products for the game's sku ("google"): a coin pack, the random character bundle, a theme.
@@ -83,7 +88,7 @@ static class Content
 		Set(settings, "m_skus", List("StoreSettings+SkuProducts", New("StoreSettings+SkuProducts", "m_products", List("StoreSettings+Product",
 			New("StoreSettings+Product", "m_productId", PRODUCT_COINS, "m_title", "500 Coins", "m_price", "$0.99", "m_priceValue", 0.99f, "m_consumable", true),
 			New("StoreSettings+Product", "m_productId", "com.torlavan.sling.random", "m_title", "Random Kong", "m_price", "$1.99", "m_priceValue", 1.99f),
-			New("StoreSettings+Product", "m_productId", "com.torlavan.sling.earth", "m_title", "Earth Theme", "m_price", "$1.99", "m_priceValue", 1.99f)))));
+			New("StoreSettings+Product", "m_productId", PRODUCT_EARTH, "m_title", "Earth Theme", "m_price", "$1.99", "m_priceValue", 1.99f)))));
 		return settings;
 	}
 
@@ -200,7 +205,7 @@ static class Content
 		return Make("GameCamera", go, "m_camera", camera);
 	}
 
-	// The UI prefab: its screens are children, hidden until shown (UI.Init shows the title); the fader covers the screen.
+	// The UI prefab: its screens (and the dialog) are children, hidden until shown (UI.Init shows the title); the fader covers the screen.
 	static Component UIPrefab()
 	{
 		GameObject ui = NewObject("ui", null, true);
@@ -211,12 +216,20 @@ static class Content
 		Component made = Make("UI", ui, "m_fader", fader.transform);
 		Button language = (Button)Get(Get(made, "m_languageSelect"), "m_languageButtonPrefab");
 		NewObject("label", language.transform, true).AddComponent<Text>();	// the language's name on its button
+		// the dialog's buttons: each in a panel of its own (shown only when the button has a label), with its label
+		Component dialog = (Component)Get(made, "m_dialog");
+		for (int i = 0; i < 3; i++)
+		{
+			Transform button = ((Component)Get(dialog, "m_button" + i)).transform;
+			button.SetParent(NewObject("panel" + i, dialog.transform, true).transform, false);
+			NewObject("label", button, true).AddComponent<Text>();
+		}
 		// the store: a coin tile (UICoinBuy finds its "price" text) and the promo-code screen's input
 		Component coinTile = Make("UICoinBuy", "coinBuy0", ((Component)Get(made, "m_purchases")).transform, "m_offerId", COIN_OFFER);
 		NewObject("price", coinTile.transform, true).AddComponent<Text>();
 		NewObject("input", ((Component)Get(made, "m_redeemScreen")).transform, true).AddComponent<InputField>();
 		foreach (FieldInfo f in made.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
-			if (f.GetValue(made) is Component screen && (T("UIScreen").IsInstanceOfType(screen) || T("UIScroller").IsInstanceOfType(screen))) screen.gameObject.SetActive(false);
+			if (f.GetValue(made) is Component screen && (T("UIScreen").IsInstanceOfType(screen) || T("UIScroller").IsInstanceOfType(screen) || T("UIDialog").IsInstanceOfType(screen))) screen.gameObject.SetActive(false);
 		return made;
 	}
 }

@@ -12,6 +12,7 @@ using Xunit;
 public class JobsStoreTests
 {
 	const string COINS = "com.torlavan.sling.coins500";
+	const string EARTH = "com.torlavan.sling.earth";
 
 	static void Boot() { Host.Boot(Path.Combine(Path.GetTempPath(), "jobsstore-" + Guid.NewGuid().ToString("N"))); }
 
@@ -46,6 +47,25 @@ public class JobsStoreTests
 		Assert.Equal(coins + 500, Game.Inventory.TotalCoins);
 		Assert.False(Game.UI.Purchases.IsShowing());	// a completed offer closes the store
 		Assert.True(Game.UI.Title.IsShowing());
+		Assert.Empty(Engine.Errors);
+	}
+	#endregion
+
+	#region 20 restore purchases
+	[Fact]
+	public void RestoreReappliesAThemeOwnedOnTheStoreAccountAndSaysSo()
+	{
+		Boot();
+		Assert.False(Game.Inventory.IsThemeUnlocked("themeEarth"));
+		BillingClient.TestMarkNextPurchasePaid(EARTH);	// bought on another install: the store account owns it
+		BillingClient.Purchase(EARTH, (r, p) => { });
+		Engine.Run(2);
+
+		Game.UI.Options.OnClickedRestorePurchases();
+		Engine.Run(30);
+		Assert.True(Game.Inventory.IsThemeUnlocked("themeEarth"));
+		Assert.True(Game.UI.Dialog.IsShowingDialog());
+		Assert.StartsWith("Restore complete|", DialogText());
 		Assert.Empty(Engine.Errors);
 	}
 	#endregion
