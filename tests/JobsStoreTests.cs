@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Reflection;
 using GooglePlayBilling;
 using UnityEngine;
@@ -66,6 +70,79 @@ public class JobsStoreTests
 		Assert.True(Game.Inventory.IsThemeUnlocked("themeEarth"));
 		Assert.True(Game.UI.Dialog.IsShowingDialog());
 		Assert.StartsWith("Restore complete|", DialogText());
+		Assert.Empty(Engine.Errors);
+	}
+	#endregion
+
+	#region 21 redeem a promo code
+	// The code server, on this machine: answers each POST for the code with the item and its validation (the sum
+	// the game checks, from the item, the request's time field and the code); tampered answers are one off.
+	static HttpListener CodeServer(string item, Func<int, int> tamper)
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		HttpListener server = new HttpListener();
+		server.Prefixes.Add("http://127.0.0.1:" + port + "/");
+		server.Start();
+		UnityEngine.Networking.UnityWebRequest.Redirect = "http://127.0.0.1:" + port;
+		Task.Run(async () =>
+		{
+			while (server.IsListening)
+			{
+				HttpListenerContext c;
+				try { c = await server.GetContextAsync(); } catch { return; }
+				string body = new StreamReader(c.Request.InputStream).ReadToEnd();
+				var form = System.Web.HttpUtility.ParseQueryString(body);
+				string message = item + form["time"] + form["code"];
+				int validation = 0;
+				for (int i = 0; i < message.Length; i++) validation += message[i] - 48;
+				for (int i = 0; i < message.Length; i += 2) validation -= message[i] - 65;
+				byte[] answer = System.Text.Encoding.UTF8.GetBytes("{\"code\":\"" + form["code"] + "\",\"item\":\"" + item + "\",\"validation\":" + tamper(validation) + "}");
+				c.Response.OutputStream.Write(answer, 0, answer.Length);
+				c.Response.Close();
+			}
+		});
+		return server;
+	}
+
+	static string Redeem(InputField input, string code)
+	{
+		input.text = code;
+		Game.UI.RedeemScreen.RedeemCode();
+		for (int i = 0; i < 600 && Game.UI.RedeemScreen.IsBusy(); i++) { Thread.Sleep(5); Engine.Frame(); }
+		return input.text;
+	}
+
+	[Fact]
+	public void RedeemCodeGrantsOnlyAValidatedAnswerAndRetriesWait()
+	{
+		Boot();
+		int coins = Game.Inventory.TotalCoins;
+		Game.UI.ShowPurchasesFromTitleScreen(true);
+		Engine.Run(60);
+		for (int i = 0; i < 3; i++) Game.UI.Purchases.DoSecretPress();	// the store's secret spot
+		Engine.Run(60);
+		Assert.True(Game.UI.RedeemScreen.IsShowing());
+		InputField input = Game.UI.RedeemScreen.GetComponentInChildren<InputField>();
+		bool tampered = true;
+		using (HttpListener server = CodeServer(COINS, v => tampered ? v + 1 : v))
+		{
+			try
+			{
+				Assert.Equal("FAILED", Redeem(input, "ABC12"));	// codes have six characters: not sent
+				Assert.Equal("FAILED", Redeem(input, "ABC123"));
+				Assert.Equal(coins, Game.Inventory.TotalCoins);
+				Assert.Equal("TRY LATER", Redeem(input, "ABC123"));
+
+				Engine.Run(31 * 60);
+				tampered = false;
+				Assert.Equal("500 COINS", Redeem(input, "ABC123"));
+				Assert.Equal(coins + 500, Game.Inventory.TotalCoins);
+			}
+			finally { UnityEngine.Networking.UnityWebRequest.Redirect = null; }
+		}
 		Assert.Empty(Engine.Errors);
 	}
 	#endregion
