@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Reflection;
 using GooglePlayBilling;
+using PlayFab;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -143,6 +144,46 @@ public class JobsStoreTests
 			}
 			finally { UnityEngine.Networking.UnityWebRequest.Redirect = null; }
 		}
+		Assert.Empty(Engine.Errors);
+	}
+	#endregion
+
+	#region 22 cloud gift
+	[Fact]
+	public void CloudGiftGrantedOnTheServerIsAnnouncedAddedAndAcknowledgedOnce()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "jobsstore-" + Guid.NewGuid().ToString("N"));
+		Host.Boot(dir);
+		Game.Backend.DoFirstLoginWithoutFacebook();	// the first-login dialog's "no Facebook" choice
+		Engine.Run(10);
+		Assert.True(Game.Backend.IsConnected());
+		string customId = PlayFabServer.Current.CustomId;
+		int coins = Game.Inventory.TotalCoins;
+		Host.Quit();
+
+		// while the app is closed the server grants a gift to the player's account (the server outlives the app)
+		Action server = null;
+		server = () =>
+		{
+			Engine.Resetting -= server;
+			PlayFabServer.Account account = PlayFabServer.CreateAccount("custom:" + customId);
+			account.CustomId = customId;
+			account.VirtualCurrency["cn"] = coins + 250;
+			account.UserData["gifts"] = "{\"description\":\"A present\",\"balances\":{\"cn\":250}}";
+		};
+		Engine.Resetting += server;
+		Host.Boot(dir);
+		Engine.Run(120);
+
+		Assert.Equal(coins + 250, Game.Inventory.TotalCoins);
+		Assert.True(Game.UI.Dialog.IsShowingDialog());
+		Assert.Contains("A present", DialogText());
+		Assert.Contains("250", DialogText());
+		PressDialog(0);
+		Engine.Run(120);
+		Assert.Null(Game.Inventory.GetPendingGift());
+		Assert.False(Game.UI.Dialog.IsShowingDialog());
+		Assert.Equal(coins + 250, Game.Inventory.TotalCoins);
 		Assert.Empty(Engine.Errors);
 	}
 	#endregion
