@@ -158,16 +158,19 @@ static class Content
 	{
 		GameObject level = NewObject("level", null, false);
 		Transform t = level.transform;
-		return Make("Level", level,
+		Component made = Make("Level", level,
 			"m_spawnerPrefab", Make("LevelSpawnerNormal", "spawner", t,
 				"m_chunkStarting", Chunk("chunkStart", "tplStart"),
 				"m_chunks", List("LevelChunk", Chunk("chunkNodes", "", ""))),
 			"m_spawnerChallengePrefab", Make("LevelSpawnerChallenge", "spawnerChallenge", t,
-				"m_chunkStarting", Chunk("chunkChallengeStart", "tplStart")),
+				"m_chunkStarting", Chunk("chunkChallengeStart", "tplStart"),
+				"m_categories", List("LevelSpawnerChallenge+ChunkCategory", New("LevelSpawnerChallenge+ChunkCategory", "m_chunks", List("LevelChunk", Chunk("chunkChallenge", "", ""))))),
 			"m_spawnerSubscriptionPrefab", Make("LevelSpawnerNormal", "spawnerSubscription", t),
 			"m_backgroundNormal", Background("backgroundNormal", t),
 			"m_backgroundPachinko", Background("backgroundPachinko", t),
-			"m_challengeColors", Make("ChallengeColors", "challengeColors", t, "m_colorSchemes", List("ChallengeColorDefines", New("ChallengeColorDefines"))));
+			"m_challengeColors", Make("ChallengeColors", "challengeColors", t, "m_colorSchemes", List("ChallengeColorDefines", New("ChallengeColorDefines"), New("ChallengeColorDefines"))));
+		foreach (MeshRenderer r in level.GetComponentsInChildren<MeshRenderer>(true)) r.sharedMaterial = new Material((Shader)null);	// the challenge gradients' materials
+		return made;
 	}
 
 	// A level background: panels of the theme's background sprites, stacked up the level.

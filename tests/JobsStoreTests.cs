@@ -187,4 +187,35 @@ public class JobsStoreTests
 		Assert.Empty(Engine.Errors);
 	}
 	#endregion
+
+	#region 36 notifications
+	[Fact]
+	public void LeavingTheAppSchedulesTheDailyChallengeRolloverReminderOnlyOnceAccepted()
+	{
+		Boot();
+		foreach (string id in new[] { "custom0", "custom1", "custom2", "custom3" }) Game.Inventory.UnlockCharacter(id);	// five kongs: the daily challenge is open
+		DateTime rollover = DateTime.Today.AddDays(3).AddHours(12);
+		long endTime = (long)(rollover.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;
+		PlayFabServer.TitleData["dailyChallenge"] = "{\"seed\":7,\"scoreTarget\":\"daily7\",\"endTime\":" + endTime + "}";
+		PlayFabServer.TitleData["dailyChallengeNext"] = "{\"seed\":8,\"scoreTarget\":\"daily8\",\"endTime\":" + (endTime + 86400000L) + "}";
+		Game.Backend.DoFirstLoginWithoutFacebook();
+		Engine.Run(10);
+
+		Engine.Focus(false);	// left without the player's consent: nothing scheduled
+		Engine.Focus(true);
+		Assert.Empty(Prime31.EtceteraAndroid.Notifications);
+
+		Prime31.EtceteraAndroid.TestGrantPermission("android.permission.POST_NOTIFICATIONS");
+		Game.UI.Title.OnOptions();
+		Engine.Run(60);
+		Field<Slider>(Game.UI.Options, "m_notificationsToggle").value = 1;
+		Game.UI.Options.OnChangeNotifications();
+		Assert.Equal(GameSave.NotificationState.ACCEPTED, Game.Save.GetNotificationState());
+		Engine.Focus(false);
+
+		Prime31.AndroidNotificationConfiguration rolloverNote = System.Linq.Enumerable.Single(Prime31.EtceteraAndroid.Notifications.Values, n => n.requestCode == NotificationDefines.NOTIFY_ID_DAILY_CHALLENGE_ROLLOVER);
+		Assert.InRange(rolloverNote.secondsFromNow, (long)(rollover - DateTime.Now).TotalSeconds - 60, (long)(rollover - DateTime.Now).TotalSeconds + 60);
+		Assert.Empty(Engine.Errors);
+	}
+	#endregion
 }
