@@ -39,8 +39,8 @@ static class Content
 		finally { Engine.BuildingPrefabs = false; }
 	}
 
-	// Master Audio's sound groups (a child per sound, with one variation carrying a blank clip): the sounds heard on the way to the title.
-	static readonly string[] SOUNDS = { "coinTally", "gameSling", "uiGank", "uiMenuFader", "characterRollover" };
+	// Master Audio's sound groups (a child per sound, with one variation carrying a blank clip): the sounds heard on the way to the title and the dialog's.
+	static readonly string[] SOUNDS = { "coinTally", "gameSling", "uiGank", "uiMenuFader", "characterRollover", "menuWhoosh", "menuWhooshOut" };
 
 	static Component MasterAudioPrefab()
 	{
@@ -199,7 +199,7 @@ static class Content
 		return Make("GameCamera", go, "m_camera", camera);
 	}
 
-	// The UI prefab: its screens are children, hidden until shown (UI.Init shows the title); the fader covers the screen.
+	// The UI prefab: its screens and the dialog are children, hidden until shown (UI.Init shows the title); the fader covers the screen.
 	static Component UIPrefab()
 	{
 		GameObject ui = NewObject("ui", null, true);
@@ -210,8 +210,15 @@ static class Content
 		Component made = Make("UI", ui, "m_fader", fader.transform);
 		Button language = (Button)Get(Get(made, "m_languageSelect"), "m_languageButtonPrefab");
 		NewObject("label", language.transform, true).AddComponent<Text>();	// the language's name on its button
+		Component dialog = (Component)Get(made, "m_dialog");
+		for (int i = 0; i < 3; i++)	// the dialog's buttons: each with its label, in a holder of its own (the dialog hides an unused button's holder)
+		{
+			Transform button = ((Component)Get(dialog, "m_button" + i)).transform;
+			button.SetParent(NewObject("button" + i + "Holder", dialog.transform, true).transform, false);
+			NewObject("label", button, true).AddComponent<Text>();
+		}
 		foreach (FieldInfo f in made.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
-			if (f.GetValue(made) is Component screen && (T("UIScreen").IsInstanceOfType(screen) || T("UIScroller").IsInstanceOfType(screen))) screen.gameObject.SetActive(false);
+			if (f.GetValue(made) is Component screen && (T("UIScreen").IsInstanceOfType(screen) || T("UIScroller").IsInstanceOfType(screen) || T("UIDialog").IsInstanceOfType(screen))) screen.gameObject.SetActive(false);
 		return made;
 	}
 }

@@ -1,6 +1,6 @@
 // Stand-in for Prime31's Google Play Game Services plug-in (PlayGameServices, GPGManager and the GPG* records).
 // Sign-in starts signed out and an authenticate fails (cancelled) unless a test's own call (TestSignIn) has
-// signed a player in. Achievements, events, scores and snapshots are recorded in memory for the run; a
+// put a player's account on the device; then the game's authenticate signs that player in. Achievements, events, scores and snapshots are recorded in memory for the run; a
 // snapshot load answers with what was saved; scores load from what was submitted. Answers come through
 // GPGManager's events on a later frame. Nothing is shown.
 using System;
@@ -91,11 +91,10 @@ namespace Prime31
 		private static GPGPlayerInfo s_account;
 		private static bool s_signedIn;
 
-		/// A test's own call: a Google account with this player is on the device and signs in now.
+		/// A test's own call: a Google account with this player is on the device; the game's next authenticate signs it in.
 		public static void TestSignIn(string playerId, string name)
 		{
 			s_account = new GPGPlayerInfo { playerId = playerId, name = name };
-			s_signedIn = true;
 		}
 
 		/// Back to the start: no account, signed out, nothing recorded.

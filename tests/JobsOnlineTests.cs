@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using Facebook.Unity;
+using PlayFab;
+using Prime31;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Xunit.Abstractions;
+
+// Jobs 28-33 (online: Facebook, cloud save, Google Play Games, live events, frenzy, news), from the booted title.
+// Sign-ins happen only by the test's own calls (FB.TestSignIn, PlayGameServices.TestSignIn); server data is what
+// the test puts in PlayFabServer.
+[Collection("Engine")]
+public class JobsOnlineTests
+{
+	readonly ITestOutputHelper m_out;
+	public JobsOnlineTests(ITestOutputHelper o) { m_out = o; }
+
+	static void Boot() { Host.Boot(Path.Combine(Path.GetTempPath(), "jobsonline-" + Guid.NewGuid().ToString("N"))); }
+
+	static object Get(object o, string field) { return o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o); }
+
+	static string DialogText() { return ((Text)Get(Game.UI.Dialog, "m_title")).text + " | " + ((Text)Get(Game.UI.Dialog, "m_body")).text; }
+
+	// The player taps a button of the dialog on screen once it has slid in.
+	static void Press(UIDialog.ButtonPressed button)
+	{
+		Assert.True(Game.UI.Dialog.IsShowingDialog());
+		Button b = (Button)Get(Game.UI.Dialog, "m_button" + (int)button);
+		for (int i = 0; i < 120 && !b.interactable; i++) Engine.Frame();
+		b.onClick.Invoke();
+		Engine.Run(60);
+	}
+
+	// Job 28: signed in anonymously (the first-login prompt's "No"), the player connects Facebook from the options:
+	// the PlayFab account gets linked and the options show "connected"; pressing again disconnects.
+	[Fact]
+	public void FacebookConnectFromOptionsLinksTheAccountAndDisconnects()
+	{
+		Boot();
+		FB.TestSignIn("fb1", "Fay");
+		Game.Backend.DoFirstLogin();
+		Press(UIDialog.ButtonPressed.BUTTON_1);
+		Assert.True(Game.Backend.IsConnected());
+		Game.UI.Title.OnOptions();
+		Engine.Run(90);
+		GameObject tick = (GameObject)Get(Game.UI.Options, "m_facebookTick");
+		Assert.False(tick.activeSelf);
+
+		Game.UI.Options.OnFacebookButton();
+		Engine.Run(90);
+
+		Assert.Equal("fb1", PlayFabServer.Current.FacebookId);
+		Assert.True(tick.activeSelf);
+		Game.UI.Options.OnFacebookButton();
+		Engine.Run(90);
+		Assert.False(tick.activeSelf);
+		Assert.False(Game.Backend.IsLoggedInAndOnFacebook());
+		Assert.Empty(Engine.Errors);
+	}
+
+	// Job 29: the Google saved game lists a cloud account; once Google Play Games signs in, the game offers to
+	// restore it ("N kongs, M coins") and restoring logs in to it and takes its coins.
+	[Fact]
+	public void GoogleSnapshotOffersTheCloudAccountAndRestoreTakesItsCoins()
+	{
+		Boot();
+		PlayFabServer.Account cloud = PlayFabServer.CreateAccount("old device");
+		cloud.CustomId = "old-custom-id";
+		cloud.VirtualCurrency["cn"] = 700;
+		CloudAccountRecords records = new CloudAccountRecords();
+		records.records.Add(new CloudAccountRecords.AccountRecord(cloud.PlayFabId, cloud.CustomId, null, null, 3, 700));
+		GoogleSaveManager.GoogleSaveDataJSON save = new GoogleSaveManager.GoogleSaveDataJSON { accounts = records };
+		PlayGameServices.Snapshots["SlingKongCharacters"] = new GPGSnapshot
+		{
+			metadata = new GPGSnapshotMetadata { name = "SlingKongCharacters", lastModifiedTimestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() },
+			snapshotData = Encoding.Unicode.GetBytes(PlayFab.Json.JsonWrapper.SerializeObject(save))
+		};
+		PlayGameServices.TestSignIn("g1", "Gina");
+		Engine.Run(240);	// the game signs in to Google Play Games 2 s after the start and loads the saved game
+
+		Assert.Contains("3 kongs and 700 coins", DialogText());
+		Press(UIDialog.ButtonPressed.BUTTON_0);
+
+		Assert.Same(cloud, PlayFabServer.Current);
+		Assert.Equal(700, Game.Inventory.TotalCoins);
+		Assert.Empty(Engine.Errors);
+	}
+
+	// Job 30: with a Google account on the device the game signs in to Google Play Games by itself after the start,
+	// submits the kong count to its leaderboard, and the title's game-services panel opens.
+	[Fact]
+	public void GooglePlayGamesSignsInSubmitsTheKongCountAndTheTitleOpensItsPanel()
+	{
+		Boot();
+		PlayGameServices.TestSignIn("g1", "Gina");
+		Engine.Run(240);
+
+		Assert.True(Game.GameServicesNative.IsLoggedIn());
+		Assert.Equal("Gina", Game.GameServicesNative.PlayerDisplayName);
+		Assert.Equal(Game.Inventory.GetNumUnlockedNonPremium(), PlayGameServices.Scores[BackendDefines.PLAYER_STAT_TOTAL_CHARACTERS]);
+		Game.UI.Title.OnShowGameServices();
+		Assert.True(Game.UI.Title.GameServicesScreen.IsShowing());
+		Assert.Empty(Engine.Errors);
+	}
+
+	// Job 33: news put in the title data arrives on logging in; the options show its text, mark it read, and
+	// its button opens the news link.
+	[Fact]
+	public void NewsFromTheTitleDataShowsInTheOptionsAndOpensItsLink()
+	{
+		Boot();
+		PlayFabServer.TitleData["news"] = "{\"seq\":3,\"options\":0,\"local\":[{\"lang\":\"en\",\"txt\":\"New kongs!\",\"url\":\"https://news.example/kongs\"}]}";
+		Game.Backend.DoFirstLogin();
+		Press(UIDialog.ButtonPressed.BUTTON_1);
+
+		Game.UI.Title.OnOptions();
+		Engine.Run(60);
+
+		Assert.Equal("New kongs!", ((Text)Get(Game.UI.Options, "m_newsText")).text);
+		Assert.Equal(3, Game.Save.GetIntValue(GameSave.KeyInt.NEWS_SEQ));
+		Game.UI.Options.OnClickedNews();
+		Assert.Contains("https://news.example/kongs", Application.OpenedUrls);
+		Assert.Empty(Engine.Errors);
+	}
+}
