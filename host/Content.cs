@@ -39,8 +39,8 @@ static class Content
 		finally { Engine.BuildingPrefabs = false; }
 	}
 
-	// Master Audio's sound groups (a child per sound, with one variation carrying a blank clip): the sounds heard on the way to the title and the dialog's.
-	static readonly string[] SOUNDS = { "coinTally", "gameSling", "uiGank", "uiMenuFader", "characterRollover", "menuWhoosh", "menuWhooshOut" };
+	// Master Audio's sound groups (a child per sound, with one variation carrying a blank clip): the sounds heard on the way to the title, the dialog's and a live event's (frenzy countdown and whistle).
+	static readonly string[] SOUNDS = { "coinTally", "gameSling", "uiGank", "uiMenuFader", "characterRollover", "menuWhoosh", "menuWhooshOut", "basicConfetti", "seasonalFanfare", "uiPachinkoNoPrize", "whistle" };
 
 	static Component MasterAudioPrefab()
 	{

@@ -127,4 +127,71 @@ public class JobsOnlineTests
 		Assert.Contains("https://news.example/kongs", Application.OpenedUrls);
 		Assert.Empty(Engine.Errors);
 	}
+
+	// An event that started a minute ago and runs a day, as the server's title data holds it (written by JsonUtility).
+	static string LiveEventJson(string id, params LiveEventManager.EventDefinition.Modifier[] modifiers)
+	{
+		return JsonUtility.ToJson(new LiveEventManager.EventDefinition
+		{
+			id = id, dateStart = DateTimeOffset.UtcNow.AddMinutes(-1).ToUnixTimeMilliseconds(), periodSeconds = 86400,
+			txtTitle = new[] { "en", "Jungle Fest" }, txtIntro = new[] { "en", "Double coins!" }, txtOutro = new[] { "en", "Thanks!" },
+			trialItems = new LiveEventManager.EventDefinition.TrialItems[0], collectibles = new LiveEventManager.EventDefinition.Collectibles[0], modifiers = modifiers
+		});
+	}
+
+	// Logs in (the first-login prompt's "No": an anonymous account), which fetches the title data.
+	static void LogIn()
+	{
+		Game.Backend.DoFirstLogin();
+		Press(UIDialog.ButtonPressed.BUTTON_1);
+	}
+
+	// Job 31: a live event put in the title data arrives on logging in; the title's event button shows its intro,
+	// and once the player has seen it the event is live with its modifier (double coins for the jungle set's kongs) in force.
+	[Fact]
+	public void LiveEventFromTheTitleDataGoesLiveAfterItsIntro()
+	{
+		Boot();
+		Game.Stats.SetStat("sessions", 3f, true);	// a player who has played three runs
+		PlayFabServer.TitleData["liveEvent"] = LiveEventJson("fest", new LiveEventManager.EventDefinition.Modifier { modifierType = "MULTIPLY_GAME_COINS", param = 2f, requiredSetName = "jungle" });
+		LogIn();
+		Game.UI.Title.OnShowEvent();
+		Assert.Equal("JUNGLE FEST | Double coins!", DialogText());
+		Press(UIDialog.ButtonPressed.BUTTON_0);
+
+		Assert.True(Game.LiveEvents.IsEventLive());
+		Assert.True(Game.LiveEvents.IsModifierActive(LiveEventManager.EventDefinition.EventModifierType.MULTIPLY_GAME_COINS, out float multiplier));
+		Assert.Equal(2f, multiplier);
+		Assert.Empty(Engine.Errors);
+	}
+
+	// Job 32: a frenzy event goes live after its intro: READY, the title's menus hidden, the normal game forced; when
+	// its time is up (the event's clock is the device's) the frenzy ends, the menus come back and the run is ended
+	// for the frenzy's results.
+	[Fact]
+	public void FrenzyEventGoesLiveAndEndsOnItsClock()
+	{
+		Boot();
+		Game.Stats.SetStat("sessions", 3f, true);
+		LiveEventManager.EventDefinition frenzy = JsonUtility.FromJson<LiveEventManager.EventDefinition>(LiveEventJson("frenzy"));
+		frenzy.specialMode = "frenzy";
+		frenzy.frenzyType = "COINS";
+		frenzy.frenzyDurationSeconds = 1f;
+		PlayFabServer.TitleData["liveEvent"] = JsonUtility.ToJson(frenzy);
+		LogIn();
+		Game.UI.Title.OnShowEvent();
+		Press(UIDialog.ButtonPressed.BUTTON_0);
+
+		GameObject menus = (GameObject)Get(Game.UI.Title, "m_buttons");
+		Assert.True(Game.LiveEvents.IsFrenzyActive());
+		Assert.False(menus.activeSelf);
+		Assert.Equal(GameStateNormalGame.ID, Game.State.CurrentStateID);
+		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+		while (Game.LiveEvents.IsFrenzyActive() && clock.Elapsed.TotalSeconds < 5) Engine.Frame();
+		Engine.Run(60);
+
+		Assert.False(Game.LiveEvents.IsFrenzyActive());
+		Assert.True(menus.activeSelf);
+		Assert.True(Game.Player.IsDead);
+	}
 }
