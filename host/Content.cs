@@ -28,6 +28,8 @@ static class Content
 		s_companions["UIArrows"] = new[] { typeof(CanvasGroup) };
 		s_companions["UIScore"] = new[] { typeof(Text) };
 		s_companions["UICollectable"] = new[] { typeof(Image) };
+		s_companions["UITimerText"] = new[] { typeof(Text) };
+		s_companions["GrabHandle"] = new[] { typeof(CircleCollider2D) };
 		Engine.BuildingPrefabs = true;
 		try
 		{
@@ -42,8 +44,8 @@ static class Content
 		finally { Engine.BuildingPrefabs = false; }
 	}
 
-	// Master Audio's sound groups (a child per sound, with one variation carrying a blank clip): the sounds heard on the way to the title.
-	static readonly string[] SOUNDS = { "coinTally", "gameSling", "uiGank", "uiMenuFader", "characterRollover" };
+	// Master Audio's sound groups (a child per sound, with one variation carrying a blank clip): the sounds heard on the way to the title, the dialog's and a live event's (frenzy countdown and whistle).
+	static readonly string[] SOUNDS = { "coinTally", "gameSling", "uiGank", "uiMenuFader", "characterRollover", "menuWhoosh", "menuWhooshOut", "basicConfetti", "seasonalFanfare", "uiPachinkoNoPrize", "whistle" };
 
 	static Component MasterAudioPrefab()
 	{
@@ -73,13 +75,24 @@ static class Content
 				"m_multiDayPrizes", List("OfferManager+MultiDayPrize", New("OfferManager+MultiDayPrize", "m_id", "multiDayCoins", "m_totalStarsMaximum", int.MaxValue, "m_rewardAmount", 100)),
 				"m_purchaseScreenOffers", List("OfferManager+CoinScreenOffer", New("OfferManager+CoinScreenOffer", "m_id", COIN_OFFER, "m_costProductId", PRODUCT_COINS, "m_rewardAmount", 500)),
 				"m_bundleCustomCharacters", New("OfferManager+OfferCustomKongs", "m_productIDPrefix", "com.torlavan.sling.kongme"),	// its products' prefix
-				"m_themeOffers", List("OfferManager+ThemeOffer", New("OfferManager+ThemeOffer", "m_id", THEME_EARTH, "m_costProductId", PRODUCT_EARTH, "m_theme", earth))),
+				"m_themeOffers", List("OfferManager+ThemeOffer", New("OfferManager+ThemeOffer", "m_id", THEME_EARTH, "m_costProductId", PRODUCT_EARTH, "m_theme", earth)),
+				"m_endSessionOffers", EndSessionOffers()),
 			"m_storeSettings", StoreSettings(),
 			"m_gameState", Make("GameStateMachine", gameState, "m_states", States(gameState.transform)),
 			"m_inventory", Make("Inventory", "inventory", t,
 				"m_characterSets", List("CharacterSet", New("CharacterSet", "m_id", SET, "m_displayName", "CHAR/SET_JUNGLE"), New("CharacterSet", "m_id", SET_CUSTOM, "m_displayName", "CHAR/SET_CUSTOM")),
 				"m_themes", List("ThemeTemplate", Make("ThemeTemplate", THEME, null, "m_displayName", "THEME/DEFAULT", "m_path", THEME_PATH), earth)));
 	}
+
+	// The offers at the end of a run: a coin pack to buy (the only one valid online once the store is up).
+	static object EndSessionOffers()
+	{
+		return List("OfferManager+Offer",
+			New("OfferManager+Offer", "m_id", "coinPackOffer", "m_cost", Enum("OfferManager+OfferCostType", "PURCHASE"), "m_reward", Enum("OfferManager+OfferRewardType", "GET_COINS"),
+				"m_costProductId", PRODUCT_COINS, "m_rewardAmount", 500));
+	}
+
+	static object Enum(string type, string value) { return System.Enum.Parse(T(type), value); }
 
 	// The store's products for the game's sku ("google"): a coin pack, the random character bundle, a theme.
 	static Object StoreSettings()
@@ -108,16 +121,31 @@ static class Content
 		return Make("EntityManager", "entities", null, "m_entityClasses", List("EntityManager+EntityClass",
 			EntityClass(CharacterPrefab("character", "Character", "CharacterFace"), 
 				Make("CharacterTemplate", DEFAULT_CHARACTER, null, "m_name", "CHAR/MONKEY", "m_characterSet", SET),
+				// four more jungle kongs: the daily challenge opens to a player who owns five
+				Make("CharacterTemplate", "gorilla", null, "m_name", "CHAR/GORILLA", "m_characterSet", SET),
+				Make("CharacterTemplate", "baboon", null, "m_name", "CHAR/BABOON", "m_characterSet", SET),
+				Make("CharacterTemplate", "gibbon", null, "m_name", "CHAR/GIBBON", "m_characterSet", SET),
+				Make("CharacterTemplate", "lemur", null, "m_name", "CHAR/LEMUR", "m_characterSet", SET),
 				Make("CharacterTemplate", PRIZE_COINS, null, "m_name", "PRIZE/COINS", "m_prizeBonus", System.Enum.Parse(T("NonCharacterPrizes"), "COINS"), "m_prizeBonusCount", 50)),
 			EntityClass(CharacterPrefab("characterCustom", "CharacterCustom", "CharacterFaceCustom"), CustomTemplates()),
-			EntityClass(Make("GrabNode", "grabNode", null),
-				Make("GrabNodeTemplate", "tplStart", null, "m_retracts", false, "m_autoExtends", false),
+			EntityClass(GrabNodePrefab(),
+				Make("GrabNodeTemplate", "tplStart", null, "m_retracts", false, "m_autoExtends", false, "m_hangTime", 0f),
 				Make("GrabNodeTemplate", "tplRegular", null),
 				Make("GrabNodeTemplate", "tplFast", null, "m_hangTime", 1.5f),
 				Make("GrabNodeTemplate", "tplFlying", null),
 				Make("GrabNodeTemplate", "tplFlyingFast", null, "m_hangTime", 1.5f),
 				Make("GrabNodeTemplate", "tplPrize", null, "m_isPrizeNode", true, "m_retracts", false),
-				Make("GrabNodeTemplate", "tplCharSelect", null, "m_isCharSelectNode", true, "m_retracts", false))));
+				Make("GrabNodeTemplate", "tplCharSelect", null, "m_isCharSelectNode", true, "m_retracts", false),
+				Make("GrabNodeTemplate", "tplChallengeFirst", null),
+				Make("GrabNodeTemplate", "tplFinish", null, "m_hangTime", 0f))));
+	}
+
+	// A grab node: its collider is tagged "Grab", what a flying character grabs.
+	static Component GrabNodePrefab()
+	{
+		Component node = Make("GrabNode", "grabNode", null);
+		((Component)Get(node, "m_collider")).gameObject.tag = "Grab";
+		return node;
 	}
 
 	// The player-made characters' templates, one for each custom slot.
@@ -148,7 +176,10 @@ static class Content
 		go.AddComponent<CircleCollider2D>();
 		Component scaler = Make("SquashAndStretch", "scaler", go.transform);
 		NewObject("sprites", scaler.transform, false);
-		return Make(type, go, "m_face", Make(face, "face", go.transform), "m_playerScaler", scaler);
+		Component character = Make(type, go, "m_face", Make(face, "face", go.transform), "m_playerScaler", scaler,
+			"m_jumpMapping", New("RangeNormaliser", "m_inputLower", 0.5f, "m_inputUpper", 3f, "m_outputLower", 10f, "m_outputUpper", 30f));	// pull distance to sling speed
+		Set(Get(character, "m_grabber"), "m_player", character);	// the grab handle drags its own character
+		return character;
 	}
 	#endregion
 
@@ -158,20 +189,32 @@ static class Content
 	{
 		GameObject level = NewObject("level", null, false);
 		Transform t = level.transform;
-		Component made = Make("Level", level,
+		return Make("Level", level,
 			"m_spawnerPrefab", Make("LevelSpawnerNormal", "spawner", t,
 				"m_chunkStarting", Chunk("chunkStart", "tplStart"),
-				"m_chunks", List("LevelChunk", Chunk("chunkNodes", "", ""))),
-			"m_spawnerChallengePrefab", Make("LevelSpawnerChallenge", "spawnerChallenge", t,
-				"m_chunkStarting", Chunk("chunkChallengeStart", "tplStart"),
-				"m_categories", List("LevelSpawnerChallenge+ChunkCategory", New("LevelSpawnerChallenge+ChunkCategory", "m_chunks", List("LevelChunk", Chunk("chunkChallenge", "", ""))))),
+				"m_chunkPrizeWheel", Chunk("chunkPrizeWheel", "tplStart"),	// the lucky sling's start (its wheel is job 9's content)
+				"m_chunks", List("LevelChunk", Chunk("chunkNodes", "", "")),
+				"m_chunksPachinko", List("LevelChunk", Chunk("chunkPachinko", "tplStart"))),
+			"m_spawnerChallengePrefab", ChallengeSpawner(t),
 			"m_spawnerSubscriptionPrefab", Make("LevelSpawnerNormal", "spawnerSubscription", t),
 			"m_backgroundNormal", Background("backgroundNormal", t),
 			"m_backgroundPachinko", Background("backgroundPachinko", t),
 			"m_challengeColors", Make("ChallengeColors", "challengeColors", t, "m_colorSchemes", List("ChallengeColorDefines", New("ChallengeColorDefines"), New("ChallengeColorDefines"))));
-		foreach (MeshRenderer r in level.GetComponentsInChildren<MeshRenderer>(true)) r.sharedMaterial = new Material((Shader)null);	// the challenge gradients' materials
-		return made;
 	}
+
+	#region Daily challenge
+	// The daily challenge's spawner: its start (the base node, then the retracted first node of the run), one
+	// category of plain chunks (the name a challenge's "cats" give) and the finish.
+	const string CHALLENGE_CATEGORY = "basic";
+
+	static Component ChallengeSpawner(Transform t)
+	{
+		return Make("LevelSpawnerChallenge", "spawnerChallenge", t,
+			"m_chunkStarting", Chunk("chunkChallengeStart", "tplStart", "tplChallengeFirst"),
+			"m_categories", List("LevelSpawnerChallenge+ChunkCategory", New("LevelSpawnerChallenge+ChunkCategory", "m_categoryName", CHALLENGE_CATEGORY, "m_chunks", List("LevelChunk", Chunk("chunkChallenge", "", "")))),
+			"m_finishChunk", Chunk("chunkFinish", "tplFinish"));
+	}
+	#endregion
 
 	// A level background: panels of the theme's background sprites, stacked up the level.
 	static Component Background(string name, Transform parent)
@@ -208,7 +251,16 @@ static class Content
 		return Make("GameCamera", go, "m_camera", camera);
 	}
 
-	// The UI prefab: its screens (and the dialog) are children, hidden until shown (UI.Init shows the title); the fader covers the screen.
+	// The results screen after a run (a UIResultsEndless); its fader is an image.
+	static Component Results(Transform ui)
+	{
+		GameObject results = NewObject("results", ui, true);
+		GameObject fader = NewObject("fader", results.transform, true);
+		fader.AddComponent<Image>();
+		return Make("UIResultsEndless", results, "m_fader", fader.transform);
+	}
+
+	// The UI prefab: its screens and the dialog are children, hidden until shown (UI.Init shows the title); the fader covers the screen.
 	static Component UIPrefab()
 	{
 		GameObject ui = NewObject("ui", null, true);
@@ -216,17 +268,18 @@ static class Content
 		fader.AddComponent<Image>();
 		fader.AddComponent<CanvasGroup>();
 		fader.SetActive(false);
-		Component made = Make("UI", ui, "m_fader", fader.transform);
+		Component made = Make("UI", ui, "m_fader", fader.transform, "m_results", Results(ui.transform));
 		Button language = (Button)Get(Get(made, "m_languageSelect"), "m_languageButtonPrefab");
 		NewObject("label", language.transform, true).AddComponent<Text>();	// the language's name on its button
-		// the dialog's buttons: each in a panel of its own (shown only when the button has a label), with its label
 		Component dialog = (Component)Get(made, "m_dialog");
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < 3; i++)	// the dialog's buttons: each with its label, in a holder of its own (the dialog hides an unused button's holder)
 		{
 			Transform button = ((Component)Get(dialog, "m_button" + i)).transform;
-			button.SetParent(NewObject("panel" + i, dialog.transform, true).transform, false);
+			button.SetParent(NewObject("button" + i + "Holder", dialog.transform, true).transform, false);
 			NewObject("label", button, true).AddComponent<Text>();
 		}
+		Set(Get(Get(Get(made, "m_challengeTitle"), "m_leaderboard"), "m_tutorialInfo"), "m_tutorialStrings",	// the daily challenge's tutorial pages
+			new[] { "GAME/DAILY_TUTORIAL_0", "GAME/DAILY_TUTORIAL_1", "GAME/DAILY_TUTORIAL_2", "GAME/DAILY_TUTORIAL_3", null });
 		// the store: a coin tile (UICoinBuy finds its "price" text) and the promo-code screen's input
 		Component coinTile = Make("UICoinBuy", "coinBuy0", ((Component)Get(made, "m_purchases")).transform, "m_offerId", COIN_OFFER);
 		NewObject("price", coinTile.transform, true).AddComponent<Text>();
