@@ -25,6 +25,8 @@ static class Content
 		s_companions["UIArrows"] = new[] { typeof(CanvasGroup) };
 		s_companions["UIScore"] = new[] { typeof(Text) };
 		s_companions["UICollectable"] = new[] { typeof(Image) };
+		s_companions["GrabHandle"] = new[] { typeof(CircleCollider2D) };
+		s_companions["UITimerText"] = new[] { typeof(Text) };
 		Engine.BuildingPrefabs = true;
 		try
 		{
@@ -99,12 +101,13 @@ static class Content
 	// The entity classes; templates are prefabs of their own (a template's id is its name).
 	static Component Entities()
 	{
-		return Make("EntityManager", "entities", null, "m_entityClasses", List("EntityManager+EntityClass",
+		return Make("EntityManager", "entities", null, "m_particlePools", RunParticles(), "m_entityClasses", List("EntityManager+EntityClass",
 			EntityClass(CharacterPrefab("character", "Character", "CharacterFace"), 
 				Make("CharacterTemplate", DEFAULT_CHARACTER, null, "m_name", "CHAR/MONKEY", "m_characterSet", SET),
 				Make("CharacterTemplate", PRIZE_COINS, null, "m_name", "PRIZE/COINS", "m_prizeBonus", System.Enum.Parse(T("NonCharacterPrizes"), "COINS"), "m_prizeBonusCount", 50)),
 			EntityClass(CharacterPrefab("characterCustom", "CharacterCustom", "CharacterFaceCustom"), CustomTemplates()),
-			EntityClass(Make("GrabNode", "grabNode", null),
+			EntityClass(CoinPrefab(), Make("CollectibleTemplate", "tplCoin", null)),
+			EntityClass(GrabNodePrefab(),
 				Make("GrabNodeTemplate", "tplStart", null, "m_retracts", false, "m_autoExtends", false),
 				Make("GrabNodeTemplate", "tplRegular", null),
 				Make("GrabNodeTemplate", "tplFast", null, "m_hangTime", 1.5f),
@@ -112,6 +115,13 @@ static class Content
 				Make("GrabNodeTemplate", "tplFlyingFast", null, "m_hangTime", 1.5f),
 				Make("GrabNodeTemplate", "tplPrize", null, "m_isPrizeNode", true, "m_retracts", false),
 				Make("GrabNodeTemplate", "tplCharSelect", null, "m_isCharSelectNode", true, "m_retracts", false))));
+	}
+
+	static Component GrabNodePrefab()
+	{
+		Component node = Make("GrabNode", "grabNode", null);
+		RunPhysics(node);
+		return node;
 	}
 
 	// The player-made characters' templates, one for each custom slot.
@@ -142,7 +152,11 @@ static class Content
 		go.AddComponent<CircleCollider2D>();
 		Component scaler = Make("SquashAndStretch", "scaler", go.transform);
 		NewObject("sprites", scaler.transform, false);
-		return Make(type, go, "m_face", Make(face, "face", go.transform), "m_playerScaler", scaler);
+		Component grabber = Make("GrabHandle", "grabber", go.transform);
+		grabber.transform.localPosition = new Vector3(0f, 0f, -1f);	// in front of the grab node, it takes the pointer
+		Component character = Make(type, go, "m_face", Make(face, "face", go.transform), "m_playerScaler", scaler, "m_grabber", grabber, "m_jumpMapping", Sling());
+		Set(grabber, "m_player", character);
+		return character;
 	}
 	#endregion
 
@@ -154,8 +168,8 @@ static class Content
 		Transform t = level.transform;
 		return Make("Level", level,
 			"m_spawnerPrefab", Make("LevelSpawnerNormal", "spawner", t,
-				"m_chunkStarting", Chunk("chunkStart", "tplStart"),
-				"m_chunks", List("LevelChunk", Chunk("chunkNodes", "", ""))),
+				"m_chunkStarting", Chunk("chunkStart", "tplStart", "tplRegular"),	// the start node and the first node a sling reaches
+				"m_chunks", List("LevelChunk", WithCoin(Chunk("chunkNodes", "", "")))),
 			"m_spawnerChallengePrefab", Make("LevelSpawnerChallenge", "spawnerChallenge", t,
 				"m_chunkStarting", Chunk("chunkChallengeStart", "tplStart")),
 			"m_spawnerSubscriptionPrefab", Make("LevelSpawnerNormal", "spawnerSubscription", t),
@@ -196,8 +210,74 @@ static class Content
 		Camera camera = go.AddComponent<Camera>();
 		camera.orthographicSize = 10f;
 		go.tag = "MainCamera";
-		return Make("GameCamera", go, "m_camera", camera);
+		return Make("GameCamera", go, "m_camera", camera, "m_collisionGame", Cull(go.transform));
 	}
+
+	#region The run: slinging, grabbing, dying
+	// The pull on the kong (0.5 to 3 units) to its launch speed; the middle of the range lifts a fresh kong onto the start node.
+	static object Sling() { return System.Activator.CreateInstance(T("RangeNormaliser"), 0.5f, 3f, 10f, 45f); }
+
+	// The run's bounds under the camera: a trigger tagged "Cull" below the view that ends a fall.
+	static GameObject Cull(Transform camera)
+	{
+		GameObject bounds = NewObject("collisionGame", camera, false);
+		GameObject cull = NewObject("cull", bounds.transform, false);
+		cull.tag = "Cull";
+		cull.transform.localPosition = new Vector3(0f, -16f, 0f);
+		BoxCollider2D box = cull.AddComponent<BoxCollider2D>();
+		box.size = new Vector2(1000f, 8f);
+		box.isTrigger = true;
+		return bounds;
+	}
+
+	// The layer collision matrix: the grab handle only takes the pointer; a grab node's collider is a trigger tagged "Grab".
+	static void RunPhysics(Component grabNode)
+	{
+		int handle = LayerMask.NameToLayer("GrabHandle");
+		for (int layer = 0; layer < 32; layer++) Physics2D.IgnoreLayerCollision(handle, layer);
+		Collider2D grab = (Collider2D)Get(grabNode, "m_collider");
+		grab.isTrigger = true;
+		grab.gameObject.tag = "Grab";
+	}
+
+	// A coin (the "collectible" entity) and a chunk's coin on the way between its nodes.
+	static Component CoinPrefab()
+	{
+		GameObject coin = NewObject("collectible", null, false);
+		coin.AddComponent<CircleCollider2D>().isTrigger = true;
+		return Make("Collectible", coin);
+	}
+
+	static Component WithCoin(Component chunk)
+	{
+		Make("LevelPlaceholderCoin", "coin", chunk.transform).transform.localPosition = new Vector3(0f, 2.25f, 0f);
+		return chunk;
+	}
+
+	// The particles a run shows (blank): grabbing a node, a node's dust, deaths, the head start, a revive.
+	static object RunParticles()
+	{
+		string[] ids = { "grabNodeSnap", "nodeDust", "explosion", "headStartFlame", "revive", "reviveStartUI" };
+		object[] pools = new object[ids.Length];
+		for (int i = 0; i < ids.Length; i++)
+		{
+			GameObject particle = NewObject(ids[i], null, false);
+			particle.AddComponent<ParticleSystem>();
+			pools[i] = System.Activator.CreateInstance(T("EntityManager+SimpleEntityClass"), new object[] { Make("EntityParticle", particle) });
+			Set(Get(pools[i], "m_pool"), "PreAlloc", 1, "AllocBlock", 1);
+		}
+		return List("EntityManager+SimpleEntityClass", pools);
+	}
+
+	// The normal run's results screen; its fader is an image.
+	static Component Results(Transform ui)
+	{
+		GameObject results = NewObject("results", ui, true);
+		GameObject fader = NewObject("fader", results.transform, true);
+		fader.AddComponent<Image>();
+		return Make("UIResultsEndless", results, "m_fader", fader.transform);
+	}
+	#endregion
 
 	// The UI prefab: its screens are children, hidden until shown (UI.Init shows the title); the fader covers the screen.
 	static Component UIPrefab()
@@ -207,7 +287,7 @@ static class Content
 		fader.AddComponent<Image>();
 		fader.AddComponent<CanvasGroup>();
 		fader.SetActive(false);
-		Component made = Make("UI", ui, "m_fader", fader.transform);
+		Component made = Make("UI", ui, "m_fader", fader.transform, "m_results", Results(ui.transform));
 		Button language = (Button)Get(Get(made, "m_languageSelect"), "m_languageButtonPrefab");
 		NewObject("label", language.transform, true).AddComponent<Text>();	// the language's name on its button
 		foreach (FieldInfo f in made.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
