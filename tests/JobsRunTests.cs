@@ -72,7 +72,7 @@ public class JobsRunTests
 		Assert.True(RunUntil(() => Results.IsShowing()));
 	}
 
-	// Retry once the results have tallied: back to the title, the kong on the start node again.
+	// Retry once the results have tallied: back to the title, the kong on the start node again (after a first run).
 	static void Retry()
 	{
 		Engine.Run(300);
@@ -123,7 +123,8 @@ public class JobsRunTests
 		Assert.True(RunUntil(() => ((Text)Get(Results, "m_newBestTitle")).text == "New best!"));
 		Engine.Run(120);
 		Assert.Equal(sessionCoins + Game.Scoreboard.GetNewBestBonus(), Game.Inventory.SessionCoins);
-		Retry();
+		Results.OnClickedRetry();	// (from the second run on, retry leads to the lucky sling)
+		Assert.True(RunUntil(() => !Results.IsShowing()));
 		Assert.Equal(coins + sessionCoins + Game.Scoreboard.GetNewBestBonus(), Game.Inventory.TotalCoins);
 	}
 
