@@ -122,11 +122,12 @@ static class Content
 				Make("GrabNodeTemplate", "tplFinish", null, "m_hangTime", 0f))));
 	}
 
-	// A grab node: its collider is tagged "Grab", what a flying character grabs.
+	// A grab node: its collider is a trigger tagged "Grab", what a flying character grabs.
 	static Component GrabNodePrefab()
 	{
 		Component node = Make("GrabNode", "grabNode", null);
 		((Component)Get(node, "m_collider")).gameObject.tag = "Grab";
+		((Collider2D)Get(node, "m_collider")).isTrigger = true;	// grabbed on OnTriggerEnter2D
 		return node;
 	}
 
@@ -174,6 +175,7 @@ static class Content
 		return Make("Level", level,
 			"m_spawnerPrefab", Make("LevelSpawnerNormal", "spawner", t,
 				"m_chunkStarting", Chunk("chunkStart", "tplStart"),
+				"m_chunkPrizeWheel", Chunk("chunkPrizeWheel", "tplStart"),	// the lucky sling's base: the kong's start node
 				"m_chunks", List("LevelChunk", Chunk("chunkNodes", "", ""))),
 			"m_spawnerChallengePrefab", ChallengeSpawner(t),
 			"m_spawnerSubscriptionPrefab", Make("LevelSpawnerNormal", "spawnerSubscription", t),
@@ -246,6 +248,23 @@ static class Content
 			new[] { "GAME/DAILY_TUTORIAL_0", "GAME/DAILY_TUTORIAL_1", "GAME/DAILY_TUTORIAL_2", "GAME/DAILY_TUTORIAL_3", null });
 		foreach (FieldInfo f in made.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
 			if (f.GetValue(made) is Component screen && (T("UIScreen").IsInstanceOfType(screen) || T("UIScroller").IsInstanceOfType(screen))) screen.gameObject.SetActive(false);
+		// the dialog box and the title's game-services panel show only when asked for
+		Component dialog = (Component)Get(made, "m_dialog"), title = (Component)Get(made, "m_title");
+		dialog.gameObject.SetActive(false);
+		((Component)Get(title, "m_gameServicesScreen")).gameObject.SetActive(false);
+		// what the screens show or hide through its holder (transform.parent) sits in a holder of its own; the dialog's buttons have labels
+		foreach (string button in new[] { "m_button0", "m_button1", "m_button2" })
+			NewObject("label", Holder((Component)Get(dialog, button)).transform, true).AddComponent<Text>();
+		foreach (string held in new[] { "m_characters", "m_prizes", "m_gameServices", "m_collectableCount" })
+			Holder((Component)Get(title, held));
 		return made;
+	}
+
+	// Puts the component's object into a new holder object where it was; returns the component.
+	static Component Holder(Component c)
+	{
+		GameObject holder = NewObject(c.name + "Holder", c.transform.parent, true);
+		c.transform.SetParent(holder.transform, false);
+		return c;
 	}
 }

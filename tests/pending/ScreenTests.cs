@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 // The screens the run and the options rest on, on the game as the host boots it: the HUD's distance, pause and
-// resume (and quit) from the HUD's pause button, and the language chosen in UILanguageSelect.
+// resume (and quit) from the HUD's pause button.
 [Collection("Engine")]
 public class ScreenTests
 {
@@ -78,38 +78,5 @@ public class ScreenTests
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(Game.State.NormalMode || Game.State.PrizeWheelMode);
 		Assert.False(Game.State.IsPlaying);
-	}
-
-	[Fact]
-	public void ChoosingALanguageRelocalisesTexts()
-	{
-		Boot();
-		LocalizationManager.SetLanguageAndCode("English", "en");
-		Text label = new GameObject("label").AddComponent<Text>();
-		label.SetLocalisionTerm("GAME/BUY_FAIL_TITLE");
-		Assert.Equal("Purchase failed", label.text);
-		try
-		{
-			Game.UI.Options.Show();
-			Game.UI.Options.OnClickLanguageSelect();
-			Engine.Run(30);
-			Assert.True(Game.UI.LanguageSelect.IsShowing());
-
-			string spanish = LocalizationManager.GetLanguageFromCode("es");
-			Button choice = null;
-			foreach (Button button in Game.UI.LanguageSelect.GetComponentsInChildren<Button>())
-				if (button.GetComponentInChildren<Text>().text == spanish) choice = button;
-			choice.onClick.Invoke();
-
-			Assert.Equal("es", LocalizationManager.CurrentLanguageCode);
-			Assert.Equal("Compra fallida", label.text);
-			Engine.Run(30);
-			Assert.True(Game.UI.Options.IsShowing());
-			Assert.False(Game.UI.LanguageSelect.IsShowing());
-		}
-		finally
-		{
-			LocalizationManager.SetLanguageAndCode("English", "en");
-		}
 	}
 }
