@@ -25,6 +25,7 @@ static class Content
 		s_companions["UIArrows"] = new[] { typeof(CanvasGroup) };
 		s_companions["UIScore"] = new[] { typeof(Text) };
 		s_companions["UICollectable"] = new[] { typeof(Image) };
+		s_companions["UITimerText"] = new[] { typeof(Text) };
 		s_companions["GrabHandle"] = new[] { typeof(CircleCollider2D) };
 		Engine.BuildingPrefabs = true;
 		try
@@ -40,8 +41,8 @@ static class Content
 		finally { Engine.BuildingPrefabs = false; }
 	}
 
-	// Master Audio's sound groups (a child per sound, with one variation carrying a blank clip): the sounds heard on the way to the title.
-	static readonly string[] SOUNDS = { "coinTally", "gameSling", "uiGank", "uiMenuFader", "characterRollover" };
+	// Master Audio's sound groups (a child per sound, with one variation carrying a blank clip): the sounds heard on the way to the title, the dialog's and a live event's (frenzy countdown and whistle).
+	static readonly string[] SOUNDS = { "coinTally", "gameSling", "uiGank", "uiMenuFader", "characterRollover", "menuWhoosh", "menuWhooshOut", "basicConfetti", "seasonalFanfare", "uiPachinkoNoPrize", "whistle" };
 
 	static Component MasterAudioPrefab()
 	{
@@ -68,13 +69,24 @@ static class Content
 			"m_offers", Make("OfferManager", "offers", t,
 				"m_nonCharacterPrizes", List("OfferManager+NonCharacterPrizeRecord", New("OfferManager+NonCharacterPrizeRecord", "m_prizeId", PRIZE_COINS)),
 				"m_multiDayPrizes", List("OfferManager+MultiDayPrize", New("OfferManager+MultiDayPrize", "m_id", "multiDayCoins", "m_totalStarsMaximum", int.MaxValue, "m_rewardAmount", 100)),
-				"m_purchaseScreenOffers", List("OfferManager+CoinScreenOffer", New("OfferManager+CoinScreenOffer", "m_id", "coinPurchase0", "m_costProductId", PRODUCT_COINS, "m_rewardAmount", 500))),
+				"m_purchaseScreenOffers", List("OfferManager+CoinScreenOffer", New("OfferManager+CoinScreenOffer", "m_id", "coinPurchase0", "m_costProductId", PRODUCT_COINS, "m_rewardAmount", 500)),
+				"m_endSessionOffers", EndSessionOffers()),
 			"m_storeSettings", StoreSettings(),
 			"m_gameState", Make("GameStateMachine", gameState, "m_states", States(gameState.transform)),
 			"m_inventory", Make("Inventory", "inventory", t,
 				"m_characterSets", List("CharacterSet", New("CharacterSet", "m_id", SET, "m_displayName", "CHAR/SET_JUNGLE"), New("CharacterSet", "m_id", SET_CUSTOM, "m_displayName", "CHAR/SET_CUSTOM")),
 				"m_themes", List("ThemeTemplate", Make("ThemeTemplate", THEME, null, "m_displayName", "THEME/DEFAULT", "m_path", THEME_PATH))));
 	}
+
+	// The offers at the end of a run: a coin pack to buy (the only one valid online once the store is up).
+	static object EndSessionOffers()
+	{
+		return List("OfferManager+Offer",
+			New("OfferManager+Offer", "m_id", "coinPackOffer", "m_cost", Enum("OfferManager+OfferCostType", "PURCHASE"), "m_reward", Enum("OfferManager+OfferRewardType", "GET_COINS"),
+				"m_costProductId", PRODUCT_COINS, "m_rewardAmount", 500));
+	}
+
+	static object Enum(string type, string value) { return System.Enum.Parse(T(type), value); }
 
 	// The store's products for the game's sku ("google"): a coin pack, the random character bundle, a theme.
 	static Object StoreSettings()
@@ -175,8 +187,9 @@ static class Content
 		return Make("Level", level,
 			"m_spawnerPrefab", Make("LevelSpawnerNormal", "spawner", t,
 				"m_chunkStarting", Chunk("chunkStart", "tplStart"),
-				"m_chunkPrizeWheel", Chunk("chunkPrizeWheel", "tplStart"),	// the lucky sling's base: the kong's start node
-				"m_chunks", List("LevelChunk", Chunk("chunkNodes", "", ""))),
+				"m_chunkPrizeWheel", Chunk("chunkPrizeWheel", "tplStart"),	// the lucky sling's start (its wheel is job 9's content)
+				"m_chunks", List("LevelChunk", Chunk("chunkNodes", "", "")),
+				"m_chunksPachinko", List("LevelChunk", Chunk("chunkPachinko", "tplStart"))),
 			"m_spawnerChallengePrefab", ChallengeSpawner(t),
 			"m_spawnerSubscriptionPrefab", Make("LevelSpawnerNormal", "spawnerSubscription", t),
 			"m_backgroundNormal", Background("backgroundNormal", t),
@@ -233,7 +246,16 @@ static class Content
 		return Make("GameCamera", go, "m_camera", camera);
 	}
 
-	// The UI prefab: its screens are children, hidden until shown (UI.Init shows the title); the fader covers the screen.
+	// The results screen after a run (a UIResultsEndless); its fader is an image.
+	static Component Results(Transform ui)
+	{
+		GameObject results = NewObject("results", ui, true);
+		GameObject fader = NewObject("fader", results.transform, true);
+		fader.AddComponent<Image>();
+		return Make("UIResultsEndless", results, "m_fader", fader.transform);
+	}
+
+	// The UI prefab: its screens and the dialog are children, hidden until shown (UI.Init shows the title); the fader covers the screen.
 	static Component UIPrefab()
 	{
 		GameObject ui = NewObject("ui", null, true);
@@ -241,20 +263,22 @@ static class Content
 		fader.AddComponent<Image>();
 		fader.AddComponent<CanvasGroup>();
 		fader.SetActive(false);
-		Component made = Make("UI", ui, "m_fader", fader.transform);
+		Component made = Make("UI", ui, "m_fader", fader.transform, "m_results", Results(ui.transform));
 		Button language = (Button)Get(Get(made, "m_languageSelect"), "m_languageButtonPrefab");
 		NewObject("label", language.transform, true).AddComponent<Text>();	// the language's name on its button
+		Component dialog = (Component)Get(made, "m_dialog");
+		for (int i = 0; i < 3; i++)	// the dialog's buttons: each with its label, in a holder of its own (the dialog hides an unused button's holder)
+		{
+			Transform button = ((Component)Get(dialog, "m_button" + i)).transform;
+			button.SetParent(NewObject("button" + i + "Holder", dialog.transform, true).transform, false);
+			NewObject("label", button, true).AddComponent<Text>();
+		}
 		Set(Get(Get(Get(made, "m_challengeTitle"), "m_leaderboard"), "m_tutorialInfo"), "m_tutorialStrings",	// the daily challenge's tutorial pages
 			new[] { "GAME/DAILY_TUTORIAL_0", "GAME/DAILY_TUTORIAL_1", "GAME/DAILY_TUTORIAL_2", "GAME/DAILY_TUTORIAL_3", null });
 		foreach (FieldInfo f in made.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
-			if (f.GetValue(made) is Component screen && (T("UIScreen").IsInstanceOfType(screen) || T("UIScroller").IsInstanceOfType(screen))) screen.gameObject.SetActive(false);
-		// the dialog box and the title's game-services panel show only when asked for
-		Component dialog = (Component)Get(made, "m_dialog"), title = (Component)Get(made, "m_title");
-		dialog.gameObject.SetActive(false);
+			if (f.GetValue(made) is Component screen && (T("UIScreen").IsInstanceOfType(screen) || T("UIScroller").IsInstanceOfType(screen) || T("UIDialog").IsInstanceOfType(screen))) screen.gameObject.SetActive(false);
+		Component title = (Component)Get(made, "m_title");	// the title's game-services panel shows only when asked for; what the title shows or hides through its holder sits in one
 		((Component)Get(title, "m_gameServicesScreen")).gameObject.SetActive(false);
-		// what the screens show or hide through its holder (transform.parent) sits in a holder of its own; the dialog's buttons have labels
-		foreach (string button in new[] { "m_button0", "m_button1", "m_button2" })
-			NewObject("label", Holder((Component)Get(dialog, button)).transform, true).AddComponent<Text>();
 		foreach (string held in new[] { "m_characters", "m_prizes", "m_gameServices", "m_collectableCount" })
 			Holder((Component)Get(title, held));
 		return made;
