@@ -121,7 +121,7 @@ static class Content
 	// The entity classes; templates are prefabs of their own (a template's id is its name).
 	static Component Entities()
 	{
-		return Make("EntityManager", "entities", null, "m_entityClasses", List("EntityManager+EntityClass",
+		return Make("EntityManager", "entities", null, "m_particlePools", RunParticles(), "m_entityClasses", List("EntityManager+EntityClass",
 			EntityClass(CharacterPrefab("character", "Character", "CharacterFace"), 
 				Make("CharacterTemplate", DEFAULT_CHARACTER, null, "m_name", "CHAR/MONKEY", "m_characterSet", SET),
 				// four more jungle kongs: the daily challenge opens to a player who owns five
@@ -131,6 +131,7 @@ static class Content
 				Make("CharacterTemplate", "lemur", null, "m_name", "CHAR/LEMUR", "m_characterSet", SET),
 				Make("CharacterTemplate", PRIZE_COINS, null, "m_name", "PRIZE/COINS", "m_prizeBonus", System.Enum.Parse(T("NonCharacterPrizes"), "COINS"), "m_prizeBonusCount", 50)),
 			EntityClass(CharacterPrefab("characterCustom", "CharacterCustom", "CharacterFaceCustom"), CustomTemplates()),
+			EntityClass(CoinPrefab(), Make("CollectibleTemplate", "tplCoin", null)),
 			EntityClass(GrabNodePrefab(),
 				Make("GrabNodeTemplate", "tplStart", null, "m_retracts", false, "m_autoExtends", false, "m_hangTime", 0f),
 				Make("GrabNodeTemplate", "tplRegular", null),
@@ -144,11 +145,12 @@ static class Content
 				Make("GrabNodeTemplate", "tplCredits", null, "m_retracts", false, "m_autoExtends", false))));	// a friend's kong hangs on it (challenge cards, credits)
 	}
 
-	// A grab node: its collider is tagged "Grab", what a flying character grabs.
+	// A grab node: its collider is a trigger tagged "Grab", what a flying character grabs.
 	static Component GrabNodePrefab()
 	{
 		Component node = Make("GrabNode", "grabNode", null);
 		((Component)Get(node, "m_collider")).gameObject.tag = "Grab";
+		RunPhysics(node);
 		return node;
 	}
 
@@ -183,6 +185,7 @@ static class Content
 		Component character = Make(type, go, "m_face", Make(face, "face", go.transform), "m_playerScaler", scaler,
 			"m_jumpMapping", New("RangeNormaliser", "m_inputLower", 0.5f, "m_inputUpper", 3f, "m_outputLower", 10f, "m_outputUpper", 30f));	// pull distance to sling speed
 		Set(Get(character, "m_grabber"), "m_player", character);	// the grab handle drags its own character
+		((Component)Get(character, "m_grabber")).transform.localPosition = new Vector3(0f, 0f, -1f);	// in front of the grab node, it takes the pointer
 		return character;
 	}
 	#endregion
@@ -195,9 +198,9 @@ static class Content
 		Transform t = level.transform;
 		return Make("Level", level,
 			"m_spawnerPrefab", Make("LevelSpawnerNormal", "spawner", t,
-				"m_chunkStarting", Chunk("chunkStart", "tplStart"),
+				"m_chunkStarting", Chunk("chunkStart", "tplStart", "tplRegular"),	// the start node and the first node a sling reaches
 				"m_chunkPrizeWheel", Chunk("chunkPrizeWheel", "tplStart"),	// the lucky sling's start (its wheel is job 9's content)
-				"m_chunks", List("LevelChunk", Chunk("chunkNodes", "", "")),
+				"m_chunks", List("LevelChunk", WithCoin(Chunk("chunkNodes", "", ""))),
 				"m_chunksPachinko", List("LevelChunk", Chunk("chunkPachinko", "tplStart"))),
 			"m_spawnerChallengePrefab", ChallengeSpawner(t),
 			"m_spawnerSubscriptionPrefab", Make("LevelSpawnerNormal", "spawnerSubscription", t),
@@ -252,8 +255,60 @@ static class Content
 		Camera camera = go.AddComponent<Camera>();
 		camera.orthographicSize = 10f;
 		go.tag = "MainCamera";
-		return Make("GameCamera", go, "m_camera", camera);
+		return Make("GameCamera", go, "m_camera", camera, "m_collisionGame", Cull(go.transform));
 	}
+
+	#region The run: slinging, grabbing, dying
+	// The run's bounds under the camera: a trigger tagged "Cull" below the view that ends a fall.
+	static GameObject Cull(Transform camera)
+	{
+		GameObject bounds = NewObject("collisionGame", camera, false);
+		GameObject cull = NewObject("cull", bounds.transform, false);
+		cull.tag = "Cull";
+		cull.transform.localPosition = new Vector3(0f, -16f, 0f);
+		BoxCollider2D box = cull.AddComponent<BoxCollider2D>();
+		box.size = new Vector2(1000f, 8f);
+		box.isTrigger = true;
+		return bounds;
+	}
+
+	// The layer collision matrix: the grab handle only takes the pointer; a grab node's collider is a trigger.
+	static void RunPhysics(Component grabNode)
+	{
+		int handle = LayerMask.NameToLayer("GrabHandle");
+		for (int layer = 0; layer < 32; layer++) Physics2D.IgnoreLayerCollision(handle, layer);
+		((Collider2D)Get(grabNode, "m_collider")).isTrigger = true;
+	}
+
+	// A coin (the "collectible" entity) and a chunk's coin on the way between its nodes.
+	static Component CoinPrefab()
+	{
+		GameObject coin = NewObject("collectible", null, false);
+		coin.AddComponent<CircleCollider2D>().isTrigger = true;
+		return Make("Collectible", coin);
+	}
+
+	static Component WithCoin(Component chunk)
+	{
+		Make("LevelPlaceholderCoin", "coin", chunk.transform).transform.localPosition = new Vector3(0f, 2.25f, 0f);
+		return chunk;
+	}
+
+	// The particles a run shows (blank): grabbing a node, a node's dust, deaths, the head start, a revive.
+	static object RunParticles()
+	{
+		string[] ids = { "grabNodeSnap", "nodeDust", "explosion", "headStartFlame", "revive", "reviveStartUI" };
+		object[] pools = new object[ids.Length];
+		for (int i = 0; i < ids.Length; i++)
+		{
+			GameObject particle = NewObject(ids[i], null, false);
+			particle.AddComponent<ParticleSystem>();
+			pools[i] = System.Activator.CreateInstance(T("EntityManager+SimpleEntityClass"), new object[] { Make("EntityParticle", particle) });
+			Set(Get(pools[i], "m_pool"), "PreAlloc", 1, "AllocBlock", 1);
+		}
+		return List("EntityManager+SimpleEntityClass", pools);
+	}
+	#endregion
 
 	// The results screen after a run (a UIResultsEndless); its fader is an image.
 	static Component Results(Transform ui)
@@ -293,6 +348,18 @@ static class Content
 		NewObject("input", ((Component)Get(made, "m_redeemScreen")).transform, true).AddComponent<InputField>();
 		foreach (FieldInfo f in made.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
 			if (f.GetValue(made) is Component screen && (T("UIScreen").IsInstanceOfType(screen) || T("UIScroller").IsInstanceOfType(screen) || T("UIDialog").IsInstanceOfType(screen))) screen.gameObject.SetActive(false);
+		Component title = (Component)Get(made, "m_title");	// the title's game-services panel shows only when asked for; what the title shows or hides through its holder sits in one
+		((Component)Get(title, "m_gameServicesScreen")).gameObject.SetActive(false);
+		foreach (string held in new[] { "m_characters", "m_prizes", "m_gameServices", "m_collectableCount" })
+			Holder((Component)Get(title, held));
 		return made;
+	}
+
+	// Puts the component's object into a new holder object where it was; returns the component.
+	static Component Holder(Component c)
+	{
+		GameObject holder = NewObject(c.name + "Holder", c.transform.parent, true);
+		c.transform.SetParent(holder.transform, false);
+		return c;
 	}
 }
