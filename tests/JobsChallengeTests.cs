@@ -51,6 +51,54 @@ public class JobsChallengeTests
 		Assert.Empty(Engine.Errors);
 	}
 
+	static bool RunUntil(Func<bool> done, int frames)
+	{
+		for (int i = 0; i < frames && !done(); i++) Engine.Frame();
+		return done();
+	}
+
+	// Presses the kong's grab handle, pulls it straight down and lets go: it flies up to the next node.
+	static void Sling()
+	{
+		Vector2 at = Camera.main.WorldToScreenPoint(Game.Player.transform.position);
+		for (int i = 0; i <= 10; i++)
+		{
+			Input.SetMouse(at + new Vector2(0f, -30f * i), true);
+			Engine.Frame();
+		}
+		Input.SetMouse(at + new Vector2(0f, -300f), false);
+		Assert.True(RunUntil(() => !Game.Player.IsAttached, 5));
+		Assert.True(RunUntil(() => Game.Player.IsAttached, 240));
+	}
+
+	// Job 24: the player climbs from the base to the finish: a life while the run lasts, then the day's star and the
+	// run's time as the best, which the server keeps over a slower one from earlier today (the board ranks the lowest first).
+	[Fact]
+	public void ChallengeRunToTheFinishUsesALifeAndWinsTheStarAndBestTime()
+	{
+		OpenChallenge(NewDataDir());
+		Game.UI.ChallengeTitle.Leaderboard.OnPressShowGeneralInfo();	// the info panel the tutorial ends on, closed
+		Game.UI.ChallengeTitle.Leaderboard.OnPressCloseGeneralInfo();
+		PlayFabServer.Current.Statistics["daily1"] = (int)CharacterDefines.EncodeScore(60000, 0, HatDefines.HatId.NONE);
+		Engine.Run(60);
+
+		Sling();
+		Assert.True(Game.State.IsPlaying);
+		Assert.Equal(2, Game.DailyChallengeManager.NumberOfLives);
+		for (int nodes = 0; Game.Player.Node.Template.Id != "tplFinish"; nodes++)
+		{
+			Assert.True(nodes < 30, "no finish after 30 nodes");
+			Sling();
+		}
+		Engine.Run(600);	// the star collected on the results, then awarded
+
+		Assert.Equal(1, Game.DailyChallengeManager.GetTotalStars());
+		long best = Game.DailyChallengeManager.GetBestScore();
+		Assert.InRange(CharacterDefines.DecodeScore(best), 1000, 59999);
+		Assert.Equal(best, PlayFabServer.Current.Statistics["daily1"]);
+		Assert.Empty(Engine.Errors);
+	}
+
 	// Job 25: no lives left (saved from an earlier visit to the same challenge); no ad is ready, so the coin refill.
 	static void OpenChallengeWithNoLives(string dir, int coins)
 	{
@@ -192,17 +240,5 @@ public class JobsChallengeTests
 		Assert.True(Get<GameObject>(board.GetComponentInChildren<UIFriendProfile>(), "m_challengeInfo").activeSelf);
 	}
 
-	// The server keeps the better time by the board's order (lowest first): a faster finish replaces the kept one.
-	// (The submission a finished run makes, GameStateDailyChallenge.ModeComplete's.)
-	[Fact]
-	public void AFasterFinishReplacesTheTimeTheServerKeeps()
-	{
-		OpenChallengeWithFriends(NewDataDir());
-
-		Game.DailyChallengeManager.SubmitScore(Time(12000, 0), Game.Player.Template);
-		Engine.Run(10);
-
-		Assert.Equal(12000, CharacterDefines.DecodeScore(PlayFabServer.Current.Statistics[BOARD]));
-	}
 	#endregion
 }
