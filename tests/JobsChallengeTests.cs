@@ -79,7 +79,7 @@ public class JobsChallengeTests
 		OpenChallenge(NewDataDir());
 		Game.UI.ChallengeTitle.Leaderboard.OnPressShowGeneralInfo();	// the info panel the tutorial ends on, closed
 		Game.UI.ChallengeTitle.Leaderboard.OnPressCloseGeneralInfo();
-		PlayFabServer.Current.Statistics["daily1"] = (int)CharacterDefines.EncodeScore(60000, 0, HatDefines.HatId.NONE);
+		PlayFabServer.Current.Statistics[BOARD] = (int)Score(60000, 0);
 		Engine.Run(60);
 
 		Sling();
@@ -95,7 +95,7 @@ public class JobsChallengeTests
 		Assert.Equal(1, Game.DailyChallengeManager.GetTotalStars());
 		long best = Game.DailyChallengeManager.GetBestScore();
 		Assert.InRange(CharacterDefines.DecodeScore(best), 1000, 59999);
-		Assert.Equal(best, PlayFabServer.Current.Statistics["daily1"]);
+		Assert.Equal(best, PlayFabServer.Current.Statistics[BOARD]);
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -142,7 +142,7 @@ public class JobsChallengeTests
 	#region Facebook friends (jobs 26, 27)
 	const string BOARD = "daily1";	// the first challenge's own board (its score target)
 
-	static long Time(int ms, int kong) { return CharacterDefines.EncodeScore(ms, kong, HatDefines.HatId.NONE); }
+	static long Score(int ms, int kong) { return CharacterDefines.EncodeScore(ms, kong, HatDefines.HatId.NONE); }
 
 	// A friend who plays the game: a Facebook-linked account with today's time on the board.
 	static string Friend(string facebookId, string name, int ms, int kong)
@@ -150,7 +150,7 @@ public class JobsChallengeTests
 		PlayFabServer.Account account = PlayFabServer.CreateAccount(facebookId);
 		account.FacebookId = facebookId;
 		account.FacebookName = name;
-		account.Statistics[BOARD] = (int)Time(ms, kong);
+		account.Statistics[BOARD] = (int)Score(ms, kong);
 		return account.PlayFabId;
 	}
 
@@ -163,7 +163,7 @@ public class JobsChallengeTests
 		UILeaderboard board = Game.UI.ChallengeTitle.Leaderboard;
 		board.OnPressShowGeneralInfo();
 		board.OnPressCloseGeneralInfo();
-		PlayFabServer.Current.Statistics[BOARD] = (int)Time(15000, 0);
+		PlayFabServer.Current.Statistics[BOARD] = (int)Score(15000, 0);
 		PlayFabServer.Current.Friends.Add(Friend("fb-ann", "Ann", 20000, 1));
 		PlayFabServer.Current.Friends.Add(Friend("fb-bob", "Bob", 9000, 2));
 		FB.TestSignIn("fb-me", "Me");
