@@ -253,6 +253,27 @@ static class Content
 		return Make("UIResultsEndless", results, "m_fader", fader.transform);
 	}
 
+	#region Pachinko
+	// The prize machine's screen: the heading, the coin counter and the results' parts each sit in a holder of their
+	// own that the screen shows, hides and slides (a part's parent is never the screen itself).
+	static Component PachinkoScreen(Transform ui)
+	{
+		GameObject pachinko = NewObject("pachinko", ui, true);
+		Transform t = pachinko.transform;
+		return Make("UIPachinko", pachinko,
+			"m_resultText", Held<Text>("heading", t), "m_totalCoins", Held("UITallyText", "totalCoinsHolder", t),
+			"m_bonusWinUI", Held<Text>("bonusWin", t), "m_totalAccessories", Held<Text>("accessories", t),
+			"m_equipButton", Held("UIButton", "equip", t), "m_shareButton", Held("UIButton", "share", t));
+	}
+
+	static Component Held<C>(string holder, Transform parent) where C : Component
+	{
+		return NewObject(holder + "Part", NewObject(holder, parent, true).transform, true).AddComponent<C>();
+	}
+
+	static Component Held(string type, string holder, Transform parent) { return Make(type, holder + "Part", NewObject(holder, parent, true).transform); }
+	#endregion
+
 	// The UI prefab: its screens are children, hidden until shown (UI.Init shows the title); the fader covers the screen.
 	static Component UIPrefab()
 	{
@@ -261,7 +282,7 @@ static class Content
 		fader.AddComponent<Image>();
 		fader.AddComponent<CanvasGroup>();
 		fader.SetActive(false);
-		Component made = Make("UI", ui, "m_fader", fader.transform, "m_results", Results(ui.transform));
+		Component made = Make("UI", ui, "m_fader", fader.transform, "m_results", Results(ui.transform), "m_pachinko", PachinkoScreen(ui.transform));
 		Button language = (Button)Get(Get(made, "m_languageSelect"), "m_languageButtonPrefab");
 		NewObject("label", language.transform, true).AddComponent<Text>();	// the language's name on its button
 		Set(Get(Get(Get(made, "m_challengeTitle"), "m_leaderboard"), "m_tutorialInfo"), "m_tutorialStrings",	// the daily challenge's tutorial pages
