@@ -41,8 +41,8 @@ static class Content
 		finally { Engine.BuildingPrefabs = false; }
 	}
 
-	// Master Audio's sound groups (a child per sound, with one variation carrying a blank clip): the sounds heard on the way to the title.
-	static readonly string[] SOUNDS = { "coinTally", "gameSling", "uiGank", "uiMenuFader", "characterRollover" };
+	// Master Audio's sound groups (a child per sound, with one variation carrying a blank clip): the sounds heard on the way to the title, the dialog's and a live event's (frenzy countdown and whistle).
+	static readonly string[] SOUNDS = { "coinTally", "gameSling", "uiGank", "uiMenuFader", "characterRollover", "menuWhoosh", "menuWhooshOut", "basicConfetti", "seasonalFanfare", "uiPachinkoNoPrize", "whistle" };
 
 	static Component MasterAudioPrefab()
 	{
@@ -186,6 +186,7 @@ static class Content
 		return Make("Level", level,
 			"m_spawnerPrefab", Make("LevelSpawnerNormal", "spawner", t,
 				"m_chunkStarting", Chunk("chunkStart", "tplStart"),
+				"m_chunkPrizeWheel", Chunk("chunkPrizeWheel", "tplStart"),	// the lucky sling's start (its wheel is job 9's content)
 				"m_chunks", List("LevelChunk", Chunk("chunkNodes", "", "")),
 				"m_chunksPachinko", List("LevelChunk", Chunk("chunkPachinko", "tplStart"))),
 			"m_spawnerChallengePrefab", ChallengeSpawner(t),
@@ -274,7 +275,7 @@ static class Content
 	static Component Held(string type, string holder, Transform parent) { return Make(type, holder + "Part", NewObject(holder, parent, true).transform); }
 	#endregion
 
-	// The UI prefab: its screens are children, hidden until shown (UI.Init shows the title); the fader covers the screen.
+	// The UI prefab: its screens and the dialog are children, hidden until shown (UI.Init shows the title); the fader covers the screen.
 	static Component UIPrefab()
 	{
 		GameObject ui = NewObject("ui", null, true);
@@ -285,10 +286,17 @@ static class Content
 		Component made = Make("UI", ui, "m_fader", fader.transform, "m_results", Results(ui.transform), "m_pachinko", PachinkoScreen(ui.transform));
 		Button language = (Button)Get(Get(made, "m_languageSelect"), "m_languageButtonPrefab");
 		NewObject("label", language.transform, true).AddComponent<Text>();	// the language's name on its button
+		Component dialog = (Component)Get(made, "m_dialog");
+		for (int i = 0; i < 3; i++)	// the dialog's buttons: each with its label, in a holder of its own (the dialog hides an unused button's holder)
+		{
+			Transform button = ((Component)Get(dialog, "m_button" + i)).transform;
+			button.SetParent(NewObject("button" + i + "Holder", dialog.transform, true).transform, false);
+			NewObject("label", button, true).AddComponent<Text>();
+		}
 		Set(Get(Get(Get(made, "m_challengeTitle"), "m_leaderboard"), "m_tutorialInfo"), "m_tutorialStrings",	// the daily challenge's tutorial pages
 			new[] { "GAME/DAILY_TUTORIAL_0", "GAME/DAILY_TUTORIAL_1", "GAME/DAILY_TUTORIAL_2", "GAME/DAILY_TUTORIAL_3", null });
 		foreach (FieldInfo f in made.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
-			if (f.GetValue(made) is Component screen && (T("UIScreen").IsInstanceOfType(screen) || T("UIScroller").IsInstanceOfType(screen))) screen.gameObject.SetActive(false);
+			if (f.GetValue(made) is Component screen && (T("UIScreen").IsInstanceOfType(screen) || T("UIScroller").IsInstanceOfType(screen) || T("UIDialog").IsInstanceOfType(screen))) screen.gameObject.SetActive(false);
 		return made;
 	}
 }
