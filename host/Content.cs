@@ -122,16 +122,21 @@ static class Content
 				Make("CharacterTemplate", "lemur", null, "m_name", "CHAR/LEMUR", "m_characterSet", SET),
 				Make("CharacterTemplate", PRIZE_COINS, null, "m_name", "PRIZE/COINS", "m_prizeBonus", System.Enum.Parse(T("NonCharacterPrizes"), "COINS"), "m_prizeBonusCount", 50)),
 			EntityClass(CharacterPrefab("characterCustom", "CharacterCustom", "CharacterFaceCustom"), CustomTemplates()),
+			EntityClass(PrizeSpinnerPrefab(), Make("LevelPrizeSpinnerTemplate", "tplPrizeSpinner", null)),
+			EntityClass(PegPrefab()),
 			EntityClass(GrabNodePrefab(),
 				Make("GrabNodeTemplate", "tplStart", null, "m_retracts", false, "m_autoExtends", false, "m_hangTime", 0f),
 				Make("GrabNodeTemplate", "tplRegular", null),
 				Make("GrabNodeTemplate", "tplFast", null, "m_hangTime", 1.5f),
 				Make("GrabNodeTemplate", "tplFlying", null),
 				Make("GrabNodeTemplate", "tplFlyingFast", null, "m_hangTime", 1.5f),
-				Make("GrabNodeTemplate", "tplPrize", null, "m_isPrizeNode", true, "m_retracts", false),
+				Make("GrabNodeTemplate", "tplPrize", null, "m_isPrizeNode", true, "m_retracts", false, "m_hangTime", 0f),	// a prize hangs until won
 				Make("GrabNodeTemplate", "tplCharSelect", null, "m_isCharSelectNode", true, "m_retracts", false),
 				Make("GrabNodeTemplate", "tplChallengeFirst", null),
-				Make("GrabNodeTemplate", "tplFinish", null, "m_hangTime", 0f))));
+				Make("GrabNodeTemplate", "tplFinish", null, "m_hangTime", 0f),
+				Make("GrabNodeTemplate", "tplPrizeWon", null, "m_isPrizeNode", true, "m_retracts", false, "m_hangTime", 0f),
+				Make("GrabNodeTemplate", "tplLuckySlingLaunch", null, "m_retracts", false, "m_hangTime", 0f),	// the Lucky Sling's nodes hold the kong until the game lets go
+				Make("GrabNodeTemplate", "tplGamePrize", null, "m_retracts", false, "m_hangTime", 0f))));
 	}
 
 	// A grab node: its collider is tagged "Grab", what a flying character grabs.
@@ -171,7 +176,8 @@ static class Content
 		Component scaler = Make("SquashAndStretch", "scaler", go.transform);
 		NewObject("sprites", scaler.transform, false);
 		Component character = Make(type, go, "m_face", Make(face, "face", go.transform), "m_playerScaler", scaler,
-			"m_jumpMapping", New("RangeNormaliser", "m_inputLower", 0.5f, "m_inputUpper", 3f, "m_outputLower", 10f, "m_outputUpper", 30f));	// pull distance to sling speed
+			"m_jumpMapping", New("RangeNormaliser", "m_inputLower", 0.5f, "m_inputUpper", 3f, "m_outputLower", 10f, "m_outputUpper", 30f),	// pull distance to sling speed
+			"m_jumpMappingPachinko", New("RangeNormaliser", "m_inputLower", 0.5f, "m_inputUpper", 3f, "m_outputLower", 2f, "m_outputUpper", 8f));	// the prize machine's launch: a hop over the pegs
 		Set(Get(character, "m_grabber"), "m_player", character);	// the grab handle drags its own character
 		return character;
 	}
@@ -186,15 +192,58 @@ static class Content
 		return Make("Level", level,
 			"m_spawnerPrefab", Make("LevelSpawnerNormal", "spawner", t,
 				"m_chunkStarting", Chunk("chunkStart", "tplStart"),
-				"m_chunkPrizeWheel", Chunk("chunkPrizeWheel", "tplStart"),	// the lucky sling's start (its wheel is job 9's content)
+				"m_chunkPrizeWheel", PrizeWheelChunk(),
 				"m_chunks", List("LevelChunk", Chunk("chunkNodes", "", "")),
-				"m_chunksPachinko", List("LevelChunk", Chunk("chunkPachinko", "tplStart"))),
+				"m_chunksPachinko", List("LevelChunk", PachinkoChunk())),
 			"m_spawnerChallengePrefab", ChallengeSpawner(t),
 			"m_spawnerSubscriptionPrefab", Make("LevelSpawnerNormal", "spawnerSubscription", t),
 			"m_backgroundNormal", Background("backgroundNormal", t),
 			"m_backgroundPachinko", Background("backgroundPachinko", t),
-			"m_challengeColors", Make("ChallengeColors", "challengeColors", t, "m_colorSchemes", List("ChallengeColorDefines", New("ChallengeColorDefines"), New("ChallengeColorDefines"))));
+			"m_challengeColors", Make("ChallengeColors", "challengeColors", t, "m_colorSchemes", List("ChallengeColorDefines", New("ChallengeColorDefines"), New("ChallengeColorDefines"))),
+			"m_prizeRack", PrizeRack(t));
 	}
+
+	#region Prize machine and Lucky Sling
+	// The prize machine: the start node at the top, a peg below it and the rack's five prize slots (spawned by the rack)
+	// under the peg; a kong hopping off the start drops past the peg into the middle slot.
+	const float PRIZE_RACK_Y = -5f;
+
+	static Component PachinkoChunk()
+	{
+		Component chunk = Chunk("chunkPachinko", "tplStart");
+		Make("LevelPlaceholderGeneric", "peg", chunk.transform, "m_entityType", "pachinkoPeg").transform.localPosition = new Vector3(0f, PRIZE_RACK_Y / 2f, 0f);
+		return chunk;
+	}
+
+	static Component PrizeRack(Transform level)
+	{
+		Component rack = Make("CharacterPrizeRack", "prizeRack", level);
+		rack.transform.localPosition = new Vector3(0f, PRIZE_RACK_Y, 0f);
+		return rack;
+	}
+
+	// A peg: its collider (enabled once the kong is above it) and its lit front.
+	static Component PegPrefab()
+	{
+		GameObject peg = NewObject("pachinkoPeg", null, false);
+		peg.AddComponent<CircleCollider2D>();
+		return Make("ObstaclePachinkoPeg", peg);
+	}
+
+	// The Lucky Sling: the start node, the launch node above it and the prize wheel above that (its eight prize nodes
+	// turn on a radius of 3 around the wheel, the lowest 3 above the launch node).
+	static Component PrizeWheelChunk()
+	{
+		Component chunk = Chunk("chunkPrizeWheel", "tplStart", "tplLuckySlingLaunch");
+		Make("LevelPlaceholderGeneric", "prizeSpinner", chunk.transform, "m_entityType", "prizeSpinner", "m_entityTemplate", "tplPrizeSpinner").transform.localPosition = new Vector3(0f, 9.5f, 0f);
+		return chunk;
+	}
+
+	static Component PrizeSpinnerPrefab()
+	{
+		return Make("LevelPrizeSpinner", "prizeSpinner", null, "m_nodeType", "tplGamePrize");
+	}
+	#endregion
 
 	#region Daily challenge
 	// The daily challenge's spawner: its start (the base node, then the retracted first node of the run), one
