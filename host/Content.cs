@@ -118,7 +118,7 @@ static class Content
 	// The entity classes; templates are prefabs of their own (a template's id is its name).
 	static Component Entities()
 	{
-		return Make("EntityManager", "entities", null, "m_entityClasses", List("EntityManager+EntityClass",
+		return Make("EntityManager", "entities", null, "m_particlePools", RunParticles(), "m_entityClasses", List("EntityManager+EntityClass",
 			EntityClass(CharacterPrefab("character", "Character", "CharacterFace"), 
 				Make("CharacterTemplate", DEFAULT_CHARACTER, null, "m_name", "CHAR/MONKEY", "m_characterSet", SET),
 				// four more jungle kongs: the daily challenge opens to a player who owns five
@@ -128,6 +128,7 @@ static class Content
 				Make("CharacterTemplate", "lemur", null, "m_name", "CHAR/LEMUR", "m_characterSet", SET),
 				Make("CharacterTemplate", PRIZE_COINS, null, "m_name", "PRIZE/COINS", "m_prizeBonus", System.Enum.Parse(T("NonCharacterPrizes"), "COINS"), "m_prizeBonusCount", 50)),
 			EntityClass(CharacterPrefab("characterCustom", "CharacterCustom", "CharacterFaceCustom"), CustomTemplates()),
+			EntityClass(CoinPrefab(), Make("CollectibleTemplate", "tplCoin", null)),
 			EntityClass(PrizeSpinnerPrefab(), Make("LevelPrizeSpinnerTemplate", "tplPrizeSpinner", null)),
 			EntityClass(PegPrefab()),
 			EntityClass(GrabNodePrefab(),
@@ -150,6 +151,7 @@ static class Content
 	{
 		Component node = Make("GrabNode", "grabNode", null);
 		((Component)Get(node, "m_collider")).gameObject.tag = "Grab";
+		RunPhysics(node);
 		return node;
 	}
 
@@ -185,6 +187,7 @@ static class Content
 			"m_jumpMapping", New("RangeNormaliser", "m_inputLower", 0.5f, "m_inputUpper", 3f, "m_outputLower", 10f, "m_outputUpper", 30f),	// pull distance to sling speed
 			"m_jumpMappingPachinko", New("RangeNormaliser", "m_inputLower", 0.5f, "m_inputUpper", 3f, "m_outputLower", 2f, "m_outputUpper", 8f));	// the prize machine's launch: a hop over the pegs
 		Set(Get(character, "m_grabber"), "m_player", character);	// the grab handle drags its own character
+		((Component)Get(character, "m_grabber")).transform.localPosition = new Vector3(0f, 0f, -1f);	// in front of the grab node, it takes the pointer
 		return character;
 	}
 	#endregion
@@ -197,9 +200,9 @@ static class Content
 		Transform t = level.transform;
 		return Make("Level", level,
 			"m_spawnerPrefab", Make("LevelSpawnerNormal", "spawner", t,
-				"m_chunkStarting", Chunk("chunkStart", "tplStart"),
+				"m_chunkStarting", Chunk("chunkStart", "tplStart", "tplRegular"),	// the start node and the first node a sling reaches
 				"m_chunkPrizeWheel", PrizeWheelChunk(),
-				"m_chunks", List("LevelChunk", Chunk("chunkNodes", "", "")),
+				"m_chunks", List("LevelChunk", WithCoin(Chunk("chunkNodes", "", ""))),
 				"m_chunksPachinko", List("LevelChunk", PachinkoChunk())),
 			"m_spawnerChallengePrefab", ChallengeSpawner(t),
 			"m_spawnerSubscriptionPrefab", Make("LevelSpawnerNormal", "spawnerSubscription", t),
@@ -297,8 +300,61 @@ static class Content
 		Camera camera = go.AddComponent<Camera>();
 		camera.orthographicSize = 10f;
 		go.tag = "MainCamera";
-		return Make("GameCamera", go, "m_camera", camera);
+		return Make("GameCamera", go, "m_camera", camera, "m_collisionGame", Cull(go.transform));
 	}
+
+	#region The run: slinging, grabbing, dying
+	// The run's bounds under the camera: a trigger tagged "Cull" below the view that ends a fall.
+	static GameObject Cull(Transform camera)
+	{
+		GameObject bounds = NewObject("collisionGame", camera, false);
+		GameObject cull = NewObject("cull", bounds.transform, false);
+		cull.tag = "Cull";
+		cull.transform.localPosition = new Vector3(0f, -16f, 0f);
+		BoxCollider2D box = cull.AddComponent<BoxCollider2D>();
+		box.size = new Vector2(1000f, 8f);
+		box.isTrigger = true;
+		return bounds;
+	}
+
+	// The layer collision matrix: the grab handle only takes the pointer; a grab node's collider is a trigger.
+	static void RunPhysics(Component grabNode)
+	{
+		int handle = LayerMask.NameToLayer("GrabHandle");
+		for (int layer = 0; layer < 32; layer++) Physics2D.IgnoreLayerCollision(handle, layer);
+		((Collider2D)Get(grabNode, "m_collider")).isTrigger = true;
+	}
+
+	// A coin (the "collectible" entity) and a chunk's coin on the way between its nodes.
+	static Component CoinPrefab()
+	{
+		GameObject coin = NewObject("collectible", null, false);
+		coin.AddComponent<CircleCollider2D>().isTrigger = true;
+		return Make("Collectible", coin);
+	}
+
+	static Component WithCoin(Component chunk)
+	{
+		Make("LevelPlaceholderCoin", "coin", chunk.transform).transform.localPosition = new Vector3(0f, 2.25f, 0f);
+		return chunk;
+	}
+
+	// The particles a run shows (blank): grabbing a node, a node's dust, deaths, the head start, a revive; the prize
+	// machine's (a new prize, a peg's flash) and the Lucky Sling's coins.
+	static object RunParticles()
+	{
+		string[] ids = { "grabNodeSnap", "nodeDust", "explosion", "headStartFlame", "revive", "reviveStartUI", "newPrizeEffect", "pachinkoFlash", "luckySlingCoins" };
+		object[] pools = new object[ids.Length];
+		for (int i = 0; i < ids.Length; i++)
+		{
+			GameObject particle = NewObject(ids[i], null, false);
+			particle.AddComponent<ParticleSystem>();
+			pools[i] = System.Activator.CreateInstance(T("EntityManager+SimpleEntityClass"), new object[] { Make("EntityParticle", particle) });
+			Set(Get(pools[i], "m_pool"), "PreAlloc", 1, "AllocBlock", 1);
+		}
+		return List("EntityManager+SimpleEntityClass", pools);
+	}
+	#endregion
 
 	// The results screen after a run (a UIResultsEndless); its fader is an image.
 	static Component Results(Transform ui)
@@ -322,6 +378,14 @@ static class Content
 			"m_equipButton", Held("UIButton", "equip", t), "m_shareButton", Held("UIButton", "share", t));
 	}
 
+	// The prize's picture: its name text carries the gradient and outline the picture recolours.
+	static void PrizeRender(Component ui)
+	{
+		GameObject name = ((Component)Get(Get(ui, "m_prizeRenderPrefab"), "m_characterName")).gameObject;
+		name.AddComponent(T("Gradient"));
+		name.AddComponent<Outline>();
+	}
+
 	static Component Held<C>(string holder, Transform parent) where C : Component
 	{
 		return NewObject(holder + "Part", NewObject(holder, parent, true).transform, true).AddComponent<C>();
@@ -339,6 +403,7 @@ static class Content
 		fader.AddComponent<CanvasGroup>();
 		fader.SetActive(false);
 		Component made = Make("UI", ui, "m_fader", fader.transform, "m_results", Results(ui.transform), "m_pachinko", PachinkoScreen(ui.transform));
+		PrizeRender(made);
 		Button language = (Button)Get(Get(made, "m_languageSelect"), "m_languageButtonPrefab");
 		NewObject("label", language.transform, true).AddComponent<Text>();	// the language's name on its button
 		Component dialog = (Component)Get(made, "m_dialog");
