@@ -146,7 +146,7 @@ static class Content
 				Make("GrabNodeTemplate", "tplGamePrize", null, "m_retracts", false, "m_hangTime", 0f))));
 	}
 
-	// A grab node: its collider is tagged "Grab", what a flying character grabs.
+	// A grab node: its collider is a trigger tagged "Grab", what a flying character grabs.
 	static Component GrabNodePrefab()
 	{
 		Component node = Make("GrabNode", "grabNode", null);
@@ -421,6 +421,18 @@ static class Content
 		NewObject("input", ((Component)Get(made, "m_redeemScreen")).transform, true).AddComponent<InputField>();
 		foreach (FieldInfo f in made.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
 			if (f.GetValue(made) is Component screen && (T("UIScreen").IsInstanceOfType(screen) || T("UIScroller").IsInstanceOfType(screen) || T("UIDialog").IsInstanceOfType(screen))) screen.gameObject.SetActive(false);
+		Component title = (Component)Get(made, "m_title");	// the title's game-services panel shows only when asked for; what the title shows or hides through its holder sits in one
+		((Component)Get(title, "m_gameServicesScreen")).gameObject.SetActive(false);
+		foreach (string held in new[] { "m_characters", "m_prizes", "m_gameServices", "m_collectableCount" })
+			Holder((Component)Get(title, held));
 		return made;
+	}
+
+	// Puts the component's object into a new holder object where it was; returns the component.
+	static Component Holder(Component c)
+	{
+		GameObject holder = NewObject(c.name + "Holder", c.transform.parent, true);
+		c.transform.SetParent(holder.transform, false);
+		return c;
 	}
 }
