@@ -132,17 +132,22 @@ static class Content
 				Make("CharacterTemplate", PRIZE_COINS, null, "m_name", "PRIZE/COINS", "m_prizeBonus", System.Enum.Parse(T("NonCharacterPrizes"), "COINS"), "m_prizeBonusCount", 50)),
 			EntityClass(CharacterPrefab("characterCustom", "CharacterCustom", "CharacterFaceCustom"), CustomTemplates()),
 			EntityClass(CoinPrefab(), Make("CollectibleTemplate", "tplCoin", null)),
+			EntityClass(PrizeSpinnerPrefab(), Make("LevelPrizeSpinnerTemplate", "tplPrizeSpinner", null)),
+			EntityClass(PegPrefab()),
 			EntityClass(GrabNodePrefab(),
 				Make("GrabNodeTemplate", "tplStart", null, "m_retracts", false, "m_autoExtends", false, "m_hangTime", 0f),
 				Make("GrabNodeTemplate", "tplRegular", null),
 				Make("GrabNodeTemplate", "tplFast", null, "m_hangTime", 1.5f),
 				Make("GrabNodeTemplate", "tplFlying", null),
 				Make("GrabNodeTemplate", "tplFlyingFast", null, "m_hangTime", 1.5f),
-				Make("GrabNodeTemplate", "tplPrize", null, "m_isPrizeNode", true, "m_retracts", false),
+				Make("GrabNodeTemplate", "tplPrize", null, "m_isPrizeNode", true, "m_retracts", false, "m_hangTime", 0f),	// a prize hangs until won
 				Make("GrabNodeTemplate", "tplCharSelect", null, "m_isCharSelectNode", true, "m_retracts", false),
 				Make("GrabNodeTemplate", "tplChallengeFirst", null),
 				Make("GrabNodeTemplate", "tplFinish", null, "m_hangTime", 0f),
-				Make("GrabNodeTemplate", "tplCredits", null, "m_retracts", false, "m_autoExtends", false))));	// a friend's kong hangs on it (challenge cards, credits)
+				Make("GrabNodeTemplate", "tplCredits", null, "m_retracts", false, "m_autoExtends", false),	// a friend's kong hangs on it (challenge cards, credits)
+				Make("GrabNodeTemplate", "tplPrizeWon", null, "m_isPrizeNode", true, "m_retracts", false, "m_hangTime", 0f),
+				Make("GrabNodeTemplate", "tplLuckySlingLaunch", null, "m_retracts", false, "m_hangTime", 0f),	// the Lucky Sling's nodes hold the kong until the game lets go
+				Make("GrabNodeTemplate", "tplGamePrize", null, "m_retracts", false, "m_hangTime", 0f))));
 	}
 
 	// A grab node: its collider is a trigger tagged "Grab", what a flying character grabs.
@@ -183,7 +188,8 @@ static class Content
 		Component scaler = Make("SquashAndStretch", "scaler", go.transform);
 		NewObject("sprites", scaler.transform, false);
 		Component character = Make(type, go, "m_face", Make(face, "face", go.transform), "m_playerScaler", scaler,
-			"m_jumpMapping", New("RangeNormaliser", "m_inputLower", 0.5f, "m_inputUpper", 3f, "m_outputLower", 10f, "m_outputUpper", 30f));	// pull distance to sling speed
+			"m_jumpMapping", New("RangeNormaliser", "m_inputLower", 0.5f, "m_inputUpper", 3f, "m_outputLower", 10f, "m_outputUpper", 30f),	// pull distance to sling speed
+			"m_jumpMappingPachinko", New("RangeNormaliser", "m_inputLower", 0.5f, "m_inputUpper", 3f, "m_outputLower", 2f, "m_outputUpper", 8f));	// the prize machine's launch: a hop over the pegs
 		Set(Get(character, "m_grabber"), "m_player", character);	// the grab handle drags its own character
 		((Component)Get(character, "m_grabber")).transform.localPosition = new Vector3(0f, 0f, -1f);	// in front of the grab node, it takes the pointer
 		return character;
@@ -199,15 +205,58 @@ static class Content
 		return Make("Level", level,
 			"m_spawnerPrefab", Make("LevelSpawnerNormal", "spawner", t,
 				"m_chunkStarting", Chunk("chunkStart", "tplStart", "tplRegular"),	// the start node and the first node a sling reaches
-				"m_chunkPrizeWheel", Chunk("chunkPrizeWheel", "tplStart"),	// the lucky sling's start (its wheel is job 9's content)
+				"m_chunkPrizeWheel", PrizeWheelChunk(),
 				"m_chunks", List("LevelChunk", WithCoin(Chunk("chunkNodes", "", ""))),
-				"m_chunksPachinko", List("LevelChunk", Chunk("chunkPachinko", "tplStart"))),
+				"m_chunksPachinko", List("LevelChunk", PachinkoChunk())),
 			"m_spawnerChallengePrefab", ChallengeSpawner(t),
 			"m_spawnerSubscriptionPrefab", Make("LevelSpawnerNormal", "spawnerSubscription", t),
 			"m_backgroundNormal", Background("backgroundNormal", t),
 			"m_backgroundPachinko", Background("backgroundPachinko", t),
-			"m_challengeColors", Make("ChallengeColors", "challengeColors", t, "m_colorSchemes", List("ChallengeColorDefines", New("ChallengeColorDefines"), New("ChallengeColorDefines"))));
+			"m_challengeColors", Make("ChallengeColors", "challengeColors", t, "m_colorSchemes", List("ChallengeColorDefines", New("ChallengeColorDefines"), New("ChallengeColorDefines"))),
+			"m_prizeRack", PrizeRack(t));
 	}
+
+	#region Prize machine and Lucky Sling
+	// The prize machine: the start node at the top, a peg below it and the rack's five prize slots (spawned by the rack)
+	// under the peg; a kong hopping off the start drops past the peg into the middle slot.
+	const float PRIZE_RACK_Y = -5f;
+
+	static Component PachinkoChunk()
+	{
+		Component chunk = Chunk("chunkPachinko", "tplStart");
+		Make("LevelPlaceholderGeneric", "peg", chunk.transform, "m_entityType", "pachinkoPeg").transform.localPosition = new Vector3(0f, PRIZE_RACK_Y / 2f, 0f);
+		return chunk;
+	}
+
+	static Component PrizeRack(Transform level)
+	{
+		Component rack = Make("CharacterPrizeRack", "prizeRack", level);
+		rack.transform.localPosition = new Vector3(0f, PRIZE_RACK_Y, 0f);
+		return rack;
+	}
+
+	// A peg: its collider (enabled once the kong is above it) and its lit front.
+	static Component PegPrefab()
+	{
+		GameObject peg = NewObject("pachinkoPeg", null, false);
+		peg.AddComponent<CircleCollider2D>();
+		return Make("ObstaclePachinkoPeg", peg);
+	}
+
+	// The Lucky Sling: the start node, the launch node above it and the prize wheel above that (its eight prize nodes
+	// turn on a radius of 3 around the wheel, the lowest 3 above the launch node).
+	static Component PrizeWheelChunk()
+	{
+		Component chunk = Chunk("chunkPrizeWheel", "tplStart", "tplLuckySlingLaunch");
+		Make("LevelPlaceholderGeneric", "prizeSpinner", chunk.transform, "m_entityType", "prizeSpinner", "m_entityTemplate", "tplPrizeSpinner").transform.localPosition = new Vector3(0f, 9.5f, 0f);
+		return chunk;
+	}
+
+	static Component PrizeSpinnerPrefab()
+	{
+		return Make("LevelPrizeSpinner", "prizeSpinner", null, "m_nodeType", "tplGamePrize");
+	}
+	#endregion
 
 	#region Daily challenge
 	// The daily challenge's spawner: its start (the base node, then the retracted first node of the run), one
@@ -294,10 +343,11 @@ static class Content
 		return chunk;
 	}
 
-	// The particles a run shows (blank): grabbing a node, a node's dust, deaths, the head start, a revive.
+	// The particles a run shows (blank): grabbing a node, a node's dust, deaths, the head start, a revive; the prize
+	// machine's (a new prize, a peg's flash) and the Lucky Sling's coins.
 	static object RunParticles()
 	{
-		string[] ids = { "grabNodeSnap", "nodeDust", "explosion", "headStartFlame", "revive", "reviveStartUI" };
+		string[] ids = { "grabNodeSnap", "nodeDust", "explosion", "headStartFlame", "revive", "reviveStartUI", "newPrizeEffect", "pachinkoFlash", "luckySlingCoins" };
 		object[] pools = new object[ids.Length];
 		for (int i = 0; i < ids.Length; i++)
 		{
@@ -319,6 +369,35 @@ static class Content
 		return Make("UIResultsEndless", results, "m_fader", fader.transform);
 	}
 
+	#region Pachinko
+	// The prize machine's screen: the heading, the coin counter and the results' parts each sit in a holder of their
+	// own that the screen shows, hides and slides (a part's parent is never the screen itself).
+	static Component PachinkoScreen(Transform ui)
+	{
+		GameObject pachinko = NewObject("pachinko", ui, true);
+		Transform t = pachinko.transform;
+		return Make("UIPachinko", pachinko,
+			"m_resultText", Held<Text>("heading", t), "m_totalCoins", Held("UITallyText", "totalCoinsHolder", t),
+			"m_bonusWinUI", Held<Text>("bonusWin", t), "m_totalAccessories", Held<Text>("accessories", t),
+			"m_equipButton", Held("UIButton", "equip", t), "m_shareButton", Held("UIButton", "share", t));
+	}
+
+	// The prize's picture: its name text carries the gradient and outline the picture recolours.
+	static void PrizeRender(Component ui)
+	{
+		GameObject name = ((Component)Get(Get(ui, "m_prizeRenderPrefab"), "m_characterName")).gameObject;
+		name.AddComponent(T("Gradient"));
+		name.AddComponent<Outline>();
+	}
+
+	static Component Held<C>(string holder, Transform parent) where C : Component
+	{
+		return NewObject(holder + "Part", NewObject(holder, parent, true).transform, true).AddComponent<C>();
+	}
+
+	static Component Held(string type, string holder, Transform parent) { return Make(type, holder + "Part", NewObject(holder, parent, true).transform); }
+	#endregion
+
 	// The UI prefab: its screens and the dialog are children, hidden until shown (UI.Init shows the title); the fader covers the screen.
 	static Component UIPrefab()
 	{
@@ -327,7 +406,8 @@ static class Content
 		fader.AddComponent<Image>();
 		fader.AddComponent<CanvasGroup>();
 		fader.SetActive(false);
-		Component made = Make("UI", ui, "m_fader", fader.transform, "m_results", Results(ui.transform));
+		Component made = Make("UI", ui, "m_fader", fader.transform, "m_results", Results(ui.transform), "m_pachinko", PachinkoScreen(ui.transform));
+		PrizeRender(made);
 		Button language = (Button)Get(Get(made, "m_languageSelect"), "m_languageButtonPrefab");
 		NewObject("label", language.transform, true).AddComponent<Text>();	// the language's name on its button
 		Component dialog = (Component)Get(made, "m_dialog");

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // Jobs 8 (end-of-run offer), 9 (Lucky Sling), 10 (Pachinko), from the booted title.
@@ -74,5 +75,74 @@ public class JobsPrizeTests
 
 		Assert.True(Game.UI.Purchases.IsShowing());
 		Assert.Equal(1, Game.Inventory.TotalCoins);
+	}
+
+	static bool RunUntil(Func<bool> done, int frames = 600)
+	{
+		for (int i = 0; i < frames && !done(); i++) Engine.Frame();
+		return done();
+	}
+
+	// Presses the hanging kong's grab handle, pulls it straight down and lets go.
+	static void Sling()
+	{
+		Vector2 at = Camera.main.WorldToScreenPoint(Game.Player.transform.position);
+		for (int i = 0; i <= 10; i++)
+		{
+			Input.SetMouse(at + new Vector2(0f, -30f * i), true);
+			Engine.Frame();
+		}
+		Input.SetMouse(at + new Vector2(0f, -300f), false);
+		Assert.True(RunUntil(() => !Game.Player.IsAttached, 5));
+	}
+
+	[Fact]
+	public void Job10_PachinkoPlayDropsTheKongIntoAPrizeSlotAndShowsThePrizeWon()
+	{
+		Host.Boot(NewDataDir());
+		OpenPachinko();
+		string prize = Game.Offers.GetPrize(2);	// the slot under the start node
+		int coins = Game.Inventory.TotalCoins;
+
+		Game.UI.Pachinko.OnClickPlay();
+		Assert.True(RunUntil(() => Game.State.IsReady && Game.Player != null && Game.Player.IsAttached, 60 * 10));	// the spend tallied, the kong on the start node
+		Sling();
+		Assert.True(RunUntil(() => Game.State.CurrentState.Finished, 60 * 5));
+		Engine.Run(60 * 4);
+
+		Assert.Equal(prize, Game.Offers.RecentPrizeUnlock);
+		Assert.Equal("You won!", Field<Text>(Game.UI.Pachinko, "m_resultText").text);
+		if (prize == "prizeCoins") Assert.Equal(coins - Game.Offers.PachinkoCost + 50, Game.Inventory.TotalCoins);	// the coin prize: 50
+		else Assert.True(Game.Inventory.IsCharacterUnlocked(prize));
+		Assert.True(Field<RectTransform>(Game.UI.Pachinko, "m_resultsPanel").gameObject.activeSelf);
+		Assert.Equal(1f, Game.Stats.GetStatPersistent("pachinkoSessions"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	// A player back for a third session finds the Lucky Sling on the title: slung to the launch node, the wheel spins;
+	// slung into the wheel, the kong grabs a prize node and wins its coins, then drops back and the title returns.
+	[Fact]
+	public void Job9_LuckySlingWinsTheCoinsOfTheWheelNodeGrabbed()
+	{
+		string dir = NewDataDir();
+		Host.Boot(dir);
+		Game.Stats.AdjustStat("sessions", 2f, true);
+		Host.Quit();
+		Host.Boot(dir);
+		Assert.True(RunUntil(() => Game.State.PrizeWheelMode && Game.Player != null && Game.Player.IsOnStartNode(), 60 * 5));
+		int coins = Game.Inventory.TotalCoins;
+
+		Sling();
+		Assert.True(RunUntil(() => Game.Player.IsAttached, 120));	// on the launch node: the wheel spins up
+		Engine.Run(60);
+		Sling();
+		Assert.True(RunUntil(() => Game.Player.IsAttached, 120));
+		int won = Game.Level.PrizeSpinner.GetPrizeCoinsAmount();
+
+		Assert.True(won >= 75);
+		Assert.Equal(coins + won, Game.Inventory.TotalCoins);
+		Assert.Equal(1f, Game.Stats.GetStatPersistent("luckySessions"));
+		Assert.True(RunUntil(() => Game.State.NormalMode, 60 * 15));
+		Assert.Empty(Engine.Errors);
 	}
 }
