@@ -102,16 +102,37 @@ static class Content
 		return Make("EntityManager", "entities", null, "m_entityClasses", List("EntityManager+EntityClass",
 			EntityClass(CharacterPrefab("character", "Character", "CharacterFace"), 
 				Make("CharacterTemplate", DEFAULT_CHARACTER, null, "m_name", "CHAR/MONKEY", "m_characterSet", SET),
+				SecondCharacter(),
 				Make("CharacterTemplate", PRIZE_COINS, null, "m_name", "PRIZE/COINS", "m_prizeBonus", System.Enum.Parse(T("NonCharacterPrizes"), "COINS"), "m_prizeBonusCount", 50)),
 			EntityClass(CharacterPrefab("characterCustom", "CharacterCustom", "CharacterFaceCustom"), CustomTemplates()),
-			EntityClass(Make("GrabNode", "grabNode", null),
-				Make("GrabNodeTemplate", "tplStart", null, "m_retracts", false, "m_autoExtends", false),
+			EntityClass(GrabNodePrefab(),
+				Make("GrabNodeTemplate", "tplStart", null, "m_retracts", false, "m_autoExtends", false, "m_hangTime", 0f),
 				Make("GrabNodeTemplate", "tplRegular", null),
 				Make("GrabNodeTemplate", "tplFast", null, "m_hangTime", 1.5f),
 				Make("GrabNodeTemplate", "tplFlying", null),
 				Make("GrabNodeTemplate", "tplFlyingFast", null, "m_hangTime", 1.5f),
 				Make("GrabNodeTemplate", "tplPrize", null, "m_isPrizeNode", true, "m_retracts", false),
-				Make("GrabNodeTemplate", "tplCharSelect", null, "m_isCharSelectNode", true, "m_retracts", false))));
+				Make("GrabNodeTemplate", "tplCharSelect", null, "m_isCharSelectNode", true, "m_retracts", false, "m_hangTime", 0f))));
+	}
+
+	// A grab node: a character grabs it when it touches its trigger collider, tagged "Grab".
+	static Component GrabNodePrefab()
+	{
+		GameObject go = NewObject("grabNode", null, false);
+		CircleCollider2D grab = NewObject("collider", go.transform, false).AddComponent<CircleCollider2D>();
+		grab.isTrigger = true;
+		grab.radius = 0.5f;
+		grab.tag = "Grab";
+		return Make("GrabNode", go, "m_collider", grab);
+	}
+
+	// A second kong of the set, to choose in character select, with a cowboy hat ("west") on its base.
+	public const string SECOND_CHARACTER = "gorilla";
+	static Component SecondCharacter()
+	{
+		Component template = Make("CharacterTemplate", SECOND_CHARACTER, null, "m_name", "CHAR/GORILLA", "m_characterSet", SET);
+		NewObject("westBase", template.transform, false).AddComponent<SpriteRenderer>();
+		return template;
 	}
 
 	// The player-made characters' templates, one for each custom slot.
@@ -142,7 +163,12 @@ static class Content
 		go.AddComponent<CircleCollider2D>();
 		Component scaler = Make("SquashAndStretch", "scaler", go.transform);
 		NewObject("sprites", scaler.transform, false);
-		return Make(type, go, "m_face", Make(face, "face", go.transform), "m_playerScaler", scaler);
+		Component grabber = Make("GrabHandle", "grabber", go.transform);	// the handle the player drags to sling
+		grabber.gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
+		Component character = Make(type, go, "m_face", Make(face, "face", go.transform), "m_playerScaler", scaler, "m_grabber", grabber,
+			"m_jumpMapping", New("RangeNormaliser", "m_inputLower", 0.3f, "m_inputUpper", 2.5f, "m_outputUpper", 60f));
+		Set(grabber, "m_player", character);
+		return character;
 	}
 	#endregion
 
@@ -210,8 +236,19 @@ static class Content
 		Component made = Make("UI", ui, "m_fader", fader.transform);
 		Button language = (Button)Get(Get(made, "m_languageSelect"), "m_languageButtonPrefab");
 		NewObject("label", language.transform, true).AddComponent<Text>();	// the language's name on its button
+		CharacterSelect((Component)Get(made, "m_characterSelect"));
 		foreach (FieldInfo f in made.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
 			if (f.GetValue(made) is Component screen && (T("UIScreen").IsInstanceOfType(screen) || T("UIScroller").IsInstanceOfType(screen))) screen.gameObject.SetActive(false);
 		return made;
 	}
+
+	#region Character select
+	// Character select's three page backings (the pages on and beside the screen).
+	static void CharacterSelect(Component scroller)
+	{
+		object[] backings = new object[3];
+		for (int i = 0; i < backings.Length; i++) backings[i] = Make("UICharacterSelectBacking", "backing" + i, scroller.transform);
+		Set(scroller, "m_rects", List("UICharacterSelectBacking", backings));
+	}
+	#endregion
 }

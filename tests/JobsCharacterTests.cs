@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+// Jobs 11-18 (characters, looks and themes): each from the booted title, through the game's own handlers
+// (the ones the prefabs' buttons called) and the player's drags.
+[Collection("Engine")]
+public class JobsCharacterTests
+{
+	readonly ITestOutputHelper m_out;
+	public JobsCharacterTests(ITestOutputHelper o) { m_out = o; }
+	const string GORILLA = "gorilla";	// the host's second kong of the set
+	static void Boot()
+	{
+		Host.Boot(Path.Combine(Path.GetTempPath(), "jobs-char-" + Guid.NewGuid().ToString("N")));
+		UnityEngine.Random.InitState(1);	// the same throws each run
+	}
+
+	// The character of that template among the live ones (null if none).
+	static CharacterBase Find(string templateId)
+	{
+		foreach (string entityClass in new[] { "character", "characterCustom" })
+		{
+			List<EntityBase>.Enumerator e;
+			if (Game.Entities.GetActiveEntities(entityClass, out e))
+				while (e.MoveNext())
+					if (((CharacterBase)e.Current).Template.Id == templateId) return (CharacterBase)e.Current;
+		}
+		return null;
+	}
+
+	static Vector2 Screen(Vector2 world) { return Camera.main.WorldToScreenPoint(world); }
+
+	// The player drags the kong back from its node and lets go, so that it flies through target; then frames run.
+	static void Sling(CharacterBase kong, Vector2 target)
+	{
+		const float SPEED = 40f, GRAVITY = 7f * 9.81f;	// the host's jump mapping: 60 at full pull (0.3..2.5)
+		Vector2 node = kong.Node.Transform.position, from = node;
+		Vector2 pull = Vector2.zero;
+		for (int i = 0; i < 3; i++)	// the kong leaves from where it is pulled to: aim from there
+		{
+			float dx = target.x - from.x, dy = target.y - from.y;
+			float angle = Mathf.Atan((SPEED * SPEED - Mathf.Sqrt(SPEED * SPEED * SPEED * SPEED - GRAVITY * (GRAVITY * dx * dx + 2f * dy * SPEED * SPEED))) / (GRAVITY * Mathf.Abs(dx)));
+			Vector2 dir = new Vector2(Mathf.Sign(dx) * Mathf.Cos(angle), Mathf.Sin(angle));
+			pull = node - dir * (0.3f + SPEED / 60f * 2.2f);
+			from = pull;
+		}
+		Input.SetMouse(Screen(kong.Transform.position), true);
+		Engine.Run(2);
+		Input.SetMouse(Screen(pull), true);
+		Engine.Run(10);
+		Input.SetMouse(Screen(pull), false);
+		Engine.Run(240);
+	}
+
+	void Dump() { foreach (Exception e in Engine.Errors) m_out.WriteLine(e.ToString()); }
+
+	[Fact]
+	public void ChoosingACharacterSlingsItToTheStartNodeAndSavesIt()
+	{
+		Boot();
+		Game.Inventory.UnlockCharacter(GORILLA);	// the player has won a second kong
+
+		Game.UI.Title.OnClickedCharacterSelect();
+		Engine.Run(60);
+		Sling(Find(GORILLA), Game.Level.GetStartNode().Transform.position);
+
+		Assert.Equal(GameStateNormalGame.ID, Game.State.CurrentStateID);
+		Assert.Equal(GORILLA, Game.Save.GetStringValue(GameSave.KeyString.SELECTED_CHAR));
+		Assert.Equal(GORILLA, Game.Player.Template.Id);
+		Assert.True(Game.Player.IsOnStartNode());
+		Assert.Empty(Engine.Errors);
+
+		Game.Inventory.UnlockHat(Game.Player.Template, HatDefines.HatId.WEST);	// a hat won for it
+		Game.UI.Title.OnClickedHatCycle();
+		Assert.Equal(HatDefines.HatId.WEST, Game.Player.GetHat());
+		Assert.Equal(HatDefines.HatId.WEST, Game.Inventory.GetHatEquipped(Game.Player.Template));
+		Game.UI.Title.OnClickedHatCycle();
+		Assert.Equal(HatDefines.HatId.NONE, Game.Player.GetHat());
+		Assert.Equal("Gorilla", Game.UI.Title.CharacterName.text);
+	}
+}
