@@ -25,6 +25,8 @@ static class Content
 		s_companions["UIArrows"] = new[] { typeof(CanvasGroup) };
 		s_companions["UIScore"] = new[] { typeof(Text) };
 		s_companions["UICollectable"] = new[] { typeof(Image) };
+		s_companions["UITimerText"] = new[] { typeof(Text) };
+		s_companions["GrabHandle"] = new[] { typeof(CircleCollider2D) };
 		Engine.BuildingPrefabs = true;
 		try
 		{
@@ -67,13 +69,24 @@ static class Content
 			"m_offers", Make("OfferManager", "offers", t,
 				"m_nonCharacterPrizes", List("OfferManager+NonCharacterPrizeRecord", New("OfferManager+NonCharacterPrizeRecord", "m_prizeId", PRIZE_COINS)),
 				"m_multiDayPrizes", List("OfferManager+MultiDayPrize", New("OfferManager+MultiDayPrize", "m_id", "multiDayCoins", "m_totalStarsMaximum", int.MaxValue, "m_rewardAmount", 100)),
-				"m_purchaseScreenOffers", List("OfferManager+CoinScreenOffer", New("OfferManager+CoinScreenOffer", "m_id", "coinPurchase0", "m_costProductId", PRODUCT_COINS, "m_rewardAmount", 500))),
+				"m_purchaseScreenOffers", List("OfferManager+CoinScreenOffer", New("OfferManager+CoinScreenOffer", "m_id", "coinPurchase0", "m_costProductId", PRODUCT_COINS, "m_rewardAmount", 500)),
+				"m_endSessionOffers", EndSessionOffers()),
 			"m_storeSettings", StoreSettings(),
 			"m_gameState", Make("GameStateMachine", gameState, "m_states", States(gameState.transform)),
 			"m_inventory", Make("Inventory", "inventory", t,
 				"m_characterSets", List("CharacterSet", New("CharacterSet", "m_id", SET, "m_displayName", "CHAR/SET_JUNGLE"), New("CharacterSet", "m_id", SET_CUSTOM, "m_displayName", "CHAR/SET_CUSTOM")),
 				"m_themes", List("ThemeTemplate", Make("ThemeTemplate", THEME, null, "m_displayName", "THEME/DEFAULT", "m_path", THEME_PATH))));
 	}
+
+	// The offers at the end of a run: a coin pack to buy (the only one valid online once the store is up).
+	static object EndSessionOffers()
+	{
+		return List("OfferManager+Offer",
+			New("OfferManager+Offer", "m_id", "coinPackOffer", "m_cost", Enum("OfferManager+OfferCostType", "PURCHASE"), "m_reward", Enum("OfferManager+OfferRewardType", "GET_COINS"),
+				"m_costProductId", PRODUCT_COINS, "m_rewardAmount", 500));
+	}
+
+	static object Enum(string type, string value) { return System.Enum.Parse(T(type), value); }
 
 	// The store's products for the game's sku ("google"): a coin pack, the random character bundle, a theme.
 	static Object StoreSettings()
@@ -102,7 +115,11 @@ static class Content
 		return Make("EntityManager", "entities", null, "m_entityClasses", List("EntityManager+EntityClass",
 			EntityClass(CharacterPrefab("character", "Character", "CharacterFace"), 
 				Make("CharacterTemplate", DEFAULT_CHARACTER, null, "m_name", "CHAR/MONKEY", "m_characterSet", SET),
-				SecondCharacter(),
+				// four more jungle kongs: the daily challenge opens to a player who owns five
+				Hat(Make("CharacterTemplate", "gorilla", null, "m_name", "CHAR/GORILLA", "m_characterSet", SET), "westBase"),
+				Make("CharacterTemplate", "baboon", null, "m_name", "CHAR/BABOON", "m_characterSet", SET),
+				Make("CharacterTemplate", "gibbon", null, "m_name", "CHAR/GIBBON", "m_characterSet", SET),
+				Make("CharacterTemplate", "lemur", null, "m_name", "CHAR/LEMUR", "m_characterSet", SET),
 				Make("CharacterTemplate", PRIZE_COINS, null, "m_name", "PRIZE/COINS", "m_prizeBonus", System.Enum.Parse(T("NonCharacterPrizes"), "COINS"), "m_prizeBonusCount", 50)),
 			EntityClass(CharacterPrefab("characterCustom", "CharacterCustom", "CharacterFaceCustom"), CustomTemplates()),
 			EntityClass(GrabNodePrefab(),
@@ -112,26 +129,30 @@ static class Content
 				Make("GrabNodeTemplate", "tplFlying", null),
 				Make("GrabNodeTemplate", "tplFlyingFast", null, "m_hangTime", 1.5f),
 				Make("GrabNodeTemplate", "tplPrize", null, "m_isPrizeNode", true, "m_retracts", false),
-				Make("GrabNodeTemplate", "tplCharSelect", null, "m_isCharSelectNode", true, "m_retracts", false, "m_hangTime", 0f))));
+				Make("GrabNodeTemplate", "tplCharSelect", null, "m_isCharSelectNode", true, "m_retracts", false, "m_hangTime", 0f),
+				// character select's nodes of locked kongs and of locked custom slots, and the customize screen's node
+				Make("GrabNodeTemplate", "tplCharSelectLocked", null, "m_isCharSelectNode", true, "m_retracts", false, "m_hangTime", 0f),
+				Make("GrabNodeTemplate", "tplProgress", null, "m_isCharSelectNode", true, "m_retracts", false, "m_hangTime", 0f),
+				Make("GrabNodeTemplate", "tplCustomize", null, "m_retracts", false, "m_hangTime", 0f),
+				Make("GrabNodeTemplate", "tplChallengeFirst", null),
+				Make("GrabNodeTemplate", "tplFinish", null, "m_hangTime", 0f))));
 	}
 
-	// A grab node: a character grabs it when it touches its trigger collider, tagged "Grab".
+	// A grab node: its collider is tagged "Grab", what a flying character grabs.
 	static Component GrabNodePrefab()
 	{
-		GameObject go = NewObject("grabNode", null, false);
-		CircleCollider2D grab = NewObject("collider", go.transform, false).AddComponent<CircleCollider2D>();
-		grab.isTrigger = true;
-		grab.radius = 0.5f;
-		grab.tag = "Grab";
-		return Make("GrabNode", go, "m_collider", grab);
+		Component node = Make("GrabNode", "grabNode", null);
+		CircleCollider2D grab = (CircleCollider2D)Get(node, "m_collider");
+		grab.gameObject.tag = "Grab";
+		grab.isTrigger = true;	// a character flies through it and grabs it
+		grab.radius = 1f;	// within reach of a kong falling to its character select slot
+		return node;
 	}
 
-	// A second kong of the set, to choose in character select, with a cowboy hat ("west") on its base.
-	public const string SECOND_CHARACTER = "gorilla";
-	static Component SecondCharacter()
+	// A hat the template's kong can wear: its base object (named for the hat) on the template.
+	static Component Hat(Component template, string hatBase)
 	{
-		Component template = Make("CharacterTemplate", SECOND_CHARACTER, null, "m_name", "CHAR/GORILLA", "m_characterSet", SET);
-		NewObject("westBase", template.transform, false).AddComponent<SpriteRenderer>();
+		NewObject(hatBase, template.transform, false).AddComponent<SpriteRenderer>();
 		return template;
 	}
 
@@ -163,11 +184,9 @@ static class Content
 		go.AddComponent<CircleCollider2D>();
 		Component scaler = Make("SquashAndStretch", "scaler", go.transform);
 		NewObject("sprites", scaler.transform, false);
-		Component grabber = Make("GrabHandle", "grabber", go.transform);	// the handle the player drags to sling
-		grabber.gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
-		Component character = Make(type, go, "m_face", Make(face, "face", go.transform), "m_playerScaler", scaler, "m_grabber", grabber,
-			"m_jumpMapping", New("RangeNormaliser", "m_inputLower", 0.3f, "m_inputUpper", 2.5f, "m_outputUpper", 60f));
-		Set(grabber, "m_player", character);
+		Component character = Make(type, go, "m_face", Make(face, "face", go.transform), "m_playerScaler", scaler,
+			"m_jumpMapping", New("RangeNormaliser", "m_inputLower", 0.5f, "m_inputUpper", 3f, "m_outputLower", 10f, "m_outputUpper", 30f));	// pull distance to sling speed
+		Set(Get(character, "m_grabber"), "m_player", character);	// the grab handle drags its own character
 		return character;
 	}
 	#endregion
@@ -181,14 +200,28 @@ static class Content
 		return Make("Level", level,
 			"m_spawnerPrefab", Make("LevelSpawnerNormal", "spawner", t,
 				"m_chunkStarting", Chunk("chunkStart", "tplStart"),
-				"m_chunks", List("LevelChunk", Chunk("chunkNodes", "", ""))),
-			"m_spawnerChallengePrefab", Make("LevelSpawnerChallenge", "spawnerChallenge", t,
-				"m_chunkStarting", Chunk("chunkChallengeStart", "tplStart")),
+				"m_chunks", List("LevelChunk", Chunk("chunkNodes", "", "")),
+				"m_chunksPachinko", List("LevelChunk", Chunk("chunkPachinko", "tplStart"))),
+			"m_spawnerChallengePrefab", ChallengeSpawner(t),
 			"m_spawnerSubscriptionPrefab", Make("LevelSpawnerNormal", "spawnerSubscription", t),
 			"m_backgroundNormal", Background("backgroundNormal", t),
 			"m_backgroundPachinko", Background("backgroundPachinko", t),
-			"m_challengeColors", Make("ChallengeColors", "challengeColors", t, "m_colorSchemes", List("ChallengeColorDefines", New("ChallengeColorDefines"))));
+			"m_challengeColors", Make("ChallengeColors", "challengeColors", t, "m_colorSchemes", List("ChallengeColorDefines", New("ChallengeColorDefines"), New("ChallengeColorDefines"))));
 	}
+
+	#region Daily challenge
+	// The daily challenge's spawner: its start (the base node, then the retracted first node of the run), one
+	// category of plain chunks (the name a challenge's "cats" give) and the finish.
+	const string CHALLENGE_CATEGORY = "basic";
+
+	static Component ChallengeSpawner(Transform t)
+	{
+		return Make("LevelSpawnerChallenge", "spawnerChallenge", t,
+			"m_chunkStarting", Chunk("chunkChallengeStart", "tplStart", "tplChallengeFirst"),
+			"m_categories", List("LevelSpawnerChallenge+ChunkCategory", New("LevelSpawnerChallenge+ChunkCategory", "m_categoryName", CHALLENGE_CATEGORY, "m_chunks", List("LevelChunk", Chunk("chunkChallenge", "", "")))),
+			"m_finishChunk", Chunk("chunkFinish", "tplFinish"));
+	}
+	#endregion
 
 	// A level background: panels of the theme's background sprites, stacked up the level.
 	static Component Background(string name, Transform parent)
@@ -225,6 +258,15 @@ static class Content
 		return Make("GameCamera", go, "m_camera", camera);
 	}
 
+	// The results screen after a run (a UIResultsEndless); its fader is an image.
+	static Component Results(Transform ui)
+	{
+		GameObject results = NewObject("results", ui, true);
+		GameObject fader = NewObject("fader", results.transform, true);
+		fader.AddComponent<Image>();
+		return Make("UIResultsEndless", results, "m_fader", fader.transform);
+	}
+
 	// The UI prefab: its screens are children, hidden until shown (UI.Init shows the title); the fader covers the screen.
 	static Component UIPrefab()
 	{
@@ -233,10 +275,12 @@ static class Content
 		fader.AddComponent<Image>();
 		fader.AddComponent<CanvasGroup>();
 		fader.SetActive(false);
-		Component made = Make("UI", ui, "m_fader", fader.transform);
+		Component made = Make("UI", ui, "m_fader", fader.transform, "m_results", Results(ui.transform));
 		Button language = (Button)Get(Get(made, "m_languageSelect"), "m_languageButtonPrefab");
 		NewObject("label", language.transform, true).AddComponent<Text>();	// the language's name on its button
 		CharacterSelect((Component)Get(made, "m_characterSelect"));
+		Set(Get(Get(Get(made, "m_challengeTitle"), "m_leaderboard"), "m_tutorialInfo"), "m_tutorialStrings",	// the daily challenge's tutorial pages
+			new[] { "GAME/DAILY_TUTORIAL_0", "GAME/DAILY_TUTORIAL_1", "GAME/DAILY_TUTORIAL_2", "GAME/DAILY_TUTORIAL_3", null });
 		foreach (FieldInfo f in made.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
 			if (f.GetValue(made) is Component screen && (T("UIScreen").IsInstanceOfType(screen) || T("UIScroller").IsInstanceOfType(screen))) screen.gameObject.SetActive(false);
 		return made;

@@ -37,7 +37,7 @@ public class JobsCharacterTests
 	// The player drags the kong back from its node and lets go, so that it flies through target; then frames run.
 	static void Sling(CharacterBase kong, Vector2 target)
 	{
-		const float SPEED = 40f, GRAVITY = 7f * 9.81f;	// the host's jump mapping: 60 at full pull (0.3..2.5)
+		const float SPEED = 28f, GRAVITY = 7f * 9.81f;	// the host's jump mapping: pull 0.5..3 gives speed 10..30
 		Vector2 node = kong.Node.Transform.position, from = node;
 		Vector2 pull = Vector2.zero;
 		for (int i = 0; i < 3; i++)	// the kong leaves from where it is pulled to: aim from there
@@ -45,7 +45,7 @@ public class JobsCharacterTests
 			float dx = target.x - from.x, dy = target.y - from.y;
 			float angle = Mathf.Atan((SPEED * SPEED - Mathf.Sqrt(SPEED * SPEED * SPEED * SPEED - GRAVITY * (GRAVITY * dx * dx + 2f * dy * SPEED * SPEED))) / (GRAVITY * Mathf.Abs(dx)));
 			Vector2 dir = new Vector2(Mathf.Sign(dx) * Mathf.Cos(angle), Mathf.Sin(angle));
-			pull = node - dir * (0.3f + SPEED / 60f * 2.2f);
+			pull = node - dir * (0.5f + (SPEED - 10f) / 20f * 2.5f);
 			from = pull;
 		}
 		Input.SetMouse(Screen(kong.Transform.position), true);
