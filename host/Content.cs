@@ -18,6 +18,12 @@ static class Content
 	const string PRODUCT_COINS = "com.torlavan.sling.coins500";
 	const string THEME = "themeDefault";
 	const string THEME_PATH = "Themes/Default/";
+	// Character select's premium page and theme shop: the random "magic orb" kong bundle and a second theme to buy.
+	const string SET_PREMIUM = "premium";
+	const string PREMIUM_CHARACTER = "magicOrb";
+	const string PRODUCT_RANDOM = "com.torlavan.sling.random";
+	const string THEME_NIGHT = "themeNight";
+	const string PRODUCT_THEME_NIGHT = "com.torlavan.sling.themeNight";
 
 	// Builds every prefab and registers the Resources; returns the scene's Main object (a prefab to instantiate).
 	public static Component Build()
@@ -61,6 +67,8 @@ static class Content
 		GameObject game = NewObject("Game", null, false);
 		Transform t = game.transform;
 		GameObject gameState = NewObject("gameState", t, false);
+		object[] themes = { Make("ThemeTemplate", THEME, null, "m_displayName", "THEME/DEFAULT", "m_path", THEME_PATH),
+			Make("ThemeTemplate", THEME_NIGHT, null, "m_displayName", "THEME/NIGHT", "m_path", THEME_PATH) };
 		return Make("Game", game,
 			"m_version", 1,
 			"m_entitiesPrefab", Entities(),
@@ -70,12 +78,16 @@ static class Content
 				"m_nonCharacterPrizes", List("OfferManager+NonCharacterPrizeRecord", New("OfferManager+NonCharacterPrizeRecord", "m_prizeId", PRIZE_COINS)),
 				"m_multiDayPrizes", List("OfferManager+MultiDayPrize", New("OfferManager+MultiDayPrize", "m_id", "multiDayCoins", "m_totalStarsMaximum", int.MaxValue, "m_rewardAmount", 100)),
 				"m_purchaseScreenOffers", List("OfferManager+CoinScreenOffer", New("OfferManager+CoinScreenOffer", "m_id", "coinPurchase0", "m_costProductId", PRODUCT_COINS, "m_rewardAmount", 500)),
-				"m_endSessionOffers", EndSessionOffers()),
+				"m_endSessionOffers", EndSessionOffers(),
+				"m_themeOffers", List("OfferManager+ThemeOffer", New("OfferManager+ThemeOffer", "m_id", THEME, "m_theme", themes[0], "m_isFreePurchase", true),
+					New("OfferManager+ThemeOffer", "m_id", THEME_NIGHT, "m_theme", themes[1], "m_costProductId", PRODUCT_THEME_NIGHT)),
+				"m_bundleRandom", New("OfferManager+OfferBundle", "m_id", "randomBundle", "m_costProductId", PRODUCT_RANDOM, "m_character", PREMIUM_CHARACTER)),
 			"m_storeSettings", StoreSettings(),
 			"m_gameState", Make("GameStateMachine", gameState, "m_states", States(gameState.transform)),
 			"m_inventory", Make("Inventory", "inventory", t,
-				"m_characterSets", List("CharacterSet", New("CharacterSet", "m_id", SET, "m_displayName", "CHAR/SET_JUNGLE"), New("CharacterSet", "m_id", SET_CUSTOM, "m_displayName", "CHAR/SET_CUSTOM")),
-				"m_themes", List("ThemeTemplate", Make("ThemeTemplate", THEME, null, "m_displayName", "THEME/DEFAULT", "m_path", THEME_PATH))));
+				"m_characterSets", List("CharacterSet", New("CharacterSet", "m_id", SET, "m_displayName", "CHAR/SET_JUNGLE"), New("CharacterSet", "m_id", SET_CUSTOM, "m_displayName", "CHAR/SET_CUSTOM"),
+					New("CharacterSet", "m_id", SET_PREMIUM, "m_displayName", "CHAR/SET_PREMIUM")),
+				"m_themes", List("ThemeTemplate", themes)));
 	}
 
 	// The offers at the end of a run: a coin pack to buy (the only one valid online once the store is up).
@@ -94,7 +106,8 @@ static class Content
 		Object settings = (Object)System.Activator.CreateInstance(T("StoreSettings"));
 		Set(settings, "m_skus", List("StoreSettings+SkuProducts", New("StoreSettings+SkuProducts", "m_products", List("StoreSettings+Product",
 			New("StoreSettings+Product", "m_productId", PRODUCT_COINS, "m_title", "500 Coins", "m_price", "$0.99", "m_priceValue", 0.99f, "m_consumable", true),
-			New("StoreSettings+Product", "m_productId", "com.torlavan.sling.random", "m_title", "Random Kong", "m_price", "$1.99", "m_priceValue", 1.99f),
+			New("StoreSettings+Product", "m_productId", PRODUCT_RANDOM, "m_title", "Random Kong", "m_price", "$1.99", "m_priceValue", 1.99f),
+			New("StoreSettings+Product", "m_productId", PRODUCT_THEME_NIGHT, "m_title", "Night Theme", "m_price", "$0.99", "m_priceValue", 0.99f),
 			New("StoreSettings+Product", "m_productId", "com.torlavan.sling.earth", "m_title", "Earth Theme", "m_price", "$1.99", "m_priceValue", 1.99f)))));
 		return settings;
 	}
@@ -120,6 +133,7 @@ static class Content
 				Make("CharacterTemplate", "baboon", null, "m_name", "CHAR/BABOON", "m_characterSet", SET),
 				Make("CharacterTemplate", "gibbon", null, "m_name", "CHAR/GIBBON", "m_characterSet", SET),
 				Make("CharacterTemplate", "lemur", null, "m_name", "CHAR/LEMUR", "m_characterSet", SET),
+				Make("CharacterTemplate", PREMIUM_CHARACTER, null, "m_name", "CHAR/MAGIC_ORB", "m_characterSet", SET_PREMIUM, "m_occurrence", Enum("CharacterTemplate+OccurenceType", "PREMIUM")),
 				Make("CharacterTemplate", PRIZE_COINS, null, "m_name", "PRIZE/COINS", "m_prizeBonus", System.Enum.Parse(T("NonCharacterPrizes"), "COINS"), "m_prizeBonusCount", 50)),
 			EntityClass(CharacterPrefab("characterCustom", "CharacterCustom", "CharacterFaceCustom"), CustomTemplates()),
 			EntityClass(GrabNodePrefab(),

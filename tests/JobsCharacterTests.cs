@@ -3,16 +3,15 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 // Jobs 11-18 (characters, looks and themes): each from the booted title, through the game's own handlers
 // (the ones the prefabs' buttons called) and the player's drags.
 [Collection("Engine")]
 public class JobsCharacterTests
 {
-	readonly ITestOutputHelper m_out;
-	public JobsCharacterTests(ITestOutputHelper o) { m_out = o; }
 	const string GORILLA = "gorilla";	// the host's second kong of the set
+	const string THEME_NIGHT = "themeNight";	// the host's theme to buy
+	const string MAGIC_ORB = "magicOrb";	// the host's premium kong
 	static void Boot()
 	{
 		Host.Boot(Path.Combine(Path.GetTempPath(), "jobs-char-" + Guid.NewGuid().ToString("N")));
@@ -56,8 +55,6 @@ public class JobsCharacterTests
 		Engine.Run(240);
 	}
 
-	void Dump() { foreach (Exception e in Engine.Errors) m_out.WriteLine(e.ToString()); }
-
 	[Fact]
 	public void ChoosingACharacterSlingsItToTheStartNodeAndSavesIt()
 	{
@@ -81,5 +78,63 @@ public class JobsCharacterTests
 		Game.UI.Title.OnClickedHatCycle();
 		Assert.Equal(HatDefines.HatId.NONE, Game.Player.GetHat());
 		Assert.Equal("Gorilla", Game.UI.Title.CharacterName.text);
+	}
+
+	// Job 12: in character select the player pages to the next theme (the world previews it); unpaid, the theme
+	// stays locked and going back restores the selected one; paid, it is unlocked, worn and kept on the title.
+	[Fact]
+	public void BuyingAThemeUnlocksAndWearsItOnlyWhenPaid()
+	{
+		Boot();
+		Game.UI.Title.OnClickedCharacterSelect();
+		Engine.Run(60);
+
+		Game.UI.CharacterSelect.OnClickNextTheme();
+		Assert.Equal(THEME_NIGHT, Game.Inventory.CurrentTheme.Id);	// the preview
+		Game.UI.CharacterSelect.OnClickThemeUnlock();	// the player cancels at the store
+		Engine.Run(30);
+		Assert.False(Game.Inventory.IsThemeUnlocked(THEME_NIGHT));
+		Game.UI.CharacterSelect.OnClickBackFromTheme();
+		Assert.Equal("themeDefault", Game.Inventory.CurrentTheme.Id);
+
+		Game.UI.CharacterSelect.OnClickNextTheme();
+		GooglePlayBilling.BillingClient.TestMarkNextPurchasePaid("com.torlavan.sling.themeNight");
+		Game.UI.CharacterSelect.OnClickThemeUnlock();
+		Engine.Run(30);
+		Game.UI.CharacterSelect.GoBackToTitle();
+		Engine.Run(120);
+
+		Assert.True(Game.Inventory.IsThemeUnlocked(THEME_NIGHT));
+		Assert.Equal(THEME_NIGHT, Game.Inventory.CurrentTheme.Id);
+		Assert.Equal(GameStateNormalGame.ID, Game.State.CurrentStateID);
+		Assert.Empty(Engine.Errors);
+	}
+
+	// Job 13: on the premium page the magic orb bundle is bought: unpaid, nothing; paid, the kong is unlocked,
+	// jumps to the start node and is the selected kong.
+	[Fact]
+	public void PaidMagicOrbBundleUnlocksAndSelectsTheKongUnpaidGivesNothing()
+	{
+		Boot();
+		Game.Save.FirstTimeEvents.RegisterTutorialEvent("bundlePrompt");	// the title's bundle prompt has been seen: the premium page shows
+		Game.UI.Title.OnClickedCharacterSelect();
+		Engine.Run(60);
+		Game.UI.CharacterSelect.m_buttonRight.onClick.Invoke();
+		Engine.Run(60);
+		Assert.NotNull(Find(MAGIC_ORB));
+
+		Game.UI.CharacterSelect.OnBuyPremium();
+		Engine.Run(30);
+		Assert.False(Game.Inventory.IsCharacterUnlocked(MAGIC_ORB));
+		Assert.Equal(GameStateCharSelect.ID, Game.State.CurrentStateID);
+
+		GooglePlayBilling.BillingClient.TestMarkNextPurchasePaid("com.torlavan.sling.random");
+		Game.UI.CharacterSelect.OnBuyPremium();
+		Engine.Run(200);
+
+		Assert.True(Game.Inventory.IsCharacterUnlocked(MAGIC_ORB));
+		Assert.Equal(MAGIC_ORB, Game.Instance.GetSelectedCharacter());
+		Assert.Equal(GameStateNormalGame.ID, Game.State.CurrentStateID);
+		Assert.Empty(Engine.Errors);
 	}
 }
