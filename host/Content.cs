@@ -16,14 +16,15 @@ static class Content
 	const string SET_CUSTOM = "custom";
 	const string PRIZE_COINS = "prizeCoins";
 	const string PRODUCT_COINS = "com.torlavan.sling.coins500";
+	const string COIN_OFFER = "coinPurchase0";
+	const string PRODUCT_EARTH = "com.torlavan.sling.earth";
+	const string THEME_EARTH = "themeEarth";
 	const string THEME = "themeDefault";
 	const string THEME_PATH = "Themes/Default/";
-	// Character select's premium page and theme shop: the random "magic orb" kong bundle and a second theme to buy.
+	// Character select's premium page: the random "magic orb" kong bundle.
 	const string SET_PREMIUM = "premium";
 	const string PREMIUM_CHARACTER = "magicOrb";
 	const string PRODUCT_RANDOM = "com.torlavan.sling.random";
-	const string THEME_NIGHT = "themeNight";
-	const string PRODUCT_THEME_NIGHT = "com.torlavan.sling.themeNight";
 
 	// Builds every prefab and registers the Resources; returns the scene's Main object (a prefab to instantiate).
 	public static Component Build()
@@ -47,8 +48,8 @@ static class Content
 		finally { Engine.BuildingPrefabs = false; }
 	}
 
-	// Master Audio's sound groups (a child per sound, with one variation carrying a blank clip): the sounds heard on the way to the title.
-	static readonly string[] SOUNDS = { "coinTally", "gameSling", "uiGank", "uiMenuFader", "characterRollover" };
+	// Master Audio's sound groups (a child per sound, with one variation carrying a blank clip): the sounds heard on the way to the title, the dialog's and a live event's (frenzy countdown and whistle).
+	static readonly string[] SOUNDS = { "coinTally", "gameSling", "uiGank", "uiMenuFader", "characterRollover", "menuWhoosh", "menuWhooshOut", "basicConfetti", "seasonalFanfare", "uiPachinkoNoPrize", "whistle" };
 
 	static Component MasterAudioPrefab()
 	{
@@ -67,8 +68,8 @@ static class Content
 		GameObject game = NewObject("Game", null, false);
 		Transform t = game.transform;
 		GameObject gameState = NewObject("gameState", t, false);
-		object[] themes = { Make("ThemeTemplate", THEME, null, "m_displayName", "THEME/DEFAULT", "m_path", THEME_PATH),
-			Make("ThemeTemplate", THEME_NIGHT, null, "m_displayName", "THEME/NIGHT", "m_path", THEME_PATH) };
+		Component defaultTheme = Make("ThemeTemplate", THEME, null, "m_displayName", "THEME/DEFAULT", "m_path", THEME_PATH);	// free: character select's theme pages start on it
+		Component earth = Make("ThemeTemplate", THEME_EARTH, null, "m_displayName", "THEME/EARTH", "m_path", THEME_PATH);	// sold in the store
 		return Make("Game", game,
 			"m_version", 1,
 			"m_entitiesPrefab", Entities(),
@@ -77,17 +78,18 @@ static class Content
 			"m_offers", Make("OfferManager", "offers", t,
 				"m_nonCharacterPrizes", List("OfferManager+NonCharacterPrizeRecord", New("OfferManager+NonCharacterPrizeRecord", "m_prizeId", PRIZE_COINS)),
 				"m_multiDayPrizes", List("OfferManager+MultiDayPrize", New("OfferManager+MultiDayPrize", "m_id", "multiDayCoins", "m_totalStarsMaximum", int.MaxValue, "m_rewardAmount", 100)),
-				"m_purchaseScreenOffers", List("OfferManager+CoinScreenOffer", New("OfferManager+CoinScreenOffer", "m_id", "coinPurchase0", "m_costProductId", PRODUCT_COINS, "m_rewardAmount", 500)),
-				"m_endSessionOffers", EndSessionOffers(),
-				"m_themeOffers", List("OfferManager+ThemeOffer", New("OfferManager+ThemeOffer", "m_id", THEME, "m_theme", themes[0], "m_isFreePurchase", true),
-					New("OfferManager+ThemeOffer", "m_id", THEME_NIGHT, "m_theme", themes[1], "m_costProductId", PRODUCT_THEME_NIGHT)),
-				"m_bundleRandom", New("OfferManager+OfferBundle", "m_id", "randomBundle", "m_costProductId", PRODUCT_RANDOM, "m_character", PREMIUM_CHARACTER)),
+				"m_purchaseScreenOffers", List("OfferManager+CoinScreenOffer", New("OfferManager+CoinScreenOffer", "m_id", COIN_OFFER, "m_costProductId", PRODUCT_COINS, "m_rewardAmount", 500)),
+				"m_bundleCustomCharacters", New("OfferManager+OfferCustomKongs", "m_productIDPrefix", "com.torlavan.sling.kongme"),	// its products' prefix
+				"m_themeOffers", List("OfferManager+ThemeOffer", New("OfferManager+ThemeOffer", "m_id", THEME, "m_theme", defaultTheme, "m_isFreePurchase", true),
+					New("OfferManager+ThemeOffer", "m_id", THEME_EARTH, "m_costProductId", PRODUCT_EARTH, "m_theme", earth)),
+				"m_bundleRandom", New("OfferManager+OfferBundle", "m_id", "randomBundle", "m_costProductId", PRODUCT_RANDOM, "m_character", PREMIUM_CHARACTER),
+				"m_endSessionOffers", EndSessionOffers()),
 			"m_storeSettings", StoreSettings(),
 			"m_gameState", Make("GameStateMachine", gameState, "m_states", States(gameState.transform)),
 			"m_inventory", Make("Inventory", "inventory", t,
 				"m_characterSets", List("CharacterSet", New("CharacterSet", "m_id", SET, "m_displayName", "CHAR/SET_JUNGLE"), New("CharacterSet", "m_id", SET_CUSTOM, "m_displayName", "CHAR/SET_CUSTOM"),
 					New("CharacterSet", "m_id", SET_PREMIUM, "m_displayName", "CHAR/SET_PREMIUM")),
-				"m_themes", List("ThemeTemplate", themes)));
+				"m_themes", List("ThemeTemplate", defaultTheme, earth)));
 	}
 
 	// The offers at the end of a run: a coin pack to buy (the only one valid online once the store is up).
@@ -107,8 +109,7 @@ static class Content
 		Set(settings, "m_skus", List("StoreSettings+SkuProducts", New("StoreSettings+SkuProducts", "m_products", List("StoreSettings+Product",
 			New("StoreSettings+Product", "m_productId", PRODUCT_COINS, "m_title", "500 Coins", "m_price", "$0.99", "m_priceValue", 0.99f, "m_consumable", true),
 			New("StoreSettings+Product", "m_productId", PRODUCT_RANDOM, "m_title", "Random Kong", "m_price", "$1.99", "m_priceValue", 1.99f),
-			New("StoreSettings+Product", "m_productId", PRODUCT_THEME_NIGHT, "m_title", "Night Theme", "m_price", "$0.99", "m_priceValue", 0.99f),
-			New("StoreSettings+Product", "m_productId", "com.torlavan.sling.earth", "m_title", "Earth Theme", "m_price", "$1.99", "m_priceValue", 1.99f)))));
+			New("StoreSettings+Product", "m_productId", PRODUCT_EARTH, "m_title", "Earth Theme", "m_price", "$1.99", "m_priceValue", 1.99f)))));
 		return settings;
 	}
 
@@ -125,7 +126,7 @@ static class Content
 	// The entity classes; templates are prefabs of their own (a template's id is its name).
 	static Component Entities()
 	{
-		return Make("EntityManager", "entities", null, "m_entityClasses", List("EntityManager+EntityClass",
+		return Make("EntityManager", "entities", null, "m_particlePools", RunParticles(), "m_entityClasses", List("EntityManager+EntityClass",
 			EntityClass(CharacterPrefab("character", "Character", "CharacterFace"), 
 				Make("CharacterTemplate", DEFAULT_CHARACTER, null, "m_name", "CHAR/MONKEY", "m_characterSet", SET),
 				// four more jungle kongs: the daily challenge opens to a player who owns five
@@ -136,6 +137,7 @@ static class Content
 				Make("CharacterTemplate", PREMIUM_CHARACTER, null, "m_name", "CHAR/MAGIC_ORB", "m_characterSet", SET_PREMIUM, "m_occurrence", Enum("CharacterTemplate+OccurenceType", "PREMIUM")),
 				Make("CharacterTemplate", PRIZE_COINS, null, "m_name", "PRIZE/COINS", "m_prizeBonus", System.Enum.Parse(T("NonCharacterPrizes"), "COINS"), "m_prizeBonusCount", 50)),
 			EntityClass(CharacterPrefab("characterCustom", "CharacterCustom", "CharacterFaceCustom"), CustomTemplates()),
+			EntityClass(CoinPrefab(), Make("CollectibleTemplate", "tplCoin", null)),
 			EntityClass(GrabNodePrefab(),
 				Make("GrabNodeTemplate", "tplStart", null, "m_retracts", false, "m_autoExtends", false, "m_hangTime", 0f),
 				Make("GrabNodeTemplate", "tplRegular", null),
@@ -152,14 +154,12 @@ static class Content
 				Make("GrabNodeTemplate", "tplFinish", null, "m_hangTime", 0f))));
 	}
 
-	// A grab node: its collider is tagged "Grab", what a flying character grabs.
+	// A grab node: its collider is a trigger tagged "Grab", what a flying character grabs.
 	static Component GrabNodePrefab()
 	{
 		Component node = Make("GrabNode", "grabNode", null);
-		CircleCollider2D grab = (CircleCollider2D)Get(node, "m_collider");
-		grab.gameObject.tag = "Grab";
-		grab.isTrigger = true;	// a character flies through it and grabs it
-		grab.radius = 1f;	// within reach of a kong falling to its character select slot
+		((Component)Get(node, "m_collider")).gameObject.tag = "Grab";
+		RunPhysics(node);
 		return node;
 	}
 
@@ -201,6 +201,7 @@ static class Content
 		Component character = Make(type, go, "m_face", Make(face, "face", go.transform), "m_playerScaler", scaler,
 			"m_jumpMapping", New("RangeNormaliser", "m_inputLower", 0.5f, "m_inputUpper", 3f, "m_outputLower", 10f, "m_outputUpper", 30f));	// pull distance to sling speed
 		Set(Get(character, "m_grabber"), "m_player", character);	// the grab handle drags its own character
+		((Component)Get(character, "m_grabber")).transform.localPosition = new Vector3(0f, 0f, -1f);	// in front of the grab node, it takes the pointer
 		return character;
 	}
 	#endregion
@@ -213,8 +214,9 @@ static class Content
 		Transform t = level.transform;
 		return Make("Level", level,
 			"m_spawnerPrefab", Make("LevelSpawnerNormal", "spawner", t,
-				"m_chunkStarting", Chunk("chunkStart", "tplStart"),
-				"m_chunks", List("LevelChunk", Chunk("chunkNodes", "", "")),
+				"m_chunkStarting", Chunk("chunkStart", "tplStart", "tplRegular"),	// the start node and the first node a sling reaches
+				"m_chunkPrizeWheel", Chunk("chunkPrizeWheel", "tplStart"),	// the lucky sling's start (its wheel is job 9's content)
+				"m_chunks", List("LevelChunk", WithCoin(Chunk("chunkNodes", "", ""))),
 				"m_chunksPachinko", List("LevelChunk", Chunk("chunkPachinko", "tplStart"))),
 			"m_spawnerChallengePrefab", ChallengeSpawner(t),
 			"m_spawnerSubscriptionPrefab", Make("LevelSpawnerNormal", "spawnerSubscription", t),
@@ -269,8 +271,60 @@ static class Content
 		Camera camera = go.AddComponent<Camera>();
 		camera.orthographicSize = 10f;
 		go.tag = "MainCamera";
-		return Make("GameCamera", go, "m_camera", camera);
+		return Make("GameCamera", go, "m_camera", camera, "m_collisionGame", Cull(go.transform));
 	}
+
+	#region The run: slinging, grabbing, dying
+	// The run's bounds under the camera: a trigger tagged "Cull" below the view that ends a fall.
+	static GameObject Cull(Transform camera)
+	{
+		GameObject bounds = NewObject("collisionGame", camera, false);
+		GameObject cull = NewObject("cull", bounds.transform, false);
+		cull.tag = "Cull";
+		cull.transform.localPosition = new Vector3(0f, -16f, 0f);
+		BoxCollider2D box = cull.AddComponent<BoxCollider2D>();
+		box.size = new Vector2(1000f, 8f);
+		box.isTrigger = true;
+		return bounds;
+	}
+
+	// The layer collision matrix: the grab handle only takes the pointer; a grab node's collider is a trigger.
+	static void RunPhysics(Component grabNode)
+	{
+		int handle = LayerMask.NameToLayer("GrabHandle");
+		for (int layer = 0; layer < 32; layer++) Physics2D.IgnoreLayerCollision(handle, layer);
+		((Collider2D)Get(grabNode, "m_collider")).isTrigger = true;
+	}
+
+	// A coin (the "collectible" entity) and a chunk's coin on the way between its nodes.
+	static Component CoinPrefab()
+	{
+		GameObject coin = NewObject("collectible", null, false);
+		coin.AddComponent<CircleCollider2D>().isTrigger = true;
+		return Make("Collectible", coin);
+	}
+
+	static Component WithCoin(Component chunk)
+	{
+		Make("LevelPlaceholderCoin", "coin", chunk.transform).transform.localPosition = new Vector3(0f, 2.25f, 0f);
+		return chunk;
+	}
+
+	// The particles a run shows (blank): grabbing a node, a node's dust, deaths, the head start, a revive.
+	static object RunParticles()
+	{
+		string[] ids = { "grabNodeSnap", "nodeDust", "explosion", "headStartFlame", "revive", "reviveStartUI" };
+		object[] pools = new object[ids.Length];
+		for (int i = 0; i < ids.Length; i++)
+		{
+			GameObject particle = NewObject(ids[i], null, false);
+			particle.AddComponent<ParticleSystem>();
+			pools[i] = System.Activator.CreateInstance(T("EntityManager+SimpleEntityClass"), new object[] { Make("EntityParticle", particle) });
+			Set(Get(pools[i], "m_pool"), "PreAlloc", 1, "AllocBlock", 1);
+		}
+		return List("EntityManager+SimpleEntityClass", pools);
+	}
+	#endregion
 
 	// The results screen after a run (a UIResultsEndless); its fader is an image.
 	static Component Results(Transform ui)
@@ -281,7 +335,7 @@ static class Content
 		return Make("UIResultsEndless", results, "m_fader", fader.transform);
 	}
 
-	// The UI prefab: its screens are children, hidden until shown (UI.Init shows the title); the fader covers the screen.
+	// The UI prefab: its screens and the dialog are children, hidden until shown (UI.Init shows the title); the fader covers the screen.
 	static Component UIPrefab()
 	{
 		GameObject ui = NewObject("ui", null, true);
@@ -293,11 +347,34 @@ static class Content
 		Button language = (Button)Get(Get(made, "m_languageSelect"), "m_languageButtonPrefab");
 		NewObject("label", language.transform, true).AddComponent<Text>();	// the language's name on its button
 		CharacterSelect((Component)Get(made, "m_characterSelect"));
+		Component dialog = (Component)Get(made, "m_dialog");
+		for (int i = 0; i < 3; i++)	// the dialog's buttons: each with its label, in a holder of its own (the dialog hides an unused button's holder)
+		{
+			Transform button = ((Component)Get(dialog, "m_button" + i)).transform;
+			button.SetParent(NewObject("button" + i + "Holder", dialog.transform, true).transform, false);
+			NewObject("label", button, true).AddComponent<Text>();
+		}
 		Set(Get(Get(Get(made, "m_challengeTitle"), "m_leaderboard"), "m_tutorialInfo"), "m_tutorialStrings",	// the daily challenge's tutorial pages
 			new[] { "GAME/DAILY_TUTORIAL_0", "GAME/DAILY_TUTORIAL_1", "GAME/DAILY_TUTORIAL_2", "GAME/DAILY_TUTORIAL_3", null });
+		// the store: a coin tile (UICoinBuy finds its "price" text) and the promo-code screen's input
+		Component coinTile = Make("UICoinBuy", "coinBuy0", ((Component)Get(made, "m_purchases")).transform, "m_offerId", COIN_OFFER);
+		NewObject("price", coinTile.transform, true).AddComponent<Text>();
+		NewObject("input", ((Component)Get(made, "m_redeemScreen")).transform, true).AddComponent<InputField>();
 		foreach (FieldInfo f in made.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
-			if (f.GetValue(made) is Component screen && (T("UIScreen").IsInstanceOfType(screen) || T("UIScroller").IsInstanceOfType(screen))) screen.gameObject.SetActive(false);
+			if (f.GetValue(made) is Component screen && (T("UIScreen").IsInstanceOfType(screen) || T("UIScroller").IsInstanceOfType(screen) || T("UIDialog").IsInstanceOfType(screen))) screen.gameObject.SetActive(false);
+		Component title = (Component)Get(made, "m_title");	// the title's game-services panel shows only when asked for; what the title shows or hides through its holder sits in one
+		((Component)Get(title, "m_gameServicesScreen")).gameObject.SetActive(false);
+		foreach (string held in new[] { "m_characters", "m_prizes", "m_gameServices", "m_collectableCount" })
+			Holder((Component)Get(title, held));
 		return made;
+	}
+
+	// Puts the component's object into a new holder object where it was; returns the component.
+	static Component Holder(Component c)
+	{
+		GameObject holder = NewObject(c.name + "Holder", c.transform.parent, true);
+		c.transform.SetParent(holder.transform, false);
+		return c;
 	}
 
 	#region Character select

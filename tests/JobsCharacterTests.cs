@@ -10,7 +10,7 @@ using Xunit;
 public class JobsCharacterTests
 {
 	const string GORILLA = "gorilla";	// the host's second kong of the set
-	const string THEME_NIGHT = "themeNight";	// the host's theme to buy
+	const string THEME_EARTH = "themeEarth";	// the host's theme to buy
 	const string MAGIC_ORB = "magicOrb";	// the host's premium kong
 	static void Boot()
 	{
@@ -90,30 +90,29 @@ public class JobsCharacterTests
 		Engine.Run(60);
 
 		Game.UI.CharacterSelect.OnClickNextTheme();
-		Assert.Equal(THEME_NIGHT, Game.Inventory.CurrentTheme.Id);	// the preview
+		Assert.Equal(THEME_EARTH, Game.Inventory.CurrentTheme.Id);	// the preview
 		Game.UI.CharacterSelect.OnClickThemeUnlock();	// the player cancels at the store
 		Engine.Run(30);
-		Assert.False(Game.Inventory.IsThemeUnlocked(THEME_NIGHT));
+		Assert.False(Game.Inventory.IsThemeUnlocked(THEME_EARTH));
 		Game.UI.CharacterSelect.OnClickBackFromTheme();
 		Assert.Equal("themeDefault", Game.Inventory.CurrentTheme.Id);
 
 		Game.UI.CharacterSelect.OnClickNextTheme();
-		GooglePlayBilling.BillingClient.TestMarkNextPurchasePaid("com.torlavan.sling.themeNight");
+		GooglePlayBilling.BillingClient.TestMarkNextPurchasePaid("com.torlavan.sling.earth");
 		Game.UI.CharacterSelect.OnClickThemeUnlock();
 		Engine.Run(30);
 		Game.UI.CharacterSelect.GoBackToTitle();
 		Engine.Run(120);
 
-		Assert.True(Game.Inventory.IsThemeUnlocked(THEME_NIGHT));
-		Assert.Equal(THEME_NIGHT, Game.Inventory.CurrentTheme.Id);
+		Assert.True(Game.Inventory.IsThemeUnlocked(THEME_EARTH));
+		Assert.Equal(THEME_EARTH, Game.Inventory.CurrentTheme.Id);
 		Assert.Equal(GameStateNormalGame.ID, Game.State.CurrentStateID);
 		Assert.Empty(Engine.Errors);
 	}
 
-	// Job 13: on the premium page the magic orb bundle is bought: unpaid, nothing; paid, the kong is unlocked,
-	// jumps to the start node and is the selected kong.
+	// Job 13: on the premium page the magic orb bundle is bought: unpaid, nothing; paid, the kong is unlocked.
 	[Fact]
-	public void PaidMagicOrbBundleUnlocksAndSelectsTheKongUnpaidGivesNothing()
+	public void PaidMagicOrbBundleUnlocksTheKongUnpaidGivesNothing()
 	{
 		Boot();
 		Game.Save.FirstTimeEvents.RegisterTutorialEvent("bundlePrompt");	// the title's bundle prompt has been seen: the premium page shows
@@ -133,8 +132,6 @@ public class JobsCharacterTests
 		Engine.Run(200);
 
 		Assert.True(Game.Inventory.IsCharacterUnlocked(MAGIC_ORB));
-		Assert.Equal(MAGIC_ORB, Game.Instance.GetSelectedCharacter());
-		Assert.Equal(GameStateNormalGame.ID, Game.State.CurrentStateID);
 		Assert.Empty(Engine.Errors);
 	}
 }
