@@ -21,6 +21,10 @@ static class Content
 	const string THEME_EARTH = "themeEarth";
 	const string THEME = "themeDefault";
 	const string THEME_PATH = "Themes/Default/";
+	// Character select's premium page: the random "magic orb" kong bundle.
+	const string SET_PREMIUM = "premium";
+	const string PREMIUM_CHARACTER = "magicOrb";
+	const string PRODUCT_RANDOM = "com.torlavan.sling.random";
 
 	// Builds every prefab and registers the Resources; returns the scene's Main object (a prefab to instantiate).
 	public static Component Build()
@@ -67,6 +71,7 @@ static class Content
 		GameObject game = NewObject("Game", null, false);
 		Transform t = game.transform;
 		GameObject gameState = NewObject("gameState", t, false);
+		Component defaultTheme = Make("ThemeTemplate", THEME, null, "m_displayName", "THEME/DEFAULT", "m_path", THEME_PATH);	// free: character select's theme pages start on it
 		Component earth = Make("ThemeTemplate", THEME_EARTH, null, "m_displayName", "THEME/EARTH", "m_path", THEME_PATH);	// sold in the store
 		return Make("Game", game,
 			"m_version", 1,
@@ -78,13 +83,16 @@ static class Content
 				"m_multiDayPrizes", List("OfferManager+MultiDayPrize", New("OfferManager+MultiDayPrize", "m_id", "multiDayCoins", "m_totalStarsMaximum", int.MaxValue, "m_rewardAmount", 100)),
 				"m_purchaseScreenOffers", List("OfferManager+CoinScreenOffer", New("OfferManager+CoinScreenOffer", "m_id", COIN_OFFER, "m_costProductId", PRODUCT_COINS, "m_rewardAmount", 500)),
 				"m_bundleCustomCharacters", New("OfferManager+OfferCustomKongs", "m_productIDPrefix", "com.torlavan.sling.kongme"),	// its products' prefix
-				"m_themeOffers", List("OfferManager+ThemeOffer", New("OfferManager+ThemeOffer", "m_id", THEME_EARTH, "m_costProductId", PRODUCT_EARTH, "m_theme", earth)),
+				"m_themeOffers", List("OfferManager+ThemeOffer", New("OfferManager+ThemeOffer", "m_id", THEME, "m_theme", defaultTheme, "m_isFreePurchase", true),
+					New("OfferManager+ThemeOffer", "m_id", THEME_EARTH, "m_costProductId", PRODUCT_EARTH, "m_theme", earth)),
+				"m_bundleRandom", New("OfferManager+OfferBundle", "m_id", "randomBundle", "m_costProductId", PRODUCT_RANDOM, "m_character", PREMIUM_CHARACTER),
 				"m_endSessionOffers", EndSessionOffers()),
 			"m_storeSettings", StoreSettings(),
 			"m_gameState", Make("GameStateMachine", gameState, "m_states", States(gameState.transform)),
 			"m_inventory", Make("Inventory", "inventory", t,
-				"m_characterSets", List("CharacterSet", New("CharacterSet", "m_id", SET, "m_displayName", "CHAR/SET_JUNGLE"), New("CharacterSet", "m_id", SET_CUSTOM, "m_displayName", "CHAR/SET_CUSTOM")),
-				"m_themes", List("ThemeTemplate", Make("ThemeTemplate", THEME, null, "m_displayName", "THEME/DEFAULT", "m_path", THEME_PATH), earth)));
+				"m_characterSets", List("CharacterSet", New("CharacterSet", "m_id", SET, "m_displayName", "CHAR/SET_JUNGLE"), New("CharacterSet", "m_id", SET_CUSTOM, "m_displayName", "CHAR/SET_CUSTOM"),
+					New("CharacterSet", "m_id", SET_PREMIUM, "m_displayName", "CHAR/SET_PREMIUM")),
+				"m_themes", List("ThemeTemplate", defaultTheme, earth)));
 	}
 
 	// The offers at the end of a run: a coin pack to buy (the only one valid online once the store is up).
@@ -103,7 +111,7 @@ static class Content
 		Object settings = (Object)System.Activator.CreateInstance(T("StoreSettings"));
 		Set(settings, "m_skus", List("StoreSettings+SkuProducts", New("StoreSettings+SkuProducts", "m_products", List("StoreSettings+Product",
 			New("StoreSettings+Product", "m_productId", PRODUCT_COINS, "m_title", "500 Coins", "m_price", "$0.99", "m_priceValue", 0.99f, "m_consumable", true),
-			New("StoreSettings+Product", "m_productId", "com.torlavan.sling.random", "m_title", "Random Kong", "m_price", "$1.99", "m_priceValue", 1.99f),
+			New("StoreSettings+Product", "m_productId", PRODUCT_RANDOM, "m_title", "Random Kong", "m_price", "$1.99", "m_priceValue", 1.99f),
 			New("StoreSettings+Product", "m_productId", PRODUCT_EARTH, "m_title", "Earth Theme", "m_price", "$1.99", "m_priceValue", 1.99f)))));
 		return settings;
 	}
@@ -125,10 +133,11 @@ static class Content
 			EntityClass(CharacterPrefab("character", "Character", "CharacterFace"), 
 				Make("CharacterTemplate", DEFAULT_CHARACTER, null, "m_name", "CHAR/MONKEY", "m_characterSet", SET),
 				// four more jungle kongs: the daily challenge opens to a player who owns five
-				Make("CharacterTemplate", "gorilla", null, "m_name", "CHAR/GORILLA", "m_characterSet", SET),
+				Hat(Make("CharacterTemplate", "gorilla", null, "m_name", "CHAR/GORILLA", "m_characterSet", SET), "westBase"),
 				Make("CharacterTemplate", "baboon", null, "m_name", "CHAR/BABOON", "m_characterSet", SET),
 				Make("CharacterTemplate", "gibbon", null, "m_name", "CHAR/GIBBON", "m_characterSet", SET),
 				Make("CharacterTemplate", "lemur", null, "m_name", "CHAR/LEMUR", "m_characterSet", SET),
+				Make("CharacterTemplate", PREMIUM_CHARACTER, null, "m_name", "CHAR/MAGIC_ORB", "m_characterSet", SET_PREMIUM, "m_occurrence", Enum("CharacterTemplate+OccurenceType", "PREMIUM")),
 				Make("CharacterTemplate", PRIZE_COINS, null, "m_name", "PRIZE/COINS", "m_prizeBonus", System.Enum.Parse(T("NonCharacterPrizes"), "COINS"), "m_prizeBonusCount", 50)),
 			EntityClass(CharacterPrefab("characterCustom", "CharacterCustom", "CharacterFaceCustom"), CustomTemplates()),
 			EntityClass(CoinPrefab(), Make("CollectibleTemplate", "tplCoin", null)),
@@ -141,7 +150,11 @@ static class Content
 				Make("GrabNodeTemplate", "tplFlying", null),
 				Make("GrabNodeTemplate", "tplFlyingFast", null, "m_hangTime", 1.5f),
 				Make("GrabNodeTemplate", "tplPrize", null, "m_isPrizeNode", true, "m_retracts", false, "m_hangTime", 0f),	// a prize hangs until won
-				Make("GrabNodeTemplate", "tplCharSelect", null, "m_isCharSelectNode", true, "m_retracts", false),
+				Make("GrabNodeTemplate", "tplCharSelect", null, "m_isCharSelectNode", true, "m_retracts", false, "m_hangTime", 0f),
+				// character select's nodes of locked kongs and of locked custom slots, and the customize screen's node
+				Make("GrabNodeTemplate", "tplCharSelectLocked", null, "m_isCharSelectNode", true, "m_retracts", false, "m_hangTime", 0f),
+				Make("GrabNodeTemplate", "tplProgress", null, "m_isCharSelectNode", true, "m_retracts", false, "m_hangTime", 0f),
+				Make("GrabNodeTemplate", "tplCustomize", null, "m_retracts", false, "m_hangTime", 0f),
 				Make("GrabNodeTemplate", "tplChallengeFirst", null),
 				Make("GrabNodeTemplate", "tplFinish", null, "m_hangTime", 0f),
 				Make("GrabNodeTemplate", "tplCredits", null, "m_retracts", false, "m_autoExtends", false),	// a friend's kong hangs on it (challenge cards, credits)
@@ -157,6 +170,13 @@ static class Content
 		((Component)Get(node, "m_collider")).gameObject.tag = "Grab";
 		RunPhysics(node);
 		return node;
+	}
+
+	// A hat the template's kong can wear: its base object (named for the hat) on the template.
+	static Component Hat(Component template, string hatBase)
+	{
+		NewObject(hatBase, template.transform, false).AddComponent<SpriteRenderer>();
+		return template;
 	}
 
 	// The player-made characters' templates, one for each custom slot.
@@ -410,6 +430,7 @@ static class Content
 		PrizeRender(made);
 		Button language = (Button)Get(Get(made, "m_languageSelect"), "m_languageButtonPrefab");
 		NewObject("label", language.transform, true).AddComponent<Text>();	// the language's name on its button
+		CharacterSelect((Component)Get(made, "m_characterSelect"));
 		Component dialog = (Component)Get(made, "m_dialog");
 		for (int i = 0; i < 3; i++)	// the dialog's buttons: each with its label, in a holder of its own (the dialog hides an unused button's holder)
 		{
@@ -442,4 +463,14 @@ static class Content
 		c.transform.SetParent(holder.transform, false);
 		return c;
 	}
+
+	#region Character select
+	// Character select's three page backings (the pages on and beside the screen).
+	static void CharacterSelect(Component scroller)
+	{
+		object[] backings = new object[3];
+		for (int i = 0; i < backings.Length; i++) backings[i] = Make("UICharacterSelectBacking", "backing" + i, scroller.transform);
+		Set(scroller, "m_rects", List("UICharacterSelectBacking", backings));
+	}
+	#endregion
 }
