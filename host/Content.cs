@@ -233,7 +233,15 @@ static class Content
 			"m_backgroundNormal", Background("backgroundNormal", t),
 			"m_backgroundPachinko", Background("backgroundPachinko", t),
 			"m_challengeColors", Make("ChallengeColors", "challengeColors", t, "m_colorSchemes", List("ChallengeColorDefines", New("ChallengeColorDefines"), New("ChallengeColorDefines"))),
-			"m_prizeRack", PrizeRack(t));
+			"m_prizeRack", PrizeRack(t), "m_carousel", Carousel(t));
+	}
+
+	// Character select's pages of slots, under the title's start node: the kong hanging there drops into its slot.
+	static Component Carousel(Transform level)
+	{
+		Component carousel = Make("CharacterPages", "carousel", level);
+		carousel.transform.localPosition = new Vector3(0f, -1.5f, 0f);
+		return carousel;
 	}
 
 	#region Prize machine and Lucky Sling

@@ -63,7 +63,7 @@ public class JobsCharacterTests
 
 		Game.UI.Title.OnClickedCharacterSelect();
 		Engine.Run(60);
-		Sling(Find(GORILLA), Game.Level.GetStartNode().Transform.position);
+		Sling(Find(GORILLA), Game.Level.GetStartNode().Transform.position + Vector3.down * 1.5f);	// into the start node's reach (2) from below
 
 		Assert.Equal(GameStateNormalGame.ID, Game.State.CurrentStateID);
 		Assert.Equal(GORILLA, Game.Save.GetStringValue(GameSave.KeyString.SELECTED_CHAR));
@@ -110,9 +110,10 @@ public class JobsCharacterTests
 		Assert.Empty(Engine.Errors);
 	}
 
-	// Job 13: on the premium page the magic orb bundle is bought: unpaid, nothing; paid, the kong is unlocked.
+	// Job 13: on the premium page the magic orb bundle is bought: unpaid, nothing; paid, the kong is unlocked, jumps
+	// to the start node and is selected.
 	[Fact]
-	public void PaidMagicOrbBundleUnlocksTheKongUnpaidGivesNothing()
+	public void PaidMagicOrbBundleUnlocksAndSelectsTheKongUnpaidGivesNothing()
 	{
 		Boot();
 		Game.Save.FirstTimeEvents.RegisterTutorialEvent("bundlePrompt");	// the title's bundle prompt has been seen: the premium page shows
@@ -132,6 +133,9 @@ public class JobsCharacterTests
 		Engine.Run(200);
 
 		Assert.True(Game.Inventory.IsCharacterUnlocked(MAGIC_ORB));
+		Assert.Equal(GameStateNormalGame.ID, Game.State.CurrentStateID);
+		Assert.Equal(MAGIC_ORB, Game.Save.GetStringValue(GameSave.KeyString.SELECTED_CHAR));
+		Assert.True(Game.Player.IsOnStartNode());
 		Assert.Empty(Engine.Errors);
 	}
 }
