@@ -88,11 +88,28 @@ static class Content
 				"m_bundleRandom", New("OfferManager+OfferBundle", "m_id", "randomBundle", "m_costProductId", PRODUCT_RANDOM, "m_character", PREMIUM_CHARACTER),
 				"m_endSessionOffers", EndSessionOffers()),
 			"m_storeSettings", StoreSettings(),
+			"m_customCharacters", CustomCharacters(t),
 			"m_gameState", Make("GameStateMachine", gameState, "m_states", States(gameState.transform)),
 			"m_inventory", Make("Inventory", "inventory", t,
 				"m_characterSets", List("CharacterSet", New("CharacterSet", "m_id", SET, "m_displayName", "CHAR/SET_JUNGLE"), New("CharacterSet", "m_id", SET_CUSTOM, "m_displayName", "CHAR/SET_CUSTOM"),
 					New("CharacterSet", "m_id", SET_PREMIUM, "m_displayName", "CHAR/SET_PREMIUM")),
 				"m_themes", List("ThemeTemplate", defaultTheme, earth)));
+	}
+
+	// Kong Me: two accessories a slot (top, middle, bottom; the art a blank accessory in Resources), the first custom
+	// kong unlocked by the first accessory, the next ones by more.
+	static Component CustomCharacters(Transform game)
+	{
+		string[] slots = { "Top", "Mid", "Bottom" };
+		object[] items = new object[slots.Length * 2];
+		for (int i = 0; i < items.Length; i++)
+		{
+			string id = "accessory" + slots[i / 2] + i % 2;
+			items[i] = new CustomCharacterManager.CustomAccessoryItem(id, CharacterTemplate.OccurenceType.NORMAL, (CustomCharacterManager.CustomAccessorySlot)(i / 2), default);
+			Resources.Register("Accessories/" + slots[i / 2] + "/" + id, Make("CustomAccessory", id, null));
+		}
+		return Make("CustomCharacterManager", "customCharacters", game, "m_accessoryItems", List("CustomCharacterManager+CustomAccessoryItem", items),
+			"m_accessoriesRequired", new[] { 1, 3, 5, 6 });
 	}
 
 	// The offers at the end of a run: a coin pack to buy (the only one valid online once the store is up).
@@ -225,6 +242,7 @@ static class Content
 		return Make("Level", level,
 			"m_spawnerPrefab", Make("LevelSpawnerNormal", "spawner", t,
 				"m_chunkStarting", Chunk("chunkStart", "tplStart", "tplRegular"),	// the start node and the first node a sling reaches
+				"m_chunkKongMe", Chunk("chunkKongMe", "tplCustomize"),	// the customize screen's node
 				"m_chunkPrizeWheel", PrizeWheelChunk(),
 				"m_chunks", List("LevelChunk", WithCoin(Chunk("chunkNodes", "", ""))),
 				"m_chunksPachinko", List("LevelChunk", PachinkoChunk())),
@@ -236,11 +254,12 @@ static class Content
 			"m_prizeRack", PrizeRack(t), "m_carousel", Carousel(t));
 	}
 
-	// Character select's pages of slots, under the title's start node: the kong hanging there drops into its slot.
+	// Character select's pages of slots, under the title's start node and the customize node (which the game puts at
+	// 0.2): a kong let go from either drops into its slot.
 	static Component Carousel(Transform level)
 	{
 		Component carousel = Make("CharacterPages", "carousel", level);
-		carousel.transform.localPosition = new Vector3(0f, -1.5f, 0f);
+		carousel.transform.localPosition = new Vector3(0f, -3f, 0f);
 		return carousel;
 	}
 

@@ -12,6 +12,7 @@ public class JobsCharacterTests
 	const string GORILLA = "gorilla";	// the host's second kong of the set
 	const string THEME_EARTH = "themeEarth";	// the host's theme to buy
 	const string MAGIC_ORB = "magicOrb";	// the host's premium kong
+	const string CUSTOM = "custom0";	// the host's first Kong Me kong
 	static void Boot()
 	{
 		Host.Boot(Path.Combine(Path.GetTempPath(), "jobs-char-" + Guid.NewGuid().ToString("N")));
@@ -33,16 +34,17 @@ public class JobsCharacterTests
 
 	static Vector2 Screen(Vector2 world) { return Camera.main.WorldToScreenPoint(world); }
 
-	// The player drags the kong back from its node and lets go, so that it flies through target; then frames run.
+	// The player drags the kong back from its node with a full pull and lets go, so that it flies through target (or
+	// as high towards it as it goes: a node catches it within its reach); then frames run.
 	static void Sling(CharacterBase kong, Vector2 target)
 	{
-		const float SPEED = 28f, GRAVITY = 7f * 9.81f;	// the host's jump mapping: pull 0.5..3 gives speed 10..30
+		const float SPEED = 30f, GRAVITY = 7f * 9.81f;	// the full pull: the host's jump mapping gives speed 10..30 for pull 0.5..3
 		Vector2 node = kong.Node.Transform.position, from = node;
 		Vector2 pull = Vector2.zero;
 		for (int i = 0; i < 3; i++)	// the kong leaves from where it is pulled to: aim from there
 		{
 			float dx = target.x - from.x, dy = target.y - from.y;
-			float angle = Mathf.Atan((SPEED * SPEED - Mathf.Sqrt(SPEED * SPEED * SPEED * SPEED - GRAVITY * (GRAVITY * dx * dx + 2f * dy * SPEED * SPEED))) / (GRAVITY * Mathf.Abs(dx)));
+			float angle = Mathf.Atan((SPEED * SPEED - Mathf.Sqrt(Mathf.Max(0f, SPEED * SPEED * SPEED * SPEED - GRAVITY * (GRAVITY * dx * dx + 2f * dy * SPEED * SPEED)))) / (GRAVITY * Mathf.Abs(dx)));
 			Vector2 dir = new Vector2(Mathf.Sign(dx) * Mathf.Cos(angle), Mathf.Sin(angle));
 			pull = node - dir * (0.5f + (SPEED - 10f) / 20f * 2.5f);
 			from = pull;
@@ -63,7 +65,7 @@ public class JobsCharacterTests
 
 		Game.UI.Title.OnClickedCharacterSelect();
 		Engine.Run(60);
-		Sling(Find(GORILLA), Game.Level.GetStartNode().Transform.position + Vector3.down * 1.5f);	// into the start node's reach (2) from below
+		Sling(Find(GORILLA), Game.Level.GetStartNode().Transform.position);
 
 		Assert.Equal(GameStateNormalGame.ID, Game.State.CurrentStateID);
 		Assert.Equal(GORILLA, Game.Save.GetStringValue(GameSave.KeyString.SELECTED_CHAR));
@@ -136,6 +138,34 @@ public class JobsCharacterTests
 		Assert.Equal(GameStateNormalGame.ID, Game.State.CurrentStateID);
 		Assert.Equal(MAGIC_ORB, Game.Save.GetStringValue(GameSave.KeyString.SELECTED_CHAR));
 		Assert.True(Game.Player.IsOnStartNode());
+		Assert.Empty(Engine.Errors);
+	}
+
+	// Job 14: with a Kong Me kong (its first accessory won), the player opens customize on the custom page, slings the
+	// kong onto the customize node, puts an accessory on it and closes: the kong drops back to its slot, the look saved.
+	[Fact]
+	public void CustomizingAKongMeKongSavesItsAccessory()
+	{
+		Boot();
+		Game.CustomCharacters.UnlockAccessory("accessoryTop0");
+		Game.UI.Title.OnClickedCharacterSelect();
+		Engine.Run(60);
+		Game.UI.CharacterSelect.m_buttonRight.onClick.Invoke();
+		Engine.Run(60);
+		CharacterBase kong = Find(CUSTOM);
+
+		Game.UI.CharacterSelect.OnCustomize();
+		Engine.Run(60);
+		Sling(kong, Game.Level.GetCustomizeNode().Transform.position);
+		Assert.Equal(GameStateCustomize.ID, Game.State.CurrentStateID);
+		Assert.Equal("tplCustomize", kong.Node.Template.Id);
+		Game.UI.Customize.OnChangeTopAccessory(true);
+		Game.UI.CharacterSelect.OnCustomize();
+		Engine.Run(120);
+
+		Assert.Equal(GameStateCharSelect.ID, Game.State.CurrentStateID);
+		Assert.Equal("tplCharSelect", kong.Node.Template.Id);
+		Assert.Equal("accessoryTop0", CustomCharacterManager.CharacterDefinition.Load(CustomCharacterManager.CustomCharacterSlot.CUSTOM_0).accessory0);
 		Assert.Empty(Engine.Errors);
 	}
 }
