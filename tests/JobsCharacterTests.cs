@@ -141,24 +141,31 @@ public class JobsCharacterTests
 		Assert.Empty(Engine.Errors);
 	}
 
-	// Job 14: with a Kong Me kong (its first accessory won), the player opens customize on the custom page, slings the
-	// kong onto the customize node, puts an accessory on it and closes: the kong drops back to its slot, the look saved.
-	[Fact]
-	public void CustomizingAKongMeKongSavesItsAccessory()
+	// With a Kong Me kong (its first accessory won), the player opens customize on the custom page and slings the kong
+	// onto the customize node.
+	static CharacterBase CustomizeKong()
 	{
-		Boot();
 		Game.CustomCharacters.UnlockAccessory("accessoryTop0");
 		Game.UI.Title.OnClickedCharacterSelect();
 		Engine.Run(60);
 		Game.UI.CharacterSelect.m_buttonRight.onClick.Invoke();
 		Engine.Run(60);
 		CharacterBase kong = Find(CUSTOM);
-
 		Game.UI.CharacterSelect.OnCustomize();
 		Engine.Run(60);
 		Sling(kong, Game.Level.GetCustomizeNode().Transform.position);
+		return kong;
+	}
+
+	// Job 14: the kong on the customize node gets an accessory; closing customize, it drops back to its slot, its look saved.
+	[Fact]
+	public void CustomizingAKongMeKongSavesItsAccessory()
+	{
+		Boot();
+		CharacterBase kong = CustomizeKong();
 		Assert.Equal(GameStateCustomize.ID, Game.State.CurrentStateID);
 		Assert.Equal("tplCustomize", kong.Node.Template.Id);
+
 		Game.UI.Customize.OnChangeTopAccessory(true);
 		Game.UI.CharacterSelect.OnCustomize();
 		Engine.Run(120);
@@ -166,6 +173,33 @@ public class JobsCharacterTests
 		Assert.Equal(GameStateCharSelect.ID, Game.State.CurrentStateID);
 		Assert.Equal("tplCharSelect", kong.Node.Template.Id);
 		Assert.Equal("accessoryTop0", CustomCharacterManager.CharacterDefinition.Load(CustomCharacterManager.CustomCharacterSlot.CUSTOM_0).accessory0);
+		Assert.Empty(Engine.Errors);
+	}
+
+	// Job 15: the player takes face photos and records a voice, but denies the camera and microphone: each asks
+	// for the permission, then explains why with a way to the settings; no photo or sound is kept.
+	[Fact]
+	public void FaceAndVoiceWithoutPermissionAskThenExplainAndKeepNothing()
+	{
+		Boot();
+		CharacterBase kong = CustomizeKong();
+
+		Game.UI.Customize.OnPhotoMode();
+		Game.UI.Customize.OnTakeFacePic();
+		Engine.Run(60);
+		Assert.Contains("requestPermissions:android.permission.CAMERA", Prime31.EtceteraAndroid.Calls);
+		Assert.NotNull(Prime31.EtceteraAndroid.AlertButtons);
+		Prime31.EtceteraAndroid.TestPressAlertButton(Prime31.EtceteraAndroid.AlertButtons[1]);	// cancel
+
+		Game.UI.Customize.OnSoundMode();
+		Game.UI.Customize.OnRecordSound();
+		Engine.Run(60);
+		Assert.Contains("requestPermissions:android.permission.RECORD_AUDIO", Prime31.EtceteraAndroid.Calls);
+		Assert.NotNull(Prime31.EtceteraAndroid.AlertButtons);
+
+		CustomCharacterManager.CharacterDefinition definition = kong.Template.GetCustomDefinition();
+		Assert.False(definition.HasExpressionPhoto(CustomCharacterManager.FaceType.IDLE0));
+		Assert.Null(definition.GetExpressionSound(CustomCharacterManager.SoundType.VOCAL0));
 		Assert.Empty(Engine.Errors);
 	}
 }
