@@ -25,6 +25,8 @@ static class Content
 	const string SET_PREMIUM = "premium";
 	const string PREMIUM_CHARACTER = "magicOrb";
 	const string PRODUCT_RANDOM = "com.torlavan.sling.random";
+	// The Kong Me bundle: a product for each count of custom slots still locked (1 to 4).
+	const string PRODUCT_KONG_ME = "com.torlavan.sling.kongme";
 
 	// Builds every prefab and registers the Resources; returns the scene's Main object (a prefab to instantiate).
 	public static Component Build()
@@ -82,7 +84,8 @@ static class Content
 				"m_nonCharacterPrizes", List("OfferManager+NonCharacterPrizeRecord", New("OfferManager+NonCharacterPrizeRecord", "m_prizeId", PRIZE_COINS)),
 				"m_multiDayPrizes", List("OfferManager+MultiDayPrize", New("OfferManager+MultiDayPrize", "m_id", "multiDayCoins", "m_totalStarsMaximum", int.MaxValue, "m_rewardAmount", 100)),
 				"m_purchaseScreenOffers", List("OfferManager+CoinScreenOffer", New("OfferManager+CoinScreenOffer", "m_id", COIN_OFFER, "m_costProductId", PRODUCT_COINS, "m_rewardAmount", 500)),
-				"m_bundleCustomCharacters", New("OfferManager+OfferCustomKongs", "m_productIDPrefix", "com.torlavan.sling.kongme"),	// its products' prefix
+				"m_bundleCustomCharacters", New("OfferManager+OfferCustomKongs", "m_id", "kongMeBundle", "m_productIDPrefix", PRODUCT_KONG_ME,	// its products' prefix
+					"m_productIds", new[] { PRODUCT_KONG_ME + "1", PRODUCT_KONG_ME + "2", PRODUCT_KONG_ME + "3", PRODUCT_KONG_ME + "4" }),	// by the custom slots still locked
 				"m_themeOffers", List("OfferManager+ThemeOffer", New("OfferManager+ThemeOffer", "m_id", THEME, "m_theme", defaultTheme, "m_isFreePurchase", true),
 					New("OfferManager+ThemeOffer", "m_id", THEME_EARTH, "m_costProductId", PRODUCT_EARTH, "m_theme", earth)),
 				"m_bundleRandom", New("OfferManager+OfferBundle", "m_id", "randomBundle", "m_costProductId", PRODUCT_RANDOM, "m_character", PREMIUM_CHARACTER),
@@ -129,7 +132,11 @@ static class Content
 		Set(settings, "m_skus", List("StoreSettings+SkuProducts", New("StoreSettings+SkuProducts", "m_products", List("StoreSettings+Product",
 			New("StoreSettings+Product", "m_productId", PRODUCT_COINS, "m_title", "500 Coins", "m_price", "$0.99", "m_priceValue", 0.99f, "m_consumable", true),
 			New("StoreSettings+Product", "m_productId", PRODUCT_RANDOM, "m_title", "Random Kong", "m_price", "$1.99", "m_priceValue", 1.99f),
-			New("StoreSettings+Product", "m_productId", PRODUCT_EARTH, "m_title", "Earth Theme", "m_price", "$1.99", "m_priceValue", 1.99f)))));
+			New("StoreSettings+Product", "m_productId", PRODUCT_EARTH, "m_title", "Earth Theme", "m_price", "$1.99", "m_priceValue", 1.99f),
+			New("StoreSettings+Product", "m_productId", PRODUCT_KONG_ME + "1", "m_title", "Kong Me", "m_price", "$0.99", "m_priceValue", 0.99f),
+			New("StoreSettings+Product", "m_productId", PRODUCT_KONG_ME + "2", "m_title", "Kong Me", "m_price", "$1.99", "m_priceValue", 1.99f),
+			New("StoreSettings+Product", "m_productId", PRODUCT_KONG_ME + "3", "m_title", "Kong Me", "m_price", "$2.99", "m_priceValue", 2.99f),
+			New("StoreSettings+Product", "m_productId", PRODUCT_KONG_ME + "4", "m_title", "Kong Me", "m_price", "$3.99", "m_priceValue", 3.99f)))));
 		return settings;
 	}
 

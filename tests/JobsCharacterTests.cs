@@ -202,4 +202,30 @@ public class JobsCharacterTests
 		Assert.Null(definition.GetExpressionSound(CustomCharacterManager.SoundType.VOCAL0));
 		Assert.Empty(Engine.Errors);
 	}
+
+	// Job 16: on the custom page the player opens the Kong Me bundle and buys it, but the store answers unpaid:
+	// no slot or accessory is unlocked.
+	[Fact]
+	public void UnpaidKongMeBundleUnlocksNoSlots()
+	{
+		Boot();
+		Game.CustomCharacters.UnlockAccessory("accessoryTop0");
+		Game.Save.FirstTimeEvents.RegisterTutorialEvent(HintDefines.DONE_CUSTOMIZE_UNLOCK);	// the unlock hint has been seen
+		Game.UI.Title.OnClickedCharacterSelect();
+		Engine.Run(60);
+		Game.UI.CharacterSelect.m_buttonRight.onClick.Invoke();
+		Engine.Run(60);
+
+		Game.UI.CharacterSelect.OnUnlock();
+		Engine.Run(30);
+		Assert.True(Game.UI.CustomBundle.IsShowing());
+		Assert.Equal("$2.99", ((UnityEngine.UI.Text)typeof(UICustomBundle).GetField("m_price", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Game.UI.CustomBundle)).text);	// three slots locked
+		Game.UI.CustomBundle.OnPurchaseBundle();
+		Engine.Run(60);
+
+		Assert.Equal(3, Game.CustomCharacters.GetNumLockedCustoms());
+		Assert.Equal(1, Game.CustomCharacters.GetNumUnlockedAccessories());
+		Assert.False(Game.Inventory.IsCharacterUnlocked("custom1"));
+		Assert.Empty(Engine.Errors);
+	}
 }
