@@ -267,6 +267,8 @@ static class Content
 	{
 		Component carousel = Make("CharacterPages", "carousel", level);
 		carousel.transform.localPosition = new Vector3(0f, -3f, 0f);
+		foreach (string text in new[] { "m_screenieTextName", "m_screenieTextInfo" })	// the photo's set name and count, outlined
+			((Component)Get(carousel, text)).gameObject.AddComponent<Outline>();
 		return carousel;
 	}
 

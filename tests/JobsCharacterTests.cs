@@ -228,4 +228,24 @@ public class JobsCharacterTests
 		Assert.False(Game.Inventory.IsCharacterUnlocked("custom1"));
 		Assert.Empty(Engine.Errors);
 	}
+
+	// Job 17: in character select the player takes a photo of the kongs and shares it: the share sheet gets the
+	// picture as a PNG and the game's message.
+	[Fact]
+	public void CharacterSelectPhotoIsSharedAsAPngWithItsMessage()
+	{
+		Boot();
+		Game.UI.Title.OnClickedCharacterSelect();
+		Engine.Run(60);
+
+		Game.UI.CharacterSelect.TakeScreenie();
+		Engine.Run(60);
+		Assert.True(Game.UI.PhotoDialog.IsOpen());
+		Game.UI.PhotoDialog.SharePhoto();
+
+		StuckPixel.SPAndroidShare.Share share = Assert.Single(StuckPixel.SPAndroidShare.Shared);
+		Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, share.image[..4]);
+		Assert.Equal("I have 1 of 5 kongs in the Jungle set! http://share.example/game", share.text);
+		Assert.Empty(Engine.Errors);
+	}
 }
