@@ -44,19 +44,43 @@ static class Content
 		finally { Engine.BuildingPrefabs = false; }
 	}
 
-	// Master Audio's sound groups (a child per sound, with one variation carrying a blank clip): the sounds heard on the way to the title, the dialog's and a live event's (frenzy countdown and whistle).
-	static readonly string[] SOUNDS = { "coinTally", "gameSling", "uiGank", "uiMenuFader", "characterRollover", "menuWhoosh", "menuWhooshOut", "basicConfetti", "seasonalFanfare", "uiPachinkoNoPrize", "whistle" };
+	// Master Audio's sound groups (a child per sound, with one variation carrying a blank clip): every sound the game
+	// names (SoundDefines, the fields named for a sound) and the ones its code plays by a literal name.
+	static readonly string[] SOUNDS = { "uiButtonDown", "uiButtonUp", "uiButtonClick", "uiButtonPop", "uiPachinkoNoPrize", "uiGank", "menuWhoosh", "menuWhooshOut",
+		"menuBounce", "whooshShort", "whistle", "uiRevive", "revivePress", "luckySlingWin", "luckySlingSpawn", "headStartLaunch", "headStartOn", "deathFall",
+		"characterRollover", "carnivalConfetti", "booster", "megaSling", "pachinkoRollUp", "pachinkoLaunch" };
 
 	static Component MasterAudioPrefab()
 	{
 		GameObject audio = NewObject("MasterAudio", null, false);
-		foreach (string sound in SOUNDS)
+		foreach (string sound in Names("sound", SOUNDS, T("SoundDefines")))
 		{
 			GameObject variation = NewObject(sound, NewObject(sound, audio.transform, false).transform, false);
 			variation.AddComponent<AudioSource>().clip = new AudioClip { name = sound };
 			variation.AddComponent(T("DarkTonic.MasterAudio.SoundGroupVariation"));
 		}
 		return Make("DarkTonic.MasterAudio.MasterAudio", audio);
+	}
+
+	// The names the game gives things of a kind: the literal ones, every constant of its defines classes, and the
+	// constants and initial values of its classes' string fields named for the kind (e.g. m_soundGrab = "gameGrab").
+	static System.Collections.Generic.List<string> Names(string kind, string[] literal, params System.Type[] defines)
+	{
+		System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>(literal);
+		foreach (System.Type t in T("Game").Assembly.GetTypes())
+		{
+			object made = null;
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (f.FieldType != typeof(string) || (f.IsStatic && !f.IsLiteral) || (System.Array.IndexOf(defines, t) < 0 && f.Name.IndexOf(kind, System.StringComparison.OrdinalIgnoreCase) < 0)) continue;
+				if (!f.IsStatic && made == null && !t.IsAbstract && !t.ContainsGenericParameters && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null) != null)
+					made = System.Activator.CreateInstance(t, true);
+				if (!f.IsStatic && made == null) continue;
+				string name = (string)(f.IsLiteral ? f.GetRawConstantValue() : f.GetValue(made));
+				if (name != null && System.Text.RegularExpressions.Regex.IsMatch(name, "^[A-Za-z]\\w*$") && !names.Contains(name)) names.Add(name);
+			}
+		}
+		return names;
 	}
 
 	static Component GamePrefab()
@@ -129,6 +153,7 @@ static class Content
 				Make("CharacterTemplate", PRIZE_COINS, null, "m_name", "PRIZE/COINS", "m_prizeBonus", System.Enum.Parse(T("NonCharacterPrizes"), "COINS"), "m_prizeBonusCount", 50)),
 			EntityClass(CharacterPrefab("characterCustom", "CharacterCustom", "CharacterFaceCustom"), CustomTemplates()),
 			EntityClass(CoinPrefab(), Make("CollectibleTemplate", "tplCoin", null)),
+			EntityClass(GibPrefab(), Make("GibTemplate", "gibs", null)),	// a dead kong's pieces (each kong's m_gibs is a blank "gibs" template)
 			EntityClass(GrabNodePrefab(),
 				Make("GrabNodeTemplate", "tplStart", null, "m_retracts", false, "m_autoExtends", false, "m_hangTime", 0f),
 				Make("GrabNodeTemplate", "tplRegular", null),
@@ -290,12 +315,26 @@ static class Content
 		return chunk;
 	}
 
-	// The particles a run shows (blank): grabbing a node, a node's dust, deaths, the head start, a revive.
+	// A gib: a sprite with a body that flies off and is gone after its lifetime.
+	static Component GibPrefab()
+	{
+		GameObject gib = NewObject("gib", null, false);
+		gib.AddComponent<SpriteRenderer>();
+		gib.AddComponent<Rigidbody2D>();
+		gib.AddComponent<CircleCollider2D>();
+		return Make("Gib", gib);
+	}
+
+	// The particles the game spawns (blank): ParticleDefines, the fields named for a particle, and literal names
+	// (a node's dust, revives, the pachinko's flash, the lucky sling's coins, the coin monkeys, a new best).
+	static readonly string[] PARTICLES = { "nodeDust", "revive", "reviveStartUI", "pachinkoFlash", "luckySlingCoins", "coinMonkey", NEW_BEST_PARTICLE };
+	const string NEW_BEST_PARTICLE = "newBest";
+
 	static object RunParticles()
 	{
-		string[] ids = { "grabNodeSnap", "nodeDust", "explosion", "headStartFlame", "revive", "reviveStartUI" };
-		object[] pools = new object[ids.Length];
-		for (int i = 0; i < ids.Length; i++)
+		System.Collections.Generic.List<string> ids = Names("particle", PARTICLES, T("ParticleDefines"));
+		object[] pools = new object[ids.Count];
+		for (int i = 0; i < ids.Count; i++)
 		{
 			GameObject particle = NewObject(ids[i], null, false);
 			particle.AddComponent<ParticleSystem>();
@@ -312,7 +351,11 @@ static class Content
 		GameObject results = NewObject("results", ui, true);
 		GameObject fader = NewObject("fader", results.transform, true);
 		fader.AddComponent<Image>();
-		return Make("UIResultsEndless", results, "m_fader", fader.transform);
+		Component made = Make("UIResultsEndless", results, "m_fader", fader.transform, "m_newBestParticle", NEW_BEST_PARTICLE);
+		Component frenzy = (Component)Get(made, "m_resultsFrenzyPanel");	// the frenzy's panel and each kind's icons, hidden until a frenzy's results show them
+		foreach (string hidden in new[] { "m_frenzyPanel", "m_reviveIcons", "m_boostIcons", "m_coinIcons" })
+			((GameObject)Get(frenzy, hidden)).SetActive(false);
+		return made;
 	}
 
 	// The UI prefab: its screens and the dialog are children, hidden until shown (UI.Init shows the title); the fader covers the screen.
@@ -326,6 +369,7 @@ static class Content
 		Component made = Make("UI", ui, "m_fader", fader.transform, "m_results", Results(ui.transform));
 		Button language = (Button)Get(Get(made, "m_languageSelect"), "m_languageButtonPrefab");
 		NewObject("label", language.transform, true).AddComponent<Text>();	// the language's name on its button
+		Set(Get(made, "m_scoreboard"), "m_beatSelfParticle", NEW_BEST_PARTICLE, "m_beatFriendParticle", NEW_BEST_PARTICLE);
 		Component dialog = (Component)Get(made, "m_dialog");
 		for (int i = 0; i < 3; i++)	// the dialog's buttons: each with its label, in a holder of its own (the dialog hides an unused button's holder)
 		{

@@ -196,7 +196,7 @@ public class JobsStoreTests
 		foreach (string id in new[] { "custom0", "custom1", "custom2", "custom3" }) Game.Inventory.UnlockCharacter(id);	// five kongs: the daily challenge is open
 		DateTime rollover = DateTime.Today.AddDays(3).AddHours(12);
 		long endTime = (long)(rollover.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;
-		PlayFabServer.TitleData["dailyChallenge"] = "{\"seed\":7,\"scoreTarget\":\"daily7\",\"endTime\":" + endTime + "}";
+		PlayFabServer.TitleData["dailyChallenge"] = "{\"seed\":7,\"scoreTarget\":\"daily7\",\"cats\":[\"basic\"],\"endTime\":" + endTime + "}";
 		PlayFabServer.TitleData["dailyChallengeNext"] = "{\"seed\":8,\"scoreTarget\":\"daily8\",\"endTime\":" + (endTime + 86400000L) + "}";
 		Game.Backend.DoFirstLoginWithoutFacebook();
 		Engine.Run(10);

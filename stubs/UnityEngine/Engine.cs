@@ -33,8 +33,9 @@ namespace UnityEngine
 			return obj;
 		}
 
-		// The player going to the background and back: OnApplicationPause(paused) / OnApplicationFocus(focused) to every behaviour.
-		public static void Pause(bool paused) { SendToAll("OnApplicationPause", paused); }
+		// The player going to the background and back: OnApplicationPause(paused) / OnApplicationFocus(focused) to every behaviour;
+		// on pausing, PlayerPrefs are written to disk like Unity's player does on Android.
+		public static void Pause(bool paused) { SendToAll("OnApplicationPause", paused); if (paused) PlayerPrefs.Save(); }
 		public static void Focus(bool focused) { SendToAll("OnApplicationFocus", focused); }
 
 		internal static void SendToAll(string message, params object[] args)
