@@ -165,9 +165,9 @@ public class JobsOnlineTests
 		Assert.Empty(Engine.Errors);
 	}
 
-	// Job 32: a frenzy event goes live after its intro: READY, the title's menus hidden, the normal game forced; when
-	// its time is up (the event's clock is the device's) the frenzy ends, the menus come back and the run is ended
-	// for the frenzy's results.
+	// Job 32: a frenzy event goes live after its intro: READY, the title's menus hidden, the normal game forced; the
+	// kong climbs for coins; when its time is up (the event's clock is the device's) the frenzy ends, the menus come
+	// back and the run is ended for the frenzy's results, which show the coins collected.
 	[Fact]
 	public void FrenzyEventGoesLiveAndEndsOnItsClock()
 	{
@@ -176,7 +176,7 @@ public class JobsOnlineTests
 		LiveEventManager.EventDefinition frenzy = JsonUtility.FromJson<LiveEventManager.EventDefinition>(LiveEventJson("frenzy"));
 		frenzy.specialMode = "frenzy";
 		frenzy.frenzyType = "COINS";
-		frenzy.frenzyDurationSeconds = 1f;
+		frenzy.frenzyDurationSeconds = 3f;
 		PlayFabServer.TitleData["liveEvent"] = JsonUtility.ToJson(frenzy);
 		LogIn();
 		Game.UI.Title.OnShowEvent();
@@ -186,12 +186,27 @@ public class JobsOnlineTests
 		Assert.True(Game.LiveEvents.IsFrenzyActive());
 		Assert.False(menus.activeSelf);
 		Assert.Equal(GameStateNormalGame.ID, Game.State.CurrentStateID);
+		Assert.True(JobsRunTests.RunUntil(JobsRunTests.OnStartNode));
+		JobsRunTests.Climb(3);	// the coins between the nodes
+		int coins = Game.Inventory.SessionCoins;
+		Assert.True(coins > 0);
 		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-		while (Game.LiveEvents.IsFrenzyActive() && clock.Elapsed.TotalSeconds < 5) Engine.Frame();
+		while (Game.LiveEvents.IsFrenzyActive() && clock.Elapsed.TotalSeconds < 10) { Engine.Frame(); System.Threading.Thread.Sleep(20); }	// the game's time no faster than the device's: the kong still hangs
 		Engine.Run(60);
 
 		Assert.False(Game.LiveEvents.IsFrenzyActive());
 		Assert.True(menus.activeSelf);
 		Assert.True(Game.Player.IsDead);
+
+		// the results show the frenzy's panel with the coins it collected, instead of the score
+		Engine.Run(300);
+		object results = Get(Game.UI, "m_results");
+		object panel = typeof(UIResults).GetField("m_resultsFrenzyPanel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(results);
+		Assert.True(((GameObject)Get(panel, "m_frenzyPanel")).activeInHierarchy);
+		Assert.Equal("You collected " + coins + " coins!", ((Text)Get(panel, "m_frenzyAmountText")).text);
+		Assert.True(((GameObject)Get(panel, "m_coinIcons")).activeSelf);
+		Assert.False(((GameObject)Get(panel, "m_reviveIcons")).activeSelf);
+		Assert.False(((GameObject)Get(panel, "m_scorePanel")).activeSelf);
+		Assert.Empty(Engine.Errors);
 	}
 }

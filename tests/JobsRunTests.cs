@@ -25,13 +25,13 @@ public class JobsRunTests
 	static UIResults Results { get { return (UIResults)Get(Game.UI, "m_results"); } }
 	static UIPause Pause { get { return (UIPause)Get(Game.UI, "m_pause"); } }
 
-	static bool RunUntil(Func<bool> done, int frames = 600)
+	internal static bool RunUntil(Func<bool> done, int frames = 600)
 	{
 		for (int i = 0; i < frames && !done(); i++) Engine.Frame();
 		return done();
 	}
 
-	static bool OnStartNode() { return Game.Player != null && Game.Player.IsOnStartNode() && Game.State.IsReady && Game.State.CurrentState.Settled; }
+	internal static bool OnStartNode() { return Game.Player != null && Game.Player.IsOnStartNode() && Game.State.IsReady && Game.State.CurrentState.Settled; }
 
 	// Boots to the title and waits for the kong to hang on the start node.
 	static void Boot()
@@ -56,7 +56,7 @@ public class JobsRunTests
 	}
 
 	// Slings up from node to node.
-	static void Climb(int nodes)
+	internal static void Climb(int nodes)
 	{
 		for (int i = 0; i < nodes; i++)
 		{
