@@ -108,12 +108,15 @@ static class Content
 				"m_themes", List("ThemeTemplate", Make("ThemeTemplate", THEME, null, "m_displayName", "THEME/DEFAULT", "m_path", THEME_PATH), earth)));
 	}
 
-	// The offers at the end of a run: a coin pack to buy (the only one valid online once the store is up).
+	// The offers at the end of a run: a coin pack to buy (the only one valid online once the store is up), and coins
+	// for watching an ad (offered only when an ad is ready, then the likeliest).
 	static object EndSessionOffers()
 	{
 		return List("OfferManager+Offer",
 			New("OfferManager+Offer", "m_id", "coinPackOffer", "m_cost", Enum("OfferManager+OfferCostType", "PURCHASE"), "m_reward", Enum("OfferManager+OfferRewardType", "GET_COINS"),
-				"m_costProductId", PRODUCT_COINS, "m_rewardAmount", 500));
+				"m_costProductId", PRODUCT_COINS, "m_rewardAmount", 500),
+			New("OfferManager+Offer", "m_id", "coinsForAd", "m_cost", Enum("OfferManager+OfferCostType", "WATCH_AD"), "m_reward", Enum("OfferManager+OfferRewardType", "GET_COINS"),
+				"m_rewardAmount", 50, "m_chance", New("RegrowthSelectionParams", "m_maxChance", 100f)));
 	}
 
 	static object Enum(string type, string value) { return System.Enum.Parse(T(type), value); }

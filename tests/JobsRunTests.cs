@@ -22,7 +22,7 @@ public class JobsRunTests
 		throw new ArgumentException(field);
 	}
 
-	static UIResults Results { get { return (UIResults)Get(Game.UI, "m_results"); } }
+	internal static UIResults Results { get { return (UIResults)Get(Game.UI, "m_results"); } }
 	static UIPause Pause { get { return (UIPause)Get(Game.UI, "m_pause"); } }
 
 	internal static bool RunUntil(Func<bool> done, int frames = 600)
@@ -66,7 +66,7 @@ public class JobsRunTests
 	}
 
 	// A sideways sling misses every node; the kong falls out of the view and the run ends on the results.
-	static void Fall()
+	internal static void Fall()
 	{
 		Sling(30f);
 		Assert.True(RunUntil(() => Results.IsShowing()));

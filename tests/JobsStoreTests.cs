@@ -188,6 +188,32 @@ public class JobsStoreTests
 	}
 	#endregion
 
+	#region 23 ads
+	// No ad is ever ready: a run long enough for an end-of-run offer ends without the offer of coins for an ad (the
+	// coin pack is made instead), and the results lead back to the title with the run's coins only.
+	[Fact]
+	public void WithNoAdReadyARunEndsWithoutTheAdOfferAndGrantsOnlyItsCoins()
+	{
+		Boot();
+		int coins = Game.Inventory.TotalCoins;
+		Assert.True(JobsRunTests.RunUntil(JobsRunTests.OnStartNode));
+		JobsRunTests.Climb(1);
+		Game.Stats.AdjustStat("sessions", 2f, true);	// a player past the first runs and the first Lucky Sling
+		Game.Save.FirstTimeEvents.RegisterTutorialEvent("firstPrizeWheel");
+		while (Game.State.Score.Distance <= 40) JobsRunTests.Climb(1);
+		JobsRunTests.Fall();
+		Engine.Run(60 * 12);
+		Assert.Equal("coinPackOffer", Game.Offers.GetCurrentOffer().Id);
+
+		int sessionCoins = Game.Inventory.SessionCoins;
+		JobsRunTests.Results.OnClickedRetry();
+		Assert.True(JobsRunTests.RunUntil(() => !JobsRunTests.Results.IsShowing() && Game.UI.Title.IsShowing()));
+		Assert.False(Game.AdManager.IsShowingRewardedVideo());
+		Assert.Equal(coins + sessionCoins, Game.Inventory.TotalCoins);
+		Assert.Empty(Engine.Errors);
+	}
+	#endregion
+
 	#region 36 notifications
 	[Fact]
 	public void LeavingTheAppSchedulesTheDailyChallengeRolloverReminderOnlyOnceAccepted()
