@@ -21,6 +21,10 @@ static class Content
 	const string THEME_EARTH = "themeEarth";
 	const string THEME = "themeDefault";
 	const string THEME_PATH = "Themes/Default/";
+	// Character select's premium page: the random "magic orb" kong bundle.
+	const string SET_PREMIUM = "premium";
+	const string PREMIUM_CHARACTER = "magicOrb";
+	const string PRODUCT_RANDOM = "com.torlavan.sling.random";
 
 	// Builds every prefab and registers the Resources; returns the scene's Main object (a prefab to instantiate).
 	public static Component Build()
@@ -30,6 +34,9 @@ static class Content
 		s_companions["UICollectable"] = new[] { typeof(Image) };
 		s_companions["UITimerText"] = new[] { typeof(Text) };
 		s_companions["GrabHandle"] = new[] { typeof(CircleCollider2D) };
+		// the title's statistics: the boards that rank the lowest first keep their lowest score (the daily challenge's times)
+		PlayFab.PlayFabServer.LowestIsBest = board => GameServicesDefines.GetLeaderboardComparison(
+			GameServicesDefines.GetIdFromPlatformLeaderboard(board, GameServices.GameServicesProvider.PLAYFAB)) == ComparisonType.LESS;
 		Engine.BuildingPrefabs = true;
 		try
 		{
@@ -88,6 +95,7 @@ static class Content
 		GameObject game = NewObject("Game", null, false);
 		Transform t = game.transform;
 		GameObject gameState = NewObject("gameState", t, false);
+		Component defaultTheme = Make("ThemeTemplate", THEME, null, "m_displayName", "THEME/DEFAULT", "m_path", THEME_PATH);	// free: character select's theme pages start on it
 		Component earth = Make("ThemeTemplate", THEME_EARTH, null, "m_displayName", "THEME/EARTH", "m_path", THEME_PATH);	// sold in the store
 		return Make("Game", game,
 			"m_version", 1,
@@ -99,13 +107,16 @@ static class Content
 				"m_multiDayPrizes", List("OfferManager+MultiDayPrize", New("OfferManager+MultiDayPrize", "m_id", "multiDayCoins", "m_totalStarsMaximum", int.MaxValue, "m_rewardAmount", 100)),
 				"m_purchaseScreenOffers", List("OfferManager+CoinScreenOffer", New("OfferManager+CoinScreenOffer", "m_id", COIN_OFFER, "m_costProductId", PRODUCT_COINS, "m_rewardAmount", 500)),
 				"m_bundleCustomCharacters", New("OfferManager+OfferCustomKongs", "m_productIDPrefix", "com.torlavan.sling.kongme"),	// its products' prefix
-				"m_themeOffers", List("OfferManager+ThemeOffer", New("OfferManager+ThemeOffer", "m_id", THEME_EARTH, "m_costProductId", PRODUCT_EARTH, "m_theme", earth)),
+				"m_themeOffers", List("OfferManager+ThemeOffer", New("OfferManager+ThemeOffer", "m_id", THEME, "m_theme", defaultTheme, "m_isFreePurchase", true),
+					New("OfferManager+ThemeOffer", "m_id", THEME_EARTH, "m_costProductId", PRODUCT_EARTH, "m_theme", earth)),
+				"m_bundleRandom", New("OfferManager+OfferBundle", "m_id", "randomBundle", "m_costProductId", PRODUCT_RANDOM, "m_character", PREMIUM_CHARACTER),
 				"m_endSessionOffers", EndSessionOffers()),
 			"m_storeSettings", StoreSettings(),
 			"m_gameState", Make("GameStateMachine", gameState, "m_states", States(gameState.transform)),
 			"m_inventory", Make("Inventory", "inventory", t,
-				"m_characterSets", List("CharacterSet", New("CharacterSet", "m_id", SET, "m_displayName", "CHAR/SET_JUNGLE"), New("CharacterSet", "m_id", SET_CUSTOM, "m_displayName", "CHAR/SET_CUSTOM")),
-				"m_themes", List("ThemeTemplate", Make("ThemeTemplate", THEME, null, "m_displayName", "THEME/DEFAULT", "m_path", THEME_PATH), earth)));
+				"m_characterSets", List("CharacterSet", New("CharacterSet", "m_id", SET, "m_displayName", "CHAR/SET_JUNGLE"), New("CharacterSet", "m_id", SET_CUSTOM, "m_displayName", "CHAR/SET_CUSTOM"),
+					New("CharacterSet", "m_id", SET_PREMIUM, "m_displayName", "CHAR/SET_PREMIUM")),
+				"m_themes", List("ThemeTemplate", defaultTheme, earth)));
 	}
 
 	// The offers at the end of a run: a coin pack to buy (the only one valid online once the store is up), and coins
@@ -127,7 +138,7 @@ static class Content
 		Object settings = (Object)System.Activator.CreateInstance(T("StoreSettings"));
 		Set(settings, "m_skus", List("StoreSettings+SkuProducts", New("StoreSettings+SkuProducts", "m_products", List("StoreSettings+Product",
 			New("StoreSettings+Product", "m_productId", PRODUCT_COINS, "m_title", "500 Coins", "m_price", "$0.99", "m_priceValue", 0.99f, "m_consumable", true),
-			New("StoreSettings+Product", "m_productId", "com.torlavan.sling.random", "m_title", "Random Kong", "m_price", "$1.99", "m_priceValue", 1.99f),
+			New("StoreSettings+Product", "m_productId", PRODUCT_RANDOM, "m_title", "Random Kong", "m_price", "$1.99", "m_priceValue", 1.99f),
 			New("StoreSettings+Product", "m_productId", PRODUCT_EARTH, "m_title", "Earth Theme", "m_price", "$1.99", "m_priceValue", 1.99f)))));
 		return settings;
 	}
@@ -149,24 +160,35 @@ static class Content
 			EntityClass(CharacterPrefab("character", "Character", "CharacterFace"), 
 				Make("CharacterTemplate", DEFAULT_CHARACTER, null, "m_name", "CHAR/MONKEY", "m_characterSet", SET),
 				// four more jungle kongs: the daily challenge opens to a player who owns five
-				Make("CharacterTemplate", "gorilla", null, "m_name", "CHAR/GORILLA", "m_characterSet", SET),
+				Hat(Make("CharacterTemplate", "gorilla", null, "m_name", "CHAR/GORILLA", "m_characterSet", SET), "westBase"),
 				Make("CharacterTemplate", "baboon", null, "m_name", "CHAR/BABOON", "m_characterSet", SET),
 				Make("CharacterTemplate", "gibbon", null, "m_name", "CHAR/GIBBON", "m_characterSet", SET),
 				Make("CharacterTemplate", "lemur", null, "m_name", "CHAR/LEMUR", "m_characterSet", SET),
+				Make("CharacterTemplate", PREMIUM_CHARACTER, null, "m_name", "CHAR/MAGIC_ORB", "m_characterSet", SET_PREMIUM, "m_occurrence", Enum("CharacterTemplate+OccurenceType", "PREMIUM")),
 				Make("CharacterTemplate", PRIZE_COINS, null, "m_name", "PRIZE/COINS", "m_prizeBonus", System.Enum.Parse(T("NonCharacterPrizes"), "COINS"), "m_prizeBonusCount", 50)),
 			EntityClass(CharacterPrefab("characterCustom", "CharacterCustom", "CharacterFaceCustom"), CustomTemplates()),
 			EntityClass(CoinPrefab(), Make("CollectibleTemplate", "tplCoin", null)),
 			EntityClass(GibPrefab(), Make("GibTemplate", "gibs", null)),	// a dead kong's pieces (each kong's m_gibs is a blank "gibs" template)
+			EntityClass(PrizeSpinnerPrefab(), Make("LevelPrizeSpinnerTemplate", "tplPrizeSpinner", null)),
+			EntityClass(PegPrefab()),
 			EntityClass(GrabNodePrefab(),
 				Make("GrabNodeTemplate", "tplStart", null, "m_retracts", false, "m_autoExtends", false, "m_hangTime", 0f),
 				Make("GrabNodeTemplate", "tplRegular", null),
 				Make("GrabNodeTemplate", "tplFast", null, "m_hangTime", 1.5f),
 				Make("GrabNodeTemplate", "tplFlying", null),
 				Make("GrabNodeTemplate", "tplFlyingFast", null, "m_hangTime", 1.5f),
-				Make("GrabNodeTemplate", "tplPrize", null, "m_isPrizeNode", true, "m_retracts", false),
-				Make("GrabNodeTemplate", "tplCharSelect", null, "m_isCharSelectNode", true, "m_retracts", false),
+				Make("GrabNodeTemplate", "tplPrize", null, "m_isPrizeNode", true, "m_retracts", false, "m_hangTime", 0f),	// a prize hangs until won
+				Make("GrabNodeTemplate", "tplCharSelect", null, "m_isCharSelectNode", true, "m_retracts", false, "m_hangTime", 0f),
+				// character select's nodes of locked kongs and of locked custom slots, and the customize screen's node
+				Make("GrabNodeTemplate", "tplCharSelectLocked", null, "m_isCharSelectNode", true, "m_retracts", false, "m_hangTime", 0f),
+				Make("GrabNodeTemplate", "tplProgress", null, "m_isCharSelectNode", true, "m_retracts", false, "m_hangTime", 0f),
+				Make("GrabNodeTemplate", "tplCustomize", null, "m_retracts", false, "m_hangTime", 0f),
 				Make("GrabNodeTemplate", "tplChallengeFirst", null),
-				Make("GrabNodeTemplate", "tplFinish", null, "m_hangTime", 0f))));
+				Make("GrabNodeTemplate", "tplFinish", null, "m_hangTime", 0f),
+				Make("GrabNodeTemplate", "tplCredits", null, "m_retracts", false, "m_autoExtends", false),	// a friend's kong hangs on it (challenge cards, credits)
+				Make("GrabNodeTemplate", "tplPrizeWon", null, "m_isPrizeNode", true, "m_retracts", false, "m_hangTime", 0f),
+				Make("GrabNodeTemplate", "tplLuckySlingLaunch", null, "m_retracts", false, "m_hangTime", 0f),	// the Lucky Sling's nodes hold the kong until the game lets go
+				Make("GrabNodeTemplate", "tplGamePrize", null, "m_retracts", false, "m_hangTime", 0f))));
 	}
 
 	// A grab node: its collider is a trigger tagged "Grab", what a flying character grabs.
@@ -176,6 +198,13 @@ static class Content
 		((Component)Get(node, "m_collider")).gameObject.tag = "Grab";
 		RunPhysics(node);
 		return node;
+	}
+
+	// A hat the template's kong can wear: its base object (named for the hat) on the template.
+	static Component Hat(Component template, string hatBase)
+	{
+		NewObject(hatBase, template.transform, false).AddComponent<SpriteRenderer>();
+		return template;
 	}
 
 	// The player-made characters' templates, one for each custom slot.
@@ -207,7 +236,8 @@ static class Content
 		Component scaler = Make("SquashAndStretch", "scaler", go.transform);
 		NewObject("sprites", scaler.transform, false);
 		Component character = Make(type, go, "m_face", Make(face, "face", go.transform), "m_playerScaler", scaler,
-			"m_jumpMapping", New("RangeNormaliser", "m_inputLower", 0.5f, "m_inputUpper", 3f, "m_outputLower", 10f, "m_outputUpper", 30f));	// pull distance to sling speed
+			"m_jumpMapping", New("RangeNormaliser", "m_inputLower", 0.5f, "m_inputUpper", 3f, "m_outputLower", 10f, "m_outputUpper", 30f),	// pull distance to sling speed
+			"m_jumpMappingPachinko", New("RangeNormaliser", "m_inputLower", 0.5f, "m_inputUpper", 3f, "m_outputLower", 2f, "m_outputUpper", 8f));	// the prize machine's launch: a hop over the pegs
 		Set(Get(character, "m_grabber"), "m_player", character);	// the grab handle drags its own character
 		((Component)Get(character, "m_grabber")).transform.localPosition = new Vector3(0f, 0f, -1f);	// in front of the grab node, it takes the pointer
 		return character;
@@ -223,15 +253,58 @@ static class Content
 		return Make("Level", level,
 			"m_spawnerPrefab", Make("LevelSpawnerNormal", "spawner", t,
 				"m_chunkStarting", Chunk("chunkStart", "tplStart", "tplRegular"),	// the start node and the first node a sling reaches
-				"m_chunkPrizeWheel", Chunk("chunkPrizeWheel", "tplStart"),	// the lucky sling's start (its wheel is job 9's content)
+				"m_chunkPrizeWheel", PrizeWheelChunk(),
 				"m_chunks", List("LevelChunk", WithCoin(Chunk("chunkNodes", "", ""))),
-				"m_chunksPachinko", List("LevelChunk", Chunk("chunkPachinko", "tplStart"))),
+				"m_chunksPachinko", List("LevelChunk", PachinkoChunk())),
 			"m_spawnerChallengePrefab", ChallengeSpawner(t),
 			"m_spawnerSubscriptionPrefab", Make("LevelSpawnerNormal", "spawnerSubscription", t),
 			"m_backgroundNormal", Background("backgroundNormal", t),
 			"m_backgroundPachinko", Background("backgroundPachinko", t),
-			"m_challengeColors", Make("ChallengeColors", "challengeColors", t, "m_colorSchemes", List("ChallengeColorDefines", New("ChallengeColorDefines"), New("ChallengeColorDefines"))));
+			"m_challengeColors", Make("ChallengeColors", "challengeColors", t, "m_colorSchemes", List("ChallengeColorDefines", New("ChallengeColorDefines"), New("ChallengeColorDefines"))),
+			"m_prizeRack", PrizeRack(t));
 	}
+
+	#region Prize machine and Lucky Sling
+	// The prize machine: the start node at the top, a peg below it and the rack's five prize slots (spawned by the rack)
+	// under the peg; a kong hopping off the start drops past the peg into the middle slot.
+	const float PRIZE_RACK_Y = -5f;
+
+	static Component PachinkoChunk()
+	{
+		Component chunk = Chunk("chunkPachinko", "tplStart");
+		Make("LevelPlaceholderGeneric", "peg", chunk.transform, "m_entityType", "pachinkoPeg").transform.localPosition = new Vector3(0f, PRIZE_RACK_Y / 2f, 0f);
+		return chunk;
+	}
+
+	static Component PrizeRack(Transform level)
+	{
+		Component rack = Make("CharacterPrizeRack", "prizeRack", level);
+		rack.transform.localPosition = new Vector3(0f, PRIZE_RACK_Y, 0f);
+		return rack;
+	}
+
+	// A peg: its collider (enabled once the kong is above it) and its lit front.
+	static Component PegPrefab()
+	{
+		GameObject peg = NewObject("pachinkoPeg", null, false);
+		peg.AddComponent<CircleCollider2D>();
+		return Make("ObstaclePachinkoPeg", peg);
+	}
+
+	// The Lucky Sling: the start node, the launch node above it and the prize wheel above that (its eight prize nodes
+	// turn on a radius of 3 around the wheel, the lowest 3 above the launch node).
+	static Component PrizeWheelChunk()
+	{
+		Component chunk = Chunk("chunkPrizeWheel", "tplStart", "tplLuckySlingLaunch");
+		Make("LevelPlaceholderGeneric", "prizeSpinner", chunk.transform, "m_entityType", "prizeSpinner", "m_entityTemplate", "tplPrizeSpinner").transform.localPosition = new Vector3(0f, 9.5f, 0f);
+		return chunk;
+	}
+
+	static Component PrizeSpinnerPrefab()
+	{
+		return Make("LevelPrizeSpinner", "prizeSpinner", null, "m_nodeType", "tplGamePrize");
+	}
+	#endregion
 
 	#region Daily challenge
 	// The daily challenge's spawner: its start (the base node, then the retracted first node of the run), one
@@ -361,6 +434,35 @@ static class Content
 		return made;
 	}
 
+	#region Pachinko
+	// The prize machine's screen: the heading, the coin counter and the results' parts each sit in a holder of their
+	// own that the screen shows, hides and slides (a part's parent is never the screen itself).
+	static Component PachinkoScreen(Transform ui)
+	{
+		GameObject pachinko = NewObject("pachinko", ui, true);
+		Transform t = pachinko.transform;
+		return Make("UIPachinko", pachinko,
+			"m_resultText", Held<Text>("heading", t), "m_totalCoins", Held("UITallyText", "totalCoinsHolder", t),
+			"m_bonusWinUI", Held<Text>("bonusWin", t), "m_totalAccessories", Held<Text>("accessories", t),
+			"m_equipButton", Held("UIButton", "equip", t), "m_shareButton", Held("UIButton", "share", t));
+	}
+
+	// The prize's picture: its name text carries the gradient and outline the picture recolours.
+	static void PrizeRender(Component ui)
+	{
+		GameObject name = ((Component)Get(Get(ui, "m_prizeRenderPrefab"), "m_characterName")).gameObject;
+		name.AddComponent(T("Gradient"));
+		name.AddComponent<Outline>();
+	}
+
+	static Component Held<C>(string holder, Transform parent) where C : Component
+	{
+		return NewObject(holder + "Part", NewObject(holder, parent, true).transform, true).AddComponent<C>();
+	}
+
+	static Component Held(string type, string holder, Transform parent) { return Make(type, holder + "Part", NewObject(holder, parent, true).transform); }
+	#endregion
+
 	// The UI prefab: its screens and the dialog are children, hidden until shown (UI.Init shows the title); the fader covers the screen.
 	static Component UIPrefab()
 	{
@@ -369,10 +471,12 @@ static class Content
 		fader.AddComponent<Image>();
 		fader.AddComponent<CanvasGroup>();
 		fader.SetActive(false);
-		Component made = Make("UI", ui, "m_fader", fader.transform, "m_results", Results(ui.transform));
+		Component made = Make("UI", ui, "m_fader", fader.transform, "m_results", Results(ui.transform), "m_pachinko", PachinkoScreen(ui.transform));
+		PrizeRender(made);
 		Button language = (Button)Get(Get(made, "m_languageSelect"), "m_languageButtonPrefab");
 		NewObject("label", language.transform, true).AddComponent<Text>();	// the language's name on its button
 		Set(Get(made, "m_scoreboard"), "m_beatSelfParticle", NEW_BEST_PARTICLE, "m_beatFriendParticle", NEW_BEST_PARTICLE);
+		CharacterSelect((Component)Get(made, "m_characterSelect"));
 		Component dialog = (Component)Get(made, "m_dialog");
 		for (int i = 0; i < 3; i++)	// the dialog's buttons: each with its label, in a holder of its own (the dialog hides an unused button's holder)
 		{
@@ -382,6 +486,9 @@ static class Content
 		}
 		Set(Get(Get(Get(made, "m_challengeTitle"), "m_leaderboard"), "m_tutorialInfo"), "m_tutorialStrings",	// the daily challenge's tutorial pages
 			new[] { "GAME/DAILY_TUTORIAL_0", "GAME/DAILY_TUTORIAL_1", "GAME/DAILY_TUTORIAL_2", "GAME/DAILY_TUTORIAL_3", null });
+		Component friendProfile = (Component)Get(Get(Get(made, "m_challengeTitle"), "m_leaderboard"), "m_friendProfile");
+		foreach (string button in new[] { "m_backButton", "m_sendChallengeButton", "m_continueButton" })	// the friend card shows or hides each button's holder
+			((Component)Get(friendProfile, button)).transform.SetParent(NewObject(button.Substring(2) + "Holder", friendProfile.transform, true).transform, false);
 		// the store: a coin tile (UICoinBuy finds its "price" text) and the promo-code screen's input
 		Component coinTile = Make("UICoinBuy", "coinBuy0", ((Component)Get(made, "m_purchases")).transform, "m_offerId", COIN_OFFER);
 		NewObject("price", coinTile.transform, true).AddComponent<Text>();
@@ -402,4 +509,14 @@ static class Content
 		c.transform.SetParent(holder.transform, false);
 		return c;
 	}
+
+	#region Character select
+	// Character select's three page backings (the pages on and beside the screen).
+	static void CharacterSelect(Component scroller)
+	{
+		object[] backings = new object[3];
+		for (int i = 0; i < backings.Length; i++) backings[i] = Make("UICharacterSelectBacking", "backing" + i, scroller.transform);
+		Set(scroller, "m_rects", List("UICharacterSelectBacking", backings));
+	}
+	#endregion
 }
