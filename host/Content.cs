@@ -189,7 +189,11 @@ static class Content
 				Make("CharacterTemplate", "gibbon", null, "m_name", "CHAR/GIBBON", "m_characterSet", SET),
 				Make("CharacterTemplate", "lemur", null, "m_name", "CHAR/LEMUR", "m_characterSet", SET),
 				Make("CharacterTemplate", PREMIUM_CHARACTER, null, "m_name", "CHAR/MAGIC_ORB", "m_characterSet", SET_PREMIUM, "m_occurrence", Enum("CharacterTemplate+OccurenceType", "PREMIUM")),
-				Make("CharacterTemplate", PRIZE_COINS, null, "m_name", "PRIZE/COINS", "m_prizeBonus", System.Enum.Parse(T("NonCharacterPrizes"), "COINS"), "m_prizeBonusCount", 50)),
+				Make("CharacterTemplate", PRIZE_COINS, null, "m_name", "PRIZE/COINS", "m_prizeBonus", System.Enum.Parse(T("NonCharacterPrizes"), "COINS"), "m_prizeBonusCount", 50),
+				// what a Kong Me accessory won in the prize machine shows as (CharacterTemplate.TEMPLATE_CUSTOM_ACCESSORY_PRIZES)
+				Make("CharacterTemplate", "prizeAccessory0", null, "m_name", "PRIZE/ACCESSORY"),
+				Make("CharacterTemplate", "prizeAccessory1", null, "m_name", "PRIZE/ACCESSORY"),
+				Make("CharacterTemplate", "prizeAccessory2", null, "m_name", "PRIZE/ACCESSORY")),
 			EntityClass(CharacterPrefab("characterCustom", "CharacterCustom", "CharacterFaceCustom"), CustomTemplates()),
 			EntityClass(CoinPrefab(), Make("CollectibleTemplate", "tplCoin", null)),
 			EntityClass(GibPrefab(), Make("GibTemplate", "gibs", null)),	// a dead kong's pieces (each kong's m_gibs is a blank "gibs" template)

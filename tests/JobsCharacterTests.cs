@@ -248,4 +248,44 @@ public class JobsCharacterTests
 		Assert.Equal("I have 1 of 5 kongs in the Jungle set! http://share.example/game", share.text);
 		Assert.Empty(Engine.Errors);
 	}
+
+	// The player presses the kong, pulls it by (pixels) and lets go.
+	static void Pull(Vector2 by)
+	{
+		Vector2 at = Screen(Game.Player.Transform.position);
+		Input.SetMouse(at, true);
+		Engine.Run(2);
+		Input.SetMouse(at + by, true);
+		Engine.Run(10);
+		Input.SetMouse(at + by, false);
+		Engine.Run(5);
+	}
+
+	// Job 18: with replays turned on in the options, a run is recorded from the sling off the start node to the
+	// fall; on the results the player shares the recording: the recorder's preview shows it.
+	[Fact]
+	public void ReplaysOnRecordARunAndShowItFromTheResults()
+	{
+		Boot();
+		Game.UI.Title.OnOptions();
+		Engine.Run(60);
+		UnityEngine.UI.Slider toggle = (UnityEngine.UI.Slider)typeof(UIOptions).GetField("m_replaysToggle", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Game.UI.Options);
+		toggle.value = 1;
+		Game.UI.Options.OnChangeReplaysOption();
+		Game.UI.Options.OnBack();
+		Engine.Run(120);
+
+		Pull(new Vector2(0f, -300f));	// up to the first node: the run starts, recorded
+		Assert.True(ScreenRecorder.IsRecording);
+		for (int i = 0; i < 120 && !Game.Player.IsAttached; i++) Engine.Frame();
+		Pull(new Vector2(300f, -300f));	// sideways off it: the kong falls and the run ends
+		UIResults results = (UIResults)typeof(UI).GetField("m_results", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Game.UI);
+		for (int i = 0; i < 600 && (!results.IsShowing() || ScreenRecorder.IsRecording); i++) Engine.Frame();	// (recorded a moment past the fall)
+		Assert.True(results.IsShowing());
+		Assert.False(ScreenRecorder.IsRecording);
+
+		results.ShareRecording();
+		Assert.NotNull(ScreenRecorder.LastPreviewed);
+		Assert.Empty(Engine.Errors);
+	}
 }

@@ -113,7 +113,7 @@ public class JobsPrizeTests
 		Assert.Equal(prize, Game.Offers.RecentPrizeUnlock);
 		Assert.Equal("You won!", Field<Text>(Game.UI.Pachinko, "m_resultText").text);
 		if (prize == "prizeCoins") Assert.Equal(coins - Game.Offers.PachinkoCost + 50, Game.Inventory.TotalCoins);	// the coin prize: 50
-		else Assert.True(Game.Inventory.IsCharacterUnlocked(prize));
+		else Assert.True(Game.Inventory.IsCharacterUnlocked(prize) || Game.CustomCharacters.IsPrizeUnlocked(prize));	// a kong, or a Kong Me accessory
 		Assert.True(Field<RectTransform>(Game.UI.Pachinko, "m_resultsPanel").gameObject.activeSelf);
 		Assert.Equal(1f, Game.Stats.GetStatPersistent("pachinkoSessions"));
 		Assert.Empty(Engine.Errors);

@@ -19,6 +19,8 @@ public static class ScreenRecorder
 	static Stopwatch s_clock;
 	static DateTime s_started;
 
+	static ScreenRecorder() { UnityEngine.Engine.Resetting += () => { s_clock = null; LastRecording = LastPreviewed = null; IsAvailable = true; }; }
+
 	public static bool IsRecording { get { return s_clock != null; } }
 
 	/// <summary>The finished recording, null while recording and after a discard.</summary>
