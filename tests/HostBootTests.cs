@@ -2,13 +2,13 @@ using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // The start (job 1, launch): the host boots the game through Main, Game.SequenceLoad and UI.ToTitle to the title,
 // and a second launch starts from the first one's save.
 [Collection("Engine")]
 public class HostBootTests
 {
-	static string NewDataDir() { return Path.Combine(Path.GetTempPath(), "hostboot-" + Guid.NewGuid().ToString("N")); }
 
 	[Fact]
 	public void BootReachesTheTitleWithTheDefaultCharacterOnTheNormalState()

@@ -7,6 +7,7 @@ using PlayFab;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 // The daily challenge (jobs 24, 25): the challenge arrives in PlayFab title data put there by the test, the player
 // owns five kongs and signs in to the cloud without Facebook, then opens the challenge from the title.
@@ -15,8 +16,6 @@ using Xunit;
 [Collection("Engine")]
 public class JobsChallengeTests
 {
-	static string NewDataDir() { return Path.Combine(Path.GetTempPath(), "jobschallenge-" + Guid.NewGuid().ToString("N")); }
-
 	static string Challenge(int seed, DateTime end)
 	{
 		long ms = (long)(end - DateTime.UnixEpoch).TotalMilliseconds;
@@ -51,23 +50,10 @@ public class JobsChallengeTests
 		Assert.Empty(Engine.Errors);
 	}
 
-	static bool RunUntil(Func<bool> done, int frames)
-	{
-		for (int i = 0; i < frames && !done(); i++) Engine.Frame();
-		return done();
-	}
-
-	// Presses the kong's grab handle, pulls it straight down and lets go: it flies up to the next node.
+	// A straight sling: the kong flies up to the next node and grabs it.
 	static void Sling()
 	{
-		Vector2 at = Camera.main.WorldToScreenPoint(Game.Player.transform.position);
-		for (int i = 0; i <= 10; i++)
-		{
-			Input.SetMouse(at + new Vector2(0f, -30f * i), true);
-			Engine.Frame();
-		}
-		Input.SetMouse(at + new Vector2(0f, -300f), false);
-		Assert.True(RunUntil(() => !Game.Player.IsAttached, 5));
+		Play.Sling();
 		Assert.True(RunUntil(() => Game.Player.IsAttached, 240));
 	}
 
@@ -177,7 +163,6 @@ public class JobsChallengeTests
 
 	static string RowText(UILeaderboardEntry row) { return string.Join(" ", row.GetComponentsInChildren<Text>().Select(t => t.text)); }
 
-	static T Get<T>(object o, string field) { return (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o); }
 
 	[Fact]
 	public void FriendsBoardRanksTheFastestTimeFirst()
@@ -209,9 +194,9 @@ public class JobsChallengeTests
 
 		UIFriendProfile card = ChallengedByBob(board);
 		Assert.NotNull(card);
-		Assert.Equal("Bob", Get<Text>(card, "m_profileName").text);
-		Assert.Equal("9.00", Get<Text>(card, "m_profileScoreChallenge").text);
-		Assert.Equal("baboon", Get<CharacterBase>(Game.Level.FriendKongRender, "m_char").Template.Id);	// Bob's kong
+		Assert.Equal("Bob", Field<Text>(card, "m_profileName").text);
+		Assert.Equal("9.00", Field<Text>(card, "m_profileScoreChallenge").text);
+		Assert.Equal("baboon", Field<CharacterBase>(Game.Level.FriendKongRender, "m_char").Template.Id);	// Bob's kong
 
 		board.OnPressCloseProfile();	// the card's continue button: the board again
 		Engine.Run(10);
@@ -221,7 +206,7 @@ public class JobsChallengeTests
 		card.OnChallengeFriend();
 		Engine.Run(10);
 
-		Assert.Equal("Challenge sent", Get<Text>(card, "m_sendChallengeButtonText").text);
+		Assert.Equal("Challenge sent", Field<Text>(card, "m_sendChallengeButtonText").text);
 		Assert.Equal(BackendManager.FacebookChallengesNew.ChallengeState.CHALLENGING, Game.Backend.FacebookChallenges.GetStateByPlayfabId(ann.PlayerId));
 		Assert.Empty(Engine.Errors);
 	}
@@ -237,7 +222,7 @@ public class JobsChallengeTests
 
 		Rows(board).Single(r => r.PlayerName.text == "Bob").OnPressProfileInfo();
 
-		Assert.True(Get<GameObject>(board.GetComponentInChildren<UIFriendProfile>(), "m_challengeInfo").activeSelf);
+		Assert.True(Field<GameObject>(board.GetComponentInChildren<UIFriendProfile>(), "m_challengeInfo").activeSelf);
 	}
 
 	#endregion

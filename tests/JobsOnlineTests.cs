@@ -9,6 +9,7 @@ using Prime31;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 using Xunit.Abstractions;
 
 // Jobs 28-33 (online: Facebook, cloud save, Google Play Games, live events, frenzy, news), from the booted title.
@@ -22,7 +23,6 @@ public class JobsOnlineTests
 
 	static void Boot() { Host.Boot(Path.Combine(Path.GetTempPath(), "jobsonline-" + Guid.NewGuid().ToString("N"))); }
 
-	static object Get(object o, string field) { return o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o); }
 
 	static string DialogText() { return ((Text)Get(Game.UI.Dialog, "m_title")).text + " | " + ((Text)Get(Game.UI.Dialog, "m_body")).text; }
 
@@ -186,7 +186,7 @@ public class JobsOnlineTests
 		Assert.True(Game.LiveEvents.IsFrenzyActive());
 		Assert.False(menus.activeSelf);
 		Assert.Equal(GameStateNormalGame.ID, Game.State.CurrentStateID);
-		Assert.True(JobsRunTests.RunUntil(JobsRunTests.OnStartNode));
+		Assert.True(RunUntil(JobsRunTests.OnStartNode));
 		JobsRunTests.Climb(3);	// the coins between the nodes
 		int coins = Game.Inventory.SessionCoins;
 		Assert.True(coins > 0);

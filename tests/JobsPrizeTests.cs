@@ -4,14 +4,12 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 // Jobs 8 (end-of-run offer), 9 (Lucky Sling), 10 (Pachinko), from the booted title.
 [Collection("Engine")]
 public class JobsPrizeTests
 {
-	static string NewDataDir() { return Path.Combine(Path.GetTempPath(), "jobsprize-" + Guid.NewGuid().ToString("N")); }
-
-	static T Field<T>(object o, string name) { return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o); }
 
 	// A player past the first runs and the first Lucky Sling ends a run of 50 m with 20 coins: the results come up and
 	// show the run's offer (the content's one: the coin pack).
@@ -77,24 +75,6 @@ public class JobsPrizeTests
 		Assert.Equal(1, Game.Inventory.TotalCoins);
 	}
 
-	static bool RunUntil(Func<bool> done, int frames = 600)
-	{
-		for (int i = 0; i < frames && !done(); i++) Engine.Frame();
-		return done();
-	}
-
-	// Presses the hanging kong's grab handle, pulls it straight down and lets go.
-	static void Sling()
-	{
-		Vector2 at = Camera.main.WorldToScreenPoint(Game.Player.transform.position);
-		for (int i = 0; i <= 10; i++)
-		{
-			Input.SetMouse(at + new Vector2(0f, -30f * i), true);
-			Engine.Frame();
-		}
-		Input.SetMouse(at + new Vector2(0f, -300f), false);
-		Assert.True(RunUntil(() => !Game.Player.IsAttached, 5));
-	}
 
 	[Fact]
 	public void Job10_PachinkoPlayDropsTheKongIntoAPrizeSlotAndShowsThePrizeWon()

@@ -5,6 +5,7 @@ using DarkTonic.MasterAudio;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 // Playing (jobs 4-7), from the booted title the way a player does it: the kong is dragged off the start node by its
 // grab handle and slung from node to node; a sideways sling misses the nodes and the fall ends the run; the HUD's
@@ -12,24 +13,8 @@ using Xunit;
 [Collection("Engine")]
 public class JobsRunTests
 {
-	static object Get(object target, string field)
-	{
-		for (Type t = target.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
-			if (f != null) return f.GetValue(target);
-		}
-		throw new ArgumentException(field);
-	}
-
 	internal static UIResults Results { get { return (UIResults)Get(Game.UI, "m_results"); } }
 	static UIPause Pause { get { return (UIPause)Get(Game.UI, "m_pause"); } }
-
-	internal static bool RunUntil(Func<bool> done, int frames = 600)
-	{
-		for (int i = 0; i < frames && !done(); i++) Engine.Frame();
-		return done();
-	}
 
 	internal static bool OnStartNode() { return Game.Player != null && Game.Player.IsOnStartNode() && Game.State.IsReady && Game.State.CurrentState.Settled; }
 
@@ -38,21 +23,6 @@ public class JobsRunTests
 	{
 		Host.Boot(Path.Combine(Path.GetTempPath(), "jobs-run-" + Guid.NewGuid()));
 		Assert.True(RunUntil(OnStartNode));
-	}
-
-	// Presses the kong's grab handle, pulls it down (and aside by sideways pixels a step) and lets go.
-	static void Sling(float sideways = 0f)
-	{
-		Vector2 at = Camera.main.WorldToScreenPoint(Game.Player.transform.position);
-		Input.SetMouse(at, true);
-		Engine.Frame();
-		for (int i = 1; i <= 10; i++)
-		{
-			Input.SetMouse(at + new Vector2(sideways * i, -30f * i), true);
-			Engine.Frame();
-		}
-		Input.SetMouse(at + new Vector2(sideways * 10, -300f), false);
-		Assert.True(RunUntil(() => !Game.Player.IsAttached, 5));
 	}
 
 	// Slings up from node to node.

@@ -10,6 +10,7 @@ using PlayFab;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 // Jobs 19-23 and 36 (store, restore, promo code, cloud gift, ads, notifications), each from the booted title the
 // way a player reaches it. Purchases stay unpaid unless the test marks one paid.
@@ -21,7 +22,6 @@ public class JobsStoreTests
 
 	static void Boot() { Host.Boot(Path.Combine(Path.GetTempPath(), "jobsstore-" + Guid.NewGuid().ToString("N"))); }
 
-	static T Field<T>(object o, string name) { return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o); }
 
 	// The dialog's text (title and body) and a press of one of its buttons.
 	static string DialogText() { return Field<Text>(Game.UI.Dialog, "m_title").text + "|" + Field<Text>(Game.UI.Dialog, "m_body").text; }
@@ -196,7 +196,7 @@ public class JobsStoreTests
 	{
 		Boot();
 		int coins = Game.Inventory.TotalCoins;
-		Assert.True(JobsRunTests.RunUntil(JobsRunTests.OnStartNode));
+		Assert.True(RunUntil(JobsRunTests.OnStartNode));
 		JobsRunTests.Climb(1);
 		Game.Stats.AdjustStat("sessions", 2f, true);	// a player past the first runs and the first Lucky Sling
 		Game.Save.FirstTimeEvents.RegisterTutorialEvent("firstPrizeWheel");
@@ -207,7 +207,7 @@ public class JobsStoreTests
 
 		int sessionCoins = Game.Inventory.SessionCoins;
 		JobsRunTests.Results.OnClickedRetry();
-		Assert.True(JobsRunTests.RunUntil(() => !JobsRunTests.Results.IsShowing() && Game.UI.Title.IsShowing()));
+		Assert.True(RunUntil(() => !JobsRunTests.Results.IsShowing() && Game.UI.Title.IsShowing()));
 		Assert.False(Game.AdManager.IsShowingRewardedVideo());
 		Assert.Equal(coins + sessionCoins, Game.Inventory.TotalCoins);
 		Assert.Empty(Engine.Errors);

@@ -6,14 +6,13 @@ using Prime31;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 // The jobs of the start and the title hub (JOBS.md 1-3, 34, 35, 37-40), each from the title the host boots to,
 // through the handlers the title's and the options' buttons call.
 [Collection("Engine")]
 public class JobsTitleTests
 {
-	static string NewDataDir() { return Path.Combine(Path.GetTempPath(), "jobs-title-" + Guid.NewGuid().ToString("N")); }
-
 	static string Boot()
 	{
 		string dir = NewDataDir();
@@ -26,16 +25,6 @@ public class JobsTitleTests
 	{
 		Host.Quit();
 		Host.Boot(dir);
-	}
-
-	static object Get(object target, string field)
-	{
-		for (Type t = target.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
-			if (f != null) return f.GetValue(target);
-		}
-		throw new ArgumentException(field);
 	}
 
 	static Text DialogTitle { get { return (Text)Get(Game.UI.Dialog, "m_title"); } }
