@@ -195,7 +195,7 @@ static class Content
 				Make("CharacterTemplate", "prizeAccessory1", null, "m_name", "PRIZE/ACCESSORY"),
 				Make("CharacterTemplate", "prizeAccessory2", null, "m_name", "PRIZE/ACCESSORY")),
 			EntityClass(CharacterPrefab("characterCustom", "CharacterCustom", "CharacterFaceCustom"), CustomTemplates()),
-			EntityClass(CoinPrefab(), Make("CollectibleTemplate", "tplCoin", null)),
+			EntityClass(CoinPrefab(), Make("CollectibleTemplate", "tplCoin", null), Make("CollectibleTemplate", "tplFrenzyCoin", null)),
 			EntityClass(GibPrefab(), Make("GibTemplate", "gibs", null)),	// a dead kong's pieces (each kong's m_gibs is a blank "gibs" template)
 			EntityClass(PrizeSpinnerPrefab(), Make("LevelPrizeSpinnerTemplate", "tplPrizeSpinner", null)),
 			EntityClass(PegPrefab()),
@@ -551,12 +551,16 @@ static class Content
 	}
 
 	#region Character select
-	// Character select's three page backings (the pages on and beside the screen).
+	// Character select's three page backings (the pages on and beside the screen) and its page dots.
 	static void CharacterSelect(Component scroller)
 	{
 		object[] backings = new object[3];
 		for (int i = 0; i < backings.Length; i++) backings[i] = Make("UICharacterSelectBacking", "backing" + i, scroller.transform);
 		Set(scroller, "m_rects", List("UICharacterSelectBacking", backings));
+		Component dots = (Component)Get(scroller, "m_dots");	// a dot a page
+		Image[] images = new Image[8];
+		for (int i = 0; i < images.Length; i++) images[i] = NewObject("dot" + i, dots.transform, true).AddComponent<Image>();
+		Set(dots, "m_dots", images);
 	}
 	#endregion
 }
