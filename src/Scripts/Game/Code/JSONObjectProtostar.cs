@@ -135,11 +135,6 @@ public class JSONObjectProtostar
 		return false;
 	}
 
-	public void AddField(string name, int val)
-	{
-		AddField(name, CreateNumber(val));
-	}
-
 	public void AddField(string name, float val)
 	{
 		AddField(name, CreateNumber(val));
