@@ -9,8 +9,6 @@ using UnityEngine;
 /// </summary>
 public class ScreenshotCamera : MonoBehaviour
 {
-	const int SCREENSHOT_RESOLUTION = 512;
-
 	[SerializeField] Camera m_camera;
 	public Canvas m_displayCanvas;
 
@@ -26,7 +24,7 @@ public class ScreenshotCamera : MonoBehaviour
 		StopAllCoroutines();
 		if (m_texture == null)
 		{
-			m_texture = new RenderTexture(SCREENSHOT_RESOLUTION, SCREENSHOT_RESOLUTION, 16, RenderTextureFormat.ARGB32);
+			m_texture = new RenderTexture(UI.SCREENSHOT_RESOLUTION, UI.SCREENSHOT_RESOLUTION, 16, RenderTextureFormat.ARGB32);
 		}
 		m_camera.targetTexture = m_texture;
 		m_camera.enabled = true;
