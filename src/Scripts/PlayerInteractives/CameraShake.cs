@@ -23,7 +23,6 @@ public class CameraShake
 	float m_duration;
 	float m_timer;
 	float m_stepTimer;
-	ShakeFade m_fade;
 	ShakeMovement m_movement;
 	Vector2 m_from;
 	Vector2 m_to;
@@ -57,7 +56,6 @@ public class CameraShake
 		m_stepTime = Mathf.Max(stepTime, 0.001f);
 		m_duration = duration;
 		m_timer = duration;
-		m_fade = fade;
 		m_movement = movement;
 		m_from = m_offset;
 		m_to = RandomPoint(amount);
@@ -80,11 +78,7 @@ public class CameraShake
 			return;
 		}
 
-		float amount = m_amount;
-		if (m_fade == ShakeFade.LINEAR)
-		{
-			amount = CurrentAmount;
-		}
+		float amount = CurrentAmount;	// LINEAR, the only fade
 
 		while (m_stepTimer >= m_stepTime)
 		{
