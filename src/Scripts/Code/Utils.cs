@@ -32,23 +32,22 @@ public static class Utils
 
     public static void ShuffleArray<T>(ref T[] array)
     {
-        for (int i = array.Length - 1; i > 0; i--)
-        {
-            int j = UnityEngine.Random.Range(0, i + 1);
-            T temp = array[i];
-            array[i] = array[j];
-            array[j] = temp;
-        }
+        Shuffle(array);
     }
 
     public static void ShuffleList<T>(ref List<T> list)
     {
-        for (int i = list.Count - 1; i > 0; i--)
+        Shuffle(list);
+    }
+
+    static void Shuffle<T>(IList<T> items)
+    {
+        for (int i = items.Count - 1; i > 0; i--)
         {
             int j = UnityEngine.Random.Range(0, i + 1);
-            T temp = list[i];
-            list[i] = list[j];
-            list[j] = temp;
+            T temp = items[i];
+            items[i] = items[j];
+            items[j] = temp;
         }
     }
     #endregion
