@@ -16,7 +16,7 @@ public class GameServicesDefines
 	}
 
 	/// <summary>Leaderboard ids by Leaderboards value, the same on every provider (the PlayFab statistic names).</summary>
-	private static string[] m_platformIds = new string[] { BackendDefines.PLAYER_STAT_DAILY_SCORE, "distance", BackendDefines.PLAYER_STAT_TOTAL_CHARACTERS, "dailyStars" };
+	private static readonly string[] s_platformIds = new string[] { BackendDefines.PLAYER_STAT_DAILY_SCORE, "distance", BackendDefines.PLAYER_STAT_TOTAL_CHARACTERS, "dailyStars" };
 
 	/// <summary>The daily challenge's board is the current challenge's own (its score target) once one is known.</summary>
 	public static string GetPlatformLeaderboardId(Leaderboards id, GameServices.GameServicesProvider provider)
@@ -25,12 +25,12 @@ public class GameServicesDefines
 		{
 			return Game.DailyChallengeManager.CurrentLeaderboardId;
 		}
-		return m_platformIds[(int)id];
+		return s_platformIds[(int)id];
 	}
 
 	public static Leaderboards GetIdFromPlatformLeaderboard(string platformId, GameServices.GameServicesProvider provider)
 	{
-		int index = System.Array.IndexOf(m_platformIds, platformId);
+		int index = System.Array.IndexOf(s_platformIds, platformId);
 		return index < 0 ? Leaderboards.DAILY_CHALLENGE : (Leaderboards)index;
 	}
 
