@@ -189,7 +189,7 @@ static class Content
 				Make("CharacterTemplate", "gibbon", null, "m_name", "CHAR/GIBBON", "m_characterSet", SET),
 				Make("CharacterTemplate", "lemur", null, "m_name", "CHAR/LEMUR", "m_characterSet", SET),
 				Make("CharacterTemplate", PREMIUM_CHARACTER, null, "m_name", "CHAR/MAGIC_ORB", "m_characterSet", SET_PREMIUM, "m_occurrence", Enum("CharacterTemplate+OccurenceType", "PREMIUM")),
-				Make("CharacterTemplate", PRIZE_COINS, null, "m_name", "PRIZE/COINS", "m_prizeBonus", System.Enum.Parse(T("NonCharacterPrizes"), "COINS"), "m_prizeBonusCount", 50),
+				Make("CharacterTemplate", PRIZE_COINS, null, "m_name", "PRIZE/COINS", "m_prizeBonus", Enum("NonCharacterPrizes", "COINS"), "m_prizeBonusCount", 50),
 				// what a Kong Me accessory won in the prize machine shows as (CharacterTemplate.TEMPLATE_CUSTOM_ACCESSORY_PRIZES)
 				Make("CharacterTemplate", "prizeAccessory0", null, "m_name", "PRIZE/ACCESSORY"),
 				Make("CharacterTemplate", "prizeAccessory1", null, "m_name", "PRIZE/ACCESSORY"),
@@ -241,7 +241,7 @@ static class Content
 		object[] made = new object[4];
 		for (int i = 0; i < made.Length; i++)
 			made[i] = Make("CharacterTemplate", "custom" + i, null, "m_name", "CHAR/CUSTOM", "m_characterSet", SET_CUSTOM,
-				"m_occurrence", System.Enum.Parse(T("CharacterTemplate+OccurenceType"), "CUSTOM"),
+				"m_occurrence", Enum("CharacterTemplate+OccurenceType", "CUSTOM"),
 				"m_customSlot", System.Enum.ToObject(T("CustomCharacterManager+CustomCharacterSlot"), i));
 		return made;
 	}
