@@ -9,48 +9,48 @@ using UnityEngine;
 /// </summary>
 public class ScreenshotCamera : MonoBehaviour
 {
-	[SerializeField] Camera m_camera;
-	public Canvas m_displayCanvas;
+    [SerializeField] Camera m_camera;
+    public Canvas m_displayCanvas;
 
-	RenderTexture m_texture;
+    RenderTexture m_texture;
 
-	public Camera Cam
-	{
-		get { return m_camera; }
-	}
+    public Camera Cam
+    {
+        get { return m_camera; }
+    }
 
-	public void TakeScreenie(Action<RenderTexture> onComplete)
-	{
-		StopAllCoroutines();
-		if (m_texture == null)
-		{
-			m_texture = new RenderTexture(UI.SCREENSHOT_RESOLUTION, UI.SCREENSHOT_RESOLUTION, 16, RenderTextureFormat.ARGB32);
-		}
-		m_camera.targetTexture = m_texture;
-		m_camera.enabled = true;
-		StartCoroutine(SequenceScreenie(onComplete));
-	}
+    public void TakeScreenie(Action<RenderTexture> onComplete)
+    {
+        StopAllCoroutines();
+        if (m_texture == null)
+        {
+            m_texture = new RenderTexture(UI.SCREENSHOT_RESOLUTION, UI.SCREENSHOT_RESOLUTION, 16, RenderTextureFormat.ARGB32);
+        }
+        m_camera.targetTexture = m_texture;
+        m_camera.enabled = true;
+        StartCoroutine(SequenceScreenie(onComplete));
+    }
 
-	IEnumerator SequenceScreenie(Action<RenderTexture> onComplete)
-	{
-		yield return new WaitForEndOfFrame();
-		m_camera.enabled = false;
-		yield return null;
-		if (onComplete != null)
-		{
-			onComplete(m_texture);
-		}
-	}
+    IEnumerator SequenceScreenie(Action<RenderTexture> onComplete)
+    {
+        yield return new WaitForEndOfFrame();
+        m_camera.enabled = false;
+        yield return null;
+        if (onComplete != null)
+        {
+            onComplete(m_texture);
+        }
+    }
 
-	public void Release()
-	{
-		StopAllCoroutines();
-		m_camera.enabled = false;
-		m_camera.targetTexture = null;
-		if (m_texture != null)
-		{
-			m_texture.Release();
-			m_texture = null;
-		}
-	}
+    public void Release()
+    {
+        StopAllCoroutines();
+        m_camera.enabled = false;
+        m_camera.targetTexture = null;
+        if (m_texture != null)
+        {
+            m_texture.Release();
+            m_texture = null;
+        }
+    }
 }

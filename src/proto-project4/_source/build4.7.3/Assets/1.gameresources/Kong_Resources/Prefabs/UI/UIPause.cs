@@ -6,24 +6,24 @@ using UnityEngine;
 /// </summary>
 public class UIPause : UIScreen
 {
-	public void OnClickedResume()
-	{
-		Game.UI.HidePauseScreen();
-	}
+    public void OnClickedResume()
+    {
+        Game.UI.HidePauseScreen();
+    }
 
-	public void OnClickedQuit()
-	{
-		Game.UI.HidePauseScreen();
-		Game.UI.InGame.Hide();
-		Game.UI.InGameChallenge.Hide();
-		if (Game.State.DailyChallengeMode)
-		{
-			Game.State.SwitchState(GameStateDailyChallenge.ID);
-		}
-		else
-		{
-			Game.UI.ToTitle();
-		}
-		Game.Level.OnReturnToBase();
-	}
+    public void OnClickedQuit()
+    {
+        Game.UI.HidePauseScreen();
+        Game.UI.InGame.Hide();
+        Game.UI.InGameChallenge.Hide();
+        if (Game.State.DailyChallengeMode)
+        {
+            Game.State.SwitchState(GameStateDailyChallenge.ID);
+        }
+        else
+        {
+            Game.UI.ToTitle();
+        }
+        Game.Level.OnReturnToBase();
+    }
 }
