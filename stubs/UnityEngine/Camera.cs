@@ -8,6 +8,7 @@ namespace UnityEngine
 	{
 		public float orthographicSize = 5f;
 		public Color backgroundColor;
+		public RenderTexture targetTexture { get; set; }
 		float m_aspect = -1f;
 
 		public static Camera main

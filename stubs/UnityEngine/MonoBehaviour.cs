@@ -29,5 +29,7 @@ namespace UnityEngine
 		{
 			foreach (Coroutine co in Engine.s_coroutines) if (co.m_owner == this && co.m_root == routine) co.m_done = true;
 		}
+
+		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 	}
 }
