@@ -39,24 +39,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int length { get { return m_Keys.Length; } }
-		public Keyframe this[int index] { get { return m_Keys[index]; } }
-
-		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-
-		public int AddKey(Keyframe key)
-		{
-			for (int i = 0; i < m_Keys.Length; i++)
-			{
-				if (m_Keys[i].time == key.time) return -1;
-			}
-			Keyframe[] k = new Keyframe[m_Keys.Length + 1];
-			Array.Copy(m_Keys, k, m_Keys.Length);
-			k[m_Keys.Length] = key;
-			keys = k;
-			return Array.FindIndex(m_Keys, x => x.time == key.time);
-		}
-
 		public float Evaluate(float time)
 		{
 			int n = m_Keys.Length;
@@ -75,22 +57,6 @@ namespace UnityEngine
 				+ (t3 - 2f * t2 + t) * k0.outTangent * dt
 				+ (-2f * t3 + 3f * t2) * k1.value
 				+ (t3 - t2) * k1.inTangent * dt;
-		}
-
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			float slope = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-		}
-
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-		}
-
-		public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, value), new Keyframe(timeEnd, value));
 		}
 	}
 }

@@ -5,7 +5,6 @@ namespace UnityEngine
 	{
 		public Camera worldCamera { get; set; }
 		public string sortingLayerName { get; set; } = "Default";
-		public int sortingOrder { get; set; }
 	}
 
 	public partial class CanvasGroup : Behaviour
@@ -14,6 +13,5 @@ namespace UnityEngine
 
 		public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
 		public bool interactable { get; set; } = true;
-		public bool blocksRaycasts { get; set; } = true;
 	}
 }

@@ -103,6 +103,14 @@ namespace UnityEngine
 			return (t.Attributes & TypeAttributes.Serializable) != 0 || IsStandIn(t);
 		}
 
+		// A new instance by its parameterless constructor, or without one when it has none.
+		internal static object New(Type t)
+		{
+			if (t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+				return Activator.CreateInstance(t, true);
+			return RuntimeHelpers.GetUninitializedObject(t);
+		}
+
 		static void CopyFields(object src, object dst, Dictionary<Object, Object> map, bool all)
 		{
 			foreach (FieldInfo f in Fields(src.GetType(), all)) f.SetValue(dst, CopyValue(f.GetValue(src), map, 0));
@@ -127,8 +135,7 @@ namespace UnityEngine
 				return r;
 			}
 			if (t.IsValueType && IsStandIn(t)) return v;
-			object copy = t.IsValueType ? v : (t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-				? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t));
+			object copy = t.IsValueType ? v : New(t);
 			foreach (FieldInfo f in Fields(t, false)) f.SetValue(copy, CopyValue(f.GetValue(v), map, depth + 1));
 			return copy;
 		}

@@ -33,9 +33,7 @@ namespace UnityEngine
 			return obj;
 		}
 
-		// The player going to the background and back: OnApplicationPause(paused) / OnApplicationFocus(focused) to every behaviour;
-		// on pausing, PlayerPrefs are written to disk like Unity's player does on Android.
-		public static void Pause(bool paused) { SendToAll("OnApplicationPause", paused); if (paused) PlayerPrefs.Save(); }
+		// The player going to the background and back: OnApplicationFocus(focused) to every behaviour.
 		public static void Focus(bool focused) { SendToAll("OnApplicationFocus", focused); }
 
 		internal static void SendToAll(string message, params object[] args)
@@ -51,7 +49,6 @@ namespace UnityEngine
 			float dt = FrameStep;
 			Time.s_frameCount++;
 			Time.s_unscaledDeltaTime = dt;
-			Time.s_unscaledTime += dt;
 			Time.s_realtime += dt;
 			Time.s_deltaTime = dt * Time.timeScale;
 			Time.s_time += Time.s_deltaTime;

@@ -12,7 +12,6 @@ namespace UnityEngine
 		[NonSerialized] public string tag = "Untagged";
 		[NonSerialized] public int layer;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, null) { }
 		public GameObject(string name, params Type[] components)
 		{
@@ -91,7 +90,6 @@ namespace UnityEngine
 			Collect(typeof(T), l, includeInactive, true, true, true);
 			return l.Count > 0 ? l[0] : default(T);
 		}
-		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { List<T> l = new List<T>(); GetComponentsInChildren(includeInactive, l); return l.ToArray(); }
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { result.Clear(); Collect(typeof(T), result, includeInactive, true, true); }
 

@@ -1,30 +1,19 @@
-// Stand-in for UnityEngine.Input, Touch and TouchPhase (Unity engine): the host or a test sets the pointer, touches and keys
-// (Input.SetMouse, SetTouches, SetKey); each frame the changes since the last frame give the Down/Up answers, and
+// Stand-in for UnityEngine.Input (Unity engine): the host or a test sets the pointer and keys
+// (Input.SetMouse, SetKey); each frame the changes since the last frame give the Down/Up answers, and
 // OnMouseDown/OnMouseDrag/OnMouseUp(AsButton) go to the 2D collider under the pointer, as seen by Camera.main.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
-	public partial struct Touch
-	{
-		public int fingerId;
-		public Vector2 position;
-		public TouchPhase phase;
-	}
-
 	public static partial class Input
 	{
 		static Vector3 s_mousePosition;
-		static readonly bool[] s_mouse = new bool[3], s_mousePrev = new bool[3], s_mouseFrame = new bool[3], s_mousePrevFrame = new bool[3];
+		static readonly bool[] s_mouse = new bool[3], s_mouseFrame = new bool[3], s_mousePrevFrame = new bool[3];
 		static readonly HashSet<KeyCode> s_keys = new HashSet<KeyCode>(), s_keysFrame = new HashSet<KeyCode>(), s_keysPrevFrame = new HashSet<KeyCode>();
-		static Touch[] s_touches = new Touch[0];
 		static GameObject s_mouseTarget;
 
 		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool simulateMouseWithTouches { get; set; } = true;
 
 		static Input() { Engine.Resetting += Reset; }
 
@@ -36,18 +25,6 @@ namespace UnityEngine
 			s_mouse[button] = held;
 		}
 		public static void SetKey(KeyCode key, bool held) { if (held) s_keys.Add(key); else s_keys.Remove(key); }
-		// The touches of this frame; with simulateMouseWithTouches the first one also moves the mouse and holds button 0.
-		public static void SetTouches(params Touch[] touches)
-		{
-			s_touches = touches ?? new Touch[0];
-			if (!simulateMouseWithTouches) return;
-			if (s_touches.Length > 0)
-			{
-				Touch t = s_touches[0];
-				SetMouse(t.position, t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled);
-			}
-			else s_mouse[0] = false;
-		}
 		#endregion
 
 		public static Vector3 mousePosition { get { return s_mousePosition; } }
@@ -55,7 +32,8 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) { return s_mouseFrame[button] && !s_mousePrevFrame[button]; }
 		static bool GetMouseButtonUp(int button) { return !s_mouseFrame[button] && s_mousePrevFrame[button]; }
 		public static bool GetKeyDown(KeyCode key) { return s_keysFrame.Contains(key) && !s_keysPrevFrame.Contains(key); }
-		public static int touchCount { get { return s_touches.Length; } }
+		// The host's pointer is the mouse: no touches.
+		public static int touchCount { get { return 0; } }
 
 		// Once a frame, before Update: what is held now becomes this frame's state; mouse messages to colliders.
 		internal static void Step()
@@ -91,7 +69,6 @@ namespace UnityEngine
 			s_mousePosition = Vector3.zero;
 			Array.Clear(s_mouse, 0, 3); Array.Clear(s_mouseFrame, 0, 3); Array.Clear(s_mousePrevFrame, 0, 3);
 			s_keys.Clear(); s_keysFrame.Clear(); s_keysPrevFrame.Clear();
-			s_touches = new Touch[0];
 			s_mouseTarget = null;
 		}
 	}

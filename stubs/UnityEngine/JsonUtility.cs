@@ -29,7 +29,7 @@ namespace UnityEngine
 		public static object FromJson(string json, Type type)
 		{
 			if (string.IsNullOrEmpty(json)) return null;
-			object obj = New(type);
+			object obj = Clone.New(type);
 			FromJsonOverwrite(json, obj);
 			return obj;
 		}
@@ -44,13 +44,6 @@ namespace UnityEngine
 				if (doc.RootElement.ValueKind != JsonValueKind.Object) throw new ArgumentException("JSON must represent an object type.");
 				ReadObject(doc.RootElement, objectToOverwrite);
 			}
-		}
-
-		static object New(Type t)
-		{
-			if (t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
-				return Activator.CreateInstance(t, true);
-			return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 		}
 
 		#region Write
@@ -84,7 +77,7 @@ namespace UnityEngine
 				w.WriteEndArray();
 				return;
 			}
-			WriteObject(w, v ?? (depth < 10 ? New(t) : null), depth + 1);
+			WriteObject(w, v ?? (depth < 10 ? Clone.New(t) : null), depth + 1);
 		}
 		#endregion
 
@@ -124,7 +117,7 @@ namespace UnityEngine
 				return a;
 			}
 			if (e.ValueKind != JsonValueKind.Object) return current;
-			object obj = current ?? New(t);
+			object obj = current ?? Clone.New(t);
 			ReadObject(e, obj);
 			return obj;
 		}

@@ -3,7 +3,6 @@ using System;
 
 namespace UnityEngine
 {
-	[Serializable]
 	public partial struct LayerMask
 	{
 		// Unity's built-in layers, then the project's own layers (the names src/ asks for).
@@ -13,21 +12,9 @@ namespace UnityEngine
 			"Player", "GrabNode", "GrabHandle", "Death", "Level", "Bounds", "Collectible", "CoinChunk", "PrizeRender",
 		};
 
-		[SerializeField] int m_Mask;
-
-		public int value { get { return m_Mask; } set { m_Mask = value; } }
-
-		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-		public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
-
 		public static int NameToLayer(string layerName)
 		{
 			return Array.IndexOf(s_layerNames, layerName);
-		}
-
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < s_layerNames.Length ? (s_layerNames[layer] ?? "") : "";
 		}
 
 		public static int GetMask(params string[] layerNames)

@@ -22,8 +22,6 @@ namespace UnityEngine
 			return mi;
 		}
 
-		internal static bool Has(MonoBehaviour mb, string message, int args = 1) { return Find(mb.GetType(), message, args) != null; }
-
 		internal static object Send(MonoBehaviour mb, string message, params object[] args)
 		{
 			MethodInfo mi = Find(mb.GetType(), message, args.Length);

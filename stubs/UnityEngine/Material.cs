@@ -28,11 +28,8 @@ namespace UnityEngine
 
 		public Color GetColor(string name) { return Get<Color>(name); }
 		public void SetColor(string name, Color value) { m_Properties[name] = value; }
-		public float GetFloat(string name) { return Get<float>(name); }
 		public void SetFloat(string name, float value) { m_Properties[name] = value; }
-		public Texture GetTexture(string name) { return Get<Texture>(name); }
 		public void SetTexture(string name, Texture value) { m_Properties[name] = value; }
-		public Vector4 GetVector(string name) { return Get<Vector4>(name); }
 		public void SetVector(string name, Vector4 value) { m_Properties[name] = value; }
 	}
 }

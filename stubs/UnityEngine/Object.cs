@@ -32,12 +32,10 @@ namespace UnityEngine
 		public static implicit operator bool(Object o) { return !IsNull(o); }
 
 		#region Instantiate
-		public static Object Instantiate(Object original) { return Clone.Instantiate(original, null, false, null); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Clone.Instantiate(original, null, false, null); }
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone.Instantiate(original, parent, false, null); }
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Clone.Instantiate(original, parent, worldPositionStays, null); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone.Instantiate(original, null, false, (position, rotation)); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Clone.Instantiate(original, parent, false, (position, rotation)); }
 		#endregion
 
 		#region Destroy

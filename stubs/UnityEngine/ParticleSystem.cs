@@ -37,7 +37,6 @@ namespace UnityEngine
 			internal MainModule(ParticleSystem system) { m_System = system; }
 
 			public bool loop { get { return m_System.loop; } set { m_System.loop = value; } }
-			public float duration { get { return m_System.duration; } set { m_System.duration = value; } }
 			public Color startColor { get { return m_System.startColor; } set { m_System.startColor = value; } }
 		}
 	}

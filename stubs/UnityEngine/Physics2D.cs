@@ -80,7 +80,6 @@ namespace UnityEngine
 		internal Vector2 Center { get { return transform.TransformPoint(offset); } }
 		// Radius of a circle around Center that holds the shape.
 		internal virtual float Reach { get { return 0f; } }
-		internal bool Live { get { return enabled && !m_destroyed && m_gameObject.IsLive && m_gameObject.activeInHierarchy; } }
 
 		internal bool OverlapPoint(Vector2 p) { return Distance(p) <= 0f; }
 		// Signed distance from p to the shape (negative inside).
@@ -197,7 +196,6 @@ namespace UnityEngine
 		public Vector2 point;
 		public Vector2 normal;
 		public float distance;
-		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
 	}
 
 	public partial class Joint2D : Behaviour

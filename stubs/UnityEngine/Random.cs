@@ -5,14 +5,7 @@ namespace UnityEngine
 {
 	public static partial class Random
 	{
-		[Serializable]
-		public struct State
-		{
-			[SerializeField] internal uint s0;
-			[SerializeField] internal uint s1;
-			[SerializeField] internal uint s2;
-			[SerializeField] internal uint s3;
-		}
+		struct State { public uint s0, s1, s2, s3; }
 
 		static State s_state = Seeded(Environment.TickCount);
 
@@ -27,12 +20,6 @@ namespace UnityEngine
 		}
 
 		public static void InitState(int seed) { s_state = Seeded(seed); }
-
-		public static State state
-		{
-			get { return s_state; }
-			set { s_state = value; }
-		}
 
 		static uint Next()
 		{

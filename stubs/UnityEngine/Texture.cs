@@ -39,18 +39,6 @@ namespace UnityEngine
 
 		public Color32[] GetPixels32() { return (Color32[])m_Pixels.Clone(); }
 
-		public Color[] GetPixels()
-		{
-			Color[] colors = new Color[m_Pixels.Length];
-			for (int i = 0; i < colors.Length; i++)
-				colors[i] = m_Pixels[i];
-			return colors;
-		}
-
-		public Color GetPixel(int x, int y) { return m_Pixels[y * width + x]; }
-
-		public void SetPixel(int x, int y, Color color) { m_Pixels[y * width + x] = color; }
-
 		public void SetPixels(Color[] colors)
 		{
 			if (colors.Length != m_Pixels.Length)

@@ -1,5 +1,5 @@
-// Stands in for UnityEngine.Events (UnityEvent, UnityEvent<T0>, UnityAction): listeners are added,
-// removed and invoked in the order they were added.
+// Stands in for UnityEngine.Events (UnityEvent, UnityEvent<T0>, UnityAction): listeners are added
+// and invoked in the order they were added.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -12,8 +12,6 @@ namespace UnityEngine.Events
 		private readonly List<UnityAction> m_calls = new List<UnityAction>();
 
 		public void AddListener(UnityAction call) { m_calls.Add(call); }
-		public void RemoveListener(UnityAction call) { m_calls.Remove(call); }
-		public void RemoveAllListeners() { m_calls.Clear(); }
 
 		public void Invoke()
 		{
@@ -27,8 +25,6 @@ namespace UnityEngine.Events
 		private readonly List<UnityAction<T0>> m_calls = new List<UnityAction<T0>>();
 
 		public void AddListener(UnityAction<T0> call) { m_calls.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { m_calls.Remove(call); }
-		public void RemoveAllListeners() { m_calls.Clear(); }
 
 		public void Invoke(T0 arg0)
 		{

@@ -9,7 +9,6 @@ namespace UnityEngine.UI
 		private Color m_Color = Color.white;
 
 		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
-		public virtual Material material { get; set; }
 		// Unity gives every graphic a RectTransform; a plain Transform is swapped for one on first use.
 		public RectTransform rectTransform { get { return transform as RectTransform ?? gameObject.AddComponent<RectTransform>(); } }
 	}

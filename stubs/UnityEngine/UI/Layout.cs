@@ -7,8 +7,6 @@ namespace UnityEngine.UI
 	{
 		private float m_VerticalNormalizedPosition = 1f;
 
-		public RectTransform content { get; set; }
-		public bool horizontal { get; set; } = true;
 		public bool vertical { get; set; } = true;
 		public float verticalNormalizedPosition { get { return m_VerticalNormalizedPosition; } set { m_VerticalNormalizedPosition = Mathf.Clamp01(value); } }
 	}

@@ -27,8 +27,6 @@ namespace UnityEngine.UI
 	{
 		private readonly List<UIVertex> m_Vertices = new List<UIVertex>();
 
-		public int currentVertCount { get { return m_Vertices.Count; } }
-
 		public void Clear() { m_Vertices.Clear(); }
 		public void GetUIVertexStream(List<UIVertex> stream) { stream.Clear(); stream.AddRange(m_Vertices); }
 		public void AddUIVertexTriangleStream(List<UIVertex> verts) { m_Vertices.AddRange(verts); }

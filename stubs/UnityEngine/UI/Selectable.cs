@@ -1,5 +1,5 @@
 // Stands in for UnityEngine.UI's controls (Selectable, Button, Slider, InputField): they hold their values
-// and raise their events (Button.onClick on submit, Slider.onValueChanged, InputField.onEndEdit).
+// and raise their events (Button.onClick on submit).
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -31,32 +31,10 @@ namespace UnityEngine.UI
 
 	public partial class Slider : Selectable
 	{
-		public class SliderEvent : UnityEvent<float> { }
-
-		private float m_MinValue = 0f;
-		private float m_MaxValue = 1f;
-		private bool m_WholeNumbers = false;
 		private float m_Value;
-		private SliderEvent m_OnValueChanged = new SliderEvent();
 
-		public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value, false); } }
-		public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value, false); } }
-		public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value, false); } }
-		public virtual float value { get { return m_Value; } set { Set(value, true); } }
-		public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-
-		// The value is kept inside [minValue, maxValue] (rounded when wholeNumbers); a change is announced.
-		private void Set(float input, bool sendCallback)
-		{
-			float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-			if (m_WholeNumbers)
-				v = Mathf.Round(v);
-			if (m_Value == v)
-				return;
-			m_Value = v;
-			if (sendCallback)
-				m_OnValueChanged.Invoke(v);
-		}
+		// Kept inside the default range, 0..1.
+		public virtual float value { get { return m_Value; } set { m_Value = Mathf.Clamp01(value); } }
 	}
 
 	public partial class InputField : Selectable
@@ -65,25 +43,11 @@ namespace UnityEngine.UI
 
 		public class SubmitEvent : UnityEvent<string> { }
 
-		public class OnChangeEvent : UnityEvent<string> { }
-
 		private string m_Text = string.Empty;
 
 		public OnValidateInput onValidateInput;
 		public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-		public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
 
-		public string text
-		{
-			get { return m_Text; }
-			set
-			{
-				value = value ?? string.Empty;
-				if (m_Text == value)
-					return;
-				m_Text = value;
-				onValueChanged.Invoke(m_Text);
-			}
-		}
+		public string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
 	}
 }
