@@ -31,7 +31,6 @@ namespace GooglePlayBilling
 	public class BillingPurchase
 	{
 		public string productId;
-		public string orderId;
 		public string purchaseToken;
 	}
 
@@ -41,11 +40,6 @@ namespace GooglePlayBilling
 		private static readonly List<BillingPurchase> s_owned = new List<BillingPurchase>();
 		private static readonly HashSet<string> s_paidByTest = new HashSet<string>();
 		private static bool s_connected;
-
-		public static bool IsReady
-		{
-			get { return s_connected; }
-		}
 
 		/// A test's own call: the next purchase of this product is paid (once).
 		public static void TestMarkNextPurchasePaid(string productId)
@@ -120,8 +114,7 @@ namespace GooglePlayBilling
 				}
 				else
 				{
-					string token = Guid.NewGuid().ToString("N");
-					BillingPurchase purchase = new BillingPurchase { productId = productId, orderId = "GPA.TEST-" + token.Substring(0, 8), purchaseToken = token };
+					BillingPurchase purchase = new BillingPurchase { productId = productId, purchaseToken = Guid.NewGuid().ToString("N") };
 					s_owned.Add(purchase);
 					onResult(BillingResponse.Ok, purchase);
 				}

@@ -16,7 +16,6 @@ namespace Facebook.Unity
 	public enum HttpMethod
 	{
 		GET,
-		POST,
 		DELETE
 	}
 

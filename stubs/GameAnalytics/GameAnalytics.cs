@@ -6,7 +6,6 @@ namespace GameAnalyticsSDK
 {
 	public enum GAProgressionStatus
 	{
-		Undefined,
 		Start,
 		Complete,
 		Fail
@@ -14,19 +13,13 @@ namespace GameAnalyticsSDK
 
 	public enum GAResourceFlowType
 	{
-		Undefined,
 		Source,
 		Sink
 	}
 
 	public enum GAErrorSeverity
 	{
-		Undefined,
-		Debug,
-		Info,
-		Warning,
-		Error,
-		Critical
+		Warning
 	}
 
 	public static class GameAnalytics

@@ -9,15 +9,12 @@ public partial class IronSource
 		get { return s_agent; }
 	}
 
-	public bool Paused { get; private set; }
-
 	public void init(string appKey)
 	{
 	}
 
 	public void onApplicationPause(bool isPaused)
 	{
-		Paused = isPaused;
 	}
 
 	public bool isRewardedVideoAvailable()

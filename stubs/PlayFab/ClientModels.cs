@@ -7,9 +7,7 @@ namespace PlayFab.ClientModels
 {
 	public enum CloudScriptRevisionOption
 	{
-		Live,
-		Latest,
-		Specific
+		Live
 	}
 
 	public class GetPlayerCombinedInfoRequestParams
@@ -78,8 +76,6 @@ namespace PlayFab.ClientModels
 	public class PlayerLeaderboardEntry
 	{
 		public string PlayFabId;
-		public string DisplayName;
-		public int Position;
 		public int StatValue;
 	}
 
@@ -170,7 +166,6 @@ namespace PlayFab.ClientModels
 
 	public class ExecuteCloudScriptResult : PlayFabResultCommon
 	{
-		public string FunctionName;
 		public object FunctionResult;
 	}
 }

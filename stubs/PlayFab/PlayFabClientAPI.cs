@@ -163,7 +163,7 @@ namespace PlayFab
 				PlayFabServer.Account account = Session();
 				if (request.FunctionName == "PostScore")
 				{
-					return new ExecuteCloudScriptResult { FunctionName = request.FunctionName, FunctionResult = PostScore(account, request.FunctionParameter) };
+					return new ExecuteCloudScriptResult { FunctionResult = PostScore(account, request.FunctionParameter) };
 				}
 				if (request.FunctionName == "FetchTitleData" && PlayFabServer.TitleData.Count > 0)
 				{
@@ -172,7 +172,7 @@ namespace PlayFab
 					{
 						data[pair.Key] = pair.Value;
 					}
-					return new ExecuteCloudScriptResult { FunctionName = request.FunctionName, FunctionResult = data };
+					return new ExecuteCloudScriptResult { FunctionResult = data };
 				}
 				throw new PlayFabException(PlayFabErrorCode.ServiceUnavailable, "cloud script '" + request.FunctionName + "' is not served by the stand-in");
 			});
@@ -207,17 +207,13 @@ namespace PlayFab
 				int value;
 				if (player.Statistics.TryGetValue(statistic, out value))
 				{
-					entries.Add(new PlayerLeaderboardEntry { PlayFabId = player.PlayFabId, DisplayName = player.FacebookName, StatValue = value });
+					entries.Add(new PlayerLeaderboardEntry { PlayFabId = player.PlayFabId, StatValue = value });
 				}
 			}
 			entries.Sort((a, b) => b.StatValue.CompareTo(a.StatValue));
 			if (maxResults > 0 && entries.Count > maxResults)
 			{
 				entries.RemoveRange(maxResults, entries.Count - maxResults);
-			}
-			for (int i = 0; i < entries.Count; i++)
-			{
-				entries[i].Position = i;
 			}
 			return new GetLeaderboardResult { Leaderboard = entries };
 		}
