@@ -1,6 +1,6 @@
 // Stands in for I2 Localization's LocalizationManager (namespace I2.Loc). The languages and terms are read from
 // the plain data file that ships with the game: I2Languages.csv (a header "Key,English [en],Spanish [es],..."
-// then one term a line), found next to the program unless the host points SourcePath elsewhere.
+// then one term a line), found next to the program.
 // The chosen language is remembered in PlayerPrefs; a language change raises OnLocalizeEvent.
 using System;
 using System.Collections.Generic;
@@ -12,17 +12,14 @@ namespace I2.Loc
 {
 	public static partial class LocalizationManager
 	{
-		public const string SOURCE_FILE = "I2Languages.csv";
 		private const string PREF_LANGUAGE = "I2 Language";
 		private static readonly string[] RTL_CODES = { "ar", "he", "fa", "ur" };
-
-		/// <summary>Where the language data is read from.</summary>
-		public static string SourcePath = Path.Combine(AppContext.BaseDirectory, SOURCE_FILE);
+		private static readonly string SOURCE_PATH = Path.Combine(AppContext.BaseDirectory, "I2Languages.csv");
 
 		/// <summary>Raised after the current language changed.</summary>
 		public static event Action OnLocalizeEvent;
 
-		private static string s_loadedPath;
+		private static bool s_loaded;
 		private static readonly List<string> s_languages = new List<string>();
 		private static readonly List<string> s_codes = new List<string>();
 		private static readonly Dictionary<string, string[]> s_terms = new Dictionary<string, string[]>();
@@ -30,7 +27,7 @@ namespace I2.Loc
 
 		static LocalizationManager()
 		{
-			Engine.Resetting += () => s_loadedPath = null;	// read again, with the language PlayerPrefs then remembers
+			Engine.Resetting += () => s_loaded = false;	// read again, with the language PlayerPrefs then remembers
 		}
 
 		public static string CurrentLanguage { get { Load(); return s_languages.Count > 0 ? s_languages[s_current] : string.Empty; } }
@@ -67,13 +64,6 @@ namespace I2.Loc
 		{
 			int index = IndexOfCode(code);
 			return index < 0 ? null : s_languages[index];
-		}
-
-		public static string GetLanguageCode(string language)
-		{
-			Load();
-			int index = s_languages.IndexOf(language);
-			return index < 0 ? null : s_codes[index];
 		}
 
 		/// <summary>Makes the language current if the data holds it (by name, else by code); unknown ones are ignored.</summary>
@@ -114,18 +104,18 @@ namespace I2.Loc
 
 		private static void Load()
 		{
-			if (s_loadedPath == SourcePath) return;
-			s_loadedPath = SourcePath;
+			if (s_loaded) return;
+			s_loaded = true;
 			s_languages.Clear();
 			s_codes.Clear();
 			s_terms.Clear();
 			s_current = 0;
-			if (!File.Exists(SourcePath))
+			if (!File.Exists(SOURCE_PATH))
 			{
-				Debug.LogError("I2 Localization: no language data at " + SourcePath);
+				Debug.LogError("I2 Localization: no language data at " + SOURCE_PATH);
 				return;
 			}
-			List<List<string>> rows = ReadCsv(File.ReadAllText(SourcePath, Encoding.UTF8));
+			List<List<string>> rows = ReadCsv(File.ReadAllText(SOURCE_PATH, Encoding.UTF8));
 			if (rows.Count == 0) return;
 			for (int i = 1; i < rows[0].Count; i++)
 			{
