@@ -71,8 +71,6 @@ public partial class LTDescr
 
 	public LTDescr setOnComplete(Action onComplete) { m_onComplete = onComplete; m_onCompleteObject = null; return this; }
 
-	public LTDescr setOnComplete(Action<object> onComplete) { m_onCompleteObject = onComplete; m_onComplete = null; return this; }
-
 	public LTDescr setOnCompleteParam(object onCompleteParam) { m_onCompleteParam = onCompleteParam; return this; }
 
 	/// <summary>Goes to the end and back, loops times (for ever when none is given); completes after the last return.</summary>
@@ -163,8 +161,8 @@ public partial class LTDescr
 				}
 				break;
 			case Kind.AlphaCanvas: m_canvas.alpha = v.x; break;
-			case Kind.Color: { Graphic g = m_rect.GetComponent<Graphic>(); if (g != null) g.color = LerpColor(e); break; }
-			case Kind.TextColor: { Text text = m_rect.GetComponent<Text>(); if (text != null) text.color = LerpColor(e); break; }
+			case Kind.Color: { Graphic g = m_rect.GetComponent<Graphic>(); if (g != null) g.color = Color.LerpUnclamped(m_fromColor, m_toColor, e); break; }
+			case Kind.TextColor: { Text text = m_rect.GetComponent<Text>(); if (text != null) text.color = Color.LerpUnclamped(m_fromColor, m_toColor, e); break; }
 			case Kind.Move: t.position = v; break;
 			case Kind.MoveAnchored: m_rect.anchoredPosition = new Vector2(v.x, v.y); break;
 			case Kind.MoveAnchoredY: m_rect.anchoredPosition = new Vector2(m_rect.anchoredPosition.x, v.x); break;
@@ -173,12 +171,6 @@ public partial class LTDescr
 			case Kind.MoveLocalY: { Vector3 p = t.localPosition; t.localPosition = new Vector3(p.x, v.x, p.z); break; }
 			case Kind.Scale: t.localScale = v; break;
 		}
-	}
-
-	private Color LerpColor(float e)
-	{
-		Color a = m_fromColor, b = m_toColor;
-		return new Color(a.r + (b.r - a.r) * e, a.g + (b.g - a.g) * e, a.b + (b.b - a.b) * e, a.a + (b.a - a.a) * e);
 	}
 
 	private Graphic FirstGraphic()

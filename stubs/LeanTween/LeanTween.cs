@@ -29,7 +29,7 @@ public partial class LeanTween
 	}
 
 	/// <summary>One frame of every running tween; callbacks may start or cancel tweens.</summary>
-	public static void Update()
+	private static void Update()
 	{
 		float dt = Time.deltaTime;
 		foreach (LTDescr tween in s_tweens.ToArray())
@@ -121,11 +121,6 @@ public partial class LeanTween
 		return delayedCall(null, delayTime, callback);
 	}
 
-	public static LTDescr delayedCall(float delayTime, Action<object> callback)
-	{
-		return delayedCall(null, delayTime, callback);
-	}
-
 	/// <summary>Calls back after delayTime; tied to gameObject so that cancel(gameObject) drops it.</summary>
 	public static LTDescr delayedCall(GameObject gameObject, float delayTime, Action callback)
 	{
@@ -170,9 +165,7 @@ public partial class LeanTween
 		{
 			case LeanTweenType.easeInQuad: return t * t;
 			case LeanTweenType.easeOutQuad: return 1f - (1f - t) * (1f - t);
-			case LeanTweenType.easeInOutQuad: return InOut(t, x => x * x);
 			case LeanTweenType.easeInCubic: return t * t * t;
-			case LeanTweenType.easeOutCubic: return Out(t, x => x * x * x);
 			case LeanTweenType.easeInOutCubic: return InOut(t, x => x * x * x);
 			case LeanTweenType.easeInQuart: return t * t * t * t;
 			case LeanTweenType.easeOutQuart: return Out(t, x => x * x * x * x);
@@ -183,21 +176,11 @@ public partial class LeanTween
 			case LeanTweenType.easeInSine: return 1f - Mathf.Cos(t * HALF_PI);
 			case LeanTweenType.easeOutSine: return Mathf.Sin(t * HALF_PI);
 			case LeanTweenType.easeInOutSine: return (1f - Mathf.Cos(t * Mathf.PI)) / 2f;
-			case LeanTweenType.easeInExpo: return ExpoIn(t);
-			case LeanTweenType.easeOutExpo: return Out(t, ExpoIn);
-			case LeanTweenType.easeInOutExpo: return InOut(t, ExpoIn);
-			case LeanTweenType.easeInCirc: return CircIn(t);
-			case LeanTweenType.easeOutCirc: return Out(t, CircIn);
-			case LeanTweenType.easeInOutCirc: return InOut(t, CircIn);
+			case LeanTweenType.easeInExpo: return t <= 0f ? 0f : Mathf.Pow(2f, 10f * (t - 1f));
 			case LeanTweenType.easeOutBounce: return BounceOut(t);
-			case LeanTweenType.easeInBounce: return 1f - BounceOut(1f - t);
-			case LeanTweenType.easeInOutBounce: return InOut(t, x => 1f - BounceOut(1f - x));
 			case LeanTweenType.easeInBack: return t * t * ((back + 1f) * t - back);
 			case LeanTweenType.easeOutBack: return Out(t, x => x * x * ((back + 1f) * x - back));
-			case LeanTweenType.easeInOutBack: return InOut(t, x => x * x * ((back + 1f) * x - back));
-			case LeanTweenType.easeInElastic: return 1f - ElasticOut(1f - t, overshoot);
 			case LeanTweenType.easeOutElastic: return ElasticOut(t, overshoot);
-			case LeanTweenType.easeInOutElastic: return InOut(t, x => 1f - ElasticOut(1f - x, overshoot));
 			default: return t;
 		}
 	}
@@ -208,10 +191,6 @@ public partial class LeanTween
 	{
 		return t < 0.5f ? easeIn(t * 2f) / 2f : 1f - easeIn((1f - t) * 2f) / 2f;
 	}
-
-	private static float ExpoIn(float t) { return t <= 0f ? 0f : Mathf.Pow(2f, 10f * (t - 1f)); }
-
-	private static float CircIn(float t) { return 1f - Mathf.Sqrt(Mathf.Max(0f, 1f - t * t)); }
 
 	private static float BounceOut(float t)
 	{

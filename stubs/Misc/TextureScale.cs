@@ -20,15 +20,10 @@ public static class TextureScale
 				int x0 = (int)sx;
 				int x1 = x0 + 1 < srcWidth ? x0 + 1 : x0;
 				float fx = sx - x0;
-				Color bottom = Mix(src[y0 * srcWidth + x0], src[y0 * srcWidth + x1], fx);
-				Color top = Mix(src[y1 * srcWidth + x0], src[y1 * srcWidth + x1], fx);
-				dst[y * dstWidth + x] = Mix(bottom, top, fy);
+				Color bottom = Color.LerpUnclamped(src[y0 * srcWidth + x0], src[y0 * srcWidth + x1], fx);
+				Color top = Color.LerpUnclamped(src[y1 * srcWidth + x0], src[y1 * srcWidth + x1], fx);
+				dst[y * dstWidth + x] = Color.LerpUnclamped(bottom, top, fy);
 			}
 		}
-	}
-
-	private static Color Mix(Color a, Color b, float t)
-	{
-		return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
 	}
 }
