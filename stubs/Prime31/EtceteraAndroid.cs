@@ -2,7 +2,7 @@
 // AndroidNotificationConfiguration): native alerts, permissions, notifications, review page and e-mail composer.
 // Calls are recorded; nothing is shown. Permissions are denied unless a test grants them (TestGrantPermission);
 // a request answers on a later frame. An alert answers through the manager's events when a test or the host
-// presses one of its buttons (TestPressAlertButton / TestCancelAlert).
+// presses one of its buttons (TestPressAlertButton).
 using System;
 using System.Collections.Generic;
 using Stubs;
@@ -12,9 +12,6 @@ namespace Prime31
 	public class AndroidNotificationConfiguration
 	{
 		public long secondsFromNow;
-		public string title;
-		public string subtitle;
-		public string tickerText;
 		public string smallIcon;
 		public string largeIcon;
 		public int color;
@@ -26,9 +23,6 @@ namespace Prime31
 		public AndroidNotificationConfiguration(long secondsFromNow, string title, string subtitle, string tickerText)
 		{
 			this.secondsFromNow = secondsFromNow;
-			this.title = title;
-			this.subtitle = subtitle;
-			this.tickerText = tickerText;
 		}
 	}
 
@@ -42,7 +36,7 @@ namespace Prime31
 		}
 
 		public static event Action<string> alertButtonClickedEvent;
-		public static event Action alertCancelledEvent;
+		public static event Action alertCancelledEvent;	// never raised: no test dismisses an alert
 		public static event Action<PermissionsResult> onRequestPermissionsResultEvent;
 
 		internal static void AlertButtonClicked(string button)
@@ -50,14 +44,6 @@ namespace Prime31
 			if (alertButtonClickedEvent != null)
 			{
 				alertButtonClickedEvent(button);
-			}
-		}
-
-		internal static void AlertCancelled()
-		{
-			if (alertCancelledEvent != null)
-			{
-				alertCancelledEvent();
 			}
 		}
 
@@ -93,13 +79,6 @@ namespace Prime31
 		{
 			AlertButtons = null;
 			EtceteraAndroidManager.AlertButtonClicked(button);
-		}
-
-		/// A test's or the host's call: dismisses the alert.
-		public static void TestCancelAlert()
-		{
-			AlertButtons = null;
-			EtceteraAndroidManager.AlertCancelled();
 		}
 
 		/// Back to the start: nothing granted, recorded or on screen.

@@ -1,8 +1,9 @@
 // Stand-in for Prime31's Google Play Game Services plug-in (PlayGameServices, GPGManager and the GPG* records).
 // Sign-in starts signed out and an authenticate fails (cancelled) unless a test's own call (TestSignIn) has
-// put a player's account on the device; then the game's authenticate signs that player in. Achievements, events, scores and snapshots are recorded in memory for the run; a
-// snapshot load answers with what was saved; scores load from what was submitted. Answers come through
-// GPGManager's events on a later frame. Nothing is shown.
+// put a player's account on the device; then the game's authenticate signs that player in. Scores and snapshots
+// are kept in memory for the run; a snapshot load answers with what was saved; scores load from what was submitted.
+// Answers come through GPGManager's events on a later frame. Achievements, events and native screens are accepted;
+// nothing is shown.
 using System;
 using System.Collections.Generic;
 using Stubs;
@@ -18,10 +19,7 @@ namespace Prime31
 
 	public enum GPGSnapshotConflictPolicy
 	{
-		MANUAL,
-		LONGEST_PLAYTIME,
-		LAST_KNOWN_GOOD,
-		MOST_RECENTLY_MODIFIED
+		LAST_KNOWN_GOOD
 	}
 
 	public class GPGPlayerInfo
@@ -41,7 +39,6 @@ namespace Prime31
 	public class GPGSnapshotMetadata
 	{
 		public string name;
-		public string description;
 		/// Milliseconds since 1970 (UTC) of the last save.
 		public double lastModifiedTimestamp;
 	}
@@ -77,16 +74,10 @@ namespace Prime31
 
 	public static class PlayGameServices
 	{
-		/// Achievements unlocked, by id.
-		public static readonly HashSet<string> UnlockedAchievements = new HashSet<string>();
-		/// Event counts, by event id.
-		public static readonly Dictionary<string, int> Events = new Dictionary<string, int>();
 		/// The best score submitted to each leaderboard, by leaderboard id.
 		public static readonly Dictionary<string, long> Scores = new Dictionary<string, long>();
 		/// Saved snapshots, by name.
 		public static readonly Dictionary<string, GPGSnapshot> Snapshots = new Dictionary<string, GPGSnapshot>();
-		/// Native screens the game asked for, in order ("achievements", "leaderboards", "leaderboard:ID", "quests").
-		public static readonly List<string> ScreensShown = new List<string>();
 
 		private static GPGPlayerInfo s_account;
 		private static bool s_signedIn;
@@ -102,11 +93,8 @@ namespace Prime31
 		{
 			s_account = null;
 			s_signedIn = false;
-			UnlockedAchievements.Clear();
-			Events.Clear();
 			Scores.Clear();
 			Snapshots.Clear();
-			ScreensShown.Clear();
 		}
 
 		public static void authenticate()
@@ -142,40 +130,26 @@ namespace Prime31
 
 		public static void unlockAchievement(string achievementId, bool showsCompletionNotification)
 		{
-			if (s_signedIn)
-			{
-				UnlockedAchievements.Add(achievementId);
-			}
 		}
 
 		public static void incrementEvent(string eventId, int steps)
 		{
-			if (s_signedIn)
-			{
-				int count;
-				Events.TryGetValue(eventId, out count);
-				Events[eventId] = count + steps;
-			}
 		}
 
 		public static void showAchievements()
 		{
-			ScreensShown.Add("achievements");
 		}
 
 		public static void showLeaderboards()
 		{
-			ScreensShown.Add("leaderboards");
 		}
 
 		public static void showLeaderboard(string leaderboardId)
 		{
-			ScreensShown.Add("leaderboard:" + leaderboardId);
 		}
 
 		public static void showQuestList()
 		{
-			ScreensShown.Add("quests");
 		}
 
 		public static void submitScore(string leaderboardId, long score, string scoreTag)
@@ -227,7 +201,7 @@ namespace Prime31
 				}
 				else
 				{
-					GPGSnapshotMetadata metadata = new GPGSnapshotMetadata { name = snapshotName, description = description, lastModifiedTimestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() };
+					GPGSnapshotMetadata metadata = new GPGSnapshotMetadata { name = snapshotName, lastModifiedTimestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() };
 					Snapshots[snapshotName] = new GPGSnapshot { metadata = metadata, snapshotData = (byte[])data.Clone() };
 					GPGManager.SaveSnapshotSucceeded();
 				}

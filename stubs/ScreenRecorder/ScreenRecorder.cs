@@ -1,27 +1,19 @@
 // Stands in for the device's screen recorder (ReplayKit on iOS, the system recorder on Android) that the game's
 // Replays feature drives. A plain device: it "records" between StartRecording and StopRecording, keeps the finished
-// recording (when and how long) until it is discarded or a new one starts, and "shows" it by noting the preview.
+// recording until it is discarded or a new one starts, and "shows" it by noting the preview.
 // Nothing is captured or shown.
-using System;
-using System.Diagnostics;
-
 public static class ScreenRecorder
 {
 	public class Recording
 	{
-		public DateTime Started;
-		public TimeSpan Length;
 	}
 
 	/// <summary>Whether the device can record its screen.</summary>
 	public static bool IsAvailable = true;
 
-	static Stopwatch s_clock;
-	static DateTime s_started;
+	static ScreenRecorder() { UnityEngine.Engine.Resetting += () => { IsRecording = false; LastRecording = LastPreviewed = null; IsAvailable = true; }; }
 
-	static ScreenRecorder() { UnityEngine.Engine.Resetting += () => { s_clock = null; LastRecording = LastPreviewed = null; IsAvailable = true; }; }
-
-	public static bool IsRecording { get { return s_clock != null; } }
+	public static bool IsRecording { get; private set; }
 
 	/// <summary>The finished recording, null while recording and after a discard.</summary>
 	public static Recording LastRecording { get; private set; }
@@ -37,8 +29,7 @@ public static class ScreenRecorder
 			return false;
 		}
 		LastRecording = null;
-		s_started = DateTime.Now;
-		s_clock = Stopwatch.StartNew();
+		IsRecording = true;
 		return true;
 	}
 
@@ -49,8 +40,8 @@ public static class ScreenRecorder
 		{
 			return null;
 		}
-		LastRecording = new Recording { Started = s_started, Length = s_clock.Elapsed };
-		s_clock = null;
+		LastRecording = new Recording();
+		IsRecording = false;
 		return LastRecording;
 	}
 
