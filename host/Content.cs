@@ -152,7 +152,8 @@ static class Content
 
 	static object Enum(string type, string value) { return System.Enum.Parse(T(type), value); }
 
-	// The store's products for the game's sku ("google"): a coin pack, the random character bundle, a theme.
+	// The store's products for the game's sku ("google"): a coin pack, the random character bundle, a theme; listed
+	// with the billing stand-in as the Play Console lists them.
 	static Object StoreSettings()
 	{
 		Object settings = (Object)System.Activator.CreateInstance(T("StoreSettings"));
@@ -164,6 +165,9 @@ static class Content
 			New("StoreSettings+Product", "m_productId", PRODUCT_KONG_ME + "2", "m_title", "Kong Me", "m_price", "$1.99", "m_priceValue", 1.99f),
 			New("StoreSettings+Product", "m_productId", PRODUCT_KONG_ME + "3", "m_title", "Kong Me", "m_price", "$2.99", "m_priceValue", 2.99f),
 			New("StoreSettings+Product", "m_productId", PRODUCT_KONG_ME + "4", "m_title", "Kong Me", "m_price", "$3.99", "m_priceValue", 3.99f)))));
+		// The Play Console's listing: the billing stand-in sells what the settings describe.
+		foreach (StoreSettings.Product p in ((StoreSettings)settings).GetProducts(SKUDefines.ANDROID_GOOGLE))
+			GooglePlayBilling.BillingClient.AddProduct(p.m_productId, p.m_title, p.m_price, p.m_priceValue);
 		return settings;
 	}
 

@@ -27,31 +27,23 @@ public class JobsPrizeTests
 	}
 
 	[Fact]
-	public void Job8_PaidCoinPackOfferAtTheEndOfARunAddsItsCoins()
+	public void Job8_CoinPackOfferAtTheEndOfARunGrantsNothingUnpaidThenAddsItsCoinsPaid()
 	{
 		UIResults results = EndRunWithOffer();
 		Assert.Equal("coinPackOffer", Game.Offers.GetCurrentOffer().Id);
 		int before = Game.Inventory.TotalCoins;
-		GooglePlayBilling.BillingClient.TestMarkNextPurchasePaid("com.torlavan.sling.coins500");
 
+		results.OnClickedOffer();
+		Engine.Run(60 * 3);
+		Assert.Equal(before, Game.Inventory.TotalCoins);
+		Assert.False(Game.Offers.IsCurrentOfferCompleted);
+
+		GooglePlayBilling.BillingClient.TestMarkNextPurchasePaid("com.torlavan.sling.coins500");
 		results.OnClickedOffer();
 		Engine.Run(60 * 3);
 
 		Assert.Equal(before + 500, Game.Inventory.TotalCoins);
 		Assert.Empty(Engine.Errors);
-	}
-
-	[Fact]
-	public void Job8_UnpaidCoinPackOfferGrantsNothing()
-	{
-		UIResults results = EndRunWithOffer();
-		int before = Game.Inventory.TotalCoins;
-
-		results.OnClickedOffer();
-		Engine.Run(60 * 3);
-
-		Assert.Equal(before, Game.Inventory.TotalCoins);
-		Assert.False(Game.Offers.IsCurrentOfferCompleted);
 	}
 
 	// From the title the player opens the prize machine (the prizes button) and waits for the screen.

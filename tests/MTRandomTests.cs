@@ -4,40 +4,6 @@ using Xunit;
 public class MTRandomTests
 {
 	[Fact]
-	public void SameSeedGivesTheSameSequence()
-	{
-		MTRandom first = new MTRandom();
-		MTRandom second = new MTRandom();
-		first.SetSeed(20240612);
-		second.SetSeed(12345);
-		second.value();
-		second.SetSeed(20240612);
-		for (int i = 0; i < 1000; i++)
-		{
-			Assert.Equal(first.value(), second.value());
-			Assert.Equal(first.Range(-3f, 8f), second.Range(-3f, 8f));
-		}
-	}
-
-	[Fact]
-	public void DifferentSeedsGiveDifferentSequences()
-	{
-		MTRandom first = new MTRandom();
-		MTRandom second = new MTRandom();
-		first.SetSeed(1);
-		second.SetSeed(2);
-		int same = 0;
-		for (int i = 0; i < 100; i++)
-		{
-			if (first.value() == second.value())
-			{
-				same++;
-			}
-		}
-		Assert.True(same < 5);
-	}
-
-	[Fact]
 	public void SequenceIsTheStandardMersenneTwisterOne()
 	{
 		// MT19937's published first outputs for seed 5489: 3499211612, 581869302

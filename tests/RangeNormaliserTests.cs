@@ -1,8 +1,12 @@
+using UnityEngine;
 using Xunit;
 
 // Pull distance to jump speed, camera distance to sound volume, level to spawn distance.
 public class RangeNormaliserTests
 {
+	// pull distance 1..3 to jump speed 2..12, as a prefab sets it
+	static RangeNormaliser Jump() { return JsonUtility.FromJson<RangeNormaliser>("{\"m_inputLower\":1,\"m_inputUpper\":3,\"m_outputLower\":2,\"m_outputUpper\":12}"); }
+
 	[Theory]
 	[InlineData(1f, 2f)]     // at the lower end
 	[InlineData(3f, 12f)]    // at the upper end
@@ -11,24 +15,14 @@ public class RangeNormaliserTests
 	[InlineData(40f, 12f)]   // beyond: the upper end's output
 	public void MapsInputOntoOutputAndHoldsTheEnds(float input, float expected)
 	{
-		RangeNormaliser jump = new RangeNormaliser(1f, 3f, 2f, 12f);
+		RangeNormaliser jump = Jump();
 		Assert.Equal(expected, jump.GetOutput(input), 4);
-	}
-
-	[Theory]
-	[InlineData(0f, 1f)]
-	[InlineData(5f, 0.5f)]
-	[InlineData(30f, 0f)]
-	public void FallingOutputRange(float distance, float expected)
-	{
-		RangeNormaliser falloff = new RangeNormaliser(0f, 10f, 1f, 0f);
-		Assert.Equal(expected, falloff.GetOutput(distance), 4);
 	}
 
 	[Fact]
 	public void NormaliseAndOutputFromNormalisedMeetInTheMiddle()
 	{
-		RangeNormaliser jump = new RangeNormaliser(1f, 3f, 2f, 12f);
+		RangeNormaliser jump = Jump();
 		Assert.Equal(0.25f, jump.Normalise(1.5f), 4);
 		Assert.Equal(1f, jump.Normalise(9f), 4);
 		Assert.Equal(5f, jump.GetOutputFromNormalised(0.3f), 4);

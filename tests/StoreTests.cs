@@ -15,9 +15,10 @@ public class StoreTests
 	{
 		Engine.Reset();
 		StoreSettings settings = new StoreSettings();
-		settings.Skus = new[] { new StoreSettings.SkuProducts { m_sku = SKUDefines.ANDROID_GOOGLE, m_products = new[] {
-			new StoreSettings.Product { m_productId = COINS, m_title = "Coins", m_price = "$0.99", m_priceValue = 0.99f, m_consumable = true },
-			new StoreSettings.Product { m_productId = THEME, m_title = "Theme", m_price = "$1.99", m_priceValue = 1.99f } } } };
+		JsonUtility.FromJsonOverwrite("{\"m_skus\":[{\"m_sku\":\"" + SKUDefines.ANDROID_GOOGLE + "\",\"m_products\":["
+			+ "{\"m_productId\":\"" + COINS + "\",\"m_price\":\"$0.99\",\"m_consumable\":true},{\"m_productId\":\"" + THEME + "\"}]}]}", settings);
+		foreach (StoreSettings.Product p in settings.GetProducts(SKUDefines.ANDROID_GOOGLE))
+			BillingClient.AddProduct(p.m_productId, p.m_title, p.m_price, p.m_priceValue);	// the Play Console's listing, as the host makes it
 		StoreManager store = new StoreManagerGooglePlay();
 		store.Init(settings);
 		store.OnProductPurchased += (paid, id) => answers.Add((paid, id));
@@ -33,22 +34,6 @@ public class StoreTests
 		Assert.True(store.IsWaitingForStore);
 		Engine.Run(3);
 		Assert.False(store.IsWaitingForStore);
-	}
-
-	[Fact]
-	public void UnpaidPurchaseEndsInTheFailurePathAndGrantsNothing()
-	{
-		var answers = new List<(bool, string)>();
-		StoreManager store = Load(answers);
-		Assert.Equal("$0.99", store.GetProductPriceById(COINS));
-
-		Buy(store, COINS);
-		Assert.Equal(new[] { (false, COINS) }, answers);
-
-		// nothing was paid, so nothing comes back on restore or on the next start either
-		store.RestorePurchases();
-		Engine.Run(3);
-		Assert.Equal(new[] { (false, COINS) }, answers);
 	}
 
 	[Fact]

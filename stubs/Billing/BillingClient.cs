@@ -1,5 +1,5 @@
 // Stand-in for Google Play billing (the store the game's own StoreManagerGooglePlay talks to). No network, no money:
-// the product catalogue is what the game registers from its StoreSettings (AddProduct stands for the Play Console);
+// the product catalogue is what the host lists from the game's StoreSettings (AddProduct stands for the Play Console);
 // a purchase always answers UserCancelled (unpaid) unless a test's own call (TestMarkNextPurchasePaid) has marked
 // that product's next purchase as paid; restoring (QueryPurchases) answers with nothing owned but what a test paid
 // for and the game has not consumed. Every answer comes through its callback on a later frame.

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Application and NetworkReachability (Unity engine). The host sets persistentDataPath,
-// version and internetReachability; OpenURL and Quit are recorded.
+// Stand-in for UnityEngine.Application and NetworkReachability (Unity engine). The host sets persistentDataPath;
+// the version is "1.0" and the network reachable over the local network; OpenURL and Quit are recorded.
 using System;
 using System.Collections.Generic;
 using System.IO;

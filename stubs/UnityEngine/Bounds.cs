@@ -4,7 +4,7 @@ using System;
 namespace UnityEngine
 {
 	[Serializable]
-	public partial struct Bounds : IEquatable<Bounds>
+	public partial struct Bounds
 	{
 		[SerializeField] Vector3 m_Center;
 		[SerializeField] Vector3 m_Extents;
@@ -31,12 +31,6 @@ namespace UnityEngine
 			Encapsulate(bounds.center + bounds.extents);
 		}
 
-		public static bool operator ==(Bounds a, Bounds b) { return a.center == b.center && a.extents == b.extents; }
-		public static bool operator !=(Bounds a, Bounds b) { return !(a == b); }
-
-		public bool Equals(Bounds other) { return m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents); }
-		public override bool Equals(object other) { return other is Bounds b && Equals(b); }
-		public override int GetHashCode() { return m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2); }
 		public override string ToString() { return "Center: " + m_Center + ", Extents: " + m_Extents; }
 	}
 }

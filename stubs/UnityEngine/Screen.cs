@@ -1,9 +1,9 @@
-// Stand-in for UnityEngine.Screen (Unity engine): the screen size in pixels, set by the host (a phone held upright by default).
+// Stand-in for UnityEngine.Screen (Unity engine): the screen size in pixels, a phone held upright (1080 x 1920).
 namespace UnityEngine
 {
 	public static partial class Screen
 	{
-		public static int width { get; set; } = 1080;
-		public static int height { get; set; } = 1920;
+		public static int width { get; } = 1080;
+		public static int height { get; } = 1920;
 	}
 }

@@ -103,8 +103,6 @@ namespace UnityEngine
 
 	public partial class RenderTexture : Texture
 	{
-		private bool m_Created;
-
 		public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
 		{
 			this.width = width;
@@ -113,9 +111,9 @@ namespace UnityEngine
 
 		public static RenderTexture active { get; set; }
 
-		public bool Create() { m_Created = true; return true; }
-		public bool IsCreated() { return m_Created; }
-		public void Release() { m_Created = false; }
+		// nothing is drawn on it, so it never holds a surface to release
+		public bool IsCreated() { return false; }
+		public void Release() { }
 	}
 
 	public partial struct WebCamDevice

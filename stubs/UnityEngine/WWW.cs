@@ -37,7 +37,6 @@ namespace UnityEngine
 
 		public WWW(string url, WWWForm form)
 		{
-			this.url = url;
 			Uri target = UnityWebRequest.Redirected(url);
 			if (target == null)
 				error = "Cannot resolve destination host";
@@ -45,7 +44,6 @@ namespace UnityEngine
 				m_Request = Send(target, form == null ? null : form.data);
 		}
 
-		public string url { get; private set; }
 		public bool isDone { get { return m_Request == null || m_Request.IsCompleted; } }
 		public string error { get; private set; }
 		public byte[] bytes { get; private set; } = new byte[0];

@@ -25,11 +25,5 @@ namespace UnityEngine.Events
 		private readonly List<UnityAction<T0>> m_calls = new List<UnityAction<T0>>();
 
 		public void AddListener(UnityAction<T0> call) { m_calls.Add(call); }
-
-		public void Invoke(T0 arg0)
-		{
-			foreach (UnityAction<T0> call in m_calls.ToArray())
-				call(arg0);
-		}
 	}
 }

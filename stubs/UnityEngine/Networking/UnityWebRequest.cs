@@ -1,6 +1,7 @@
 // Stands in for UnityEngine.Networking.UnityWebRequest: URL escaping, and the one setting that decides where
-// web requests (WWW) go: Redirect, the base address ("http://127.0.0.1:PORT") the host points at this machine.
-// Requests go there, never to the address written in the code; while it is null no request leaves the machine.
+// web requests (WWW) go: Redirect, a base address on this machine ("http://127.0.0.1:PORT") that a test sets.
+// Requests go there, never to the address written in the code; while it is null (as the host leaves it) no request
+// leaves the machine.
 using System;
 using System.Net;
 

@@ -31,12 +31,6 @@ public class StoreSettings : ScriptableObject
     [SerializeField]
     private SkuProducts[] m_skus = new SkuProducts[0];
 
-    public SkuProducts[] Skus
-    {
-        get { return m_skus; }
-        set { m_skus = value; }
-    }
-
     /// <summary>The products on sale for this SKU (none when the SKU has no list).</summary>
     public Product[] GetProducts(string sku)
     {

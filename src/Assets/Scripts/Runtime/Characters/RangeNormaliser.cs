@@ -13,18 +13,6 @@ public class RangeNormaliser
 	[SerializeField] float m_outputLower = 0f;
 	[SerializeField] float m_outputUpper = 1f;
 
-	public RangeNormaliser()
-	{
-	}
-
-	public RangeNormaliser(float inputLower, float inputUpper, float outputLower, float outputUpper)
-	{
-		m_inputLower = inputLower;
-		m_inputUpper = inputUpper;
-		m_outputLower = outputLower;
-		m_outputUpper = outputUpper;
-	}
-
 	public float InputLower { get { return m_inputLower; } }
 	public float InputUpper { get { return m_inputUpper; } }
 	public float OutputUpper { get { return m_outputUpper; } }

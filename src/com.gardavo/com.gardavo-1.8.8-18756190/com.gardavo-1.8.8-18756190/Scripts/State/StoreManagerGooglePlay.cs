@@ -21,11 +21,6 @@ public class StoreManagerGooglePlay : StoreManager
 	protected override void Load()
 	{
 		m_state = StoreState.LOADING;
-		// The Play Console's listing: the billing stand-in sells what the settings describe.
-		foreach (StoreSettings.Product p in SettingsProducts)
-		{
-			BillingClient.AddProduct(p.m_productId, p.m_title, p.m_price, p.m_priceValue);
-		}
 		BillingClient.Connect(OnConnected);
 	}
 
