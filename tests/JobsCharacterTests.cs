@@ -157,21 +157,28 @@ public class JobsCharacterTests
 		return kong;
 	}
 
-	// Job 14: the kong on the customize node gets an accessory; closing customize, it drops back to its slot, its look saved.
+	// Job 14: the kong on the customize node gets an accessory; a second Kong Me kong slung onto the node sends the
+	// first back to its slot; closing customize, the second drops back to its slot too, the first's look saved.
 	[Fact]
 	public void CustomizingAKongMeKongSavesItsAccessory()
 	{
 		Boot();
+		Game.CustomCharacters.UnlockAccessory("accessoryTop1");	// three accessories won: a second Kong Me kong
+		Game.CustomCharacters.UnlockAccessory("accessoryMid0");
 		CharacterBase kong = CustomizeKong();
 		Assert.Equal(GameStateCustomize.ID, Game.State.CurrentStateID);
 		Assert.Equal("tplCustomize", kong.Node.Template.Id);
 
 		Game.UI.Customize.OnChangeTopAccessory(true);
+		CharacterBase second = Find("custom1");
+		Sling(second, Game.Level.GetCustomizeNode().Transform.position);
+		Assert.Equal("tplCustomize", second.Node.Template.Id);
+		Assert.Equal("tplCharSelect", kong.Node.Template.Id);
 		Game.UI.CharacterSelect.OnCustomize();
 		Engine.Run(120);
 
 		Assert.Equal(GameStateCharSelect.ID, Game.State.CurrentStateID);
-		Assert.Equal("tplCharSelect", kong.Node.Template.Id);
+		Assert.Equal("tplCharSelect", second.Node.Template.Id);
 		Assert.Equal("accessoryTop0", CustomCharacterManager.CharacterDefinition.Load(CustomCharacterManager.CustomCharacterSlot.CUSTOM_0).accessory0);
 		Assert.Empty(Engine.Errors);
 	}

@@ -186,8 +186,8 @@ public class GameStateCustomize : GameStateBase
 				{
 					if(currentGrabberOnNode == m_currentCharacter)
 					{
-						m_currentCharacter.ForceDetach(false);
 						FinishEditingCharacter(m_currentCharacter);
+						m_currentCharacter.ForceDetach(false);
 						Game.Level.CharSelect.SetCharacterLanding(m_currentCharacter);
 					}
 					else
