@@ -17,7 +17,7 @@ static class Content
 	const string PRIZE_COINS = "prizeCoins";
 	const string PRODUCT_COINS = "com.torlavan.sling.coins500";
 	const string COIN_OFFER = "coinPurchase0";
-	const string PRODUCT_EARTH = "com.torlavan.sling.earth";
+	const string PRODUCT_EARTH = "com.torlavan.sling.themeearth";
 	const string THEME_EARTH = "themeEarth";
 	const string THEME = "themeDefault";
 	const string THEME_PATH = "Themes/Default/";
@@ -25,6 +25,11 @@ static class Content
 	const string SET_PREMIUM = "premium";
 	const string PREMIUM_CHARACTER = "magicOrb";
 	const string PRODUCT_RANDOM = "com.torlavan.sling.random";
+	// Character select's Share-the-Meal page (when the title data turns the Earth kong on): the Earth combo, the Earth
+	// kong and no more ads (a purchase tier), sold by the product the page shows the price of.
+	const string SET_EARTH = "earth";
+	const string EARTH_CHARACTER = "earth";
+	const string PRODUCT_EARTH_BUNDLE = "com.torlavan.sling.earth";
 	// The Kong Me bundle: a product for each count of custom slots still locked (1 to 4).
 	const string PRODUCT_KONG_ME = "com.torlavan.sling.kongme";
 
@@ -113,13 +118,14 @@ static class Content
 				"m_themeOffers", List("OfferManager+ThemeOffer", New("OfferManager+ThemeOffer", "m_id", THEME, "m_theme", defaultTheme, "m_isFreePurchase", true),
 					New("OfferManager+ThemeOffer", "m_id", THEME_EARTH, "m_costProductId", PRODUCT_EARTH, "m_theme", earth)),
 				"m_bundleRandom", New("OfferManager+OfferBundle", "m_id", "randomBundle", "m_costProductId", PRODUCT_RANDOM, "m_character", PREMIUM_CHARACTER),
+				"m_bundleEarth", New("OfferManager+OfferBundle", "m_id", "earthBundle", "m_costProductId", PRODUCT_EARTH_BUNDLE, "m_character", EARTH_CHARACTER, "m_purchasePriceTier", 1),
 				"m_endSessionOffers", EndSessionOffers()),
 			"m_storeSettings", StoreSettings(),
 			"m_customCharacters", CustomCharacters(t),
 			"m_gameState", Make("GameStateMachine", gameState, "m_states", States(gameState.transform)),
 			"m_inventory", Make("Inventory", "inventory", t,
 				"m_characterSets", List("CharacterSet", New("CharacterSet", "m_id", SET, "m_displayName", "CHAR/SET_JUNGLE"), New("CharacterSet", "m_id", SET_CUSTOM, "m_displayName", "CHAR/SET_CUSTOM"),
-					New("CharacterSet", "m_id", SET_PREMIUM, "m_displayName", "CHAR/SET_PREMIUM")),
+					New("CharacterSet", "m_id", SET_PREMIUM, "m_displayName", "CHAR/SET_PREMIUM"), New("CharacterSet", "m_id", SET_EARTH, "m_displayName", "CHAR/SET_EARTH")),
 				"m_themes", List("ThemeTemplate", defaultTheme, earth)));
 	}
 
@@ -152,7 +158,7 @@ static class Content
 
 	static object Enum(string type, string value) { return System.Enum.Parse(T(type), value); }
 
-	// The store's products for the game's sku ("google"): a coin pack, the random character bundle, a theme.
+	// The store's products for the game's sku ("google"): a coin pack, the random character bundle, the Earth combo, a theme.
 	static Object StoreSettings()
 	{
 		Object settings = (Object)System.Activator.CreateInstance(T("StoreSettings"));
@@ -160,6 +166,7 @@ static class Content
 			New("StoreSettings+Product", "m_productId", PRODUCT_COINS, "m_title", "500 Coins", "m_price", "$0.99", "m_priceValue", 0.99f, "m_consumable", true),
 			New("StoreSettings+Product", "m_productId", PRODUCT_RANDOM, "m_title", "Random Kong", "m_price", "$1.99", "m_priceValue", 1.99f),
 			New("StoreSettings+Product", "m_productId", PRODUCT_EARTH, "m_title", "Earth Theme", "m_price", "$1.99", "m_priceValue", 1.99f),
+			New("StoreSettings+Product", "m_productId", PRODUCT_EARTH_BUNDLE, "m_title", "Earth Combo", "m_price", "$2.99", "m_priceValue", 2.99f),
 			New("StoreSettings+Product", "m_productId", PRODUCT_KONG_ME + "1", "m_title", "Kong Me", "m_price", "$0.99", "m_priceValue", 0.99f),
 			New("StoreSettings+Product", "m_productId", PRODUCT_KONG_ME + "2", "m_title", "Kong Me", "m_price", "$1.99", "m_priceValue", 1.99f),
 			New("StoreSettings+Product", "m_productId", PRODUCT_KONG_ME + "3", "m_title", "Kong Me", "m_price", "$2.99", "m_priceValue", 2.99f),
@@ -189,6 +196,7 @@ static class Content
 				Make("CharacterTemplate", "gibbon", null, "m_name", "CHAR/GIBBON", "m_characterSet", SET),
 				Make("CharacterTemplate", "lemur", null, "m_name", "CHAR/LEMUR", "m_characterSet", SET),
 				Make("CharacterTemplate", PREMIUM_CHARACTER, null, "m_name", "CHAR/MAGIC_ORB", "m_characterSet", SET_PREMIUM, "m_occurrence", Enum("CharacterTemplate+OccurenceType", "PREMIUM")),
+				Make("CharacterTemplate", EARTH_CHARACTER, null, "m_name", "CHAR/EARTH", "m_characterSet", SET_EARTH, "m_occurrence", Enum("CharacterTemplate+OccurenceType", "PREMIUM")),
 				Make("CharacterTemplate", PRIZE_COINS, null, "m_name", "PRIZE/COINS", "m_prizeBonus", Enum("NonCharacterPrizes", "COINS"), "m_prizeBonusCount", 50),
 				// what a Kong Me accessory won in the prize machine shows as (CharacterTemplate.TEMPLATE_CUSTOM_ACCESSORY_PRIZES)
 				Make("CharacterTemplate", "prizeAccessory0", null, "m_name", "PRIZE/ACCESSORY"),

@@ -12,6 +12,7 @@ public class JobsCharacterTests
 	const string GORILLA = "gorilla";	// the host's second kong of the set
 	const string THEME_EARTH = "themeEarth";	// the host's theme to buy
 	const string MAGIC_ORB = "magicOrb";	// the host's premium kong
+	const string EARTH = "earth";	// the host's Share-the-Meal kong
 	const string CUSTOM = "custom0";	// the host's first Kong Me kong
 	static void Boot()
 	{
@@ -100,7 +101,7 @@ public class JobsCharacterTests
 		Assert.Equal("themeDefault", Game.Inventory.CurrentTheme.Id);
 
 		Game.UI.CharacterSelect.OnClickNextTheme();
-		GooglePlayBilling.BillingClient.TestMarkNextPurchasePaid("com.torlavan.sling.earth");
+		GooglePlayBilling.BillingClient.TestMarkNextPurchasePaid("com.torlavan.sling.themeearth");
 		Game.UI.CharacterSelect.OnClickThemeUnlock();
 		Engine.Run(30);
 		Game.UI.CharacterSelect.GoBackToTitle();
@@ -139,6 +140,49 @@ public class JobsCharacterTests
 		Assert.Equal(MAGIC_ORB, Game.Save.GetStringValue(GameSave.KeyString.SELECTED_CHAR));
 		Assert.True(Game.Player.IsOnStartNode());
 		Assert.Empty(Engine.Errors);
+	}
+
+	// Job 13: with the Earth kong on in the title data's game parameters, character select has the Earth page with its
+	// price, and "more info" opens the legal screen; the Earth bundle bought unpaid gives nothing; paid, the Earth kong
+	// is unlocked, jumps to the start node and is selected.
+	[Fact]
+	public void PaidEarthBundleUnlocksAndSelectsTheEarthKongUnpaidGivesNothing()
+	{
+		Boot();
+		PlayFab.PlayFabServer.TitleData["gameParams"] = "{\"kong.earth.available\":1,\"kong.earth.minversion\":1}";
+		try
+		{
+			Game.Backend.DoFirstLoginWithoutFacebook();	// the first-login dialog's "no Facebook" button: the title data arrives
+			Engine.Run(60);
+			Game.UI.Title.OnClickedCharacterSelect();
+			Engine.Run(60);
+			Game.UI.CharacterSelect.m_buttonRight.onClick.Invoke();
+			Engine.Run(60);
+			Assert.NotNull(Find(EARTH));
+			Assert.Equal("$2.99", Play.Field<UnityEngine.UI.Text>(Game.UI.CharacterSelect, "m_earthCost").text);
+			Game.UI.CharacterSelect.EarthBundleMoreInfo();
+			Engine.Run(60);
+			Assert.True(Game.UI.EarthLegal.IsShowing());
+			Game.UI.CharacterSelect.EarthBundleMoreInfoDismiss();
+			Engine.Run(60);
+
+			Game.UI.CharacterSelect.OnBuyEarth();
+			Engine.Run(30);
+			Assert.False(Game.Inventory.IsCharacterUnlocked(EARTH));
+			Assert.Equal(GameStateCharSelect.ID, Game.State.CurrentStateID);
+
+			GooglePlayBilling.BillingClient.TestMarkNextPurchasePaid("com.torlavan.sling.earth");
+			Game.UI.CharacterSelect.OnBuyEarth();
+			Engine.Run(200);
+
+			Assert.True(Game.Inventory.IsCharacterUnlocked(EARTH));
+			Assert.False(AdsDefines.IsNotASpender());	// and no more ads
+			Assert.Equal(GameStateNormalGame.ID, Game.State.CurrentStateID);
+			Assert.Equal(EARTH, Game.Save.GetStringValue(GameSave.KeyString.SELECTED_CHAR));
+			Assert.True(Game.Player.IsOnStartNode());
+			Assert.Empty(Engine.Errors);
+		}
+		finally { BackendManager.ShouldShowEarthKong = false; }	// a static: the next boot starts like a new process
 	}
 
 	// With a Kong Me kong (its first accessory won), the player opens customize on the custom page and slings the kong

@@ -18,7 +18,7 @@ using static Play;
 public class JobsStoreTests
 {
 	const string COINS = "com.torlavan.sling.coins500";
-	const string EARTH = "com.torlavan.sling.earth";
+	const string EARTH = "com.torlavan.sling.themeearth";
 
 	static void Boot() { Host.Boot(Path.Combine(Path.GetTempPath(), "jobsstore-" + Guid.NewGuid().ToString("N"))); }
 
