@@ -113,8 +113,7 @@ public class JobsCharacterTests
 		Assert.Empty(Engine.Errors);
 	}
 
-	// Job 13: on the premium page the magic orb bundle is bought: unpaid, nothing; paid, the kong is unlocked, jumps
-	// to the start node and is selected.
+	// Job 13: on the premium page the magic orb bundle is bought.
 	[Fact]
 	public void PaidMagicOrbBundleUnlocksAndSelectsTheKongUnpaidGivesNothing()
 	{
@@ -125,26 +124,31 @@ public class JobsCharacterTests
 		Game.UI.CharacterSelect.m_buttonRight.onClick.Invoke();
 		Engine.Run(60);
 		Assert.NotNull(Find(MAGIC_ORB));
+		BuyBundle(Game.UI.CharacterSelect.OnBuyPremium, "com.torlavan.sling.random", MAGIC_ORB);
+	}
 
-		Game.UI.CharacterSelect.OnBuyPremium();
+	// The page's bundle bought (buy, the page's button): unpaid, nothing; paid (product), its kong is unlocked, jumps
+	// to the start node and is selected.
+	static void BuyBundle(Action buy, string product, string kong)
+	{
+		buy();
 		Engine.Run(30);
-		Assert.False(Game.Inventory.IsCharacterUnlocked(MAGIC_ORB));
+		Assert.False(Game.Inventory.IsCharacterUnlocked(kong));
 		Assert.Equal(GameStateCharSelect.ID, Game.State.CurrentStateID);
 
-		GooglePlayBilling.BillingClient.TestMarkNextPurchasePaid("com.torlavan.sling.random");
-		Game.UI.CharacterSelect.OnBuyPremium();
+		GooglePlayBilling.BillingClient.TestMarkNextPurchasePaid(product);
+		buy();
 		Engine.Run(200);
 
-		Assert.True(Game.Inventory.IsCharacterUnlocked(MAGIC_ORB));
+		Assert.True(Game.Inventory.IsCharacterUnlocked(kong));
 		Assert.Equal(GameStateNormalGame.ID, Game.State.CurrentStateID);
-		Assert.Equal(MAGIC_ORB, Game.Save.GetStringValue(GameSave.KeyString.SELECTED_CHAR));
+		Assert.Equal(kong, Game.Save.GetStringValue(GameSave.KeyString.SELECTED_CHAR));
 		Assert.True(Game.Player.IsOnStartNode());
 		Assert.Empty(Engine.Errors);
 	}
 
 	// Job 13: with the Earth kong on in the title data's game parameters, character select has the Earth page with its
-	// price, and "more info" opens the legal screen; the Earth bundle bought unpaid gives nothing; paid, the Earth kong
-	// is unlocked, jumps to the start node and is selected.
+	// price, and "more info" opens the legal screen; the Earth bundle is bought like the magic orb's, and ends the ads.
 	[Fact]
 	public void PaidEarthBundleUnlocksAndSelectsTheEarthKongUnpaidGivesNothing()
 	{
@@ -165,22 +169,8 @@ public class JobsCharacterTests
 			Assert.True(Game.UI.EarthLegal.IsShowing());
 			Game.UI.CharacterSelect.EarthBundleMoreInfoDismiss();
 			Engine.Run(60);
-
-			Game.UI.CharacterSelect.OnBuyEarth();
-			Engine.Run(30);
-			Assert.False(Game.Inventory.IsCharacterUnlocked(EARTH));
-			Assert.Equal(GameStateCharSelect.ID, Game.State.CurrentStateID);
-
-			GooglePlayBilling.BillingClient.TestMarkNextPurchasePaid("com.torlavan.sling.earth");
-			Game.UI.CharacterSelect.OnBuyEarth();
-			Engine.Run(200);
-
-			Assert.True(Game.Inventory.IsCharacterUnlocked(EARTH));
+			BuyBundle(Game.UI.CharacterSelect.OnBuyEarth, "com.torlavan.sling.earth", EARTH);
 			Assert.False(AdsDefines.IsNotASpender());	// and no more ads
-			Assert.Equal(GameStateNormalGame.ID, Game.State.CurrentStateID);
-			Assert.Equal(EARTH, Game.Save.GetStringValue(GameSave.KeyString.SELECTED_CHAR));
-			Assert.True(Game.Player.IsOnStartNode());
-			Assert.Empty(Engine.Errors);
 		}
 		finally { BackendManager.ShouldShowEarthKong = false; }	// a static: the next boot starts like a new process
 	}
