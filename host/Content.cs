@@ -521,6 +521,7 @@ static class Content
 		fader.SetActive(false);
 		Component made = Make("UI", ui, "m_fader", fader.transform, "m_results", Results(ui.transform), "m_pachinko", PachinkoScreen(ui.transform));
 		PrizeRender(made);
+		Customize((Component)Get(made, "m_customize"));
 		Button language = (Button)Get(Get(made, "m_languageSelect"), "m_languageButtonPrefab");
 		NewObject("label", language.transform, true).AddComponent<Text>();	// the language's name on its button
 		Set(Get(made, "m_scoreboard"), "m_beatSelfParticle", NEW_BEST_PARTICLE, "m_beatFriendParticle", NEW_BEST_PARTICLE);
@@ -556,6 +557,22 @@ static class Content
 		GameObject holder = NewObject(c.name + "Holder", c.transform.parent, true);
 		c.transform.SetParent(holder.transform, false);
 		return c;
+	}
+
+	// Customize: the five expression faces shown while the face photos are taken (blank), the sound panel's button
+	// and glow for each sound, and the AudioSource beside it that records and plays the voice.
+	static void Customize(Component customize)
+	{
+		Set(customize, "m_emoFaces", System.Array.ConvertAll(new int[5], i => (Texture)new Texture2D(1, 1)));
+		object[] buttons = new object[(int)CustomCharacterManager.SoundType.TOTAL];
+		Image[] glows = new Image[buttons.Length];
+		for (int i = 0; i < buttons.Length; i++)
+		{
+			buttons[i] = Make("UIButton", "sound" + i, customize.transform);
+			glows[i] = NewObject("soundGlow" + i, customize.transform, true).AddComponent<Image>();
+		}
+		Set(customize, "m_soundButtons", List("UIButton", buttons), "m_soundButtonsGlows", glows);
+		customize.gameObject.AddComponent<AudioSource>();
 	}
 
 	#region Character select

@@ -244,6 +244,37 @@ public class JobsCharacterTests
 		Assert.Empty(Engine.Errors);
 	}
 
+	// Job 15, allowed: the player grants the camera and takes the face photos (each expression in turn): the kong
+	// wears the new face, saved; then grants the microphone and records a voice: saved as a WAV file and played back.
+	[Fact]
+	public void FaceAndVoiceWithPermissionAreSavedAndWorn()
+	{
+		Boot();
+		CharacterBase kong = CustomizeKong();
+		CustomCharacterManager.CharacterDefinition definition = kong.Template.GetCustomDefinition();
+
+		Game.UI.Customize.OnFaceMode();
+		Prime31.EtceteraAndroid.TestGrantPermission("android.permission.CAMERA");
+		Game.UI.Customize.OnTakeFacePic();
+		Engine.Run(60 * 20);	// four expressions, 3.5 s each
+		Assert.Same(definition.MaterialFaceStatic, Play.Field<MeshRenderer>(Play.Get(kong, "m_face"), "m_faceRender").sharedMaterial);
+		Assert.NotSame(Play.Get(Game.CustomCharacters, "m_defaultFace"), definition.GetExpressionPhoto(CustomCharacterManager.FaceType.IDLE0, out _));
+
+		Game.UI.Customize.OnSoundMode();
+		Prime31.EtceteraAndroid.TestGrantPermission("android.permission.RECORD_AUDIO");
+		Game.UI.Customize.OnRecordSound();
+		Engine.Run(60 * 3);
+		AudioClip voice = definition.GetExpressionSound(CustomCharacterManager.SoundType.VOCAL0);
+		Assert.NotNull(voice);
+		Assert.Same(voice, Game.UI.Customize.GetComponent<AudioSource>().clip);	// played back
+
+		CustomCharacterManager.CharacterDefinition saved = CustomCharacterManager.CharacterDefinition.Load(CustomCharacterManager.CustomCharacterSlot.CUSTOM_0);
+		saved.LoadAssets();	// as the next start loads it: the photos' PNG files and the voice's WAV file
+		Assert.True(saved.HasExpressionPhoto(CustomCharacterManager.FaceType.DIE));
+		Assert.NotNull(saved.GetExpressionSound(CustomCharacterManager.SoundType.VOCAL0));
+		Assert.Empty(Engine.Errors);
+	}
+
 	// Job 16: on the custom page the player opens the Kong Me bundle and buys it, but the store answers unpaid:
 	// no slot or accessory is unlocked.
 	[Fact]

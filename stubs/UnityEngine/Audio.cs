@@ -1,6 +1,6 @@
 // Stands in for Unity's audio (AudioClip, AudioSource, AudioSettings, Microphone). A clip holds its samples
 // (for WAV encoding); a source plays nothing but counts as playing for the clip's length on the game clock;
-// the DSP clock follows the game clock; there is no microphone.
+// the DSP clock follows the game clock; the device has one microphone, which records silence.
 using System;
 
 namespace UnityEngine
@@ -72,10 +72,14 @@ namespace UnityEngine
 		public static double dspTime { get { return Time.realtimeSinceStartup; } }
 	}
 
+	// The device's one microphone: a recording is a silent mono clip of the length and frequency asked for.
 	public static partial class Microphone
 	{
-		public static string[] devices { get { return new string[0]; } }
+		public static string[] devices { get { return new[] { "microphone" }; } }
 
-		public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency) { return null; }
+		public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)
+		{
+			return AudioClip.Create("microphone", lengthSec * frequency, 1, frequency, false);
+		}
 	}
 }

@@ -1,6 +1,7 @@
 // Stands in for Unity's textures (Texture, Texture2D, RenderTexture, WebCamTexture and their formats).
 // Texture2D holds its pixels (row 0 at the bottom, like Unity) and reads/writes real PNG bytes (BigGustave);
-// a RenderTexture has nothing drawn on it (it reads as black); there is no camera device.
+// a RenderTexture has nothing drawn on it (it reads as black); the device has one (front) camera whose frames are
+// blank (black) at the size asked for.
 using System;
 using BigGustave;
 
@@ -124,26 +125,42 @@ namespace UnityEngine
 		public bool isFrontFacing { get; set; }
 	}
 
-	// No camera on this machine: devices is empty; a texture made anyway stays at Unity's 16x16 placeholder.
+	// The device's one camera, front-facing: a texture on it is Unity's 16x16 placeholder until played, then a new
+	// blank (black) frame every frame at the requested size, upright.
 	public partial class WebCamTexture : Texture
 	{
+		private readonly int m_RequestedWidth, m_RequestedHeight;
+		private bool m_Playing;
+
 		public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight, int requestedFPS)
 		{
-			this.deviceName = deviceName;
+			m_RequestedWidth = requestedWidth;
+			m_RequestedHeight = requestedHeight;
 			width = 16;
 			height = 16;
 		}
 
-		public static WebCamDevice[] devices { get { return new WebCamDevice[0]; } }
+		public static WebCamDevice[] devices { get { return new[] { new WebCamDevice { name = "camera", isFrontFacing = true } }; } }
 
-		public string deviceName { get; set; }
-		public bool isPlaying { get; private set; }
-		public bool didUpdateThisFrame { get { return false; } }
+		public bool didUpdateThisFrame { get { return m_Playing; } }
 		public int videoRotationAngle { get { return 0; } }
 
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
-		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight) { return new Color[blockWidth * blockHeight]; }
-		public Color32[] GetPixels32() { return new Color32[width * height]; }
+		public void Play()
+		{
+			m_Playing = true;
+			width = m_RequestedWidth;
+			height = m_RequestedHeight;
+		}
+
+		public void Stop() { m_Playing = false; }
+		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight) { return Blank<Color>(blockWidth * blockHeight, Color.black); }
+		public Color32[] GetPixels32() { return Blank<Color32>(width * height, Color.black); }
+
+		private static C[] Blank<C>(int count, C black)
+		{
+			C[] pixels = new C[count];
+			Array.Fill(pixels, black);
+			return pixels;
+		}
 	}
 }
