@@ -12,6 +12,7 @@ public class JobsCharacterTests
 	const string GORILLA = "gorilla";	// the host's second kong of the set
 	const string THEME_EARTH = "themeEarth";	// the host's theme to buy
 	const string MAGIC_ORB = "magicOrb";	// the host's premium kong
+	const string EARTH = "earth";	// the host's Share-the-Meal kong
 	const string CUSTOM = "custom0";	// the host's first Kong Me kong
 	static void Boot()
 	{
@@ -100,7 +101,7 @@ public class JobsCharacterTests
 		Assert.Equal("themeDefault", Game.Inventory.CurrentTheme.Id);
 
 		Game.UI.CharacterSelect.OnClickNextTheme();
-		GooglePlayBilling.BillingClient.TestMarkNextPurchasePaid("com.torlavan.sling.earth");
+		GooglePlayBilling.BillingClient.TestMarkNextPurchasePaid("com.torlavan.sling.themeearth");
 		Game.UI.CharacterSelect.OnClickThemeUnlock();
 		Engine.Run(30);
 		Game.UI.CharacterSelect.GoBackToTitle();
@@ -112,8 +113,7 @@ public class JobsCharacterTests
 		Assert.Empty(Engine.Errors);
 	}
 
-	// Job 13: on the premium page the magic orb bundle is bought: unpaid, nothing; paid, the kong is unlocked, jumps
-	// to the start node and is selected.
+	// Job 13: on the premium page the magic orb bundle is bought.
 	[Fact]
 	public void PaidMagicOrbBundleUnlocksAndSelectsTheKongUnpaidGivesNothing()
 	{
@@ -124,21 +124,55 @@ public class JobsCharacterTests
 		Game.UI.CharacterSelect.m_buttonRight.onClick.Invoke();
 		Engine.Run(60);
 		Assert.NotNull(Find(MAGIC_ORB));
+		BuyBundle(Game.UI.CharacterSelect.OnBuyPremium, "com.torlavan.sling.random", MAGIC_ORB);
+	}
 
-		Game.UI.CharacterSelect.OnBuyPremium();
+	// The page's bundle bought (buy, the page's button): unpaid, nothing; paid (product), its kong is unlocked, jumps
+	// to the start node and is selected.
+	static void BuyBundle(Action buy, string product, string kong)
+	{
+		buy();
 		Engine.Run(30);
-		Assert.False(Game.Inventory.IsCharacterUnlocked(MAGIC_ORB));
+		Assert.False(Game.Inventory.IsCharacterUnlocked(kong));
 		Assert.Equal(GameStateCharSelect.ID, Game.State.CurrentStateID);
 
-		GooglePlayBilling.BillingClient.TestMarkNextPurchasePaid("com.torlavan.sling.random");
-		Game.UI.CharacterSelect.OnBuyPremium();
+		GooglePlayBilling.BillingClient.TestMarkNextPurchasePaid(product);
+		buy();
 		Engine.Run(200);
 
-		Assert.True(Game.Inventory.IsCharacterUnlocked(MAGIC_ORB));
+		Assert.True(Game.Inventory.IsCharacterUnlocked(kong));
 		Assert.Equal(GameStateNormalGame.ID, Game.State.CurrentStateID);
-		Assert.Equal(MAGIC_ORB, Game.Save.GetStringValue(GameSave.KeyString.SELECTED_CHAR));
+		Assert.Equal(kong, Game.Save.GetStringValue(GameSave.KeyString.SELECTED_CHAR));
 		Assert.True(Game.Player.IsOnStartNode());
 		Assert.Empty(Engine.Errors);
+	}
+
+	// Job 13: with the Earth kong on in the title data's game parameters, character select has the Earth page with its
+	// price, and "more info" opens the legal screen; the Earth bundle is bought like the magic orb's, and ends the ads.
+	[Fact]
+	public void PaidEarthBundleUnlocksAndSelectsTheEarthKongUnpaidGivesNothing()
+	{
+		Boot();
+		PlayFab.PlayFabServer.TitleData["gameParams"] = "{\"kong.earth.available\":1,\"kong.earth.minversion\":1}";
+		try
+		{
+			Game.Backend.DoFirstLoginWithoutFacebook();	// the first-login dialog's "no Facebook" button: the title data arrives
+			Engine.Run(60);
+			Game.UI.Title.OnClickedCharacterSelect();
+			Engine.Run(60);
+			Game.UI.CharacterSelect.m_buttonRight.onClick.Invoke();
+			Engine.Run(60);
+			Assert.NotNull(Find(EARTH));
+			Assert.Equal("$2.99", Play.Field<UnityEngine.UI.Text>(Game.UI.CharacterSelect, "m_earthCost").text);
+			Game.UI.CharacterSelect.EarthBundleMoreInfo();
+			Engine.Run(60);
+			Assert.True(Game.UI.EarthLegal.IsShowing());
+			Game.UI.CharacterSelect.EarthBundleMoreInfoDismiss();
+			Engine.Run(60);
+			BuyBundle(Game.UI.CharacterSelect.OnBuyEarth, "com.torlavan.sling.earth", EARTH);
+			Assert.False(AdsDefines.IsNotASpender());	// and no more ads
+		}
+		finally { BackendManager.ShouldShowEarthKong = false; }	// a static: the next boot starts like a new process
 	}
 
 	// With a Kong Me kong (its first accessory won), the player opens customize on the custom page and slings the kong
@@ -157,21 +191,28 @@ public class JobsCharacterTests
 		return kong;
 	}
 
-	// Job 14: the kong on the customize node gets an accessory; closing customize, it drops back to its slot, its look saved.
+	// Job 14: the kong on the customize node gets an accessory; a second Kong Me kong slung onto the node sends the
+	// first back to its slot; closing customize, the second drops back to its slot too, the first's look saved.
 	[Fact]
 	public void CustomizingAKongMeKongSavesItsAccessory()
 	{
 		Boot();
+		Game.CustomCharacters.UnlockAccessory("accessoryTop1");	// three accessories won: a second Kong Me kong
+		Game.CustomCharacters.UnlockAccessory("accessoryMid0");
 		CharacterBase kong = CustomizeKong();
 		Assert.Equal(GameStateCustomize.ID, Game.State.CurrentStateID);
 		Assert.Equal("tplCustomize", kong.Node.Template.Id);
 
 		Game.UI.Customize.OnChangeTopAccessory(true);
+		CharacterBase second = Find("custom1");
+		Sling(second, Game.Level.GetCustomizeNode().Transform.position);
+		Assert.Equal("tplCustomize", second.Node.Template.Id);
+		Assert.Equal("tplCharSelect", kong.Node.Template.Id);
 		Game.UI.CharacterSelect.OnCustomize();
 		Engine.Run(120);
 
 		Assert.Equal(GameStateCharSelect.ID, Game.State.CurrentStateID);
-		Assert.Equal("tplCharSelect", kong.Node.Template.Id);
+		Assert.Equal("tplCharSelect", second.Node.Template.Id);
 		Assert.Equal("accessoryTop0", CustomCharacterManager.CharacterDefinition.Load(CustomCharacterManager.CustomCharacterSlot.CUSTOM_0).accessory0);
 		Assert.Empty(Engine.Errors);
 	}
@@ -200,6 +241,37 @@ public class JobsCharacterTests
 		CustomCharacterManager.CharacterDefinition definition = kong.Template.GetCustomDefinition();
 		Assert.False(definition.HasExpressionPhoto(CustomCharacterManager.FaceType.IDLE0));
 		Assert.Null(definition.GetExpressionSound(CustomCharacterManager.SoundType.VOCAL0));
+		Assert.Empty(Engine.Errors);
+	}
+
+	// Job 15, allowed: the player grants the camera and takes the face photos (each expression in turn): the kong
+	// wears the new face, saved; then grants the microphone and records a voice: saved as a WAV file and played back.
+	[Fact]
+	public void FaceAndVoiceWithPermissionAreSavedAndWorn()
+	{
+		Boot();
+		CharacterBase kong = CustomizeKong();
+		CustomCharacterManager.CharacterDefinition definition = kong.Template.GetCustomDefinition();
+
+		Game.UI.Customize.OnFaceMode();
+		Prime31.EtceteraAndroid.TestGrantPermission("android.permission.CAMERA");
+		Game.UI.Customize.OnTakeFacePic();
+		Engine.Run(60 * 20);	// four expressions, 3.5 s each
+		Assert.Same(definition.MaterialFaceStatic, Play.Field<MeshRenderer>(Play.Get(kong, "m_face"), "m_faceRender").sharedMaterial);
+		Assert.NotSame(Play.Get(Game.CustomCharacters, "m_defaultFace"), definition.GetExpressionPhoto(CustomCharacterManager.FaceType.IDLE0, out _));
+
+		Game.UI.Customize.OnSoundMode();
+		Prime31.EtceteraAndroid.TestGrantPermission("android.permission.RECORD_AUDIO");
+		Game.UI.Customize.OnRecordSound();
+		Engine.Run(60 * 3);
+		AudioClip voice = definition.GetExpressionSound(CustomCharacterManager.SoundType.VOCAL0);
+		Assert.NotNull(voice);
+		Assert.Same(voice, Game.UI.Customize.GetComponent<AudioSource>().clip);	// played back
+
+		CustomCharacterManager.CharacterDefinition saved = CustomCharacterManager.CharacterDefinition.Load(CustomCharacterManager.CustomCharacterSlot.CUSTOM_0);
+		saved.LoadAssets();	// as the next start loads it: the photos' PNG files and the voice's WAV file
+		Assert.True(saved.HasExpressionPhoto(CustomCharacterManager.FaceType.DIE));
+		Assert.NotNull(saved.GetExpressionSound(CustomCharacterManager.SoundType.VOCAL0));
 		Assert.Empty(Engine.Errors);
 	}
 
