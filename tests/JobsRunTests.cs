@@ -127,7 +127,8 @@ public class JobsRunTests
 	public void QuitFromPauseEndsTheRunAtTheTitleWithoutResults()
 	{
 		Boot();
-		Climb(8);
+		Climb(2);
+		Engine.Run(60);	// hangs on the node a second
 		Game.UI.InGame.OnClickedPause();
 		Engine.Frame();
 

@@ -16,6 +16,9 @@ public class UIPause : UIScreen
         Game.UI.HidePauseScreen();
         Game.UI.InGame.Hide();
         Game.UI.InGameChallenge.Hide();
+        Game.Player.DespawnPersistentParticles();
+        Game.Player.DespawnPlayer();
+        Game.State.Transisioning = GameStateMachine.Transition.UP;
         if (Game.State.DailyChallengeMode)
         {
             Game.State.SwitchState(GameStateDailyChallenge.ID);
