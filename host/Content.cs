@@ -205,6 +205,7 @@ static class Content
 				Make("GrabNodeTemplate", "tplFast", null, "m_hangTime", 1.5f),
 				Make("GrabNodeTemplate", "tplFlying", null),
 				Make("GrabNodeTemplate", "tplFlyingFast", null, "m_hangTime", 1.5f),
+				Make("GrabNodeTemplate", "tplHeadStart", null),
 				Make("GrabNodeTemplate", "tplPrize", null, "m_isPrizeNode", true, "m_retracts", false, "m_hangTime", 0f),	// a prize hangs until won
 				Make("GrabNodeTemplate", "tplCharSelect", null, "m_isCharSelectNode", true, "m_retracts", false, "m_hangTime", 0f),
 				// character select's nodes of locked kongs and of locked custom slots, and the customize screen's node
@@ -283,6 +284,7 @@ static class Content
 				"m_chunkStarting", Chunk("chunkStart", "tplStart", "tplRegular"),	// the start node and the first node a sling reaches
 				"m_chunkKongMe", Chunk("chunkKongMe", "tplCustomize"),	// the customize screen's node
 				"m_chunkPrizeWheel", PrizeWheelChunk(),
+				"m_chunkAfterHeadStart", HeadStartChunk(),
 				"m_chunks", List("LevelChunk", WithCoin(Chunk("chunkNodes", "", ""))),
 				"m_chunksPachinko", List("LevelChunk", PachinkoChunk())),
 			"m_spawnerChallengePrefab", ChallengeSpawner(t),
@@ -371,6 +373,15 @@ static class Content
 			panels[i] = Make("LevelBackgroundPanel", panel, "m_transform", panel.transform);
 		}
 		return Make("LevelBackground", background, "m_panels", List("LevelBackgroundPanel", panels));
+	}
+
+	// Where a head start slows (LevelSpawnerBase.CommenceLevelFillPostHeadStart): a row of head-start nodes across the
+	// tower, so the slowing kong grabs the one it passes wherever the sling's slant took it.
+	static Component HeadStartChunk()
+	{
+		Component chunk = Chunk("chunkAfterHeadStart", "tplHeadStart", "tplHeadStart", "tplHeadStart", "tplHeadStart");
+		for (int i = 0; i < 4; i++) chunk.transform.GetChild(i).localPosition = new Vector3(3f * i - 4.5f, 2.5f, 0f);
+		return chunk;
 	}
 
 	// A level chunk prefab: a grab node placeholder child for each node (a forced template, or "" for the spawner's choice).

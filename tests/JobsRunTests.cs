@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using DarkTonic.MasterAudio;
+using PlayFab;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -145,19 +146,41 @@ public class JobsRunTests
 		Assert.True(Game.UI.Title.IsShowing());
 	}
 
+	// Three head starts on the player's server account (`bo`) and the title's toggle on (as the first launch sets it): the
+	// sling off the start node rockets the kong up and uses one; where the boost ends it grabs a node and the run goes on.
 	[Fact]
-	public void HeadStartRocketsTheKongUpAndUsesOneBoost()
+	public void HeadStartRocketsTheKongUpToANodeAndUsesOneBoost()
 	{
-		Boot();
-		Game.Inventory.AwardNonCharacterPrize(NonCharacterPrizes.HEAD_START, 1);
-		((Slider)Get(Game.UI.Title, "m_headStartToggle")).value = 1;
-		Game.UI.Title.OnChangeHeadStart();
+		string dir = NewDataDir();
+		Host.Boot(dir);
+		Game.Backend.DoFirstLoginWithoutFacebook();	// the first-login dialog's "no Facebook" choice
+		Engine.Run(10);
+		string customId = PlayFabServer.Current.CustomId;
+		Host.Quit();
+		Action server = null;	// while the app is closed the account holds three boosts (the server outlives the app)
+		server = () =>
+		{
+			Engine.Resetting -= server;
+			PlayFabServer.Account account = PlayFabServer.CreateAccount("custom:" + customId);
+			account.CustomId = customId;
+			account.VirtualCurrency["bo"] = 3;
+		};
+		Engine.Resetting += server;
+		UnityEngine.Random.InitState(2);	// the kong's sway, so the sling's slant a few degrees aside, repeats
+		Host.Boot(dir);
+		Assert.True(RunUntil(OnStartNode));
+		Text counter = (Text)Get(Game.UI.Title, "m_superSlingCount");
+		Assert.Equal("3", counter.text);
 
 		Sling();
-
+		Assert.True(RunUntil(() => Game.Player.IsAttached, 300));
 		Assert.True(Game.State.IsPlaying);
-		Assert.True(RunUntil(() => Game.Inventory.GetBonusCount(GameBonus.HEAD_START) == 0));
-		Assert.True(Game.State.Score.Distance >= 80);
+		Assert.True(Game.Player.transform.position.y >= 80f);
+		Assert.Equal(2, Game.Inventory.GetBonusCount(GameBonus.HEAD_START));
+
+		Assert.True(RunUntil(() => Results.IsShowing()));	// the node gives way after its hang time and the kong falls
+		Retry();
+		Assert.Equal("2", counter.text);
 	}
 
 	[Fact]
