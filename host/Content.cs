@@ -144,6 +144,10 @@ static class Content
 	static object EndSessionOffers()
 	{
 		return List("OfferManager+Offer",
+			// a second chance for 100 coins (UIResults knows it as "reviveForCoins"): valid only after a death with a revive
+			// node and no revive yet in the run, then the likeliest
+			New("OfferManager+Offer", "m_id", "reviveForCoins", "m_cost", Enum("OfferManager+OfferCostType", "COINS"), "m_reward", Enum("OfferManager+OfferRewardType", "SECOND_CHANCE"),
+				"m_costAmount", 100, "m_chance", New("RegrowthSelectionParams", "m_maxChance", 100f)),
 			New("OfferManager+Offer", "m_id", "coinPackOffer", "m_cost", Enum("OfferManager+OfferCostType", "PURCHASE"), "m_reward", Enum("OfferManager+OfferRewardType", "GET_COINS"),
 				"m_costProductId", PRODUCT_COINS, "m_rewardAmount", 500),
 			New("OfferManager+Offer", "m_id", "coinsForAd", "m_cost", Enum("OfferManager+OfferCostType", "WATCH_AD"), "m_reward", Enum("OfferManager+OfferRewardType", "GET_COINS"),

@@ -202,4 +202,31 @@ public class JobsRunTests
 		Engine.Run(300);
 		Assert.False(((UIButton)Get(Results, "m_itemReviveButton")).ButtonEnabled);
 	}
+
+	// A player past the first runs and the first Lucky Sling dies past 40 m: the results offer the second chance for
+	// coins, which spends them and puts the kong back on a node; the next death in the run offers it no more.
+	[Fact]
+	public void SecondChanceForCoinsPutsTheKongBackOnANodeOncePerRun()
+	{
+		UnityEngine.Random.InitState(1);	// the offer drawn among the valid ones repeats
+		Boot();
+		Climb(1);
+		Game.Stats.AdjustStat("sessions", 2f, true);
+		Game.Save.FirstTimeEvents.RegisterTutorialEvent("firstPrizeWheel");
+		while (Game.State.Score.Distance <= 40) Climb(1);
+		Fall();
+		Engine.Run(60 * 12);
+		Assert.Equal("reviveForCoins", Game.Offers.GetCurrentOffer().Id);
+		int coins = Game.Inventory.TotalCoins;
+
+		Results.OnClickedOffer();
+		Assert.True(RunUntil(() => !Results.IsShowing() && Game.Player != null && Game.Player.IsAttached));
+		Assert.True(Game.State.IsPlaying);
+		Assert.Equal(coins - 100, Game.Inventory.TotalCoins);
+		Climb(1);
+
+		Fall();
+		Engine.Run(60 * 12);
+		Assert.NotEqual("reviveForCoins", Game.Offers.GetCurrentOffer()?.Id);
+	}
 }

@@ -189,8 +189,8 @@ public class JobsStoreTests
 	#endregion
 
 	#region 23 ads
-	// No ad is ever ready: a run long enough for an end-of-run offer ends without the offer of coins for an ad (the
-	// coin pack is made instead), and the results lead back to the title with the run's coins only.
+	// No ad is ever ready: a run long enough for an end-of-run offer ends without the offer of coins for an ad (another
+	// is made instead), and the results lead back to the title with the run's coins only.
 	[Fact]
 	public void WithNoAdReadyARunEndsWithoutTheAdOfferAndGrantsOnlyItsCoins()
 	{
@@ -203,7 +203,7 @@ public class JobsStoreTests
 		while (Game.State.Score.Distance <= 40) JobsRunTests.Climb(1);
 		JobsRunTests.Fall();
 		Engine.Run(60 * 12);
-		Assert.Equal("coinPackOffer", Game.Offers.GetCurrentOffer().Id);
+		Assert.NotEqual("coinsForAd", Game.Offers.GetCurrentOffer().Id);
 
 		int sessionCoins = Game.Inventory.SessionCoins;
 		JobsRunTests.Results.OnClickedRetry();
