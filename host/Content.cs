@@ -150,6 +150,10 @@ static class Content
 	static object EndSessionOffers()
 	{
 		return List("OfferManager+Offer",
+			// a second chance for 100 coins (UIResults knows it as "reviveForCoins"): valid only after a death with a revive
+			// node and no revive yet in the run, then the likeliest
+			New("OfferManager+Offer", "m_id", "reviveForCoins", "m_cost", Enum("OfferManager+OfferCostType", "COINS"), "m_reward", Enum("OfferManager+OfferRewardType", "SECOND_CHANCE"),
+				"m_costAmount", 100, "m_chance", New("RegrowthSelectionParams", "m_maxChance", 100f)),
 			New("OfferManager+Offer", "m_id", "coinPackOffer", "m_cost", Enum("OfferManager+OfferCostType", "PURCHASE"), "m_reward", Enum("OfferManager+OfferRewardType", "GET_COINS"),
 				"m_costProductId", PRODUCT_COINS, "m_rewardAmount", 500),
 			New("OfferManager+Offer", "m_id", "coinsForAd", "m_cost", Enum("OfferManager+OfferCostType", "WATCH_AD"), "m_reward", Enum("OfferManager+OfferRewardType", "GET_COINS"),
@@ -217,6 +221,7 @@ static class Content
 				Make("GrabNodeTemplate", "tplFast", null, "m_hangTime", 1.5f),
 				Make("GrabNodeTemplate", "tplFlying", null),
 				Make("GrabNodeTemplate", "tplFlyingFast", null, "m_hangTime", 1.5f),
+				Make("GrabNodeTemplate", "tplHeadStart", null),
 				Make("GrabNodeTemplate", "tplPrize", null, "m_isPrizeNode", true, "m_retracts", false, "m_hangTime", 0f),	// a prize hangs until won
 				Make("GrabNodeTemplate", "tplCharSelect", null, "m_isCharSelectNode", true, "m_retracts", false, "m_hangTime", 0f),
 				// character select's nodes of locked kongs and of locked custom slots, and the customize screen's node
@@ -295,6 +300,7 @@ static class Content
 				"m_chunkStarting", Chunk("chunkStart", "tplStart", "tplRegular"),	// the start node and the first node a sling reaches
 				"m_chunkKongMe", Chunk("chunkKongMe", "tplCustomize"),	// the customize screen's node
 				"m_chunkPrizeWheel", PrizeWheelChunk(),
+				"m_chunkAfterHeadStart", HeadStartChunk(),
 				"m_chunks", List("LevelChunk", WithCoin(Chunk("chunkNodes", "", ""))),
 				"m_chunksPachinko", List("LevelChunk", PachinkoChunk())),
 			"m_spawnerChallengePrefab", ChallengeSpawner(t),
@@ -383,6 +389,15 @@ static class Content
 			panels[i] = Make("LevelBackgroundPanel", panel, "m_transform", panel.transform);
 		}
 		return Make("LevelBackground", background, "m_panels", List("LevelBackgroundPanel", panels));
+	}
+
+	// Where a head start slows (LevelSpawnerBase.CommenceLevelFillPostHeadStart): a row of head-start nodes across the
+	// tower, so the slowing kong grabs the one it passes wherever the sling's slant took it.
+	static Component HeadStartChunk()
+	{
+		Component chunk = Chunk("chunkAfterHeadStart", "tplHeadStart", "tplHeadStart", "tplHeadStart", "tplHeadStart");
+		for (int i = 0; i < 4; i++) chunk.transform.GetChild(i).localPosition = new Vector3(3f * i - 4.5f, 2.5f, 0f);
+		return chunk;
 	}
 
 	// A level chunk prefab: a grab node placeholder child for each node (a forced template, or "" for the spawner's choice).

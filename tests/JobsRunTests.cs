@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using DarkTonic.MasterAudio;
+using PlayFab;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -127,7 +128,8 @@ public class JobsRunTests
 	public void QuitFromPauseEndsTheRunAtTheTitleWithoutResults()
 	{
 		Boot();
-		Climb(8);
+		Climb(2);
+		Engine.Run(60);	// hangs on the node a second
 		Game.UI.InGame.OnClickedPause();
 		Engine.Frame();
 
@@ -144,19 +146,41 @@ public class JobsRunTests
 		Assert.True(Game.UI.Title.IsShowing());
 	}
 
+	// Three head starts on the player's server account (`bo`) and the title's toggle on (as the first launch sets it): the
+	// sling off the start node rockets the kong up and uses one; where the boost ends it grabs a node and the run goes on.
 	[Fact]
-	public void HeadStartRocketsTheKongUpAndUsesOneBoost()
+	public void HeadStartRocketsTheKongUpToANodeAndUsesOneBoost()
 	{
-		Boot();
-		Game.Inventory.AwardNonCharacterPrize(NonCharacterPrizes.HEAD_START, 1);
-		((Slider)Get(Game.UI.Title, "m_headStartToggle")).value = 1;
-		Game.UI.Title.OnChangeHeadStart();
+		string dir = NewDataDir();
+		Host.Boot(dir);
+		Game.Backend.DoFirstLoginWithoutFacebook();	// the first-login dialog's "no Facebook" choice
+		Engine.Run(10);
+		string customId = PlayFabServer.Current.CustomId;
+		Host.Quit();
+		Action server = null;	// while the app is closed the account holds three boosts (the server outlives the app)
+		server = () =>
+		{
+			Engine.Resetting -= server;
+			PlayFabServer.Account account = PlayFabServer.CreateAccount("custom:" + customId);
+			account.CustomId = customId;
+			account.VirtualCurrency["bo"] = 3;
+		};
+		Engine.Resetting += server;
+		UnityEngine.Random.InitState(2);	// the kong's sway, so the sling's slant a few degrees aside, repeats
+		Host.Boot(dir);
+		Assert.True(RunUntil(OnStartNode));
+		Text counter = (Text)Get(Game.UI.Title, "m_superSlingCount");
+		Assert.Equal("3", counter.text);
 
 		Sling();
-
+		Assert.True(RunUntil(() => Game.Player.IsAttached, 300));
 		Assert.True(Game.State.IsPlaying);
-		Assert.True(RunUntil(() => Game.Inventory.GetBonusCount(GameBonus.HEAD_START) == 0));
-		Assert.True(Game.State.Score.Distance >= 80);
+		Assert.True(Game.Player.transform.position.y >= 80f);
+		Assert.Equal(2, Game.Inventory.GetBonusCount(GameBonus.HEAD_START));
+
+		Assert.True(RunUntil(() => Results.IsShowing()));	// the node gives way after its hang time and the kong falls
+		Retry();
+		Assert.Equal("2", counter.text);
 	}
 
 	[Fact]
@@ -177,5 +201,32 @@ public class JobsRunTests
 		Fall();
 		Engine.Run(300);
 		Assert.False(((UIButton)Get(Results, "m_itemReviveButton")).ButtonEnabled);
+	}
+
+	// A player past the first runs and the first Lucky Sling dies past 40 m: the results offer the second chance for
+	// coins, which spends them and puts the kong back on a node; the next death in the run offers it no more.
+	[Fact]
+	public void SecondChanceForCoinsPutsTheKongBackOnANodeOncePerRun()
+	{
+		UnityEngine.Random.InitState(1);	// the offer drawn among the valid ones repeats
+		Boot();
+		Climb(1);
+		Game.Stats.AdjustStat("sessions", 2f, true);
+		Game.Save.FirstTimeEvents.RegisterTutorialEvent("firstPrizeWheel");
+		while (Game.State.Score.Distance <= 40) Climb(1);
+		Fall();
+		Engine.Run(60 * 12);
+		Assert.Equal("reviveForCoins", Game.Offers.GetCurrentOffer().Id);
+		int coins = Game.Inventory.TotalCoins;
+
+		Results.OnClickedOffer();
+		Assert.True(RunUntil(() => !Results.IsShowing() && Game.Player != null && Game.Player.IsAttached));
+		Assert.True(Game.State.IsPlaying);
+		Assert.Equal(coins - 100, Game.Inventory.TotalCoins);
+		Climb(1);
+
+		Fall();
+		Engine.Run(60 * 12);
+		Assert.NotEqual("reviveForCoins", Game.Offers.GetCurrentOffer()?.Id);
 	}
 }
