@@ -222,15 +222,17 @@ public class JobsTitleTests
 	}
 
 	[Fact]
-	public void SupportAndPrivacyOpenTheirPagesWithTheUsersData()
+	public void SupportPrivacyAndFeedbackOpenWithTheUsersData()
 	{
 		Boot();
 		Game.UI.Options.OnClickSupport();
 		Game.UI.Options.OnClickPrivacy();
+		Game.UI.Options.LeaveFeedback();
 
 		Assert.Equal(2, Application.OpenedUrls.Count);
 		Assert.StartsWith("http://studio.example/support?sku=google&lang=en&version=", Application.OpenedUrls[0]);
 		Assert.Equal("http://studio.example/legal/privacy.html", Application.OpenedUrls[1]);
+		Assert.Contains(EtceteraAndroid.Calls, c => c.StartsWith("showEmailComposer:ratemefeedback@studio.example:"));	// the feedback mail
 	}
 	#endregion
 

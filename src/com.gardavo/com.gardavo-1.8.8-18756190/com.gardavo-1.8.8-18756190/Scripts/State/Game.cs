@@ -645,7 +645,7 @@ public class Game : MonoBehaviour {
 	
 	public static void OpenFeedbackPage()
 	{
-
+		NativeUtils.OpenFeedbackEmail();
 	}
 
 	public void OnFirstPlay() {
