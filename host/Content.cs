@@ -539,6 +539,9 @@ static class Content
 		((Component)Get(title, "m_gameServicesScreen")).gameObject.SetActive(false);
 		foreach (string held in new[] { "m_characters", "m_prizes", "m_gameServices", "m_collectableCount" })
 			Holder((Component)Get(title, held));
+		foreach (string button in new[] { "m_options", "m_prizes", "m_characters", "m_purchases", "m_hatCycle", "m_gameServices", "m_headStartToggle", "m_eventButton" })
+			((Selectable)Get(title, button)).interactable = false;	// off until the tutorial is over (UITitle.EnableButtons)
+		((CanvasGroup)Get(title, "m_challengeButton")).interactable = false;
 		return made;
 	}
 

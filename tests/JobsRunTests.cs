@@ -43,7 +43,7 @@ public class JobsRunTests
 	}
 
 	// Retry once the results have tallied: back to the title, the kong on the start node again (after a first run).
-	static void Retry()
+	internal static void Retry()
 	{
 		Engine.Run(300);
 		Results.OnClickedRetry();

@@ -110,14 +110,20 @@ public class JobsTitleTests
 	{
 		string dir = Boot();
 		GameObject tutorial = (GameObject)Get(Game.UI.Title, "m_tutorial");
+		Selectable options = (Selectable)Get(Game.UI.Title, "m_options");
 		Assert.True(tutorial.activeSelf);
+		Assert.True(RunUntil(JobsRunTests.OnStartNode));
+		Assert.False(options.interactable);	// the title's buttons wait for the tutorial's end
 
-		Game.Save.FirstTimeEvents.RegisterTutorialEvent("mainTutorial");	// what GameStateNormalGame.ModeFail does at the first run's end
-		Relaunch(dir);
-
-		tutorial = (GameObject)Get(Game.UI.Title, "m_tutorial");
+		JobsRunTests.Climb(1);	// the first run
+		JobsRunTests.Fall();
+		JobsRunTests.Retry();
 		Assert.False(tutorial.activeSelf);
-		Assert.True(((Selectable)Get(Game.UI.Title, "m_options")).interactable);
+		Assert.True(options.interactable);
+
+		Relaunch(dir);
+		Assert.False(((GameObject)Get(Game.UI.Title, "m_tutorial")).activeSelf);
+		Assert.True(RunUntil(() => ((Selectable)Get(Game.UI.Title, "m_options")).interactable));
 	}
 
 	[Fact]
