@@ -526,6 +526,10 @@ static class Content
 		}
 		Set(Get(Get(Get(made, "m_challengeTitle"), "m_leaderboard"), "m_tutorialInfo"), "m_tutorialStrings",	// the daily challenge's tutorial pages
 			new[] { "GAME/DAILY_TUTORIAL_0", "GAME/DAILY_TUTORIAL_1", "GAME/DAILY_TUTORIAL_2", "GAME/DAILY_TUTORIAL_3", null });
+		Component challenge = (Component)Get(made, "m_challengeTitle");	// the daily challenge's three hearts, in their holder
+		Image[] hearts = new Image[3];
+		for (int i = 0; i < hearts.Length; i++) hearts[i] = NewObject("heart" + i, ((Component)Get(challenge, "m_lifeHolder")).transform, true).AddComponent<Image>();
+		Set(challenge, "m_lives", hearts);
 		Component friendProfile = (Component)Get(Get(Get(made, "m_challengeTitle"), "m_leaderboard"), "m_friendProfile");
 		foreach (string button in new[] { "m_backButton", "m_sendChallengeButton", "m_continueButton" })	// the friend card shows or hides each button's holder
 			((Component)Get(friendProfile, button)).transform.SetParent(NewObject(button.Substring(2) + "Holder", friendProfile.transform, true).transform, false);

@@ -85,13 +85,32 @@ public class JobsChallengeTests
 		Assert.Empty(Engine.Errors);
 	}
 
-	// Job 25: no lives left (saved from an earlier visit to the same challenge); no ad is ready, so the coin refill.
+	// Jobs 24, 25: a lost try: the kong slings onto the run's first node, then misses the next; a heart pops and the
+	// kong is back on the base. Three lost tries leave no lives; no ad is ready, so the coin refill.
+	static void LoseATry()
+	{
+		Sling();
+		Play.Sling(30f);
+		Assert.True(RunUntil(() => Game.UI.ChallengeTitle.NumLivesDisplayed == Game.DailyChallengeManager.NumberOfLives, 900));
+		Engine.Run(120);	// the hearts move back and the kong respawns
+		Assert.True(Game.Player.IsOnStartNode());
+	}
+
+	static Sprite[] Hearts() { return Field<Image[]>(Game.UI.ChallengeTitle, "m_lives").Select(h => h.sprite).ToArray(); }
+
 	static void OpenChallengeWithNoLives(string dir, int coins)
 	{
 		OpenChallenge(dir);
-		Game.Save.SetIntValue(GameSave.KeyInt.DAILY_NUM_LIVES, 0);
-		Host.Quit();
-		OpenChallenge(dir);
+		Game.UI.ChallengeTitle.Leaderboard.OnPressShowGeneralInfo();
+		Game.UI.ChallengeTitle.Leaderboard.OnPressCloseGeneralInfo();
+		Sprite full = Field<Sprite>(Game.UI.ChallengeTitle, "m_heartFull"), empty = Field<Sprite>(Game.UI.ChallengeTitle, "m_heartEmpty");
+		Assert.Equal(new[] { full, full, full }, Hearts());
+		LoseATry();
+		Assert.Equal(new[] { full, full, empty }, Hearts());
+		LoseATry();
+		LoseATry();
+		Assert.Equal(new[] { empty, empty, empty }, Hearts());
+		Assert.Empty(Engine.Errors);
 		Game.Inventory.CoinsWon(coins - Game.Inventory.TotalCoins);
 	}
 
@@ -108,6 +127,7 @@ public class JobsChallengeTests
 		Engine.Run(480);	// the coin tally, then its ending delay, then the hearts refill
 
 		Assert.Equal(3, Game.DailyChallengeManager.NumberOfLives);
+		Assert.Equal(Enumerable.Repeat(Field<Sprite>(Game.UI.ChallengeTitle, "m_heartFull"), 3), Hearts());
 		Assert.Equal(75, Game.Inventory.TotalCoins);
 		Assert.Empty(Engine.Errors);
 	}
