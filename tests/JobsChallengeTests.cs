@@ -23,12 +23,13 @@ public class JobsChallengeTests
 			+ ",\"cats\":[\"basic\"],\"nameLocal\":[\"en\",\"Day " + seed + "\"]}";
 	}
 
-	// Boots (again, in dir), with today's and tomorrow's challenge on the server, signs in and opens the challenge.
-	static void OpenChallenge(string dir)
+	// Boots (again, in dir), with today's and tomorrow's challenge on the server (tomorrow's ending in nextHours),
+	// signs in and opens the challenge.
+	static void OpenChallenge(string dir, int nextHours = 29)
 	{
 		Host.Boot(dir);
 		PlayFabServer.TitleData["dailyChallenge"] = Challenge(1, DateTime.UtcNow.AddHours(5));
-		PlayFabServer.TitleData["dailyChallengeNext"] = Challenge(2, DateTime.UtcNow.AddHours(29));
+		PlayFabServer.TitleData["dailyChallengeNext"] = Challenge(2, DateTime.UtcNow.AddHours(nextHours));
 		foreach (string kong in new[] { "gorilla", "baboon", "gibbon", "lemur" }) Game.Inventory.UnlockCharacter(kong);
 		if (!Game.Backend.HasLoggedInBefore()) Game.Backend.DoFirstLoginWithoutFacebook();	// the first-login dialog's "no Facebook" button
 		Engine.Run(60);
@@ -48,6 +49,26 @@ public class JobsChallengeTests
 		Assert.Equal("tplStart", Game.Player.Node.Template.Id);
 		Assert.Equal(3, Game.DailyChallengeManager.NumberOfLives);
 		Assert.Empty(Engine.Errors);
+	}
+
+	// The server's data is broken (tomorrow's challenge already over): the fetch fails; once it is fixed, a minute on,
+	// closing the error fetches the challenge again.
+	[Fact]
+	public void AFailedFetchLoadsTheChallengeOnceTheServerIsFixed()
+	{
+		OpenChallenge(NewDataDir(), -1);
+		UILeaderboard board = Game.UI.ChallengeTitle.Leaderboard;
+		Assert.Equal("GAME/DAILY_FETCH_ERROR", Field<string>(board, "m_currentError"));
+		Assert.False(Game.DailyChallengeManager.IsModeReady());
+
+		PlayFabServer.TitleData["dailyChallengeNext"] = Challenge(2, DateTime.UtcNow.AddHours(29));
+		Engine.Run(60 * 60);
+		board.OnPressCloseError();
+		Engine.Run(120);
+
+		Assert.True(Game.DailyChallengeManager.IsModeReady());
+		Assert.Equal("Day 1", Game.DailyChallengeManager.CurrentChallengeName);
+		Assert.NotEqual("BUSY", Get(board, "m_state").ToString());
 	}
 
 	// A straight sling: the kong flies up to the next node and grabs it.

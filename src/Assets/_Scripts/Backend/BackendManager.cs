@@ -335,6 +335,7 @@ public class BackendManager
 
     private void PlayfabLoginCustom(CloudAccountRecords.AccountRecord targetAccount)
     {
+        m_attemptedFirstLogIn = true;
         Connecting = true;
         string customId = null;
         if (targetAccount.NotNull())
