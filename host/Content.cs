@@ -101,6 +101,8 @@ static class Content
 		Component earth = Make("ThemeTemplate", THEME_EARTH, null, "m_displayName", "THEME/EARTH", "m_path", THEME_PATH);	// sold in the store
 		return Make("Game", game,
 			"m_version", 1,
+			"m_codeMatt", New("EasterEggCode", "m_sequence", new[] { MapDirection.Id.NORTH, MapDirection.Id.NORTH, MapDirection.Id.SOUTH, MapDirection.Id.SOUTH }),	// the secret kongs' codes
+			"m_codeDean", New("EasterEggCode", "m_sequence", new[] { MapDirection.Id.WEST, MapDirection.Id.EAST, MapDirection.Id.WEST, MapDirection.Id.EAST }),
 			"m_entitiesPrefab", Entities(),
 			"m_levelPrefab", LevelPrefab(),
 			"m_cameraPrefab", CameraPrefab(),
@@ -188,6 +190,9 @@ static class Content
 				Make("CharacterTemplate", "baboon", null, "m_name", "CHAR/BABOON", "m_characterSet", SET),
 				Make("CharacterTemplate", "gibbon", null, "m_name", "CHAR/GIBBON", "m_characterSet", SET),
 				Make("CharacterTemplate", "lemur", null, "m_name", "CHAR/LEMUR", "m_characterSet", SET),
+				// the two secret kongs (in no set) that Game.TestCode turns the player into on their codes
+				Make("CharacterTemplate", "matt", null, "m_name", "CHAR/MATT"),
+				Make("CharacterTemplate", "dean", null, "m_name", "CHAR/DEAN"),
 				Make("CharacterTemplate", PREMIUM_CHARACTER, null, "m_name", "CHAR/MAGIC_ORB", "m_characterSet", SET_PREMIUM, "m_occurrence", Enum("CharacterTemplate+OccurenceType", "PREMIUM")),
 				Make("CharacterTemplate", PRIZE_COINS, null, "m_name", "PRIZE/COINS", "m_prizeBonus", Enum("NonCharacterPrizes", "COINS"), "m_prizeBonusCount", 50),
 				// what a Kong Me accessory won in the prize machine shows as (CharacterTemplate.TEMPLATE_CUSTOM_ACCESSORY_PRIZES)

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Play;
 
-// The jobs of the start and the title hub (JOBS.md 1-3, 34, 35, 37-40), each from the title the host boots to,
+// The jobs of the start and the title hub (JOBS.md 1-3, 34, 35, 37-41), each from the title the host boots to,
 // through the handlers the title's and the options' buttons call.
 [Collection("Engine")]
 public class JobsTitleTests
@@ -322,6 +322,28 @@ public class JobsTitleTests
 		Engine.Run(30);
 		Assert.True(Game.UI.Title.IsShowing());
 		Assert.Equal(0f, Game.Stats.GetStatPersistent("sessionsContiguous"));
+		Assert.Empty(Engine.Errors);
+	}
+	#endregion
+
+	#region 41 Secret codes
+	[Fact]
+	public void MattsCodeFedWithAMattKongTurnsThePlayerIntoMatt()
+	{
+		Boot();
+		Assert.True(RunUntil(JobsRunTests.OnStartNode));
+		CharacterBase matt = (CharacterBase)Game.Entities.Spawn("character", "matt", Vector3.zero);
+		bool transformed = false, advance = false;
+		foreach (MapDirection.Id direction in Field<EasterEggCode>(Game.Instance, "m_codeMatt").m_sequence)
+		{
+			Assert.False(transformed);
+			transformed = Game.Instance.TestCode(matt, direction, out advance);
+			Assert.True(advance);
+		}
+
+		Assert.True(transformed);
+		Assert.Equal("matt", Game.Player.Template.Id);
+		Assert.True(Game.Player.IsOnStartNode());
 		Assert.Empty(Engine.Errors);
 	}
 	#endregion
