@@ -165,22 +165,37 @@ public class JobsOnlineTests
 		Assert.Empty(Engine.Errors);
 	}
 
-	// Job 32: a frenzy event goes live after its intro: READY, the title's menus hidden, the normal game forced; the
-	// kong climbs for coins; when its time is up (the event's clock is the device's) the frenzy ends, the menus come
-	// back and the run is ended for the frenzy's results, which show the coins collected.
-	[Fact]
-	public void FrenzyEventGoesLiveAndEndsOnItsClock()
+	// Job 32: a frenzy event of the type, lasting seconds on the device's clock, goes live after its intro.
+	static void StartFrenzy(string type, float seconds)
 	{
 		Boot();
 		Game.Stats.SetStat("sessions", 3f, true);
 		LiveEventManager.EventDefinition frenzy = JsonUtility.FromJson<LiveEventManager.EventDefinition>(LiveEventJson("frenzy"));
 		frenzy.specialMode = "frenzy";
-		frenzy.frenzyType = "COINS";
-		frenzy.frenzyDurationSeconds = 3f;
+		frenzy.frenzyType = type;
+		frenzy.frenzyDurationSeconds = seconds;
 		PlayFabServer.TitleData["liveEvent"] = JsonUtility.ToJson(frenzy);
 		LogIn();
 		Game.UI.Title.OnShowEvent();
 		Press(UIDialog.ButtonPressed.BUTTON_0);
+	}
+
+	// Frames until the frenzy's time is up, the game's time no faster than the device's.
+	static void UntilTheFrenzyEnds()
+	{
+		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+		while (Game.LiveEvents.IsFrenzyActive() && clock.Elapsed.TotalSeconds < 10) { Engine.Frame(); System.Threading.Thread.Sleep(20); }
+		Engine.Run(60);
+	}
+
+	static object FrenzyPanel() { return typeof(UIResults).GetField("m_resultsFrenzyPanel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Get(Game.UI, "m_results")); }
+
+	// READY, the title's menus hidden, the normal game forced; the kong climbs for coins; when its time is up the
+	// frenzy ends, the menus come back and the run is ended for the frenzy's results, which show the coins collected.
+	[Fact]
+	public void FrenzyEventGoesLiveAndEndsOnItsClock()
+	{
+		StartFrenzy("COINS", 3f);
 
 		GameObject menus = (GameObject)Get(Game.UI.Title, "m_buttons");
 		Assert.True(Game.LiveEvents.IsFrenzyActive());
@@ -190,9 +205,7 @@ public class JobsOnlineTests
 		JobsRunTests.Climb(3);	// the coins between the nodes
 		int coins = Game.Inventory.SessionCoins;
 		Assert.True(coins > 0);
-		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-		while (Game.LiveEvents.IsFrenzyActive() && clock.Elapsed.TotalSeconds < 10) { Engine.Frame(); System.Threading.Thread.Sleep(20); }	// the game's time no faster than the device's: the kong still hangs
-		Engine.Run(60);
+		UntilTheFrenzyEnds();	// the kong still hangs
 
 		Assert.False(Game.LiveEvents.IsFrenzyActive());
 		Assert.True(menus.activeSelf);
@@ -200,13 +213,35 @@ public class JobsOnlineTests
 
 		// the results show the frenzy's panel with the coins it collected, instead of the score
 		Engine.Run(300);
-		object results = Get(Game.UI, "m_results");
-		object panel = typeof(UIResults).GetField("m_resultsFrenzyPanel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(results);
+		object panel = FrenzyPanel();
 		Assert.True(((GameObject)Get(panel, "m_frenzyPanel")).activeInHierarchy);
 		Assert.Equal("You collected " + coins + " coins!", ((Text)Get(panel, "m_frenzyAmountText")).text);
 		Assert.True(((GameObject)Get(panel, "m_coinIcons")).activeSelf);
 		Assert.False(((GameObject)Get(panel, "m_reviveIcons")).activeSelf);
 		Assert.False(((GameObject)Get(panel, "m_scorePanel")).activeSelf);
+		Assert.Empty(Engine.Errors);
+	}
+
+	// Job 32, a REVIVES frenzy: once its clock runs (READY, SET, GO), a fall from the first node with less than three
+	// seconds left revives the kong on a node and the run goes on; the frenzy's end ends the run for its results.
+	[Fact]
+	public void RevivesFrenzyRespawnsTheKongAfterAFallAndEndsWithItsResults()
+	{
+		StartFrenzy("REVIVES", 4f);
+		Assert.True(RunUntil(() => ((GameObject)Get(Game.UI.Title, "m_frenzyTimer")).activeSelf));
+		JobsRunTests.Climb(1);
+		while (Game.LiveEvents.GetTimeTillFrenzyEnds().TotalSeconds > 2.8) System.Threading.Thread.Sleep(10);	// the kong hangs a while
+
+		Sling(30f);
+		Assert.True(RunUntil(() => Game.Player == null));	// fallen: gone until revived
+		Assert.True(RunUntil(() => Game.Player != null && Game.Player.IsAttached, 180));
+		Assert.True(Game.State.IsPlaying);
+		Assert.False(Game.Player.IsOnStartNode());
+		UntilTheFrenzyEnds();
+
+		Engine.Run(300);
+		Assert.True(JobsRunTests.Results.IsShowing());
+		Assert.True(((GameObject)Get(FrenzyPanel(), "m_reviveIcons")).activeSelf);
 		Assert.Empty(Engine.Errors);
 	}
 }

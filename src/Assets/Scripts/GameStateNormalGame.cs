@@ -330,7 +330,7 @@ public class GameStateNormalGame : GameStateBase
 	void FrenzyEventRespawn(CharacterBase chara)
 	{
 		chara.DespawnPlayer();
-		if (Game.LiveEvents.GetTimeTillFrenzyEnds().Seconds > 2f)
+		if (Game.LiveEvents.GetTimeTillFrenzyEnds().TotalSeconds > 2f)
 		{
 			DoRevive();
 			Sound.Play("uiRevive");
