@@ -11,8 +11,9 @@ using static Play;
 
 // The daily challenge (jobs 24, 25): the challenge arrives in PlayFab title data put there by the test, the player
 // owns five kongs and signs in to the cloud without Facebook, then opens the challenge from the title.
-// Its friends leaderboard and friend challenges (jobs 26, 27): the player's Facebook friends and their times are
-// accounts on the PlayFab stand-in put there by the test, and the test itself signs the player in to Facebook.
+// Its friends leaderboard, friend challenges and Facebook login (jobs 26-28): the player's Facebook friends and their
+// times are accounts on the PlayFab stand-in put there by the test, and the test itself puts the player's Facebook
+// account on the device.
 [Collection("Engine")]
 public class JobsChallengeTests
 {
@@ -78,6 +79,15 @@ public class JobsChallengeTests
 		Assert.True(RunUntil(() => Game.Player.IsAttached, 240));
 	}
 
+	static void ClimbToTheFinish()
+	{
+		for (int nodes = 0; Game.Player.Node.Template.Id != "tplFinish"; nodes++)
+		{
+			Assert.True(nodes < 30, "no finish after 30 nodes");
+			Sling();
+		}
+	}
+
 	// Job 24: the player climbs from the base to the finish: a life while the run lasts, then the day's star and the
 	// run's time as the best, which the server keeps over a slower one from earlier today (the board ranks the lowest first).
 	[Fact]
@@ -92,11 +102,7 @@ public class JobsChallengeTests
 		Sling();
 		Assert.True(Game.State.IsPlaying);
 		Assert.Equal(2, Game.DailyChallengeManager.NumberOfLives);
-		for (int nodes = 0; Game.Player.Node.Template.Id != "tplFinish"; nodes++)
-		{
-			Assert.True(nodes < 30, "no finish after 30 nodes");
-			Sling();
-		}
+		ClimbToTheFinish();
 		Engine.Run(600);	// the star collected on the results, then awarded
 
 		Assert.Equal(1, Game.DailyChallengeManager.GetTotalStars());
@@ -166,7 +172,7 @@ public class JobsChallengeTests
 		Assert.True(Game.UI.Purchases.IsShowing());
 	}
 
-	#region Facebook friends (jobs 26, 27)
+	#region Facebook friends (jobs 26-28)
 	const string BOARD = "daily1";	// the first challenge's own board (its score target)
 
 	static long Score(int ms, int kong) { return CharacterDefines.EncodeScore(ms, kong, HatDefines.HatId.NONE); }
@@ -182,8 +188,8 @@ public class JobsChallengeTests
 	}
 
 	// Opens the challenge and closes the info panel its tutorial ends on; the server holds the player's 15 s from an
-	// earlier run today, and the Facebook friends Ann (20 s) and Bob (9 s); the player signs in to Facebook and
-	// connects it from the leaderboard.
+	// earlier run today, and the Facebook friends Ann (20 s) and Bob (9 s); the player's Facebook account is on the
+	// device and the player connects it from the leaderboard.
 	static UILeaderboard OpenChallengeWithFriends(string dir)
 	{
 		OpenChallenge(dir);
@@ -197,6 +203,38 @@ public class JobsChallengeTests
 		board.OnPressFacebookConnect();
 		Engine.Run(300);
 		return board;
+	}
+
+	// Job 28: the first finish beats the world's time (none yet); past the star and the world panels the board offers
+	// Facebook, and its login (the account on the device) links the cloud account and shows the friends' board.
+	[Fact]
+	public void TheLoginIncentiveAfterBeatingTheWorldShowsTheFriendsBoard()
+	{
+		OpenChallenge(NewDataDir());
+		UILeaderboard board = Game.UI.ChallengeTitle.Leaderboard;
+		board.OnPressShowGeneralInfo();
+		board.OnPressCloseGeneralInfo();
+		PlayFabServer.Current.Friends.Add(Friend("fb-ann", "Ann", 20000, 1));
+		FB.TestSignIn("fb-me", "Me");
+		Engine.Run(60);
+		Sling();
+		ClimbToTheFinish();
+		Engine.Run(600);
+		board.OnPressCloseProfile();
+		Engine.Run(60);
+		board.OnPressCloseWorldInfo();
+		Engine.Run(60);
+		UILoginIncentive incentive = Field<UILoginIncentive>(board, "m_loginIncentive");
+		Assert.True(incentive.gameObject.activeInHierarchy);
+
+		incentive.OnLogin();
+		Engine.Run(120);
+
+		Assert.Equal("fb-me", PlayFabServer.Current.FacebookId);
+		Assert.Equal(UILeaderboard.StateType.LEADERBOARD, Get(board, "m_state"));
+		Assert.Equal(new[] { "Me", "Ann" }, Rows(board).Select(r => r.PlayerName.text));
+		Assert.True(Game.Player.IsOnStartNode());
+		Assert.Empty(Engine.Errors);
 	}
 
 	// The leaderboard's players (the world average row left out), top first.

@@ -13,8 +13,8 @@ using static Play;
 using Xunit.Abstractions;
 
 // Jobs 28-33 (online: Facebook, cloud save, Google Play Games, live events, frenzy, news), from the booted title.
-// Sign-ins happen only by the test's own calls (FB.TestSignIn, PlayGameServices.TestSignIn); server data is what
-// the test puts in PlayFabServer.
+// The accounts on the device are only the test's own (FB.TestSignIn, PlayGameServices.TestSignIn), which the game's
+// sign-ins answer with; server data is what the test puts in PlayFabServer.
 [Collection("Engine")]
 public class JobsOnlineTests
 {

@@ -6,6 +6,7 @@ public class UILoginIncentive : MonoBehaviour
 	public void OnLogin()
 	{
 		Game.Save.FirstTimeEvents.RegisterTutorialEvent(HintDefines.FACEBOOK_INCENTIVE);
+		Game.UI.ChallengeTitle.Leaderboard.SetUpScreen(false);
 		Game.UI.ChallengeTitle.Leaderboard.OnPressFacebookConnect();
 	}
 

@@ -1,8 +1,8 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): sign-in and Graph/App requests, no network.
-// Starts initialised and signed out. A login answers cancelled unless a test's own call (FB.TestSignIn) has
-// signed a user in. Graph and App requests answer with an error result unless signed in; signed in, a Graph
-// request answers what a test put in FB.TestGraphAnswers for that query (else an error result) and an App
-// request answers sent. Every answer comes through the callback on a later frame.
+// Starts initialised and signed out. A login answers cancelled unless a test's own call (FB.TestSignIn) has put
+// a user's account on the device; then it signs that user in. Graph and App requests answer with an error result
+// unless signed in; signed in, a Graph request answers what a test put in FB.TestGraphAnswers for that query (else
+// an error result) and an App request answers sent. Every answer comes through the callback on a later frame.
 using System;
 using System.Collections.Generic;
 using Stubs;
@@ -45,12 +45,11 @@ namespace Facebook.Unity
 			get { return AccessToken.CurrentAccessToken != null; }
 		}
 
-		/// A test's own call: signs the given Facebook user in now; later logins answer with this user.
+		/// A test's own call: puts the given Facebook user's account on the device; the next login answers with it.
 		public static void TestSignIn(string userId, string fullName)
 		{
 			s_user = userId;
 			s_names[userId] = fullName;
-			AccessToken.CurrentAccessToken = TokenFor(userId);
 		}
 
 		/// A test's own call: no user any more; logins answer cancelled again.
