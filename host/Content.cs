@@ -106,6 +106,8 @@ static class Content
 		Component earth = Make("ThemeTemplate", THEME_EARTH, null, "m_displayName", "THEME/EARTH", "m_path", THEME_PATH);	// sold in the store
 		return Make("Game", game,
 			"m_version", 1,
+			"m_codeMatt", New("EasterEggCode", "m_sequence", new[] { MapDirection.Id.NORTH, MapDirection.Id.NORTH, MapDirection.Id.SOUTH, MapDirection.Id.SOUTH }),	// the secret kongs' codes
+			"m_codeDean", New("EasterEggCode", "m_sequence", new[] { MapDirection.Id.WEST, MapDirection.Id.EAST, MapDirection.Id.WEST, MapDirection.Id.EAST }),
 			"m_entitiesPrefab", Entities(),
 			"m_levelPrefab", LevelPrefab(),
 			"m_cameraPrefab", CameraPrefab(),
@@ -203,6 +205,9 @@ static class Content
 				Make("CharacterTemplate", "baboon", null, "m_name", "CHAR/BABOON", "m_characterSet", SET),
 				Make("CharacterTemplate", "gibbon", null, "m_name", "CHAR/GIBBON", "m_characterSet", SET),
 				Make("CharacterTemplate", "lemur", null, "m_name", "CHAR/LEMUR", "m_characterSet", SET),
+				// the two secret kongs (in no set) that Game.TestCode turns the player into on their codes
+				Make("CharacterTemplate", "matt", null, "m_name", "CHAR/MATT"),
+				Make("CharacterTemplate", "dean", null, "m_name", "CHAR/DEAN"),
 				Make("CharacterTemplate", PREMIUM_CHARACTER, null, "m_name", "CHAR/MAGIC_ORB", "m_characterSet", SET_PREMIUM, "m_occurrence", Enum("CharacterTemplate+OccurenceType", "PREMIUM")),
 				Make("CharacterTemplate", EARTH_CHARACTER, null, "m_name", "CHAR/EARTH", "m_characterSet", SET_EARTH, "m_occurrence", Enum("CharacterTemplate+OccurenceType", "PREMIUM")),
 				Make("CharacterTemplate", PRIZE_COINS, null, "m_name", "PRIZE/COINS", "m_prizeBonus", Enum("NonCharacterPrizes", "COINS"), "m_prizeBonusCount", 50),
@@ -554,6 +559,10 @@ static class Content
 		}
 		Set(Get(Get(Get(made, "m_challengeTitle"), "m_leaderboard"), "m_tutorialInfo"), "m_tutorialStrings",	// the daily challenge's tutorial pages
 			new[] { "GAME/DAILY_TUTORIAL_0", "GAME/DAILY_TUTORIAL_1", "GAME/DAILY_TUTORIAL_2", "GAME/DAILY_TUTORIAL_3", null });
+		Component challenge = (Component)Get(made, "m_challengeTitle");	// the daily challenge's three hearts, in their holder
+		Image[] hearts = new Image[3];
+		for (int i = 0; i < hearts.Length; i++) hearts[i] = NewObject("heart" + i, ((Component)Get(challenge, "m_lifeHolder")).transform, true).AddComponent<Image>();
+		Set(challenge, "m_lives", hearts);
 		Component friendProfile = (Component)Get(Get(Get(made, "m_challengeTitle"), "m_leaderboard"), "m_friendProfile");
 		foreach (string button in new[] { "m_backButton", "m_sendChallengeButton", "m_continueButton" })	// the friend card shows or hides each button's holder
 			((Component)Get(friendProfile, button)).transform.SetParent(NewObject(button.Substring(2) + "Holder", friendProfile.transform, true).transform, false);
@@ -567,6 +576,9 @@ static class Content
 		((Component)Get(title, "m_gameServicesScreen")).gameObject.SetActive(false);
 		foreach (string held in new[] { "m_characters", "m_prizes", "m_gameServices", "m_collectableCount" })
 			Holder((Component)Get(title, held));
+		foreach (string button in new[] { "m_options", "m_prizes", "m_characters", "m_purchases", "m_hatCycle", "m_gameServices", "m_headStartToggle", "m_eventButton" })
+			((Selectable)Get(title, button)).interactable = false;	// off until the tutorial is over (UITitle.EnableButtons)
+		((CanvasGroup)Get(title, "m_challengeButton")).interactable = false;
 		return made;
 	}
 

@@ -11,8 +11,9 @@ using static Play;
 
 // The daily challenge (jobs 24, 25): the challenge arrives in PlayFab title data put there by the test, the player
 // owns five kongs and signs in to the cloud without Facebook, then opens the challenge from the title.
-// Its friends leaderboard and friend challenges (jobs 26, 27): the player's Facebook friends and their times are
-// accounts on the PlayFab stand-in put there by the test, and the test itself signs the player in to Facebook.
+// Its friends leaderboard, friend challenges and Facebook login (jobs 26-28): the player's Facebook friends and their
+// times are accounts on the PlayFab stand-in put there by the test, and the test itself puts the player's Facebook
+// account on the device.
 [Collection("Engine")]
 public class JobsChallengeTests
 {
@@ -23,12 +24,13 @@ public class JobsChallengeTests
 			+ ",\"cats\":[\"basic\"],\"nameLocal\":[\"en\",\"Day " + seed + "\"]}";
 	}
 
-	// Boots (again, in dir), with today's and tomorrow's challenge on the server, signs in and opens the challenge.
-	static void OpenChallenge(string dir)
+	// Boots (again, in dir), with today's and tomorrow's challenge on the server (tomorrow's ending in nextHours),
+	// signs in and opens the challenge.
+	static void OpenChallenge(string dir, int nextHours = 29)
 	{
 		Host.Boot(dir);
 		PlayFabServer.TitleData["dailyChallenge"] = Challenge(1, DateTime.UtcNow.AddHours(5));
-		PlayFabServer.TitleData["dailyChallengeNext"] = Challenge(2, DateTime.UtcNow.AddHours(29));
+		PlayFabServer.TitleData["dailyChallengeNext"] = Challenge(2, DateTime.UtcNow.AddHours(nextHours));
 		foreach (string kong in new[] { "gorilla", "baboon", "gibbon", "lemur" }) Game.Inventory.UnlockCharacter(kong);
 		if (!Game.Backend.HasLoggedInBefore()) Game.Backend.DoFirstLoginWithoutFacebook();	// the first-login dialog's "no Facebook" button
 		Engine.Run(60);
@@ -50,11 +52,40 @@ public class JobsChallengeTests
 		Assert.Empty(Engine.Errors);
 	}
 
+	// The server's data is broken (tomorrow's challenge already over): the fetch fails; once it is fixed, a minute on,
+	// closing the error fetches the challenge again.
+	[Fact]
+	public void AFailedFetchLoadsTheChallengeOnceTheServerIsFixed()
+	{
+		OpenChallenge(NewDataDir(), -1);
+		UILeaderboard board = Game.UI.ChallengeTitle.Leaderboard;
+		Assert.Equal("GAME/DAILY_FETCH_ERROR", Field<string>(board, "m_currentError"));
+		Assert.False(Game.DailyChallengeManager.IsModeReady());
+
+		PlayFabServer.TitleData["dailyChallengeNext"] = Challenge(2, DateTime.UtcNow.AddHours(29));
+		Engine.Run(60 * 60);
+		board.OnPressCloseError();
+		Engine.Run(120);
+
+		Assert.True(Game.DailyChallengeManager.IsModeReady());
+		Assert.Equal("Day 1", Game.DailyChallengeManager.CurrentChallengeName);
+		Assert.NotEqual("BUSY", Get(board, "m_state").ToString());
+	}
+
 	// A straight sling: the kong flies up to the next node and grabs it.
 	static void Sling()
 	{
 		Play.Sling();
 		Assert.True(RunUntil(() => Game.Player.IsAttached, 240));
+	}
+
+	static void ClimbToTheFinish()
+	{
+		for (int nodes = 0; Game.Player.Node.Template.Id != "tplFinish"; nodes++)
+		{
+			Assert.True(nodes < 30, "no finish after 30 nodes");
+			Sling();
+		}
 	}
 
 	// Job 24: the player climbs from the base to the finish: a life while the run lasts, then the day's star and the
@@ -71,11 +102,7 @@ public class JobsChallengeTests
 		Sling();
 		Assert.True(Game.State.IsPlaying);
 		Assert.Equal(2, Game.DailyChallengeManager.NumberOfLives);
-		for (int nodes = 0; Game.Player.Node.Template.Id != "tplFinish"; nodes++)
-		{
-			Assert.True(nodes < 30, "no finish after 30 nodes");
-			Sling();
-		}
+		ClimbToTheFinish();
 		Engine.Run(600);	// the star collected on the results, then awarded
 
 		Assert.Equal(1, Game.DailyChallengeManager.GetTotalStars());
@@ -85,13 +112,32 @@ public class JobsChallengeTests
 		Assert.Empty(Engine.Errors);
 	}
 
-	// Job 25: no lives left (saved from an earlier visit to the same challenge); no ad is ready, so the coin refill.
+	// Jobs 24, 25: a lost try: the kong slings onto the run's first node, then misses the next; a heart pops and the
+	// kong is back on the base. Three lost tries leave no lives; no ad is ready, so the coin refill.
+	static void LoseATry()
+	{
+		Sling();
+		Play.Sling(30f);
+		Assert.True(RunUntil(() => Game.UI.ChallengeTitle.NumLivesDisplayed == Game.DailyChallengeManager.NumberOfLives, 900));
+		Engine.Run(120);	// the hearts move back and the kong respawns
+		Assert.True(Game.Player.IsOnStartNode());
+	}
+
+	static Sprite[] Hearts() { return Field<Image[]>(Game.UI.ChallengeTitle, "m_lives").Select(h => h.sprite).ToArray(); }
+
 	static void OpenChallengeWithNoLives(string dir, int coins)
 	{
 		OpenChallenge(dir);
-		Game.Save.SetIntValue(GameSave.KeyInt.DAILY_NUM_LIVES, 0);
-		Host.Quit();
-		OpenChallenge(dir);
+		Game.UI.ChallengeTitle.Leaderboard.OnPressShowGeneralInfo();
+		Game.UI.ChallengeTitle.Leaderboard.OnPressCloseGeneralInfo();
+		Sprite full = Field<Sprite>(Game.UI.ChallengeTitle, "m_heartFull"), empty = Field<Sprite>(Game.UI.ChallengeTitle, "m_heartEmpty");
+		Assert.Equal(new[] { full, full, full }, Hearts());
+		LoseATry();
+		Assert.Equal(new[] { full, full, empty }, Hearts());
+		LoseATry();
+		LoseATry();
+		Assert.Equal(new[] { empty, empty, empty }, Hearts());
+		Assert.Empty(Engine.Errors);
 		Game.Inventory.CoinsWon(coins - Game.Inventory.TotalCoins);
 	}
 
@@ -108,6 +154,7 @@ public class JobsChallengeTests
 		Engine.Run(480);	// the coin tally, then its ending delay, then the hearts refill
 
 		Assert.Equal(3, Game.DailyChallengeManager.NumberOfLives);
+		Assert.Equal(Enumerable.Repeat(Field<Sprite>(Game.UI.ChallengeTitle, "m_heartFull"), 3), Hearts());
 		Assert.Equal(75, Game.Inventory.TotalCoins);
 		Assert.Empty(Engine.Errors);
 	}
@@ -125,7 +172,7 @@ public class JobsChallengeTests
 		Assert.True(Game.UI.Purchases.IsShowing());
 	}
 
-	#region Facebook friends (jobs 26, 27)
+	#region Facebook friends (jobs 26-28)
 	const string BOARD = "daily1";	// the first challenge's own board (its score target)
 
 	static long Score(int ms, int kong) { return CharacterDefines.EncodeScore(ms, kong, HatDefines.HatId.NONE); }
@@ -141,8 +188,8 @@ public class JobsChallengeTests
 	}
 
 	// Opens the challenge and closes the info panel its tutorial ends on; the server holds the player's 15 s from an
-	// earlier run today, and the Facebook friends Ann (20 s) and Bob (9 s); the player signs in to Facebook and
-	// connects it from the leaderboard.
+	// earlier run today, and the Facebook friends Ann (20 s) and Bob (9 s); the player's Facebook account is on the
+	// device and the player connects it from the leaderboard.
 	static UILeaderboard OpenChallengeWithFriends(string dir)
 	{
 		OpenChallenge(dir);
@@ -156,6 +203,38 @@ public class JobsChallengeTests
 		board.OnPressFacebookConnect();
 		Engine.Run(300);
 		return board;
+	}
+
+	// Job 28: the first finish beats the world's time (none yet); past the star and the world panels the board offers
+	// Facebook, and its login (the account on the device) links the cloud account and shows the friends' board.
+	[Fact]
+	public void TheLoginIncentiveAfterBeatingTheWorldShowsTheFriendsBoard()
+	{
+		OpenChallenge(NewDataDir());
+		UILeaderboard board = Game.UI.ChallengeTitle.Leaderboard;
+		board.OnPressShowGeneralInfo();
+		board.OnPressCloseGeneralInfo();
+		PlayFabServer.Current.Friends.Add(Friend("fb-ann", "Ann", 20000, 1));
+		FB.TestSignIn("fb-me", "Me");
+		Engine.Run(60);
+		Sling();
+		ClimbToTheFinish();
+		Engine.Run(600);
+		board.OnPressCloseProfile();
+		Engine.Run(60);
+		board.OnPressCloseWorldInfo();
+		Engine.Run(60);
+		UILoginIncentive incentive = Field<UILoginIncentive>(board, "m_loginIncentive");
+		Assert.True(incentive.gameObject.activeInHierarchy);
+
+		incentive.OnLogin();
+		Engine.Run(120);
+
+		Assert.Equal("fb-me", PlayFabServer.Current.FacebookId);
+		Assert.Equal(UILeaderboard.StateType.LEADERBOARD, Get(board, "m_state"));
+		Assert.Equal(new[] { "Me", "Ann" }, Rows(board).Select(r => r.PlayerName.text));
+		Assert.True(Game.Player.IsOnStartNode());
+		Assert.Empty(Engine.Errors);
 	}
 
 	// The leaderboard's players (the world average row left out), top first.

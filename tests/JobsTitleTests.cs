@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Play;
 
-// The jobs of the start and the title hub (JOBS.md 1-3, 34, 35, 37-40), each from the title the host boots to,
+// The jobs of the start and the title hub (JOBS.md 1-3, 34, 35, 37-41), each from the title the host boots to,
 // through the handlers the title's and the options' buttons call.
 [Collection("Engine")]
 public class JobsTitleTests
@@ -110,14 +110,20 @@ public class JobsTitleTests
 	{
 		string dir = Boot();
 		GameObject tutorial = (GameObject)Get(Game.UI.Title, "m_tutorial");
+		Selectable options = (Selectable)Get(Game.UI.Title, "m_options");
 		Assert.True(tutorial.activeSelf);
+		Assert.True(RunUntil(JobsRunTests.OnStartNode));
+		Assert.False(options.interactable);	// the title's buttons wait for the tutorial's end
 
-		Game.Save.FirstTimeEvents.RegisterTutorialEvent("mainTutorial");	// what GameStateNormalGame.ModeFail does at the first run's end
-		Relaunch(dir);
-
-		tutorial = (GameObject)Get(Game.UI.Title, "m_tutorial");
+		JobsRunTests.Climb(1);	// the first run
+		JobsRunTests.Fall();
+		JobsRunTests.Retry();
 		Assert.False(tutorial.activeSelf);
-		Assert.True(((Selectable)Get(Game.UI.Title, "m_options")).interactable);
+		Assert.True(options.interactable);
+
+		Relaunch(dir);
+		Assert.False(((GameObject)Get(Game.UI.Title, "m_tutorial")).activeSelf);
+		Assert.True(RunUntil(() => ((Selectable)Get(Game.UI.Title, "m_options")).interactable));
 	}
 
 	[Fact]
@@ -222,15 +228,17 @@ public class JobsTitleTests
 	}
 
 	[Fact]
-	public void SupportAndPrivacyOpenTheirPagesWithTheUsersData()
+	public void SupportPrivacyAndFeedbackOpenWithTheUsersData()
 	{
 		Boot();
 		Game.UI.Options.OnClickSupport();
 		Game.UI.Options.OnClickPrivacy();
+		Game.UI.Options.LeaveFeedback();
 
 		Assert.Equal(2, Application.OpenedUrls.Count);
 		Assert.StartsWith("http://studio.example/support?sku=google&lang=en&version=", Application.OpenedUrls[0]);
 		Assert.Equal("http://studio.example/legal/privacy.html", Application.OpenedUrls[1]);
+		Assert.Contains(EtceteraAndroid.Calls, c => c.StartsWith("showEmailComposer:ratemefeedback@studio.example:"));	// the feedback mail
 	}
 	#endregion
 
@@ -314,6 +322,28 @@ public class JobsTitleTests
 		Engine.Run(30);
 		Assert.True(Game.UI.Title.IsShowing());
 		Assert.Equal(0f, Game.Stats.GetStatPersistent("sessionsContiguous"));
+		Assert.Empty(Engine.Errors);
+	}
+	#endregion
+
+	#region 41 Secret codes
+	[Fact]
+	public void MattsCodeFedWithAMattKongTurnsThePlayerIntoMatt()
+	{
+		Boot();
+		Assert.True(RunUntil(JobsRunTests.OnStartNode));
+		CharacterBase matt = (CharacterBase)Game.Entities.Spawn("character", "matt", Vector3.zero);
+		bool transformed = false, advance = false;
+		foreach (MapDirection.Id direction in Field<EasterEggCode>(Game.Instance, "m_codeMatt").m_sequence)
+		{
+			Assert.False(transformed);
+			transformed = Game.Instance.TestCode(matt, direction, out advance);
+			Assert.True(advance);
+		}
+
+		Assert.True(transformed);
+		Assert.Equal("matt", Game.Player.Template.Id);
+		Assert.True(Game.Player.IsOnStartNode());
 		Assert.Empty(Engine.Errors);
 	}
 	#endregion
