@@ -140,15 +140,27 @@ static class Content
 	}
 
 	// The offers at the end of a run: a coin pack to buy (the only one valid online once the store is up), and coins
-	// for watching an ad (offered only when an ad is ready, then the likeliest).
+	// for watching an ad (offered only when an ad is ready, then the likeliest). Then the ones the game picks by id,
+	// never at random: the next Lucky Sling's time (after the first one) and a gameplay tip (after a short run); and a
+	// locked rare kong for coins (only while one is locked) and coins for inviting friends (the game's own rules).
 	static object EndSessionOffers()
 	{
+		object never = New("RegrowthSelectionParams", "m_maxChance", 0f);
 		return List("OfferManager+Offer",
 			New("OfferManager+Offer", "m_id", "coinPackOffer", "m_cost", Enum("OfferManager+OfferCostType", "PURCHASE"), "m_reward", Enum("OfferManager+OfferRewardType", "GET_COINS"),
 				"m_costProductId", PRODUCT_COINS, "m_rewardAmount", 500),
 			New("OfferManager+Offer", "m_id", "coinsForAd", "m_cost", Enum("OfferManager+OfferCostType", "WATCH_AD"), "m_reward", Enum("OfferManager+OfferRewardType", "GET_COINS"),
-				"m_rewardAmount", 50, "m_chance", New("RegrowthSelectionParams", "m_maxChance", 100f)));
+				"m_rewardAmount", 50, "m_chance", New("RegrowthSelectionParams", "m_maxChance", 100f)),
+			New("OfferManager+Offer", "m_id", "luckySlingTime", "m_displayText", "GAME/NEXT_LUCKY_SLING", "m_chance", never),
+			New("OfferManager+Offer", "m_id", "gameplayTip", "m_displayText", GAMEPLAY_TIP, "m_chance", never),
+			New("OfferManager+Offer", "m_id", "purchaseRareOffer", "m_cost", Enum("OfferManager+OfferCostType", "RARE_UNLOCK"), "m_reward", Enum("OfferManager+OfferRewardType", "RARE_UNLOCK"),
+				"m_costAmount", 1000, "m_conditions", List("OfferManager+OfferCondition", New("OfferManager+OfferCondition", "m_type", Enum("OfferManager+OfferConditionType", "HAS_LOCKED_RARES")))),
+			New("OfferManager+Offer", "m_id", "googleAppInvite", "m_cost", Enum("OfferManager+OfferCostType", "GOOGLE_APP_INVITE"), "m_reward", Enum("OfferManager+OfferRewardType", "GET_COINS"),
+				"m_rewardAmount", 50, "m_displayText", "GAME/OFFER_APP_INVITE"));
 	}
+
+	// The gameplay tip's terms: this and the tip's number (one tip a results' offer icon).
+	const string GAMEPLAY_TIP = "GAME/GAMEPLAY_TIP_";
 
 	static object Enum(string type, string value) { return System.Enum.Parse(T(type), value); }
 
@@ -216,7 +228,7 @@ static class Content
 				Make("GrabNodeTemplate", "tplCredits", null, "m_retracts", false, "m_autoExtends", false),	// a friend's kong hangs on it (challenge cards, credits)
 				Make("GrabNodeTemplate", "tplPrizeWon", null, "m_isPrizeNode", true, "m_retracts", false, "m_hangTime", 0f),
 				Make("GrabNodeTemplate", "tplLuckySlingLaunch", null, "m_retracts", false, "m_hangTime", 0f),	// the Lucky Sling's nodes hold the kong until the game lets go
-				Make("GrabNodeTemplate", "tplGamePrize", null, "m_retracts", false, "m_hangTime", 0f))));
+				Make("GrabNodeTemplate", "tplGamePrize", null, "m_retracts", false, "m_hangTime", 0f, "m_notGrabbable", true))));	// the player can't pull the kong off the wheel
 	}
 
 	// A grab node: its collider is a trigger tagged "Grab", what a flying character grabs.
@@ -280,7 +292,7 @@ static class Content
 		Transform t = level.transform;
 		return Make("Level", level,
 			"m_spawnerPrefab", Make("LevelSpawnerNormal", "spawner", t,
-				"m_chunkStarting", Chunk("chunkStart", "tplStart", "tplRegular"),	// the start node and the first node a sling reaches
+				"m_chunkStarting", StartingChunk(),
 				"m_chunkKongMe", Chunk("chunkKongMe", "tplCustomize"),	// the customize screen's node
 				"m_chunkPrizeWheel", PrizeWheelChunk(),
 				"m_chunks", List("LevelChunk", WithCoin(Chunk("chunkNodes", "", ""))),
@@ -329,6 +341,15 @@ static class Content
 		GameObject peg = NewObject("pachinkoPeg", null, false);
 		peg.AddComponent<CircleCollider2D>();
 		return Make("ObstaclePachinkoPeg", peg);
+	}
+
+	// The start node and the first node a sling reaches, out of reach of a kong dropping into the start node's reach
+	// (the Lucky Sling's prize drops it there).
+	static Component StartingChunk()
+	{
+		Component chunk = Chunk("chunkStart", "tplStart", "tplRegular");
+		chunk.transform.Find("node1").localPosition = new Vector3(0f, 4.5f, 0f);
+		return chunk;
 	}
 
 	// The Lucky Sling: the start node, the launch node above it and the prize wheel above that (its eight prize nodes
@@ -468,6 +489,8 @@ static class Content
 		GameObject fader = NewObject("fader", results.transform, true);
 		fader.AddComponent<Image>();
 		Component made = Make("UIResultsEndless", results, "m_fader", fader.transform, "m_newBestParticle", NEW_BEST_PARTICLE);
+		Component offer = (Component)Get(made, "m_offerButton");	// two gameplay tips, so that one is never shown twice in a row
+		Set(offer, "m_gameplayTipIcons", Array("UnityEngine.GameObject", NewObject("tip0", offer.transform, true), NewObject("tip1", offer.transform, true)));
 		Component frenzy = (Component)Get(made, "m_resultsFrenzyPanel");	// the frenzy's panel and each kind's icons, hidden until a frenzy's results show them
 		foreach (string hidden in new[] { "m_frenzyPanel", "m_reviveIcons", "m_boostIcons", "m_coinIcons" })
 			((GameObject)Get(frenzy, hidden)).SetActive(false);

@@ -99,17 +99,25 @@ public class JobsPrizeTests
 		Assert.Empty(Engine.Errors);
 	}
 
-	// A player back for a third session finds the Lucky Sling on the title: slung to the launch node, the wheel spins;
-	// slung into the wheel, the kong grabs a prize node and wins its coins, then drops back and the title returns.
+	// A new player's second retry (two runs: two nodes up, then a sling aside) leads to the Lucky Sling, the kong hanging
+	// on its start node: slung to the launch node, the wheel spins; slung into the wheel, the kong grabs a prize node and
+	// wins its coins, then drops back onto the title's start node with no run counted. The second run's results showed a
+	// gameplay tip; the next run's show the next Lucky Sling's time.
 	[Fact]
-	public void Job9_LuckySlingWinsTheCoinsOfTheWheelNodeGrabbed()
+	public void Job9_LuckySlingAfterTheSecondRunWinsTheCoinsOfTheWheelNodeGrabbed()
 	{
-		string dir = NewDataDir();
-		Host.Boot(dir);
-		Game.Stats.AdjustStat("sessions", 2f, true);
-		Host.Quit();
-		Host.Boot(dir);
-		Assert.True(RunUntil(() => Game.State.PrizeWheelMode && Game.Player != null && Game.Player.IsOnStartNode(), 60 * 5));
+		Host.Boot(NewDataDir());
+		Assert.True(RunUntil(JobsRunTests.OnStartNode));
+		for (int run = 0; run < 2; run++)
+		{
+			JobsRunTests.Climb(2);
+			JobsRunTests.Fall();
+			Engine.Run(300);
+			if (run == 1) Assert.True(RunUntil(() => Game.Offers.HasCurrentOffer()) && Game.Offers.GetCurrentOffer().Id == "gameplayTip");
+			JobsRunTests.Results.OnClickedRetry();
+			Assert.True(RunUntil(JobsRunTests.OnStartNode));
+		}
+		Assert.True(Game.State.PrizeWheelMode);
 		int coins = Game.Inventory.TotalCoins;
 
 		Sling();
@@ -122,7 +130,17 @@ public class JobsPrizeTests
 		Assert.True(won >= 75);
 		Assert.Equal(coins + won, Game.Inventory.TotalCoins);
 		Assert.Equal(1f, Game.Stats.GetStatPersistent("luckySessions"));
-		Assert.True(RunUntil(() => Game.State.NormalMode, 60 * 15));
+		Assert.True(RunUntil(() => Game.State.NormalMode && JobsRunTests.OnStartNode(), 60 * 15));
+		Engine.Run(120);
+		Assert.True(JobsRunTests.OnStartNode());
+		Assert.False(JobsRunTests.Results.IsShowing());
+		Assert.Equal(2f, Game.Stats.GetStatPersistent("sessions"));
+
+		JobsRunTests.Climb(2);
+		JobsRunTests.Fall();
+		Assert.True(RunUntil(() => Game.Offers.HasCurrentOffer()));
+		Assert.Equal("luckySlingTime", Game.Offers.GetCurrentOffer().Id);
+		Assert.Equal("Next lucky sling", Field<Text>(Field<UIOffer>(JobsRunTests.Results, "m_offerButton"), "m_textOfferText").text);
 		Assert.Empty(Engine.Errors);
 	}
 }

@@ -63,6 +63,7 @@ namespace UnityEngine
 				try
 				{
 					Broadcast("FixedUpdate");
+					Physics2D.EndSwitchedOffContacts();
 					Physics2D.Step(Time.fixedDeltaTime);
 					RunCoroutines(Coroutine.Phase.Fixed);
 				}

@@ -58,6 +58,7 @@ namespace UnityEngine
 		{
 			if (m_activeSelf == value) return;
 			Lifecycle.ChangeActivation(this, () => m_activeSelf = value);
+			if (!value) Physics2D.SwitchedOff(this);
 		}
 
 		public bool CompareTag(string t) { return tag == t; }

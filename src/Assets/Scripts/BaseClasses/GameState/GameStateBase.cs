@@ -199,7 +199,7 @@ public abstract class GameStateBase : MonoBehaviour
                 if (Game.State.PrevStateID == "LUCKY_SLING" && Game.State.NormalMode) {
                     // skip despawn since we can keep it right now
                 }
-                else if (Game.State.PrizeWheelMode && SettleConditionMet()) {
+                else if (Game.State.PrizeWheelMode && SettleConditionMet() && !Game.Player.IsDead) {
                     // LUCKY_SLING will try to despawn the player if we are in  prize wheel mode already settled.
                 }
                 else {
