@@ -305,6 +305,15 @@ static class Content
 			"m_prizeRack", PrizeRack(t), "m_carousel", Carousel(t));
 	}
 
+	// The start node and the first node a sling reaches, out of reach of a kong dropping into the start node's reach
+	// (the Lucky Sling's prize drops it there).
+	static Component StartingChunk()
+	{
+		Component chunk = Chunk("chunkStart", "tplStart", "tplRegular");
+		chunk.transform.Find("node1").localPosition = new Vector3(0f, 4.5f, 0f);
+		return chunk;
+	}
+
 	// Character select's pages of slots, under the title's start node and the customize node (which the game puts at
 	// 0.2): a kong let go from either drops into its slot.
 	static Component Carousel(Transform level)
@@ -341,15 +350,6 @@ static class Content
 		GameObject peg = NewObject("pachinkoPeg", null, false);
 		peg.AddComponent<CircleCollider2D>();
 		return Make("ObstaclePachinkoPeg", peg);
-	}
-
-	// The start node and the first node a sling reaches, out of reach of a kong dropping into the start node's reach
-	// (the Lucky Sling's prize drops it there).
-	static Component StartingChunk()
-	{
-		Component chunk = Chunk("chunkStart", "tplStart", "tplRegular");
-		chunk.transform.Find("node1").localPosition = new Vector3(0f, 4.5f, 0f);
-		return chunk;
 	}
 
 	// The Lucky Sling: the start node, the launch node above it and the prize wheel above that (its eight prize nodes
