@@ -126,6 +126,7 @@ public class JobsPrizeTests
 		Sling();
 		Assert.True(RunUntil(() => Game.Player.IsAttached, 120));
 		int won = Game.Level.PrizeSpinner.GetPrizeCoinsAmount();
+		Assert.ThrowsAny<Exception>(() => Sling());	// the won node holds the kong: no pulling it off before the prize
 
 		Assert.True(won >= 75);
 		Assert.Equal(coins + won, Game.Inventory.TotalCoins);
