@@ -441,10 +441,11 @@ static class Content
 
 	static Component CameraPrefab()
 	{
-		GameObject go = NewObject("camera", null, false);
-		Camera camera = go.AddComponent<Camera>();
+		GameObject go = NewObject("gameCamera", null, false);
+		GameObject lens = NewObject("camera", go.transform, false);	// the Camera a child: the game follows with the parent and shakes the child
+		Camera camera = lens.AddComponent<Camera>();
 		camera.orthographicSize = 10f;
-		go.tag = "MainCamera";
+		lens.tag = "MainCamera";
 		return Make("GameCamera", go, "m_camera", camera, "m_collisionGame", Cull(go.transform));
 	}
 

@@ -115,7 +115,7 @@ public class JobsTitleTests
 		Assert.True(RunUntil(JobsRunTests.OnStartNode));
 		Assert.False(options.interactable);	// the title's buttons wait for the tutorial's end
 
-		JobsRunTests.Climb(1);	// the first run
+		JobsRunTests.Climb(2);	// the first run
 		JobsRunTests.Fall();
 		JobsRunTests.Retry();
 		Assert.False(tutorial.activeSelf);
