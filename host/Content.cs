@@ -305,14 +305,18 @@ static class Content
 	}
 
 	#region Prize machine and Lucky Sling
-	// The prize machine: the start node at the top, a peg below it and the rack's five prize slots (spawned by the rack)
-	// under the peg; a kong hopping off the start drops past the peg into the middle slot.
-	const float PRIZE_RACK_Y = -5f;
+	// The prize machine: the start node at the top, three staggered rows of pegs below it (3 apart, a quarter unit right
+	// of the start node, so none sits straight under it) and the rack's five prize slots (spawned by the rack) under them,
+	// between two walls; the kong bounces off the pegs into the slot that the player's sling leads it to. Not mirrored.
+	const float PRIZE_RACK_Y = -10f;
 
 	static Component PachinkoChunk()
 	{
 		Component chunk = Chunk("chunkPachinko", "tplStart");
-		Make("LevelPlaceholderGeneric", "peg", chunk.transform, "m_entityType", "pachinkoPeg").transform.localPosition = new Vector3(0f, PRIZE_RACK_Y / 2f, 0f);
+		for (int row = 0; row < 3; row++)
+			for (float x = row % 2 == 0 ? -2.75f : -1.25f; x < 4f; x += 3f)
+				Make("LevelPlaceholderGeneric", "peg", chunk.transform, "m_entityType", "pachinkoPeg").transform.localPosition = new Vector3(x, -2.5f * (row + 1), 0f);
+		Set(chunk, "m_allowMirroring", false);
 		return chunk;
 	}
 
@@ -320,14 +324,20 @@ static class Content
 	{
 		Component rack = Make("CharacterPrizeRack", "prizeRack", level);
 		rack.transform.localPosition = new Vector3(0f, PRIZE_RACK_Y, 0f);
+		foreach (float side in new[] { -1f, 1f })
+		{
+			GameObject wall = NewObject("wall", rack.transform, false);
+			wall.transform.localPosition = new Vector3(side * 6f, 6f, 0f);	// from the rack up past the start node
+			wall.AddComponent<BoxCollider2D>().size = new Vector2(1f, 12f);
+		}
 		return rack;
 	}
 
-	// A peg: its collider (enabled once the kong is above it) and its lit front.
+	// A peg: its bouncy collider (enabled once the kong is above it) and its lit front.
 	static Component PegPrefab()
 	{
 		GameObject peg = NewObject("pachinkoPeg", null, false);
-		peg.AddComponent<CircleCollider2D>();
+		peg.AddComponent<CircleCollider2D>().sharedMaterial = new PhysicsMaterial2D { bounciness = 1f };	// a kong bounces off it
 		return Make("ObstaclePachinkoPeg", peg);
 	}
 
@@ -490,6 +500,7 @@ static class Content
 	// The prize's picture: its name text carries the gradient and outline the picture recolours.
 	static void PrizeRender(Component ui)
 	{
+		((Component)Get(ui, "m_prizeRenderPrefab")).transform.position = new Vector3(100f, 0f, 0f);	// its studio (the won kong's node) away from the level
 		GameObject name = ((Component)Get(Get(ui, "m_prizeRenderPrefab"), "m_characterName")).gameObject;
 		name.AddComponent(T("Gradient"));
 		name.AddComponent<Outline>();

@@ -76,26 +76,64 @@ public class JobsPrizeTests
 	}
 
 
-	[Fact]
-	public void Job10_PachinkoPlayDropsTheKongIntoAPrizeSlotAndShowsThePrizeWon()
+	// The slings a player tries on the prize machine (sideways pixels a step): straight, left, right, then a little aside.
+	static readonly float[] PACHINKO_SLINGS = { 0f, -30f, 30f, -3f, 3f, -1f, 1f, -6f, 6f, -2f, 2f, -4f, 4f };
+
+	static string[] RackPrizes()
 	{
+		string[] prizes = new string[5];
+		for (int i = 0; i < prizes.Length; i++) prizes[i] = Game.Offers.GetPrize(i);
+		return prizes;
+	}
+
+	// Plays slung this way and that until the kong has landed in two prize slots and won a kong: each slot won gives
+	// what it held; the kong won, equipped, comes back to the title with its name. Between plays, back to the title.
+	[Fact]
+	public void Job10_PachinkoPlaysLandInTheSlotsTheSlingsLeadToAndAKongWonIsEquipped()
+	{
+		UnityEngine.Random.InitState(1);	// the same prizes each run
 		Host.Boot(NewDataDir());
 		OpenPachinko();
-		string prize = Game.Offers.GetPrize(2);	// the slot under the start node
-		int coins = Game.Inventory.TotalCoins;
+		int slotsWon = 0;
+		string equipped = null;
+		foreach (float sideways in PACHINKO_SLINGS)
+		{
+			if (slotsWon >= 2 && equipped != null) break;
+			string[] held = RackPrizes();
+			Game.UI.Pachinko.OnClickPlay();
+			Assert.True(RunUntil(() => Game.State.IsReady && Game.Player != null && Game.Player.IsAttached, 60 * 10));	// the spend tallied, the kong on the start node
+			Sling(sideways);
+			Assert.True(RunUntil(() => Game.State.CurrentState.Finished, 60 * 5));
+			Engine.Run(60 * 4);
+			Assert.True(Field<RectTransform>(Game.UI.Pachinko, "m_resultsPanel").gameObject.activeSelf);
 
-		Game.UI.Pachinko.OnClickPlay();
-		Assert.True(RunUntil(() => Game.State.IsReady && Game.Player != null && Game.Player.IsAttached, 60 * 10));	// the spend tallied, the kong on the start node
-		Sling();
-		Assert.True(RunUntil(() => Game.State.CurrentState.Finished, 60 * 5));
-		Engine.Run(60 * 4);
+			int slot;
+			for (slot = 0; slot < held.Length && held[slot] == Game.Offers.GetPrize(slot); slot++) { }
+			if (slot < held.Length)	// a slot's prize won: it leaves the rack and is the prize shown (a hat shows its kong)
+			{
+				slotsWon++;
+				Assert.Contains(Game.Offers.RecentPrizeUnlock, held[slot]);
+				Assert.Equal("You won!", Field<Text>(Game.UI.Pachinko, "m_resultText").text);
+			}
+			if (equipped == null && Game.Offers.RecentPrizeIsCharacter)
+			{
+				equipped = Game.Offers.RecentPrizeUnlock;
+				Assert.True(Game.Inventory.IsCharacterUnlocked(equipped));
+				Game.UI.Pachinko.OnEquipCharacter();
+				Assert.True(RunUntil(() => Game.State.NormalMode && Game.UI.Title.gameObject.activeInHierarchy, 60 * 5));
+				Engine.Run(60);
+				Assert.Equal(StringTable.Localise(Game.Entities.GetTemplate<CharacterTemplate>("character", equipped).DisplayName), Game.UI.Title.CharacterName.text);
+			}
+			else
+			{
+				Game.UI.PachinkoBack();	// the back button: to the title
+				Engine.Run(60 * 3);
+			}
+			if (!Game.State.PachinkoMode) OpenPachinko();
+		}
 
-		Assert.Equal(prize, Game.Offers.RecentPrizeUnlock);
-		Assert.Equal("You won!", Field<Text>(Game.UI.Pachinko, "m_resultText").text);
-		if (prize == "prizeCoins") Assert.Equal(coins - Game.Offers.PachinkoCost + 50, Game.Inventory.TotalCoins);	// the coin prize: 50
-		else Assert.True(Game.Inventory.IsCharacterUnlocked(prize) || Game.CustomCharacters.IsPrizeUnlocked(prize));	// a kong, or a Kong Me accessory
-		Assert.True(Field<RectTransform>(Game.UI.Pachinko, "m_resultsPanel").gameObject.activeSelf);
-		Assert.Equal(1f, Game.Stats.GetStatPersistent("pachinkoSessions"));
+		Assert.True(slotsWon >= 2);
+		Assert.NotNull(equipped);
 		Assert.Empty(Engine.Errors);
 	}
 

@@ -2,7 +2,8 @@
 // Collision2D, ContactPoint2D, RaycastHit2D, PhysicsMaterial2D, ForceMode2D, RigidbodyInterpolation2D, joints).
 // The least that lets the game run: bodies move by velocity and gravity each fixed step; trigger and collision messages
 // (Enter/Stay/Exit) fire while circle or box colliders overlap; raycasts and overlap queries test those shapes.
-// No collision response; joints keep their settings.
+// The least collision response: a dynamic body's circle overlapping a non-trigger collider is moved out along the contact
+// normal and its velocity reflected, the normal part scaled by the materials' bounciness. Joints keep their settings.
 using System;
 using System.Collections.Generic;
 
@@ -13,6 +14,7 @@ namespace UnityEngine
 
 	public partial class PhysicsMaterial2D : Object
 	{
+		public float bounciness;
 	}
 
 	public partial class Rigidbody2D : Component
@@ -278,7 +280,7 @@ namespace UnityEngine
 		#endregion
 
 		#region Step
-		// One fixed step: bodies move, then contacts are found and Enter/Stay/Exit messages sent.
+		// One fixed step: bodies move, then contacts are found, Enter/Stay/Exit messages sent and collisions answered.
 		internal static void Step(float dt)
 		{
 			foreach (Object o in Engine.LiveObjects(typeof(Rigidbody2D), false))
@@ -311,6 +313,30 @@ namespace UnityEngine
 			foreach (KeyValuePair<(Collider2D, Collider2D), bool> kv in s_touching)
 				if (!now.ContainsKey(kv.Key) && !kv.Key.Item1.m_destroyed && !kv.Key.Item2.m_destroyed) Send(kv.Key.Item1, kv.Key.Item2, kv.Value, "Exit2D");
 			s_touching = now;
+			foreach (KeyValuePair<(Collider2D, Collider2D), bool> kv in now)
+			{
+				if (kv.Value) continue;
+				Respond(kv.Key.Item1, kv.Key.Item2);
+				Respond(kv.Key.Item2, kv.Key.Item1);
+			}
+		}
+
+		// A dynamic body's circle in other is moved out along the normal; its velocity into other is reflected, scaled by the
+		// bounciness of the two colliders' materials where one is set (the larger, as Unity's 2D physics combines them).
+		static void Respond(Collider2D self, Collider2D other)
+		{
+			Rigidbody2D rb = self.attachedRigidbody;
+			if (!(self is CircleCollider2D circle) || rb == null || rb.isKinematic || self.m_destroyed || other.m_destroyed || !self.enabled || !other.enabled) return;
+			Vector2 c = circle.Center, p = other.Closest(c);
+			float d = other.Distance(c);
+			Vector2 n = d >= 0f ? c - p : p - c;
+			if (n.sqrMagnitude == 0f) n = c - other.Center;
+			n = n.sqrMagnitude > 0f ? n.normalized : Vector2.up;
+			rb.position += n * (circle.WorldRadius - d);
+			float into = Vector2.Dot(rb.velocity, n);
+			PhysicsMaterial2D a = self.sharedMaterial, b = other.sharedMaterial;
+			float bounce = a == null && b == null ? 1f : Math.Max(a != null ? a.bounciness : 0f, b != null ? b.bounciness : 0f);
+			if (into < 0f) rb.velocity -= n * into * (1f + bounce);
 		}
 
 		static bool Overlap(Collider2D a, Collider2D b)
