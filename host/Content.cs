@@ -349,17 +349,18 @@ static class Content
 	}
 
 	#region Prize machine and Lucky Sling
-	// The prize machine: the start node at the top, three staggered rows of pegs below it (3 apart, a quarter unit right
-	// of the start node, so none sits straight under it) and the rack's five prize slots (spawned by the rack) under them,
-	// between two walls; the kong bounces off the pegs into the slot that the player's sling leads it to. Not mirrored.
-	const float PRIZE_RACK_Y = -10f;
+	// The prize machine: the start node at the top, two staggered rows of pegs below it (3 apart, none straight under the
+	// start node) out of reach of the pull, and the rack's five prize slots (spawned by the rack) under them, between two
+	// walls and with a divider between slots; the kong bounces off the pegs into the slot that the player's sling leads
+	// it to. Not mirrored.
+	const float PRIZE_RACK_Y = -12.5f;
 
 	static Component PachinkoChunk()
 	{
 		Component chunk = Chunk("chunkPachinko", "tplStart");
-		for (int row = 0; row < 3; row++)
-			for (float x = row % 2 == 0 ? -2.75f : -1.25f; x < 4f; x += 3f)
-				Make("LevelPlaceholderGeneric", "peg", chunk.transform, "m_entityType", "pachinkoPeg").transform.localPosition = new Vector3(x, -2.5f * (row + 1), 0f);
+		for (int row = 0; row < 2; row++)
+			for (float x = row % 2 == 0 ? -2.5f : -4f; x < 5f; x += 3f)
+				Make("LevelPlaceholderGeneric", "peg", chunk.transform, "m_entityType", "pachinkoPeg").transform.localPosition = new Vector3(x, -2.5f * (row + 2), 0f);
 		Set(chunk, "m_allowMirroring", false);
 		return chunk;
 	}
@@ -374,6 +375,12 @@ static class Content
 			wall.transform.localPosition = new Vector3(side * 6f, 6f, 0f);	// from the rack up past the start node
 			wall.AddComponent<BoxCollider2D>().size = new Vector2(1f, 12f);
 		}
+		for (float x = -3f; x <= 3f; x += 2f)	// the dividers between the slots: a kong that reaches the rack drops into a slot
+		{
+			GameObject divider = NewObject("divider", rack.transform, false);
+			divider.transform.localPosition = new Vector3(x, 0.5f, 0f);
+			divider.AddComponent<BoxCollider2D>().size = new Vector2(0.2f, 3f);
+		}
 		return rack;
 	}
 
@@ -381,7 +388,7 @@ static class Content
 	static Component PegPrefab()
 	{
 		GameObject peg = NewObject("pachinkoPeg", null, false);
-		peg.AddComponent<CircleCollider2D>().sharedMaterial = new PhysicsMaterial2D { bounciness = 1f };	// a kong bounces off it
+		peg.AddComponent<CircleCollider2D>().sharedMaterial = new PhysicsMaterial2D { bounciness = 0.4f };	// a kong bounces off it
 		return Make("ObstaclePachinkoPeg", peg);
 	}
 
@@ -473,11 +480,13 @@ static class Content
 		return bounds;
 	}
 
-	// The layer collision matrix: the grab handle only takes the pointer; a grab node's collider is a trigger.
+	// The layer collision matrix: the grab handle only takes the pointer; kongs pass each other; a grab node's collider
+	// is a trigger.
 	static void RunPhysics(Component grabNode)
 	{
-		int handle = LayerMask.NameToLayer("GrabHandle");
+		int handle = LayerMask.NameToLayer("GrabHandle"), player = LayerMask.NameToLayer("Player");
 		for (int layer = 0; layer < 32; layer++) Physics2D.IgnoreLayerCollision(handle, layer);
+		Physics2D.IgnoreLayerCollision(player, player);
 		((Collider2D)Get(grabNode, "m_collider")).isTrigger = true;
 	}
 

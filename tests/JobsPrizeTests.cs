@@ -94,6 +94,7 @@ public class JobsPrizeTests
 			string[] held = RackPrizes();
 			Game.UI.Pachinko.OnClickPlay();
 			Assert.True(RunUntil(() => Game.State.IsReady && Game.Player != null && Game.Player.IsAttached, 60 * 10));	// the spend tallied, the kong on the start node
+			Engine.Run(120);	// the camera settles over the machine
 			Sling(sideways);
 			Assert.True(RunUntil(() => Game.State.CurrentState.Finished, 60 * 5));
 			Engine.Run(60 * 4);
