@@ -63,7 +63,6 @@ namespace UnityEngine
 				try
 				{
 					Broadcast("FixedUpdate");
-					Physics2D.EndSwitchedOffContacts();
 					Physics2D.Step(Time.fixedDeltaTime);
 					RunCoroutines(Coroutine.Phase.Fixed);
 				}

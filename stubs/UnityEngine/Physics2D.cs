@@ -1,7 +1,8 @@
 // Stand-in for Unity's 2D physics (Unity engine: Physics2D, Rigidbody2D, Collider2D, CircleCollider2D, BoxCollider2D,
 // Collision2D, ContactPoint2D, RaycastHit2D, PhysicsMaterial2D, ForceMode2D, RigidbodyInterpolation2D, joints).
 // The least that lets the game run: bodies move by velocity and gravity each fixed step; trigger and collision messages
-// (Enter/Stay/Exit) fire while circle or box colliders overlap; raycasts and overlap queries test those shapes.
+// (Enter/Stay/Exit) fire while circle or box colliders overlap, and end when a collider is switched off with its
+// GameObject; raycasts and overlap queries test those shapes.
 // The least collision response: a dynamic body's circle overlapping a non-trigger collider is moved out along the contact
 // normal and its velocity reflected, the normal part scaled by the materials' bounciness. Joints keep their settings.
 using System;
@@ -220,8 +221,17 @@ namespace UnityEngine
 		public static Vector2 gravity = new Vector2(0f, -9.81f);
 		static readonly HashSet<(int, int)> s_ignoredLayers = new HashSet<(int, int)>();
 		static Dictionary<(Collider2D, Collider2D), bool> s_touching = new Dictionary<(Collider2D, Collider2D), bool>();
+		// Colliders switched off with their GameObject since the last step: they leave the physics world, so their contacts
+		// end (their Exit is sent, as Unity's callbacksOnDisable does); switched on again (a pooled entity despawned and
+		// spawned again), they enter anew.
+		static readonly HashSet<Collider2D> s_switchedOff = new HashSet<Collider2D>();
 
-		static Physics2D() { Engine.Resetting += () => { s_ignoredLayers.Clear(); s_touching.Clear(); gravity = new Vector2(0f, -9.81f); }; }
+		static Physics2D() { Engine.Resetting += () => { s_ignoredLayers.Clear(); s_touching.Clear(); s_switchedOff.Clear(); gravity = new Vector2(0f, -9.81f); }; }
+
+		internal static void SwitchedOff(GameObject go)
+		{
+			foreach (Collider2D c in go.GetComponentsInChildren<Collider2D>(true)) s_switchedOff.Add(c);
+		}
 
 		public static void IgnoreLayerCollision(int layer1, int layer2) { IgnoreLayerCollision(layer1, layer2, true); }
 		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
@@ -280,9 +290,17 @@ namespace UnityEngine
 		#endregion
 
 		#region Step
-		// One fixed step: bodies move, then contacts are found, Enter/Stay/Exit messages sent and collisions answered.
+		// One fixed step: the contacts of colliders switched off end, bodies move, then contacts are found, Enter/Stay/Exit
+		// messages sent and collisions answered.
 		internal static void Step(float dt)
 		{
+			foreach (KeyValuePair<(Collider2D, Collider2D), bool> kv in new List<KeyValuePair<(Collider2D, Collider2D), bool>>(s_touching))
+			{
+				if (!s_switchedOff.Contains(kv.Key.Item1) && !s_switchedOff.Contains(kv.Key.Item2)) continue;
+				s_touching.Remove(kv.Key);
+				Send(kv.Key.Item1, kv.Key.Item2, kv.Value, "Exit2D");
+			}
+			s_switchedOff.Clear();
 			foreach (Object o in Engine.LiveObjects(typeof(Rigidbody2D), false))
 			{
 				Rigidbody2D rb = (Rigidbody2D)o;
