@@ -299,7 +299,7 @@ static class Content
 		NewObject("sprites", scaler.transform, false);
 		Component character = Make(type, go, "m_face", Make(face, "face", go.transform), "m_playerScaler", scaler,
 			"m_jumpMapping", New("RangeNormaliser", "m_inputLower", 0.5f, "m_inputUpper", 3f, "m_outputLower", 10f, "m_outputUpper", 30f),	// pull distance to sling speed
-			"m_jumpMappingPachinko", New("RangeNormaliser", "m_inputLower", 0.5f, "m_inputUpper", 3f, "m_outputLower", 2f, "m_outputUpper", 8f));	// the prize machine's launch: a hop over the pegs
+			"m_jumpMappingPachinko", New("RangeNormaliser", "m_inputLower", 0.5f, "m_inputUpper", 3f, "m_outputLower", 5f, "m_outputUpper", 20f));	// the prize machine's launch: up past its node, to fall among the pegs
 		Set(Get(character, "m_grabber"), "m_player", character);	// the grab handle drags its own character
 		((Component)Get(character, "m_grabber")).transform.localPosition = new Vector3(0f, 0f, -1f);	// in front of the grab node, it takes the pointer
 		return character;
@@ -312,6 +312,8 @@ static class Content
 	{
 		GameObject level = NewObject("level", null, false);
 		Transform t = level.transform;
+		Transform machineView = NewObject("pachinkoView", t, false).transform;	// the camera's bound over the prize machine: it sees the start node and the slots
+		machineView.localPosition = new Vector3(0f, PRIZE_RACK_Y / 2f, 0f);
 		return Make("Level", level,
 			"m_spawnerPrefab", Make("LevelSpawnerNormal", "spawner", t,
 				"m_chunkStarting", StartingChunk(),
@@ -325,7 +327,8 @@ static class Content
 			"m_backgroundNormal", Background("backgroundNormal", t),
 			"m_backgroundPachinko", Background("backgroundPachinko", t),
 			"m_challengeColors", Make("ChallengeColors", "challengeColors", t, "m_colorSchemes", List("ChallengeColorDefines", New("ChallengeColorDefines"), New("ChallengeColorDefines"))),
-			"m_prizeRack", PrizeRack(t), "m_carousel", Carousel(t));
+			"m_prizeRack", PrizeRack(t), "m_carousel", Carousel(t), "m_camTargetPachinkoStart", machineView, "m_camTargetPachinkoWin", machineView,
+			"m_camTargetPachinkoLose", machineView, "m_camTargetPachinkoWait", machineView);
 	}
 
 	// The start node and the first node a sling reaches, out of reach of a kong dropping into the start node's reach
@@ -349,18 +352,18 @@ static class Content
 	}
 
 	#region Prize machine and Lucky Sling
-	// The prize machine: the start node at the top, two staggered rows of pegs below it (3 apart, none straight under the
-	// start node) out of reach of the pull, and the rack's five prize slots (spawned by the rack) under them, between two
-	// walls and with a divider between slots; the kong bounces off the pegs into the slot that the player's sling leads
-	// it to. Not mirrored.
+	// The prize machine: the start node at the top, two staggered rows of pegs below it out of reach of the pull (3 and
+	// 6 apart, none straight under the start node), and the rack's five prize slots (spawned by the rack) under them,
+	// between two walls and with a divider between slots; the kong bounces off the pegs into the slot that the player's
+	// sling leads it to. Not mirrored.
 	const float PRIZE_RACK_Y = -12.5f;
 
 	static Component PachinkoChunk()
 	{
 		Component chunk = Chunk("chunkPachinko", "tplStart");
 		for (int row = 0; row < 2; row++)
-			for (float x = row % 2 == 0 ? -2.5f : -4f; x < 5f; x += 3f)
-				Make("LevelPlaceholderGeneric", "peg", chunk.transform, "m_entityType", "pachinkoPeg").transform.localPosition = new Vector3(x, -2.5f * (row + 2), 0f);
+			for (float x = -1.5f * (row + 1); x < 3.5f; x += 3f * (row + 1))
+				Make("LevelPlaceholderGeneric", "peg", chunk.transform, "m_entityType", "pachinkoPeg").transform.localPosition = new Vector3(x, -6f - 3f * row, 0f);
 		Set(chunk, "m_allowMirroring", false);
 		return chunk;
 	}

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -68,8 +69,9 @@ public class JobsPrizeTests
 	}
 
 
-	// The slings a player tries on the prize machine (sideways pixels a step): straight, left, right, then a little aside.
-	static readonly float[] PACHINKO_SLINGS = { 0f, -30f, 30f, -3f, 3f, -1f, 1f, -6f, 6f, -2f, 2f, -4f, 4f };
+	// The slings a player tries on the prize machine (sideways pixels a step): straight, left, right, a little left, a
+	// little right; each leads the kong into a slot of its own.
+	static readonly float[] PACHINKO_SLINGS = { 0f, -30f, 30f, -3f, 3f };
 
 	static string[] RackPrizes()
 	{
@@ -78,19 +80,18 @@ public class JobsPrizeTests
 		return prizes;
 	}
 
-	// Plays slung this way and that until the kong has landed in two prize slots and won a kong: each slot won gives
-	// what it held; the kong won, equipped, comes back to the title with its name. Between plays, back to the title.
+	// Each play lands in the slot its sling leads to and wins what it held; the first kong won, equipped, comes back to
+	// the title with its name (other plays go back with the back button). The rack emptied, the button hurries new
+	// prizes: it spends its cost and fills the rack again.
 	[Fact]
-	public void Job10_PachinkoPlaysLandInTheSlotsTheSlingsLeadToAndAKongWonIsEquipped()
+	public void Job10_PachinkoPlaysWinTheSlotsTheSlingsLeadTo_AKongWonIsEquipped_AnEmptyRackIsHurried()
 	{
 		UnityEngine.Random.InitState(1);	// the same prizes each run
 		Host.Boot(NewDataDir());
 		OpenPachinko();
-		int slotsWon = 0;
 		string equipped = null;
 		foreach (float sideways in PACHINKO_SLINGS)
 		{
-			if (slotsWon >= 2 && equipped != null) break;
 			string[] held = RackPrizes();
 			Game.UI.Pachinko.OnClickPlay();
 			Assert.True(RunUntil(() => Game.State.IsReady && Game.Player != null && Game.Player.IsAttached, 60 * 10));	// the spend tallied, the kong on the start node
@@ -100,14 +101,10 @@ public class JobsPrizeTests
 			Engine.Run(60 * 4);
 			Assert.True(Field<RectTransform>(Game.UI.Pachinko, "m_resultsPanel").gameObject.activeSelf);
 
-			int slot;
-			for (slot = 0; slot < held.Length && held[slot] == Game.Offers.GetPrize(slot); slot++) { }
-			if (slot < held.Length)	// a slot's prize won: it leaves the rack and is the prize shown (a hat shows its kong)
-			{
-				slotsWon++;
-				Assert.Contains(Game.Offers.RecentPrizeUnlock, held[slot]);
-				Assert.Equal("You won!", Field<Text>(Game.UI.Pachinko, "m_resultText").text);
-			}
+			int slot = Array.FindIndex(held, prize => !RackPrizes().Contains(prize));	// a slot's prize won leaves the rack
+			Assert.True(slot >= 0);
+			Assert.Contains(Game.Offers.RecentPrizeUnlock, held[slot]);	// and is the prize shown (a hat shows its kong)
+			Assert.Equal("You won!", Field<Text>(Game.UI.Pachinko, "m_resultText").text);
 			if (equipped == null && Game.Offers.RecentPrizeIsCharacter)
 			{
 				equipped = Game.Offers.RecentPrizeUnlock;
@@ -122,11 +119,18 @@ public class JobsPrizeTests
 				Game.UI.PachinkoBack();	// the back button: to the title
 				Engine.Run(60 * 3);
 			}
-			if (!Game.State.PachinkoMode) OpenPachinko();
+			OpenPachinko();
 		}
-
-		Assert.True(slotsWon >= 2);
 		Assert.NotNull(equipped);
+		Assert.Equal(0, Game.Offers.NumPrizesAvailable);
+		Assert.Equal(Game.Offers.PachinkoHurryCost.ToString(), Field<Text>(Game.UI.Pachinko, "m_pachinkoCost").text);
+
+		int coins = Game.Inventory.TotalCoins;
+		Game.UI.Pachinko.OnClickPlay();
+		Engine.Run(60 * 2);
+		Assert.Equal(coins - Game.Offers.PachinkoHurryCost, Game.Inventory.TotalCoins);
+		Assert.Equal(5, Game.Offers.NumPrizesAvailable);
+		Assert.Equal(Game.Offers.PachinkoCost.ToString(), Field<Text>(Game.UI.Pachinko, "m_pachinkoCost").text);	// the play button again
 		Assert.Empty(Engine.Errors);
 	}
 
