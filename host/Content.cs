@@ -114,6 +114,7 @@ static class Content
 			"m_offers", Make("OfferManager", "offers", t,
 				"m_nonCharacterPrizes", List("OfferManager+NonCharacterPrizeRecord", New("OfferManager+NonCharacterPrizeRecord", "m_prizeId", PRIZE_COINS)),
 				"m_multiDayPrizes", List("OfferManager+MultiDayPrize", New("OfferManager+MultiDayPrize", "m_id", "multiDayCoins", "m_totalStarsMaximum", int.MaxValue, "m_rewardAmount", 100)),
+				"m_worldAveragePrizes", List("OfferManager+WorldAveragePrize", New("OfferManager+WorldAveragePrize", "m_id", "worldAverageCoins", "m_rewardAmount", 50)),
 				"m_purchaseScreenOffers", List("OfferManager+CoinScreenOffer", New("OfferManager+CoinScreenOffer", "m_id", COIN_OFFER, "m_costProductId", PRODUCT_COINS, "m_rewardAmount", 500)),
 				"m_bundleCustomCharacters", New("OfferManager+OfferCustomKongs", "m_id", "kongMeBundle", "m_productIDPrefix", PRODUCT_KONG_ME,	// its products' prefix
 					"m_productIds", new[] { PRODUCT_KONG_ME + "1", PRODUCT_KONG_ME + "2", PRODUCT_KONG_ME + "3", PRODUCT_KONG_ME + "4" }),	// by the custom slots still locked

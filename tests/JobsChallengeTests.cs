@@ -26,11 +26,11 @@ public class JobsChallengeTests
 
 	// Boots (again, in dir), with today's and tomorrow's challenge on the server (tomorrow's ending in nextHours),
 	// signs in and opens the challenge.
-	static void OpenChallenge(string dir, int nextHours = 29)
+	static void OpenChallenge(string dir, int nextHours = 29, int day = 1)
 	{
 		Host.Boot(dir);
-		PlayFabServer.TitleData["dailyChallenge"] = Challenge(1, DateTime.UtcNow.AddHours(5));
-		PlayFabServer.TitleData["dailyChallengeNext"] = Challenge(2, DateTime.UtcNow.AddHours(nextHours));
+		PlayFabServer.TitleData["dailyChallenge"] = Challenge(day, DateTime.UtcNow.AddHours(5));
+		PlayFabServer.TitleData["dailyChallengeNext"] = Challenge(day + 1, DateTime.UtcNow.AddHours(nextHours));
 		foreach (string kong in new[] { "gorilla", "baboon", "gibbon", "lemur" }) Game.Inventory.UnlockCharacter(kong);
 		if (!Game.Backend.HasLoggedInBefore()) Game.Backend.DoFirstLoginWithoutFacebook();	// the first-login dialog's "no Facebook" button
 		Engine.Run(60);
@@ -172,6 +172,58 @@ public class JobsChallengeTests
 		Assert.True(Game.UI.Purchases.IsShowing());
 	}
 
+	// A run from the base to the finish; the star collected on the results, awarded, and its panel closed.
+	static void FinishAndCloseTheStar(UILeaderboard board)
+	{
+		Sling();
+		ClimbToTheFinish();
+		Engine.Run(600);
+		board.OnPressCloseProfile();
+		Engine.Run(60);
+	}
+
+	// Jobs 24, 27: yesterday's finish beat the world's time and crowned the kong; today's beats it again, so the world
+	// panel pays the world-average coin prize, once.
+	[Fact]
+	public void BeatingTheWorldWithACrownedKongPaysTheWorldPrizeOnce()
+	{
+		string dir = NewDataDir();
+		OpenChallenge(dir);
+		UILeaderboard board = Game.UI.ChallengeTitle.Leaderboard;
+		board.OnPressShowGeneralInfo();
+		board.OnPressCloseGeneralInfo();
+		Engine.Run(60);
+		FinishAndCloseTheStar(board);
+		Assert.True(Field<GameObject>(Field<UIWorldInfo>(board, "m_worldInfo"), "m_crownPrize").activeInHierarchy);
+		board.OnPressCloseWorldInfo();
+		Engine.Run(60);
+		Field<UILoginIncentive>(board, "m_loginIncentive").OnBack();
+		Engine.Run(60);
+		Host.Quit();
+
+		OpenChallenge(dir, day: 2);	// signed in at the boot, before today's challenge was on the server: a minute on, the player retries
+		board = Game.UI.ChallengeTitle.Leaderboard;
+		Engine.Run(60 * 60);
+		board.OnPressCloseError();
+		Engine.Run(120);
+		int coins = Game.Inventory.TotalCoins;
+		FinishAndCloseTheStar(board);
+		Assert.True(Field<GameObject>(Field<UIWorldInfo>(board, "m_worldInfo"), "m_coinPrize").activeInHierarchy);
+		coins += Game.Offers.CurrentWorldAveragePrize.RewardAmount;
+		Assert.Equal(coins, Game.Inventory.TotalCoins);
+		board.OnPressCloseWorldInfo();
+		Engine.Run(60);
+
+		board.OnPressCloseGeneralInfo();	// today's challenge's info
+		Engine.Run(60);
+		Sling();	// the next finish beats the world again: nothing more
+		ClimbToTheFinish();
+		Engine.Run(600);
+		Assert.False(Field<UIWorldInfo>(board, "m_worldInfo").gameObject.activeInHierarchy);
+		Assert.Equal(coins, Game.Inventory.TotalCoins);
+		Assert.Empty(Engine.Errors);
+	}
+
 	#region Facebook friends (jobs 26-28)
 	const string BOARD = "daily1";	// the first challenge's own board (its score target)
 
@@ -217,11 +269,7 @@ public class JobsChallengeTests
 		PlayFabServer.Current.Friends.Add(Friend("fb-ann", "Ann", 20000, 1));
 		FB.TestSignIn("fb-me", "Me");
 		Engine.Run(60);
-		Sling();
-		ClimbToTheFinish();
-		Engine.Run(600);
-		board.OnPressCloseProfile();
-		Engine.Run(60);
+		FinishAndCloseTheStar(board);
 		board.OnPressCloseWorldInfo();
 		Engine.Run(60);
 		UILoginIncentive incentive = Field<UILoginIncentive>(board, "m_loginIncentive");

@@ -2943,12 +2943,14 @@ public class OfferManager : MonoBehaviour
     {
         m_currentOfferCompleted = false; //Ensure it can be given a reward.
         ApplyReward(m_currentWorldAveragePrize);
+        Game.Inventory.ApplySessionCoins(); //outside a run: nothing else banks the prize's coins.
     }
 
     internal void RewardMultidayOffer()
     {
         m_currentOfferCompleted = false; //Ensure it can be given a reward.
         ApplyReward(m_currentMultidayPrize);
+        Game.Inventory.ApplySessionCoins();
         InitMultiDayReward(true);
     }
     #endregion

@@ -43,7 +43,7 @@ public class UIPlayerProfile : MonoBehaviour
 			Game.DailyChallengeManager.FinalizeDailyPrize();
 			if (Game.DailyChallengeManager.NeedToAwardMultidayPrize)
 			{
-				Game.Offers.CurrentMultidayPrize.ApplyReward();
+				Game.Offers.RewardMultidayOffer();
 				Game.DailyChallengeManager.FinalizeMultidayPrize();
 			}
 			m_starAwardEffect.SetActive(true);

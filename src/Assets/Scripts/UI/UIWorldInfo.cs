@@ -21,7 +21,7 @@ public class UIWorldInfo : MonoBehaviour
 			m_coinPrize.SetActive(!crown);
 			if (!crown)
 			{
-				Game.Offers.CurrentWorldAveragePrize.ApplyReward();
+				Game.Offers.RewardWorldAveragePrize();
 			}
 			Game.DailyChallengeManager.OnDidBeatWorldBestFanfare();
 		}
