@@ -21,6 +21,7 @@ static class Content
 	const string THEME_EARTH = "themeEarth";
 	const string THEME = "themeDefault";
 	const string THEME_PATH = "Themes/Default/";
+	const string EVENT_COLLECTIBLES = "LiveEvents/Collectible/";
 	// Character select's premium page: the random "magic orb" kong bundle.
 	const string SET_PREMIUM = "premium";
 	const string PREMIUM_CHARACTER = "magicOrb";
@@ -53,6 +54,11 @@ static class Content
 			foreach (string art in new[] { "background", "backgroundBase", "logoTitle", "logoLuckySling", "photo0", "photo1", "rotator", "nodeSliderBacking" })
 				Resources.Register(THEME_PATH + art, new Sprite { name = art });
 			Resources.Register(THEME_PATH + "backgroundBlur", new Texture2D(1, 1) { name = "backgroundBlur" });
+			// what a live event's "collectibles" name (LiveEventManager): the spawner placeholder each is given and the
+			// templates, a quest's seasonal collectible and a frenzy's revive and head start
+			Resources.Register(EVENT_COLLECTIBLES + "defaultSpawner", Make("LevelPlaceholderCollectible", "defaultSpawner", null));
+			foreach (string[] c in new[] { new[] { "eventCollectible", "LIVE_EVENT_COLLECTIBLE" }, new[] { "frenzyRevive", "REVIVE" }, new[] { "frenzyHeadStart", "HEAD_START" } })
+				Resources.Register(EVENT_COLLECTIBLES + c[0], Collectible(c[0], c[1]));
 			return Make("Main", "main", null, "m_game", GamePrefab());
 		}
 		finally { Engine.BuildingPrefabs = false; }
@@ -104,12 +110,14 @@ static class Content
 		GameObject gameState = NewObject("gameState", t, false);
 		Component defaultTheme = Make("ThemeTemplate", THEME, null, "m_displayName", "THEME/DEFAULT", "m_path", THEME_PATH);	// free: character select's theme pages start on it
 		Component earth = Make("ThemeTemplate", THEME_EARTH, null, "m_displayName", "THEME/EARTH", "m_path", THEME_PATH);	// sold in the store
+		// what a run's collectibles give (Collectible.Currency): a random hat the kong lacks, a revive, a head start, a boost
+		Component[] collectibles = { Collectible("tplHat", "HAT"), Collectible("tplRevive", "REVIVE"), Collectible("tplHeadStart", "HEAD_START"), Collectible("tplBoost", "BOOSTER") };
 		return Make("Game", game,
 			"m_version", 1,
 			"m_codeMatt", New("EasterEggCode", "m_sequence", new[] { MapDirection.Id.NORTH, MapDirection.Id.NORTH, MapDirection.Id.SOUTH, MapDirection.Id.SOUTH }),	// the secret kongs' codes
 			"m_codeDean", New("EasterEggCode", "m_sequence", new[] { MapDirection.Id.WEST, MapDirection.Id.EAST, MapDirection.Id.WEST, MapDirection.Id.EAST }),
-			"m_entitiesPrefab", Entities(),
-			"m_levelPrefab", LevelPrefab(),
+			"m_entitiesPrefab", Entities(collectibles),
+			"m_levelPrefab", LevelPrefab(collectibles),
 			"m_cameraPrefab", CameraPrefab(),
 			"m_offers", Make("OfferManager", "offers", t,
 				"m_nonCharacterPrizes", List("OfferManager+NonCharacterPrizeRecord", New("OfferManager+NonCharacterPrizeRecord", "m_prizeId", PRIZE_COINS)),
@@ -128,7 +136,8 @@ static class Content
 			"m_inventory", Make("Inventory", "inventory", t,
 				"m_characterSets", List("CharacterSet", New("CharacterSet", "m_id", SET, "m_displayName", "CHAR/SET_JUNGLE"), New("CharacterSet", "m_id", SET_CUSTOM, "m_displayName", "CHAR/SET_CUSTOM"),
 					New("CharacterSet", "m_id", SET_PREMIUM, "m_displayName", "CHAR/SET_PREMIUM"), New("CharacterSet", "m_id", SET_EARTH, "m_displayName", "CHAR/SET_EARTH")),
-				"m_themes", List("ThemeTemplate", defaultTheme, earth)));
+				"m_themes", List("ThemeTemplate", defaultTheme, earth),
+				"m_naturallyOccurringHats", new[] { HatDefines.HatId.WEST, HatDefines.HatId.SUNNIES, HatDefines.HatId.PIRATE }));	// the regular hats, won in a run
 	}
 
 	// Kong Me: two accessories a slot (top, middle, bottom; the art a blank accessory in Resources), the first custom
@@ -207,11 +216,11 @@ static class Content
 
 	#region Entities
 	// The entity classes; templates are prefabs of their own (a template's id is its name).
-	static Component Entities()
+	static Component Entities(Component[] collectibles)
 	{
 		return Make("EntityManager", "entities", null, "m_particlePools", RunParticles(), "m_entityClasses", List("EntityManager+EntityClass",
 			EntityClass(CharacterPrefab("character", "Character", "CharacterFace"), 
-				Make("CharacterTemplate", DEFAULT_CHARACTER, null, "m_name", "CHAR/MONKEY", "m_characterSet", SET),
+				Hat(Make("CharacterTemplate", DEFAULT_CHARACTER, null, "m_name", "CHAR/MONKEY", "m_characterSet", SET), "westBase", "sunBase", "pirateBase"),
 				// four more jungle kongs: the daily challenge opens to a player who owns five
 				Hat(Make("CharacterTemplate", "gorilla", null, "m_name", "CHAR/GORILLA", "m_characterSet", SET), "westBase"),
 				Make("CharacterTemplate", "baboon", null, "m_name", "CHAR/BABOON", "m_characterSet", SET),
@@ -228,7 +237,7 @@ static class Content
 				Make("CharacterTemplate", "prizeAccessory1", null, "m_name", "PRIZE/ACCESSORY"),
 				Make("CharacterTemplate", "prizeAccessory2", null, "m_name", "PRIZE/ACCESSORY")),
 			EntityClass(CharacterPrefab("characterCustom", "CharacterCustom", "CharacterFaceCustom"), CustomTemplates()),
-			EntityClass(CoinPrefab(), Make("CollectibleTemplate", "tplCoin", null), Make("CollectibleTemplate", "tplFrenzyCoin", null)),
+			EntityClass(CoinPrefab(), Make("CollectibleTemplate", "tplCoin", null), Make("CollectibleTemplate", "tplFrenzyCoin", null), collectibles[0], collectibles[1], collectibles[2], collectibles[3]),
 			EntityClass(GibPrefab(), Make("GibTemplate", "gibs", null)),	// a dead kong's pieces (each kong's m_gibs is a blank "gibs" template)
 			EntityClass(PrizeSpinnerPrefab(), Make("LevelPrizeSpinnerTemplate", "tplPrizeSpinner", null)),
 			EntityClass(PegPrefab()),
@@ -262,10 +271,10 @@ static class Content
 		return node;
 	}
 
-	// A hat the template's kong can wear: its base object (named for the hat) on the template.
-	static Component Hat(Component template, string hatBase)
+	// The hats the template's kong can wear: a base object (named for the hat) each on the template.
+	static Component Hat(Component template, params string[] hatBases)
 	{
-		NewObject(hatBase, template.transform, false).AddComponent<SpriteRenderer>();
+		foreach (string hatBase in hatBases) NewObject(hatBase, template.transform, false).AddComponent<SpriteRenderer>();
 		return template;
 	}
 
@@ -308,7 +317,7 @@ static class Content
 
 	#region Level
 	// The level; its spawners are children that it uses as they are.
-	static Component LevelPrefab()
+	static Component LevelPrefab(Component[] collectibles)
 	{
 		GameObject level = NewObject("level", null, false);
 		Transform t = level.transform;
@@ -321,7 +330,9 @@ static class Content
 				"m_chunkPrizeWheel", PrizeWheelChunk(),
 				"m_chunkAfterHeadStart", HeadStartChunk(),
 				"m_chunks", List("LevelChunk", WithCoin(Chunk("chunkNodes", "", ""))),
-				"m_chunksPachinko", List("LevelChunk", PachinkoChunk())),
+				"m_chunksPachinko", List("LevelChunk", PachinkoChunk()),
+				"m_defaultCollectibles", List("LevelPlaceholderCollectible", Placeholder(collectibles[0], false), Placeholder(collectibles[1], true),
+					Placeholder(collectibles[2], true), Placeholder(collectibles[3], false))),
 			"m_spawnerChallengePrefab", ChallengeSpawner(t),
 			"m_spawnerSubscriptionPrefab", Make("LevelSpawnerNormal", "spawnerSubscription", t),
 			"m_backgroundNormal", Background("backgroundNormal", t),
@@ -499,6 +510,17 @@ static class Content
 		GameObject coin = NewObject("collectible", null, false);
 		coin.AddComponent<CircleCollider2D>().isTrigger = true;
 		return Make("Collectible", coin);
+	}
+
+	// A collectible template of the kind (Collectible.Currency).
+	static Component Collectible(string id, string currency) { return Make("CollectibleTemplate", id, null, "m_currency", Enum("Collectible+Currency", currency)); }
+
+	// The spawner's placeholder of a collectible (an item only once the player owns three kongs): each one comes up at the
+	// spawner's first free place (every three chunks past 20 m), in turn with the others (four places apart).
+	static Component Placeholder(Component collectible, bool item)
+	{
+		return Make("LevelPlaceholderCollectible", collectible.name, null, "m_collectible", collectible, "m_isItem", item,
+			"m_selectParams", New("RegrowthSelectionParams", "m_nonSelectTicks", 4));
 	}
 
 	static Component WithCoin(Component chunk)
