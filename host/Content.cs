@@ -448,12 +448,13 @@ static class Content
 		return Make("LevelBackground", background, "m_panels", List("LevelBackgroundPanel", panels));
 	}
 
-	// Where a head start slows (LevelSpawnerBase.CommenceLevelFillPostHeadStart): a row of head-start nodes across the
-	// tower, so the slowing kong grabs the one it passes wherever the sling's slant took it.
+	// Where a head start or a boost slows (LevelSpawnerBase.CommenceLevelFillPostHeadStart): a row of head-start nodes
+	// across the tower, so the slowing kong grabs the one it passes wherever the sling's slant took it; all within the
+	// pull's bounds (CharacterBase.m_bounds, 3.75 either side), so the kong can be pulled from any of them.
 	static Component HeadStartChunk()
 	{
 		Component chunk = Chunk("chunkAfterHeadStart", "tplHeadStart", "tplHeadStart", "tplHeadStart", "tplHeadStart");
-		for (int i = 0; i < 4; i++) chunk.transform.GetChild(i).localPosition = new Vector3(3f * i - 4.5f, 2.5f, 0f);
+		for (int i = 0; i < 4; i++) chunk.transform.GetChild(i).localPosition = new Vector3(2f * i - 3f, 2.5f, 0f);
 		return chunk;
 	}
 

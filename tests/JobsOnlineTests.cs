@@ -165,6 +165,37 @@ public class JobsOnlineTests
 		Assert.Empty(Engine.Errors);
 	}
 
+	// Job 31, a COLLECTABLES quest: the event's title data names the seasonal collectible ("eventCollectible") among its
+	// collectibles; the run passes one (in turn with the level's own) and the HUD's quest counter counts it caught.
+	[Fact]
+	public void QuestCollectiblesShowInTheRunAndTheHudCountsThoseCaught()
+	{
+		Boot();
+		Game.Stats.SetStat("sessions", 3f, true);
+		LiveEventManager.EventDefinition quest = JsonUtility.FromJson<LiveEventManager.EventDefinition>(LiveEventJson("quest"));
+		quest.quest = new LiveEventManager.EventDefinition.Quest { questType = "COLLECTABLES", amount = 3, collectible = "eventCollectible" };
+		quest.collectibles = new[] { new LiveEventManager.EventDefinition.Collectibles { template = "eventCollectible", distribution = "normal" } };
+		PlayFabServer.TitleData["liveEvent"] = JsonUtility.ToJson(quest);
+		LogIn();
+		Game.UI.Title.OnShowEvent();
+		Press(UIDialog.ButtonPressed.BUTTON_0);
+		Assert.True(RunUntil(JobsRunTests.OnStartNode));
+
+		Text counter = (Text)Get(Game.UI.InGame, "m_collectableCount");
+		JobsRunTests.Climb(1);
+		Assert.True(counter.gameObject.activeInHierarchy);
+		Assert.Equal("0 / 3", counter.text);
+		bool shown = false;
+		for (int i = 0; i < 25 && counter.text != "1"; i++)
+		{
+			JobsRunTests.Climb(1);
+			shown |= System.Array.Exists(Game.Level.LevelEntityContainer.GetComponentsInChildren<Collectible>(), c => c.IsSpawned && c.Template.Id == "eventCollectible");
+		}
+		Assert.True(shown);
+		Assert.Equal("1", counter.text);
+		Assert.Empty(Engine.Errors);
+	}
+
 	// Job 32: a frenzy event of the type, lasting seconds on the device's clock, goes live after its intro.
 	static void StartFrenzy(string type, float seconds)
 	{

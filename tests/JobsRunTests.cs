@@ -77,6 +77,28 @@ public class JobsRunTests
 		Assert.Empty(Engine.Errors);
 	}
 
+	// Jobs 4 and 11: the run passes a hat the kong lacks (the level's first collectible, past 20 m); the kong slinging
+	// through it wears it, and back on the title the hat cycle offers it (off, then on again).
+	[Fact]
+	public void AHatCaughtInARunIsWornAndTheTitleCyclesToIt()
+	{
+		Boot();
+		GameObject hatCycle = (GameObject)Get(Game.UI.Title, "m_hatButtonHolder");
+		Assert.False(hatCycle.activeSelf);	// the monkey has no hat yet
+		for (int i = 0; i < 20 && Game.Player.GetHat() == HatDefines.HatId.NONE; i++) Climb(1);
+		HatDefines.HatId hat = Game.Player.GetHat();
+		Assert.NotEqual(HatDefines.HatId.NONE, hat);
+		Fall();
+		Retry();
+
+		Assert.True(hatCycle.activeSelf);
+		Game.UI.Title.OnClickedHatCycle();
+		Assert.Equal(HatDefines.HatId.NONE, Game.Player.GetHat());
+		Game.UI.Title.OnClickedHatCycle();
+		Assert.Equal(hat, Game.Player.GetHat());
+		Assert.Empty(Engine.Errors);
+	}
+
 	[Fact]
 	public void ALongerRunThanTheBestIsANewBestAndPaysItsBonus()
 	{
