@@ -277,4 +277,13 @@ public class UIButton : Button
 			Game.UI.BackButtonStack.Remove(this);
 		}
 	}
+
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+		if (this.m_buttonInitialized)
+		{
+			Game.Inventory.OnThemeChangedAction -= new Action<ThemeTemplate>(this.OnThemeChanged);
+		}
+	}
 }
