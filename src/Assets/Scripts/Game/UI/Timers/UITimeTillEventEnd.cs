@@ -25,7 +25,7 @@ public class UITimeTillEventEnd : UITimerText
                 Set(Game.LiveEvents.GetTimeTillFrenzyEnds());
 
                 TimeSpan timeSpan = Game.LiveEvents.GetTimeTillFrenzyEnds();
-                int seconds = timeSpan.Seconds;
+                int seconds = (int)timeSpan.TotalSeconds;
 
                 if (seconds <= 5 && seconds > 4)
                 {
