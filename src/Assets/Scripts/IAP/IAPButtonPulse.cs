@@ -38,7 +38,7 @@ public class IAPButtonPulse : MonoBehaviour
 		}
 		else
 		{
-			LeanTween.delayedCall(1.1f, new Action(this.CheckStatus));
+			LeanTween.delayedCall(this.m_iapButton, 1.1f, new Action(this.CheckStatus));
 		}
 	}
 
