@@ -161,7 +161,7 @@ public class TurnTable : EntityTemplated<TurnTableTemplate>
 		{ 
 			m_inMotion = true; 
 			DetermineNextPos( m_rotArrayPos ); 
-			if( Template.m_tweenTypes.Length > 1) DetermineNextPos( m_tweenArrayPos );
+			if( Template.m_tweenTypes.Length > 1) { if( m_tweenArrayPos.Current != Template.m_tweenTypes.Length - 1 ) m_tweenArrayPos.GoToNext(); else m_tweenArrayPos.GoToZero(); }
 			m_startRot = transform.eulerAngles.z;	//Setting where the rotation should ease from 
 			m_endRot = DetermineNextAngle();		//Setting where  the rotation should ease into
 		}
