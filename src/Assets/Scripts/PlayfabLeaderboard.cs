@@ -24,7 +24,7 @@ public class PlayfabLeaderboard : GameServices.LeaderboardInternal {
 
     protected override GameServices.LeaderboardBase.GameServicesLeaderboardRow GetRowInternal(int index) {
         if (m_lastScoresGot != null && m_lastScoresGot.Count > 0) {
-            index = index.Clamp(0, GetNumRowsInternal());
+            index = index.Clamp(0, GetNumRowsInternal() - 1);
 
             PlayerLeaderboardEntry entry = m_lastScoresGot[index];
             GameServicesLeaderboardRow row = new GameServices.LeaderboardBase.GameServicesLeaderboardRow(index + 1, entry.PlayFabId, Game.Backend.GetPlayerNameByPlayFabId(entry.PlayFabId), entry.StatValue, Game.Backend.GetFriendPic(entry.PlayFabId));
