@@ -33,7 +33,7 @@ public class UIChallengeTutorial : MonoBehaviour
 	public void OnEnable()
 	{
 		m_dots.SetNumPages(numPages);		
-		m_previousButton.Init();
+		m_nextButton.Init();
 		m_previousButton.Init();
 		SetupPage();
 	}
