@@ -45,7 +45,7 @@ public class UICoinBuy : MonoBehaviour
                         text.text = string.Format(formatString, offer.m_percentExtra);
                     }
                 }
-                else
+                else if (text.NotNull())
                 {
                     text.text = string.Empty;
                 }
