@@ -477,6 +477,7 @@ public class BackendManager
             //logout of fb and defer from login
             FacebookSDKLogout();
             DoLoginCompleteCallback(FacebookLoginResult.ERROR);
+            Connecting = false;
         }
     }
 
@@ -513,6 +514,10 @@ public class BackendManager
                     m_targetLoginAccount.UnLinkFacebook();
                     Game.UI.Dialog.ShowDialog("GAME/CLOUD_FB_LOGIN_ERR_TITLE", StringTable.LocaliseWithInsertions("GAME/CLOUD_FB_LOGIN_ERR", error.Error), OnFacebookFailDialog,
                                 null, "GAME/CANCEL", null, UIDialog.LocaliseFlags.TITLE | UIDialog.LocaliseFlags.BUTTONS, false, UIResourceTextures.GetKongSprite(UIResourceTextures.KongSprites.stickerMonkeyHurt));
+                }
+                else
+                {
+                    DoLoginCompleteCallback(FacebookLoginResult.ERROR);
                 }
             }
         }
