@@ -91,8 +91,8 @@ public class LevelChunk : MonoBehaviour
 			{
 				m_valueMin += component.GetValueMin();
 				m_valueMax += component.GetValueMax();
+				m_placeholders.Add(component);
 			}
-			m_placeholders.Add(component);
 		}
 		if (m_ignoreMinValue)
 		{
