@@ -1535,7 +1535,7 @@ public class LiveEventManager
                         {
                             return true;
                         }
-                        if (m.requiresKongME && Game.Inventory.LastUsedCharacter.IsCustom)
+                        if (m.requiresKongME && Game.Inventory.LastUsedCharacter.IsCustom && !m.requiredKongMeAcc.NotNullOrEmpty())
                         {
                             return true;
                         }
