@@ -264,7 +264,10 @@ public class GameStateDailyChallenge : GameStateBase
 		m_state = SessionState.SUCCESS;
 		Sound.Play(SoundDefines.DAILY_STAR_FINISH);
 
-		Game.Camera.SetTarget(FinishNode.transform);
+		if(FinishNode != null)
+		{
+			Game.Camera.SetTarget(FinishNode.transform);
+		}
 
 		Replays.StopRecording (false);
 		Game.UI.InGameChallenge.Hide ();
