@@ -91,6 +91,7 @@ public class UIScoreboard : MonoBehaviour
 
         m_scoreboard.InitSession();
         m_indexBottom = 0;
+        m_indexLowestUnPassed = 0;
         GameServices.LeaderboardBase.GameServicesLeaderboardRow gameServicesLeaderboardRow = new GameServices.LeaderboardBase.GameServicesLeaderboardRow();
 
         int writeIndex = m_indexBottom;
