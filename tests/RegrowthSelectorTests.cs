@@ -38,6 +38,19 @@ public class RegrowthSelectorTests
 		Assert.Equal(default(int), new RegrowthSelector<int>().SelectObject());
 	}
 
+	// A chunk selection where no chunk is valid: every item masked, nothing is handed out (not the first item).
+	[Fact]
+	public void NothingIsPickedOnceEveryItemIsMasked()
+	{
+		var sel = new RegrowthSelector<string>();
+		sel.AddSelection("a", new RegrowthSelectionParams());
+		sel.AddSelection("b", new RegrowthSelectionParams());
+		sel.Update();
+		Assert.NotNull(sel.SelectObjectAndMask());
+		Assert.NotNull(sel.SelectObjectAndMask());
+		Assert.Null(sel.SelectObjectAndMask());
+	}
+
 	[Fact]
 	public void OneShotFiresThenWaitsItsTicks()
 	{

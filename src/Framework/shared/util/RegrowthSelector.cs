@@ -157,7 +157,7 @@ public class RegrowthSelector<T>
     {
         if (m_randomGenny == null)
         {
-            return Random.Range(0, m_totalChance);
+            return Random.Range(0, total);
         }
         else
         {
@@ -167,7 +167,21 @@ public class RegrowthSelector<T>
 
     public int Select()
     {
-        float chance = GetRandom(m_totalChance);
+        float total = 0;
+        int last = -1;
+        for (int i = 0; i < m_selections.Count; i++)
+        {
+            if (m_selections[i].IsSelectable())
+            {
+                total += m_selections[i].CurrentChance;
+                last = i;
+            }
+        }
+        if (last < 0)
+        {
+            return -1;
+        }
+        float chance = GetRandom(total);
         float totalCheck = 0;
         for (int i = 0; i < m_selections.Count; i++)
         {
@@ -182,7 +196,8 @@ public class RegrowthSelector<T>
                 } 
             }
         }
-        return 0;
+        m_selections[last].Selected();
+        return last;
     }
 
     public void SetMaskedByIndex(int index, bool masked)
@@ -207,7 +222,12 @@ public class RegrowthSelector<T>
         {
             return default(T);
         }
-        return m_selections[Select()].Item;
+        int i = Select();
+        if (i < 0)
+        {
+            return default(T);
+        }
+        return m_selections[i].Item;
     }
 
     public T GetObject(int index)
@@ -226,6 +246,10 @@ public class RegrowthSelector<T>
             return default(T);
         }
         int i = Select();
+        if (i < 0)
+        {
+            return default(T);
+        }
         SetMaskedByIndex(i, true);
         return m_selections[i].Item;
     }
