@@ -125,8 +125,11 @@ public class UIDialog : MonoBehaviour
 		UIDialogSetup dialog = new UIDialogSetup();
 		dialog.bodyImage = bodyImage;
 
-		m_previousOffset = Game.Camera.CurrentOffsetType;
-		Game.Camera.SetupPassageOffset(GameCamera.OffsetType.NORMAL);
+		if (!IsShowingDialog() && !IsDialogsOnStack())
+		{
+			m_previousOffset = Game.Camera.CurrentOffsetType;
+			Game.Camera.SetupPassageOffset(GameCamera.OffsetType.NORMAL);
+		}
 
 		dialog.isReminder = persistOnStateChange;
         dialog.isEvent = isEventDialog;
