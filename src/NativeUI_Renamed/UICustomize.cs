@@ -297,6 +297,7 @@ public class UICustomize : UIScreen
             m_cameraTexture.Stop();
             m_cameraTexture = null;
         }
+        m_warmingUpCamera = false;
     }
 
     void Awake()
@@ -386,7 +387,7 @@ public class UICustomize : UIScreen
         m_currentCharacter = character;
 
         // Change to photos panel if not finished
-        if (character.Template.GetCustomDefinition().HasAllExpressionPhotos() == false)
+        if (character.NotNull() && character.Template.GetCustomDefinition().HasAllExpressionPhotos() == false)
         {
             m_lastPanel = CustomisePanel.FACE;
         }
@@ -395,27 +396,27 @@ public class UICustomize : UIScreen
         {
             case CustomisePanel.NONE:
                 OnMainMode();
-                m_currentCharacter.SetFaceMode(CharacterFaceCustom.FaceMode.NORMAL);
+                if (m_currentCharacter.NotNull()) m_currentCharacter.SetFaceMode(CharacterFaceCustom.FaceMode.NORMAL);
                 break;
             case CustomisePanel.GENERAL:
                 OnMainMode();
-                m_currentCharacter.SetFaceMode(CharacterFaceCustom.FaceMode.NORMAL);
+                if (m_currentCharacter.NotNull()) m_currentCharacter.SetFaceMode(CharacterFaceCustom.FaceMode.NORMAL);
                 break;
             case CustomisePanel.FACE:
                 OnFaceMode();
-                m_currentCharacter.SetFaceMode(CharacterFaceCustom.FaceMode.EDITING_SET_EXPRESSION);
+                if (m_currentCharacter.NotNull()) m_currentCharacter.SetFaceMode(CharacterFaceCustom.FaceMode.EDITING_SET_EXPRESSION);
                 break;
             case CustomisePanel.SOUND:
                 OnSoundMode();
-                m_currentCharacter.SetFaceMode(CharacterFaceCustom.FaceMode.NORMAL);
+                if (m_currentCharacter.NotNull()) m_currentCharacter.SetFaceMode(CharacterFaceCustom.FaceMode.NORMAL);
                 break;
             case CustomisePanel.PHOTO:
                 OnMainMode();
-                m_currentCharacter.SetFaceMode(CharacterFaceCustom.FaceMode.NORMAL);
+                if (m_currentCharacter.NotNull()) m_currentCharacter.SetFaceMode(CharacterFaceCustom.FaceMode.NORMAL);
                 break;
             default:
                 Debug.LogError("Error Unknown Panel " + m_currentPanel);
-                m_currentCharacter.SetFaceMode(CharacterFaceCustom.FaceMode.NORMAL);
+                if (m_currentCharacter.NotNull()) m_currentCharacter.SetFaceMode(CharacterFaceCustom.FaceMode.NORMAL);
                 break;
         }
         ShowDeletePrompt(false);
@@ -1712,21 +1713,27 @@ public class UICustomize : UIScreen
 
     private IEnumerator WarmUpCamera()
     {
+        WebCamTexture cameraTexture = m_cameraTexture;
         m_cameraTexture.Play();
         //16x16 is placeholder until the camera video is ready
         if (m_cameraTexture.width <= 16)
         {
             m_warmingUpCamera = true;
-            while (!m_cameraTexture.didUpdateThisFrame)
+            while (cameraTexture == m_cameraTexture && !m_cameraTexture.didUpdateThisFrame)
             {
                 yield return new WaitForEndOfFrame();
             }
 
             Color32[] colors = null;
-            while (m_cameraTexture.width <= 16)
+            while (cameraTexture == m_cameraTexture && m_cameraTexture.width <= 16)
             {
                 colors = m_cameraTexture.GetPixels32();
                 yield return new WaitForEndOfFrame();
+            }
+            if (cameraTexture != m_cameraTexture)
+            {
+                m_warmingUpCamera = false;
+                yield break;
             }
             m_cameraTexture.Stop();
             m_cameraTexture.Play();
