@@ -120,10 +120,13 @@ public class EntityManager : MonoBehaviour
         for (int i = 0; i < m_resourceSimpleEntities.Count; i++)
         {
             m_particleLookup.Remove(Utils.StringToHash(m_resourceSimpleEntities[i].EntityId));
+            m_resourceSimpleEntities[i].DestroyContainer();
             result++;
         }
 
         m_resourceSimpleEntities.Clear();
+        if (result > 0)
+            Resources.UnloadUnusedAssets();
         return result;
     }
 
@@ -237,8 +240,8 @@ public class EntityManager : MonoBehaviour
         for (int i = 0; i < m_entityClasses.Count; i++)
         {
             if (
-                m_entityClasses[i].Templates.Count == 0 ||
-                m_entityClasses[i].Templates[0].GetType() == typeof(TemplateType)
+                m_entityClasses[i].IsTemplated && (m_entityClasses[i].Templates.Count == 0 ||
+                m_entityClasses[i].Templates[0].GetType() == typeof(TemplateType))
                 )
             {
                 return m_entityClasses[i].LoadResourceTemplate<TemplateType>(path);
@@ -306,6 +309,13 @@ public class EntityManager : MonoBehaviour
             m_container.transform.parent = parentContainer;
 
             return m_pool.Init(m_container.transform);
+        }
+
+        public void DestroyContainer()
+        {
+            if (m_container != null)
+                UnityEngine.Object.Destroy(m_container);
+            m_container = null;
         }
 
         public EntityBase Spawn(Vector3 pos, Quaternion? rot = null)
