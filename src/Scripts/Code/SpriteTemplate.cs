@@ -79,8 +79,8 @@ public class SpriteTemplate
 
                 if (targetSpriteRen)
                 {
-                    if (targetSpriteRen.material != Material)
-                        targetSpriteRen.material = Material;
+                    if (targetSpriteRen.sharedMaterial != Material)
+                        targetSpriteRen.sharedMaterial = Material;
                     targetSpriteRen.sprite = this.Sprite;
                     targetSpriteRen.sortingLayerName = SpriteLayer;
                     targetSpriteRen.sortingOrder = m_spriteRen.sortingOrder;
