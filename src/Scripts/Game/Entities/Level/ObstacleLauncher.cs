@@ -78,7 +78,9 @@ public class ObstacleLauncher : EntityTemplated<ObstacleLauncherTemplate>
 		{
 			//Scale up from 1 to 1.2
 			float scale = LeanTween.EvaluateTween(LeanTweenType.easeInOutSine, 1f, SCALE_UP_TARGET, m_state.GetTimeScaled(Template.m_warmupTime));
+			float flipY = Mathf.Sign(m_turret.localScale.y);
 			m_turret.SetLocalScale(scale);
+			m_turret.SetLocalScaleY(scale * flipY);
 			m_idleParticle.transform.SetLocalPosX(m_idleParticleOriginalPosX - (scale - 1) * 2f);
 		}
 	}
@@ -151,7 +153,7 @@ public class ObstacleLauncher : EntityTemplated<ObstacleLauncherTemplate>
 	{
 		m_state.State = State.FIRING;
 		m_subStateTimer = Template.m_firingInterval;
-		LeanTween.scale(m_turret.gameObject, Vector3.one, FIRE_ANIM_TIME).setEase(LeanTweenType.easeOutElastic);
+		LeanTween.scale(m_turret.gameObject, new Vector3(1f, Mathf.Sign(m_turret.localScale.y), 1f), FIRE_ANIM_TIME).setEase(LeanTweenType.easeOutElastic);
 		if(m_idleParticle)
 			m_idleParticle.transform.SetLocalPosX(m_idleParticleOriginalPosX);
 		Firing();
