@@ -21,6 +21,8 @@ public static class Host
 	public static void Boot(string dataDir)
 	{
 		Engine.Reset();
+		// A new process: the game's statics start empty, so no native alert of an earlier boot is still awaited.
+		typeof(NativeUtils).GetField("OnNativeAlertResult", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		Directory.CreateDirectory(dataDir);
 		Application.persistentDataPath = Path.GetFullPath(dataDir);
 		UnityEngine.Object.Instantiate(Content.Build());

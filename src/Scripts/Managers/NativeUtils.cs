@@ -224,6 +224,7 @@ public static class NativeUtils
 
         if (OnNativeAlertResult == null)
         {
+            OnNativeAlertResult = OnOk ?? (r => { });
             m_nativeAlertOkString = StringTable.Localise("GAME/OK");
             EtceteraAndroidManager.alertButtonClickedEvent += OnNativeAlertClicked;
             EtceteraAndroidManager.alertCancelledEvent += OnNativeAlertCancelled;
