@@ -1244,7 +1244,7 @@ public class CustomCharacterManager : MonoBehaviour
 		{
 			if (m_customTemplates[i].m_name == character)
 			{
-				return true;
+				return m_customTemplates[i].GetUnlockBits() != 0;
 			}
 		}
 		return false;
