@@ -13,6 +13,8 @@ public class AdProviderIronSource
 		IronSourceEvents.onInterstitialAdClosedEvent += OnInterstitialClosed;
 		IronSourceEvents.onRewardedVideoAdRewardedEvent += OnRewardedVideoRewarded;
 		IronSourceEvents.onRewardedVideoAdClosedEvent += OnRewardedVideoClosed;
+		IronSourceEvents.onInterstitialAdShowFailedEvent += OnInterstitialShowFailed;
+		IronSourceEvents.onRewardedVideoAdShowFailedEvent += OnRewardedVideoShowFailed;
 		IronSource.Agent.init(appKey);
 	}
 
@@ -21,6 +23,8 @@ public class AdProviderIronSource
 		IronSourceEvents.onInterstitialAdClosedEvent -= OnInterstitialClosed;
 		IronSourceEvents.onRewardedVideoAdRewardedEvent -= OnRewardedVideoRewarded;
 		IronSourceEvents.onRewardedVideoAdClosedEvent -= OnRewardedVideoClosed;
+		IronSourceEvents.onInterstitialAdShowFailedEvent -= OnInterstitialShowFailed;
+		IronSourceEvents.onRewardedVideoAdShowFailedEvent -= OnRewardedVideoShowFailed;
 	}
 
 	public virtual bool IsInterstitialReady()
@@ -52,6 +56,17 @@ public class AdProviderIronSource
 	protected void OnInterstitialClosed()
 	{
 		m_manager.OnAdClosed(false, false);
+	}
+
+	private void OnInterstitialShowFailed(IronSourceError error)
+	{
+		OnInterstitialClosed();
+	}
+
+	private void OnRewardedVideoShowFailed(IronSourceError error)
+	{
+		m_rewarded = false;
+		OnRewardedVideoClosed();
 	}
 
 	private void OnRewardedVideoRewarded(string placement)
