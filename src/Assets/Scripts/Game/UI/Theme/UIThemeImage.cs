@@ -29,6 +29,11 @@ public class UIThemeImage : MonoBehaviour
 	{
 		Game.Inventory.OnThemeChangedAction += OnThemeChanged;
 	}
+
+	private void OnDestroy()
+	{
+		Game.Inventory.OnThemeChangedAction -= OnThemeChanged;
+	}
 	
 	#endregion
 	

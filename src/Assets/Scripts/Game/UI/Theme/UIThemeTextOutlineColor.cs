@@ -26,6 +26,11 @@ public class UIThemeTextOutlineColor : MonoBehaviour
 		Game.Inventory.OnThemeChangedAction += OnThemeChanged;
 	}
 
+	private void OnDestroy()
+	{
+		Game.Inventory.OnThemeChangedAction -= OnThemeChanged;
+	}
+
 	#endregion
 
 	#region callbacks
