@@ -126,8 +126,8 @@ public class LevelChunk : MonoBehaviour
 			UnityEngine.Debug.LogError("Chunk " + name + " has not been Inited");
 			return 0f;
 		}
-		float num = m_baseValue;
-		float num2 = max - m_baseValue;
+		float spent = m_baseValue;
+		float budget = max - m_baseValue;
 		Utils.ShuffleArray(ref m_spawnOrder);
 		bool mirror = false;
 		if (m_allowMirroring && randomGenny.value() < 0.5f)
@@ -136,16 +136,15 @@ public class LevelChunk : MonoBehaviour
 		}
 		for (int i = 0; i < m_placeholders.Count; i++)
 		{
-			bool flag = (float)m_placeholders[i].ChanceOfSpawn == 1f || randomGenny.Range(0f, 1f) < m_placeholders[i].ChanceOfSpawn;
-			if (flag)
+			if (m_placeholders[i].ChanceOfSpawn == 1f || randomGenny.Range(0f, 1f) < m_placeholders[i].ChanceOfSpawn)
 			{
 				Vector2 position = new Vector2(0f, basePos);
-				float num3 = m_placeholders[i].Spawn(position, mirror, num2, randomGenny);
-				num2 -= num3;
-				num += num3;
+				float value = m_placeholders[i].Spawn(position, mirror, budget, randomGenny);
+				budget -= value;
+				spent += value;
 			}
 		}
-		return num;
+		return spent;
 	}
 
 	public void OnDrawGizmos()

@@ -49,7 +49,7 @@ public class LevelDecorationTrack : EntityTemplated<LevelDecorationTrackTemplate
 
 	public override bool InitTemplate()
 	{
-		bool flag = true;
+		bool useTemplateSprites = true;
 		if (base.Template.Id == "trackLinearNode")
 		{
 			Sprite[] sliderSprites = Game.Inventory.CurrentTheme.GetLoadedResources().GetSliderSprites();
@@ -58,10 +58,10 @@ public class LevelDecorationTrack : EntityTemplated<LevelDecorationTrackTemplate
 				m_left.sprite = sliderSprites[0];
 				m_right.sprite = sliderSprites[1];
 				m_center.sprite = sliderSprites[2];
-				flag = false;
+				useTemplateSprites = false;
 			}
 		}
-		if (flag)
+		if (useTemplateSprites)
 		{
 			m_left.sprite = base.Template.m_left;
 			m_right.sprite = base.Template.m_right;

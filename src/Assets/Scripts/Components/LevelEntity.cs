@@ -109,18 +109,18 @@ public class LevelEntity : EntityBase
 				offset.x *= m_mirroring;
 				if (moveOption == MoveOption.FLYING)
 				{
-					float num;
+					float rise;
 					if (Game.Player != null)
 					{
-						float num2 = Game.Player.Position.y + 10f - (m_spawnPos.y + offset.y + m_extraFlyOffset);
+						float distance = Game.Player.Position.y + 10f - (m_spawnPos.y + offset.y + m_extraFlyOffset);
 						flyingSpeed *= Time.deltaTime;
-						num = Mathf.Clamp(num2 * flyingSpeed, flyingSpeed * 2f, num2 * flyingSpeed * m_flyingMaxSpeed);
+						rise = Mathf.Clamp(distance * flyingSpeed, flyingSpeed * 2f, distance * flyingSpeed * m_flyingMaxSpeed);
 					}
 					else
 					{
-						num = 0f;
+						rise = 0f;
 					}
-					m_extraFlyOffset += num;
+					m_extraFlyOffset += rise;
 					offset.y += m_extraFlyOffset;
 					m_flyingMaxSpeed = Mathf.Max(0.05f, m_flyingMaxSpeed - 0.005f * Time.deltaTime);
 				}
