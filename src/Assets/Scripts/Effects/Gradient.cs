@@ -42,31 +42,26 @@ public class Gradient : BaseMeshEffect
 			return;
 		}
 		Vector3[] vertices = aMesh.vertices;
-		int num = vertices.Length;
-		float num2 = vertices[0].y;
-		float num3 = vertices[0].y;
-		for (int i = 1; i < num; i++)
+		int count = vertices.Length;
+		float bottomY = vertices[0].y;
+		float topY = vertices[0].y;
+		for (int i = 1; i < count; i++)
 		{
 			float y = vertices[i].y;
-			if (y > num3)
+			if (y > topY)
 			{
-				num3 = y;
+				topY = y;
 			}
-			else if (y < num2)
+			else if (y < bottomY)
 			{
-				num2 = y;
+				bottomY = y;
 			}
 		}
-		float num4 = num3 - num2;
+		float height = topY - bottomY;
 		Color[] colors = aMesh.colors;
-		for (int j = 0; j < num; j++)
+		for (int j = 0; j < count; j++)
 		{
-			Color[] array = colors;
-			int num5 = j;
-			Color32 b = this.bottomColor;
-			Color32 a = this.topColor;
-			float t = (vertices[j].y - num2) / num4;
-			array[num5] = Color32.Lerp(b, a, t);
+			colors[j] = Color32.Lerp(this.bottomColor, this.topColor, (vertices[j].y - bottomY) / height);
 		}
 		aMesh.colors = colors;
 	}
@@ -82,25 +77,25 @@ public class Gradient : BaseMeshEffect
 		{
 			return;
 		}
-		float num = vertexList[0].position.y;
-		float num2 = vertexList[0].position.y;
+		float bottomY = vertexList[0].position.y;
+		float topY = vertexList[0].position.y;
 		for (int i = 1; i < count; i++)
 		{
 			float y = vertexList[i].position.y;
-			if (y > num2)
+			if (y > topY)
 			{
-				num2 = y;
+				topY = y;
 			}
-			else if (y < num)
+			else if (y < bottomY)
 			{
-				num = y;
+				bottomY = y;
 			}
 		}
-		float num3 = num2 - num;
+		float height = topY - bottomY;
 		for (int j = 0; j < count; j++)
 		{
 			UIVertex value = vertexList[j];
-			value.color = Color32.Lerp(this.bottomColor, this.topColor, (value.position.y - num) / num3);
+			value.color = Color32.Lerp(this.bottomColor, this.topColor, (value.position.y - bottomY) / height);
 			vertexList[j] = value;
 		}
 	}
