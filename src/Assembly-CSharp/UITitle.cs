@@ -657,16 +657,16 @@ public class UITitle : UIScreen
 		SetupEventButtons();
 		m_characters.transform.parent.gameObject.SetActive(Game.Inventory.UnlockedCharacters.Count > 1);
 		m_charactersDisabled.SetActive(Game.Inventory.UnlockedCharacters.Count == 1);
-		bool flag = Game.Save.FirstTimeEvents.IsTutorialEventRegistered("firstPrizeWheel");
-		m_prizes.transform.parent.gameObject.SetActive(flag);
-		m_prizesDisabled.SetActive(!flag);
+		bool showPrizeButton = Game.Save.FirstTimeEvents.IsTutorialEventRegistered("firstPrizeWheel");
+		m_prizes.transform.parent.gameObject.SetActive(showPrizeButton);
+		m_prizesDisabled.SetActive(!showPrizeButton);
 		if (Game.State.IsComingFromLuckySling() && AdsDefines.ReadyToShowStaticAds() && ShouldShowInterstitials() && !Game.LiveEvents.NeedToShowIntro() && Game.AdManager.IsReadyToShowInterstitial("Interstitial_AfterLuckySling"))
 		{
 			Game.AdManager.ShowInterstitial("Interstitial_AfterLuckySling");
 		}
 		else if (Game.State.NormalMode)
 		{
-			HandlePrompts(flag);
+			HandlePrompts(showPrizeButton);
 		}
 		LeanTween.delayedCall(0.2f, new Action(m_characterGlow.CheckHint));
 		LeanTween.delayedCall(0.2f, new Action(m_hatGlow.CheckHint));
@@ -712,13 +712,13 @@ public class UITitle : UIScreen
 		if (Game.DailyChallengeManager.IsModeAccessible() && !Game.LiveEvents.IsFrenzyActive())
 		{
 			m_challengeIndicator.SetActive(value: true);
-			bool flag = Game.DailyChallengeManager.IsModeEnabled() && Game.DailyChallengeManager.IsModeReady() && !Game.DailyChallengeManager.IsCompleted();
-			m_challengeIndicatorSprite.sprite = ((!flag) ? m_challengeIndicatorOff : m_challengeIndicatorOn);
-			m_challengeText.color = ((!flag) ? UIDefines.CHALLENGE_DISABLED : Color.white);
-			m_challengeEffects.SetActive(flag);
+			bool playable = Game.DailyChallengeManager.IsModeEnabled() && Game.DailyChallengeManager.IsModeReady() && !Game.DailyChallengeManager.IsCompleted();
+			m_challengeIndicatorSprite.sprite = ((!playable) ? m_challengeIndicatorOff : m_challengeIndicatorOn);
+			m_challengeText.color = ((!playable) ? UIDefines.CHALLENGE_DISABLED : Color.white);
+			m_challengeEffects.SetActive(playable);
 			for (int i = 0; i < m_challengePulses.Length; i++)
 			{
-				m_challengePulses[i].enabled = flag;
+				m_challengePulses[i].enabled = playable;
 			}
 		}
 		else
@@ -1325,10 +1325,10 @@ public class UITitle : UIScreen
 
 	public void OnChangeHeadStart()
 	{
-		int num = (int)m_headStartToggle.value;
+		int toggle = (int)m_headStartToggle.value;
 		Sound.Play("uiButtonDown");
-		Game.Inventory.SetHeadStartEnabled(num > 0);
-		if (num == 1)
+		Game.Inventory.SetHeadStartEnabled(toggle > 0);
+		if (toggle == 1)
 		{
 			Game.Level.HeadStartLevelEffect.StartEffect();
 		}
