@@ -40,14 +40,14 @@ public class OffersIAPMonkeyAnimator : MonoBehaviour
 
 	private void AnimateRandomMonkey()
 	{
-		int num = UnityEngine.Random.Range(0, this.m_barrelOfMonkeys.Length);
-		if (num == this.m_previousRandomNumber)
+		int monkey = UnityEngine.Random.Range(0, this.m_barrelOfMonkeys.Length);
+		if (monkey == this.m_previousRandomNumber)
 		{
-			num += UnityEngine.Random.Range(1, this.m_barrelOfMonkeys.Length - 1);
-			num %= this.m_barrelOfMonkeys.Length;
+			monkey += UnityEngine.Random.Range(1, this.m_barrelOfMonkeys.Length - 1);
+			monkey %= this.m_barrelOfMonkeys.Length;
 		}
-		this.AnimateMonkeyIn(num);
-		this.m_previousRandomNumber = num;
+		this.AnimateMonkeyIn(monkey);
+		this.m_previousRandomNumber = monkey;
 	}
 
 	private void AnimateMonkeyIn(int monkeyNumber)

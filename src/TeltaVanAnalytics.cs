@@ -96,12 +96,12 @@ public static class TeltaVanAnalytics
 
 	public static void FinishDailyStarMode(bool beatWorldAverage)
 	{
-		int num = 0;
+		int score = 0;
 		if (beatWorldAverage)
 		{
-			num = 1;
+			score = 1;
 		}
-		GameAnalytics.NewProgressionEvent(GAProgressionStatus.Complete, DAILY_STAR_MODE, num);
+		GameAnalytics.NewProgressionEvent(GAProgressionStatus.Complete, DAILY_STAR_MODE, score);
 	}
 
 	public static void FailDailyStarMode()

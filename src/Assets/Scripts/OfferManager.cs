@@ -1720,14 +1720,14 @@ public class OfferManager : MonoBehaviour
 
     bool IsPachinkoSpecialInNextPrizes()
     {
-        int num = ExtensionsFloat.RoundToClosestInt(Game.Stats.GetStatPersistent("prizeRefreshCount"));
+        int refreshCount = ExtensionsFloat.RoundToClosestInt(Game.Stats.GetStatPersistent("prizeRefreshCount"));
         int nextPachinkoSpecial = Game.Save.GetIntValue(GameSave.KeyInt.REFRESHES_NEXT_SPECIAL_PACHINKO);
         if (nextPachinkoSpecial == 0)
         {
             nextPachinkoSpecial = m_specialPachinkoInitialInterval;
         }
 
-        if (num + 1 == nextPachinkoSpecial)
+        if (refreshCount + 1 == nextPachinkoSpecial)
         {
             return true;
         }

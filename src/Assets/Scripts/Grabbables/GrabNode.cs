@@ -411,9 +411,9 @@ public class GrabNode : EntityTemplated<GrabNodeTemplate>
 
 	private void ShowWarning()
 	{
-		float num = this.m_warningTime - this.m_timer;
-		num = Mathf.Sin(num * 100f / (this.m_timer + 2f));
-		if (num > 0f)
+		float flash = this.m_warningTime - this.m_timer;
+		flash = Mathf.Sin(flash * 100f / (this.m_timer + 2f));
+		if (flash > 0f)
 		{
 			if (!this.IsLit)
 			{

@@ -998,10 +998,10 @@ public abstract class CharacterBase : EntityTemplated<CharacterTemplate>
 		}
 		if (m_squasherPushVector.HasValue && coll.contacts.NotNullOrEmpty() && TestSquash(coll.contacts[0].normal, m_squasherPushVector.Value))
 		{
-			ObstacleSquasher component = coll.gameObject.GetComponentInParent<ObstacleSquasher>();
-			if ((bool)component)
+			ObstacleSquasher squasher = coll.gameObject.GetComponentInParent<ObstacleSquasher>();
+			if (squasher)
 			{
-				component.OnPlayerKill();
+				squasher.OnPlayerKill();
 			}
 			Die(withEffects: true, coll.gameObject);
 		}
@@ -1011,10 +1011,10 @@ public abstract class CharacterBase : EntityTemplated<CharacterTemplate>
 			{
 				if (coll.contacts.NotNullOrEmpty() && TestSquash(coll.contacts[0].normal, m_nonSquasherPushVector.Value))
 				{
-					ObstacleSquasher component2 = coll.gameObject.GetComponentInParent<ObstacleSquasher>();
-					if ((bool)component2)
+					ObstacleSquasher squasher = coll.gameObject.GetComponentInParent<ObstacleSquasher>();
+					if (squasher)
 					{
-						component2.OnPlayerKill();
+						squasher.OnPlayerKill();
 					}
 					Die(withEffects: true, coll.gameObject);
 				}
