@@ -511,7 +511,7 @@ public class UITitle : UIScreen
 
 	private void HideEntities()
 	{
-		if ((bool)Game.Player)
+		if (Game.Player)
 		{
 			Game.Player.Hide();
 		}

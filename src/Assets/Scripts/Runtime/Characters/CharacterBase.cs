@@ -401,7 +401,7 @@ public abstract class CharacterBase : EntityTemplated<CharacterTemplate>
 			m_collision.sharedMaterial = m_defaultPhysics.m_physicsMat;
 		}
 		CircleCollider2D circleCollider = m_collision as CircleCollider2D;
-		if ((bool)circleCollider)
+		if (circleCollider)
 		{
 			circleCollider.radius = (Game.State.PachinkoMode ? 0.8f : Template.m_collisionRadius);
 		}
@@ -1483,7 +1483,7 @@ public abstract class CharacterBase : EntityTemplated<CharacterTemplate>
 		}
 		EntityParticle particle = Game.Entities.SpawnParticle(particleName, particlePos, null, "Death/");
 		Color color = Game.Instance.SpriteMaterialChameleon.GetColor("_ColorLight");
-		if (particle != null && (bool)particle.GetComponent<CustomParticleRecolour>())
+		if (particle != null && particle.GetComponent<CustomParticleRecolour>())
 		{
 			CustomParticleRecolour recolour = particle.GetComponent<CustomParticleRecolour>();
 			for (int i = 0; i < recolour.ParticlesToRecolor.Length; i++)
