@@ -112,7 +112,6 @@ public class RegrowthSelector<T>
 
     List<Selection<T>> m_selections;
 
-    float m_totalChance;
     int m_validSelections;
 
     MTRandom m_randomGenny;
@@ -139,7 +138,6 @@ public class RegrowthSelector<T>
 
     public void Update()
     {
-        m_totalChance = 0;
         m_validSelections = 0;
         for (int i = 0; i < m_selections.Count; i++)
         {
@@ -148,7 +146,6 @@ public class RegrowthSelector<T>
             if (sel.IsSelectable())
             {
                 m_validSelections++;
-                m_totalChance += sel.CurrentChance;
             }
         }
     }
@@ -267,7 +264,6 @@ public class RegrowthSelector<T>
     public void Clear()
     {
         m_selections.Clear();
-        m_totalChance = 0;
         m_validSelections = 0;
     }
 
