@@ -226,6 +226,7 @@ public class JobsCharacterTests
 		CharacterBase kong = CustomizeKong();
 
 		Game.UI.Customize.OnPhotoMode();
+		Assert.Equal(0.5f, Play.Field<UnityEngine.UI.Image>(Game.UI.SingleKongRender, "m_vignette").color.a);	// the photo's backing detail, half seen
 		Game.UI.Customize.OnTakeFacePic();
 		Engine.Run(60);
 		Assert.Contains("requestPermissions:android.permission.CAMERA", Prime31.EtceteraAndroid.Calls);

@@ -9,32 +9,13 @@ public static class ExtensionsColor
         return Color.Lerp(col, target, amount);
     }
 
-    public static void Set(this Color col, float r, float g, float b)
+    public static void Set(this ref Color col, float r, float g, float b)
     {
         col.r = r;
         col.g = g;
         col.b = b;
     }
-    public static void Set(this Color col, float r, float g, float b, float a)
-    {
-        col.r = r;
-        col.g = g;
-        col.b = b;
-        col.a = a;
-    }
-
-    public static void SetAlpha(this Color col, float a)
-    {
-        col.a = a;
-    }
-
-    public static void Set(this Color32 col, byte r, byte g, byte b)
-    {
-        col.r = r;
-        col.g = g;
-        col.b = b;
-    }
-    public static void Set(this Color32 col, byte r, byte g, byte b, byte a)
+    public static void Set(this ref Color col, float r, float g, float b, float a)
     {
         col.r = r;
         col.g = g;
@@ -42,7 +23,26 @@ public static class ExtensionsColor
         col.a = a;
     }
 
-    public static void SetAlpha(this Color32 col, byte a)
+    public static void SetAlpha(this ref Color col, float a)
+    {
+        col.a = a;
+    }
+
+    public static void Set(this ref Color32 col, byte r, byte g, byte b)
+    {
+        col.r = r;
+        col.g = g;
+        col.b = b;
+    }
+    public static void Set(this ref Color32 col, byte r, byte g, byte b, byte a)
+    {
+        col.r = r;
+        col.g = g;
+        col.b = b;
+        col.a = a;
+    }
+
+    public static void SetAlpha(this ref Color32 col, byte a)
     {
         col.a = a;
     }
