@@ -65,8 +65,10 @@ public class CharacterFace : CharacterFaceBase
     {
         if (d.NotNull())
             m_disposition = d;
-        else
+        else if (m_template.Disposition.NotNull())
             m_disposition = m_template.Disposition;
+        else
+            m_disposition = m_parent.DefaultDisposition;
     }
 
     public bool Blinking { get { return m_blinking; } }
