@@ -16,14 +16,14 @@ public class FriendKongRender : MonoBehaviour {
 	}
 
 	public void Show(string kongId, HatDefines.HatId hat=HatDefines.HatId.NONE) {
-		gameObject.SetActive(true);
-
 		m_kongId = kongId;
 		m_hat = hat;
 
 		if (m_node!=null || m_char!=null) {
 			Release();
 		}
+
+		gameObject.SetActive(true);
 
 		if (m_kongId!=null) {
 			m_node = Game.Entities.Spawn("grabNode", "tplCredits", m_nodePos.position) as GrabNode;
